@@ -327,7 +327,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 resultRange = GetResultRange(lookUpVector, resultRange, ref calculateAgain);
             }
             else
-                calculateAgain = true;
+                calculateAgain = false;
             if (!resultRange.StartsWith(TIC) && !resultRange.EndsWith(TIC) && resultRange.Contains(":") && resultRange.IndexOfAny(tokens) > -1)
             {
                 string output = string.Empty;

@@ -1,18 +1,4 @@
 using System.Collections.Generic;
-using Syncfusion.Compression;
-using Syncfusion.OfficeChart.Parser.Biff_Records;
-using Syncfusion.OfficeChart.Implementation.XmlSerialization;
-using Syncfusion.OfficeChart.Lists;
-using Syncfusion.OfficeChart.Implementation.Borders;
-using Syncfusion.OfficeChart.Serialization;
-using Syncfusion.OfficeChart.Parser;
-using Syncfusion.OfficeChart.Implementation.SpecialCollections;
-using Syncfusion.OfficeChart.Implementation.GraphicsSerialization;
-using Syncfusion.OfficeChart.Implementation.Autofilter.Autofilters;
-using Syncfusion.XlsIO.Implementation.XmlSerialization;
-using Syncfusion.XlsIO.Parser.Biff_Records;
-using Syncfusion.XlsIO.Implementation;
-using Syncfusion.OfficeChart.Implementation.CellStyle;
 using Syncfusion.OfficeChart.Interfaces;
 
 namespace Syncfusion.OfficeChart.Implementation

@@ -1,0 +1,8 @@
+namespace Syncfusion.OfficeChart.Calculate
+{
+    internal enum FormulaArgumentType
+    {
+        Numbers,
+        TextWithNumber
+    }
+}

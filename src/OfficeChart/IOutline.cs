@@ -1,0 +1,7 @@
+namespace Syncfusion.OfficeChart
+{
+    /// <summary>Row or column grouping information.</summary>
+    public interface IOutline
+    {
+    }
+}

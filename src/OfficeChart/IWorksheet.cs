@@ -1,0 +1,7 @@
+namespace Syncfusion.OfficeChart
+{
+    /// <summary>A worksheet of a chart workbook.</summary>
+    public interface IWorksheet
+    {
+    }
+}

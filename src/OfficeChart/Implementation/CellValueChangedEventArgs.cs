@@ -1,0 +1,8 @@
+using System;
+
+namespace Syncfusion.OfficeChart.Implementation
+{
+    internal class CellValueChangedEventArgs : EventArgs
+    {
+    }
+}

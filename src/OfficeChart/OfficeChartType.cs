@@ -1,0 +1,33 @@
+namespace Syncfusion.OfficeChart
+{
+    public enum OfficeChartType
+    {
+        Column_Clustered,
+        Column_Stacked,
+        Column_Stacked_100,
+        Bar_Clustered,
+        Bar_Stacked,
+        Bar_Stacked_100,
+        Line,
+        Line_Stacked,
+        Line_Stacked_100,
+        Area,
+        Area_Stacked,
+        Area_Stacked_100,
+        Pie,
+        Doughnut,
+        Scatter_Markers,
+        Radar,
+        Bubble,
+        Stock_HighLowClose,
+        Surface_3D,
+        Histogram,
+        Pareto,
+        Funnel,
+        WaterFall,
+        TreeMap,
+        SunBurst,
+        BoxAndWhisker,
+        Map
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syncfusion.Pdf.Primitives
+{
+    /// <summary>A PDF value that writes itself in PDF syntax through ToString.</summary>
+    public interface IPdfPrimitive
+    {
+    }
+}
