@@ -44,7 +44,7 @@ namespace Syncfusion.DocToPDFConverter
             // Embedding is forced whenever the text holds any non-ASCII character, because UTF-8
             // then needs more bytes than there are chars: "é" takes 2 bytes for 1 char.
             PdfTrueTypeFont font2 = new PdfTrueTypeFont(font, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), false, false);
-            Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext pDFDrawingContext = new Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext(autoPageRotation: true);
+            Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext pDFDrawingContext = new Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext(isEmpty: true);
             PdfFont fallbackPdfFont = pDFDrawingContext.GetFallbackPdfFont(font2, font, text, scriptType, new PdfStringFormat(), fallbackFonts, fontStreams, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), this.EmbedCompleteFonts);
             // This context exists only for the fallback lookup, so it is closed before returning.
             pDFDrawingContext.Close();

@@ -12,6 +12,7 @@ using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Office;
 using Syncfusion.Layouting;
 using System.Linq;
+using Syncfusion.DocToPdfConverter.Rendering;
 
 #endregion
 

@@ -6,12 +6,10 @@ using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO;
 using Syncfusion.Office;
 using Syncfusion.Layouting;
-using Syncfusion.DocIO.DLS.RtfStructure;
 using Syncfusion.DocIO.Rendering;
 using System.Linq;
 using System.Drawing.Imaging;
 using Syncfusion.DocIO.DLS.Rendering;
-using Syncfusion.CompoundFile.XlsIO.Implementation.Rendering.EmfToWmf;
 
 namespace Syncfusion.DocIO.Rendering
 {

@@ -12,18 +12,8 @@ using Syncfusion.DocIO;
 
 namespace Syncfusion.DocIO.Rendering
 {
-    internal class DrawingContext : DocumentLayouter
+    internal partial class DrawingContext : DocumentLayouter
     {
-        internal Dictionary<int, int> AutoTagIndex { get; } = new Dictionary<int, int>();
-        private int autoTagCount = 0;
-        internal Dictionary<int, LayoutedWidget> OverLappedShapeWidgets { get; } = new Dictionary<int, LayoutedWidget>();
-        private Dictionary<WCharacterFormat, List<RectangleF>> underLineValues;
-        private Dictionary<WCharacterFormat, RectangleF> strikeThroughValues;
-        internal WParagraph currParagraph;
-        internal Stack<RectangleF> ClipBoundsContainer = new Stack<RectangleF>();
-        RectangleF m_rotateTransform;
-        internal Hyperlink currHyperlink;
-        internal bool AutoTag { get; set; } = false;
         internal void Draw(LayoutedWidget layoutedWidget, bool isHaveToInitLayoutInfo)
         {
             if (IsNeedToSkip(layoutedWidget.Widget))

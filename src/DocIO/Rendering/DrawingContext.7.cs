@@ -8,6 +8,7 @@ using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Layouting;
 using Syncfusion.DocToPDFConverter;
+using Syncfusion.DocToPdfConverter.Rendering;
 
 namespace Syncfusion.DocIO.Rendering
 {

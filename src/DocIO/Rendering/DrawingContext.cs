@@ -8,17 +8,11 @@ using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.Layouting;
 using Syncfusion.Office;
-using Syncfusion.DocIO.Formatting;
-using Syncfusion.DocIO.Base;
-using Syncfusion.DocIO.DLS.Fields;
-using Syncfusion.Drawing;
 using System.Windows.Forms;
-using Syncfusion.DocIO.DLS.Converter;
 using System.IO;
 using Syncfusion.DocIO.DLS.Rendering;
-using Syncfusion.Text;
 using Syncfusion.DocIO.Rendering;
-using Syncfusion.Compression.Zlib;
+using Syncfusion.DocToPdfConverter.Rendering;
 using WParagraph = Syncfusion.DocIO.DLS.WParagraph;
 using WTable = Syncfusion.DocIO.DLS.WTable;
 
@@ -708,7 +702,7 @@ namespace Syncfusion.DocIO.Rendering
 			{
 				// A custom VML outline is filled and stroked as a path. If the path has no points,
 				// nothing is filled and the border falls back to a rectangle.
-				gj path = new gj(ltWidget.Bounds, null);
+				ShapePath path = new ShapePath(ltWidget.Bounds, null);
 				gPath = path.GetVMLCustomShapePath(format.VMLPathPoints);
 				if (gPath.PointCount > 0)
 				{
@@ -802,7 +796,7 @@ namespace Syncfusion.DocIO.Rendering
 			TabCollection tabStops = paragraph.ParagraphFormat.Tabs;
 			for (int i = 0; i < tabStops.Count; i++)
 			{
-				if (tabStops[i].Justification == TabJustification.Bar)
+				if (tabStops[i].Justification == DLS.TabJustification.Bar)
 				{
 					// The tab position is relative to the paragraph's left edge.
 					PointF startPoint = new PointF(tabStops[i].Position + ltWidget.Bounds.X, ltWidget.Bounds.Y);

@@ -7,12 +7,10 @@ using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.DocIO.Rendering;
-using Syncfusion.Drawing;
 using Syncfusion.Layouting;
 using Syncfusion.Office;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Parsing;
 
 namespace Syncfusion.DocToPdfConverter.Rendering
 {

@@ -1,6 +1,5 @@
 using System;
 using Syncfusion.DocIO.DLS.Rendering;
-using Syncfusion.DocIO.Layouting;
 using System.Drawing;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;

@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Drawing;
 using Syncfusion.Compression;
-using Syncfusion.Compression.Zlib;
 
 using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.Layouting;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.OfficeChart;
-using Syncfusion.Drawing;
 using Syncfusion.Pdf.Barcode;
 using Syncfusion.Pdf.Graphics.Fonts;
-using Syncfusion.DocIORenderer;
 using System.Linq;
 
 using Syncfusion.Pdf.Interactive;

@@ -4,7 +4,6 @@ using System.Drawing;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Layouting;
-using Syncfusion.LayoutExport;
 using Syncfusion.OfficeChart;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Drawing;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Parsing;
-using Syncfusion.Pdf.Security;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.Layouting;
 

@@ -3,19 +3,13 @@
 
 using System;
 using System.Drawing;
-using Syncfusion.Drawing;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf;
-using Syncfusion.Pdf.Parsing;
-using Syncfusion.Pdf.General;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.DocToPDFConverter;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Layouting;
-using Syncfusion.DocIO.DLS.Convert;
-using Syncfusion.DocIO.DLS.Borders;
-using Syncfusion.DocIO.DLS.Interfaces;
 using System.Collections.Generic;
 #endregion
 namespace Syncfusion.DocToPdfConverter.Rendering

@@ -10,7 +10,6 @@ using Syncfusion.Layouting;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Interactive;
-using Syncfusion.Pdf.Lists;
 using Syncfusion.DocToPdfConverter;
 
 namespace Syncfusion.DocToPdfConverter.Rendering

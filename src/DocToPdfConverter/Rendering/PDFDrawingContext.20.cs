@@ -16,38 +16,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
     /// <summary>
     /// Represents the PDF drawing context
     /// </summary>
-    internal class PDFDrawingContext : DocumentLayouter
+    internal partial class PDFDrawingContext : DocumentLayouter
     {
-        //#Region Constants
-
-        /// <summary>
-        /// Script factor.
-        /// </summary>
-        private const float DEF_SCRIPT_FACTOR = 1.5f;
-
-        #region Public
-
-        /// <summary>
-        /// Defines the graphics interface to perform pdf rendering.
-        /// </summary>
-        internal PdfGraphics PDFGraphics { get; set; }
-
-        internal WParagraph currParagraph;
-
-        internal List<FallbackFont> FallbackFonts { get; set; }
-
-        public Dictionary<string, Stream> FontStreams { get; set; }
-
-        internal Stack<RectangleF> ClipBoundsContainer;
-
-        #endregion
-
-        internal System.Collections.Generic.List<KeyValuePair<string, bool>> m_previousLineCommentStartMarks;
-        
-        #region Properties
-       public Graphics Graphics { get; set; }
-
-        #endregion
 
         /// <summary>
         /// Transform graphics.

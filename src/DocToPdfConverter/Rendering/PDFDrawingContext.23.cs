@@ -9,7 +9,6 @@ using Syncfusion.DocToPdfConverter.Rendering;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Interactive;
-using Syncfusion.Pdf.Parsing;
 using System.Drawing;
 #endregion
 

@@ -9,12 +9,7 @@ using Syncfusion.Pdf.Graphics;
 using Syncfusion.DocIO;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Interactive;
-using Syncfusion.Pdf.Exporting;
 using System.Web;
-using Syncfusion.Pdf.Parsing;
-using Syncfusion.Pdf.Tables;
-using Syncfusion.Pdf.Lists;
-using Syncfusion.Pdf.Security;
 using Syncfusion.Pdf.Barcode;
 using Syncfusion.DocIO.Rendering;
 #if !WindowsUWP

@@ -6,11 +6,7 @@ using System.Drawing;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Layouting;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Exporting;
-using Syncfusion.Pdf.Table;
 using Syncfusion.DocToPDFConverter;
-using Syncfusion.DocIO.Settings;
-using Syncfusion.CompoundFile.DocIO.Records;
 using Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher;
 
 #endregion

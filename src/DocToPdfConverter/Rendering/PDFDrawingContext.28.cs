@@ -11,9 +11,7 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.IO;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.DocIO.Rendering;
-using Syncfusion.Drawing;
 using System.Drawing;
-using Syncfusion.Pdf.Fonts;
 namespace Syncfusion.DocToPdfConverter.Rendering
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Syncfusion.Drawing;
 using System.Drawing.Imaging;
 using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
@@ -9,10 +8,7 @@ using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Office;
 using Syncfusion.Layouting;
 using Syncfusion.OfficeChart;
-using Syncfusion.DocIO.DLS.Drawing;
-using Syncfusion.DLS;
 using System.Globalization;
-using Syncfusion.OfficeChart.Implementation.Calculate;
 using Syncfusion.OfficeChart.Implementation;
 using TabJustification = Syncfusion.Layouting.TabJustification;
 

@@ -1,17 +1,11 @@
-using Syncfusion.Compression.Zlib;
 using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIO.DLS.Entities;
 using Syncfusion.DocIO.DLS.Rendering;
-using Syncfusion.DocIO.DLS.Shapes;
-using Syncfusion.DocIO.Interfaces;
 using Syncfusion.Layouting;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Barcode;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Graphics.Fonts;
-using Syncfusion.Pdf.Graphics.Tags;
-using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Interactive;
 using System;
 using System.Collections.Generic;

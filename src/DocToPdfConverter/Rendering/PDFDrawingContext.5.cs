@@ -3,19 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.Layouting;
-using Syncfusion.Drawing;
 using System.Drawing;
 using System.Windows;
 using Syncfusion.Pdf;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Pdf.Graphics;
-using DocToPDFConverter;
-using Syncfusion.DocIOToPDFConverter;
-using Syncfusion.Pdf.Exporting;
-using Syncfusion.Pdf.Security;
-using Syncfusion.Pdf.Implementation;
 using Syncfusion.Pdf.Interactive;
-using Syncfusion.Pdf.Internal;
 
 namespace Syncfusion.DocToPdfConverter.Rendering
 {

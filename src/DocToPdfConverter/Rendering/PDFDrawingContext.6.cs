@@ -12,9 +12,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.IO;
 using Syncfusion.Pdf;
-using Syncfusion.DocIO.Utility.Resx;
-using Syncfusion.Pdf.Parsing;
-using Syncfusion.CompoundFile.DocIO;
 using Syncfusion.DocIO;
 
 namespace Syncfusion.DocToPdfConverter.Rendering

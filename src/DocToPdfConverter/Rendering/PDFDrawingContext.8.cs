@@ -9,13 +9,9 @@ using Syncfusion.Pdf.Interactive;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf;
 using System.IO;
-using Syncfusion.DocIO.Formatting;
 using System.Drawing.Drawing2D;
 using Syncfusion.DocIO.Rendering;
-using Syncfusion.Pdf.Structure;
 using Syncfusion.Pdf.Primitives;
-using Syncfusion.Pdf.Parsing;
-using element = Syncfusion.Pdf.Structure;
 #if WinRT
 using Windows.UI.Xaml.Resources;
 using GraphicsUnit = Syncfusion.Drawing.GraphicsUnit;

@@ -7,7 +7,6 @@ using Syncfusion.DocIO.DLS;
 using DForms = System.Windows.Forms;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Security;
 using Syncfusion.Layouting;
 using System.Drawing;
 using System.Drawing.Text;
@@ -21,7 +20,6 @@ using Syncfusion.Pdf.Primitives;
 using Syncfusion.Office;
 using Syncfusion;
 using System.IO;
-using Syncfusion.Pdf.Parsing;
 
 
 namespace Syncfusion.DocToPdfConverter.Rendering
@@ -31,7 +29,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
     /// System.Drawing Graphics for measuring and keeping the accessibility tag stack, font caches
     /// and bookmark list used while the pages are drawn.
     /// </summary>
-    internal class PDFDrawingContext : DocumentLayouter
+    internal partial class PDFDrawingContext : DocumentLayouter
     {
         /// <summary>
         /// Default factor value for subscript and superscript characters. It will be used to derive the original character size, which is applied to subscript and superscript characters. 
@@ -355,8 +353,6 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             get { return DocumentLayouter.BookmarkHyperlinks; }
         }
 
-        [ThreadStatic]
-        private static List<BookmarkPosition> m_bookmarks;
         internal static List<BookmarkPosition> Bookmarks
         {
             get

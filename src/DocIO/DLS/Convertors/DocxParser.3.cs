@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
-using Syncfusion.Office.Collections;
-using Syncfusion.DocIO.DLS.Entities;
 using System.Globalization;
 using Syncfusion.Office;
 using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIO.DLS.XML;
 using System.Linq;
 
 namespace Syncfusion.DocIO.DLS.Convertors

@@ -7,17 +7,11 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 
 using Syncfusion.Compression;
-using Syncfusion.OfficeChart;
-using Syncfusion.DocIO.DLS.XML;
-using Syncfusion.DocIO.DLS.Interface;
-using Syncfusion.DocIO.AST;
 using System.Security.Cryptography;
-using Syncfusion.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 using System.Reflection;
 using Syncfusion.Office;
-using Syncfusion.DLSUtils;
 namespace Syncfusion.DocIO.DLS.Convertors
 {
     internal partial class DocxParser : DocumentParser

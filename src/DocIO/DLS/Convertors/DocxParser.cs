@@ -8,12 +8,7 @@ using System.Xml;
 using System.Globalization;
 using System.Web;
 using Syncfusion.Office;
-using Syncfusion.OfficeChart;
-using Syncfusion.DocIO.DLS.Converter;
 using Syncfusion.Compression.Zip;
-using Syncfusion.XlsIO.Implementation.Chart;
-using Syncfusion.XlsIO.Implementation;
-using Syncfusion.DocIO.DLS.XML;
 
 #endregion
 

@@ -1,0 +1,7 @@
+namespace Syncfusion.DocIO.DLS
+{
+    /// <summary>A building block content control (docPartObj).</summary>
+    internal class DocPartObj : DocPartItem
+    {
+    }
+}

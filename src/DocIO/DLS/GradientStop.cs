@@ -1,0 +1,11 @@
+using System.Drawing;
+
+namespace Syncfusion.DocIO.DLS
+{
+    internal class GradientStop
+    {
+        internal Color Color { get; set; }
+        /// <summary>Position along the gradient in percent.</summary>
+        internal float Position { get; set; }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Syncfusion.Layouting;
+
+namespace Syncfusion.DocIO.DLS.Rendering
+{
+    /// <summary>Floating pictures, shapes, text boxes and charts: placed by position and wrap format; text wraps around them.</summary>
+    internal partial class DocumentLayouter
+    {
+        /// <summary>The room a floating item keeps free of text; TopAndBottom keeps its whole band free.</summary>
+        private struct WrapFloat
+        {
+            internal RectangleF Bounds;
+            internal bool IsTopAndBottom;
+        }
+
+        private readonly List<WrapFloat> m_wrapFloats = new List<WrapFloat>();
+        private List<LayoutedWidget> m_paragraphFloats = new List<LayoutedWidget>();
+
+        private static bool IsFloating(Entity item)
+        {
+            ParagraphItem paragraphItem = item as ParagraphItem;
+            return paragraphItem != null && (item is WPicture || item is ShapeBase || item is WTextBox)
+                && paragraphItem.GetTextWrappingStyle() != TextWrappingStyle.Inline;
+        }
+
+        /// <summary>Places the paragraph's floating items; behind-text items go to the page's behind list.</summary>
+        private void LayoutFloatingItems(WParagraph paragraph, List<Entity> items, Area area, float paragraphY)
+        {
+            m_paragraphFloats = new List<LayoutedWidget>();
+            foreach (Entity item in items)
+            {
+                if (!IsFloating(item) || item.m_layoutInfo != null && item.m_layoutInfo.IsSkip)
+                    continue;
+                LayoutedWidget widget = LayoutFloatingItem(item as ParagraphItem, area, paragraphY);
+                TextWrappingStyle style = (item as ParagraphItem).GetTextWrappingStyle();
+                if (style == TextWrappingStyle.Behind && m_page != null)
+                    m_page.BehindWidgets.Add(widget);
+                else
+                    m_paragraphFloats.Add(widget);
+                if (style != TextWrappingStyle.Behind && style != TextWrappingStyle.InFrontOfText)
+                    m_wrapFloats.Add(new WrapFloat { Bounds = GetWrapBounds(item, widget.Bounds), IsTopAndBottom = style == TextWrappingStyle.TopAndBottom });
+            }
+        }
+
+        /// <summary>Takes the floats laid out for the paragraph being laid out (they are added to its first line).</summary>
+        private List<LayoutedWidget> TakeParagraphFloats()
+        {
+            List<LayoutedWidget> floats = m_paragraphFloats;
+            m_paragraphFloats = new List<LayoutedWidget>();
+            return floats;
+        }
+
+        private static RectangleF GetWrapBounds(Entity item, RectangleF bounds)
+        {
+            WrapFormat wrap = item is ShapeBase ? (item as ShapeBase).WrapFormat : null;
+            if (item is WPicture)
+            {
+                WPicture picture = item as WPicture;
+                return RectangleF.FromLTRB(bounds.Left - picture.DistanceFromLeft, bounds.Top - picture.DistanceFromTop, bounds.Right + picture.DistanceFromRight, bounds.Bottom + picture.DistanceFromBottom);
+            }
+            if (wrap != null)
+                return RectangleF.FromLTRB(bounds.Left - wrap.DistanceLeft, bounds.Top - wrap.DistanceTop, bounds.Right + wrap.DistanceRight, bounds.Bottom + wrap.DistanceBottom);
+            return RectangleF.Inflate(bounds, 9, 0);
+        }
+
+        /// <summary>The widget of a floating item at its position (from its origins, alignments and offsets).</summary>
+        private LayoutedWidget LayoutFloatingItem(ParagraphItem item, Area area, float paragraphY)
+        {
+            float width, height, hPos, vPos;
+            HorizontalOrigin hOrigin;
+            VerticalOrigin vOrigin;
+            ShapeHorizontalAlignment hAlign;
+            ShapeVerticalAlignment vAlign;
+            if (item is WPicture)
+            {
+                WPicture p = item as WPicture;
+                SizeF size = Measurer.MeasureImage(p);
+                width = size.Width; height = size.Height; hPos = p.HorizontalPosition; vPos = p.VerticalPosition;
+                hOrigin = p.HorizontalOrigin; vOrigin = p.VerticalOrigin; hAlign = p.HorizontalAlignment; vAlign = p.VerticalAlignment;
+            }
+            else if (item is WTextBox)
+            {
+                WTextBoxFormat f = (item as WTextBox).TextBoxFormat;
+                width = f.Width; height = f.Height; hPos = f.HorizontalPosition; vPos = f.VerticalPosition;
+                hOrigin = f.HorizontalOrigin; vOrigin = f.VerticalOrigin; hAlign = f.HorizontalAlignment; vAlign = f.VerticalAlignment;
+            }
+            else
+            {
+                ShapeBase s = item as ShapeBase;
+                width = s.Width; height = s.Height; hPos = s.HorizontalPosition; vPos = s.VerticalPosition;
+                hOrigin = s.HorizontalOrigin; vOrigin = s.VerticalOrigin; hAlign = s.HorizontalAlignment; vAlign = s.VerticalAlignment;
+            }
+            WPageSetup setup = m_section.PageSetup;
+            float originX, originWidth, originY, originHeight;
+            bool inCell = area.IsInCell;
+            if (hOrigin == HorizontalOrigin.Page && !inCell) { originX = 0; originWidth = setup.PageSize.Width; }
+            else if (hOrigin == HorizontalOrigin.Margin && !inCell && m_body != null) { originX = m_body.Bounds.X; originWidth = setup.ClientWidth; }
+            else { originX = area.X; originWidth = area.Width; }
+            if (vOrigin == VerticalOrigin.Page && !inCell) { originY = 0; originHeight = setup.PageSize.Height; }
+            else if (vOrigin == VerticalOrigin.Margin && !inCell) { originY = Math.Abs(setup.Margins.Top); originHeight = setup.ClientHeight; }
+            else if (vOrigin == VerticalOrigin.TopMargin && !inCell) { originY = 0; originHeight = Math.Abs(setup.Margins.Top); }
+            else { originY = paragraphY; originHeight = 0; }
+            float x = hAlign == ShapeHorizontalAlignment.Left ? originX : hAlign == ShapeHorizontalAlignment.Center ? originX + (originWidth - width) / 2
+                : hAlign == ShapeHorizontalAlignment.Right ? originX + originWidth - width : originX + hPos;
+            float y = vAlign == ShapeVerticalAlignment.Top ? originY : vAlign == ShapeVerticalAlignment.Center ? originY + (originHeight - height) / 2
+                : vAlign == ShapeVerticalAlignment.Bottom ? originY + originHeight - height : originY + vPos;
+            RectangleF bounds = new RectangleF(x, y, width, height);
+            return LayoutShapeWidget(item, bounds);
+        }
+
+        /// <summary>The widget of a picture, shape, text box, chart or group at the given bounds, with the text it holds.</summary>
+        private LayoutedWidget LayoutShapeWidget(ParagraphItem item, RectangleF bounds)
+        {
+            LayoutedWidget widget;
+            if (item is WTextBox)
+            {
+                WTextBox textBox = item as WTextBox;
+                widget = LayoutTextBody(textBox, textBox.TextBoxBody, bounds, textBox.TextBoxFormat.InternalMargin);
+                textBox.TextLayoutingBounds = bounds;
+            }
+            else if (item is Shape)
+            {
+                Shape shape = item as Shape;
+                widget = LayoutTextBody(shape, shape.TextBody, bounds, shape.TextFrame.InternalMargin);
+                shape.TextLayoutingBounds = bounds;
+            }
+            else if (item is GroupShape)
+            {
+                GroupShape group = item as GroupShape;
+                widget = new LayoutedWidget(group, bounds);
+                GroupCoordinates c = group.Coordinates;
+                float sx = c.ExtentX > 0 ? bounds.Width / c.ExtentX : 1, sy = c.ExtentY > 0 ? bounds.Height / c.ExtentY : 1;
+                foreach (Entity child in group.ChildShapes)
+                {
+                    ChildShape shape = child as ChildShape;
+                    if (shape == null) continue;
+                    RectangleF childBounds = new RectangleF(bounds.X + (shape.HorizontalPosition - c.OffsetX) * sx, bounds.Y + (shape.VerticalPosition - c.OffsetY) * sy, shape.Width * sx, shape.Height * sy);
+                    shape.TextLayoutingBounds = childBounds;
+                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, shape.TextFrame.InternalMargin));
+                }
+                group.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
+            }
+            else
+            {
+                widget = new LayoutedWidget(item, bounds);
+                item.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
+            }
+            return widget;
+        }
+
+        /// <summary>Lays a text box's or shape's text body out inside its bounds less the internal margins.</summary>
+        private LayoutedWidget LayoutTextBody(ParagraphItem owner, WTextBody body, RectangleF bounds, InternalMargin margin)
+        {
+            LayoutedWidget widget = new LayoutedWidget(owner, bounds);
+            owner.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
+            if (body == null)
+                return widget;
+            float left = margin.HasValue(InternalMargin.LeftKey) ? margin.Left : 7.2f, right = margin.HasValue(InternalMargin.RightKey) ? margin.Right : 7.2f;
+            float top = margin.HasValue(InternalMargin.TopKey) ? margin.Top : 3.6f, bottom = margin.HasValue(InternalMargin.BottomKey) ? margin.Bottom : 3.6f;
+            LayoutedWidget content = new LayoutedWidget(owner, widget.Bounds);
+            Area area = new Area { X = bounds.X + left, Width = Math.Max(0, bounds.Width - left - right), Top = bounds.Y + top, Y = bounds.Y + top, Bottom = float.MaxValue, Container = content, IsInCell = true };
+            List<WrapFloat> saved = new List<WrapFloat>(m_wrapFloats);
+            m_wrapFloats.Clear();
+            LayoutItems(body.ChildEntities, new BodyPos(), area);
+            m_wrapFloats.Clear();
+            m_wrapFloats.AddRange(saved);
+            foreach (LayoutedWidget child in content.ChildWidgets)
+                widget.AddChild(child);
+            return widget;
+        }
+
+        /// <summary>Narrows a line to the widest gap between the floats it meets; returns a lower y when the line must go below a float.</summary>
+        private float FitBesideFloats(Area area, float y, float height, ref float left, ref float right, List<RectangleF> intersecting)
+        {
+            List<RectangleF> blocks = new List<RectangleF>();
+            float below = y;
+            foreach (WrapFloat f in m_wrapFloats)
+            {
+                if (f.Bounds.Bottom <= y || f.Bounds.Top >= y + height || f.Bounds.Right <= left || f.Bounds.Left >= right)
+                    continue;
+                if (f.IsTopAndBottom)
+                    below = Math.Max(below, f.Bounds.Bottom);
+                else
+                    blocks.Add(f.Bounds);
+            }
+            if (below > y)
+                return below;
+            if (blocks.Count == 0)
+                return y;
+            blocks.Sort((a, b) => a.Left.CompareTo(b.Left));
+            intersecting.AddRange(blocks);
+            float bestLeft = left, bestRight = left, x = left;
+            foreach (RectangleF block in blocks)
+            {
+                if (block.Left - x > bestRight - bestLeft) { bestLeft = x; bestRight = block.Left; }
+                x = Math.Max(x, block.Right);
+            }
+            if (right - x > bestRight - bestLeft) { bestLeft = x; bestRight = right; }
+            if (bestRight - bestLeft < 18)
+            {
+                float next = float.MaxValue;
+                foreach (RectangleF block in blocks) next = Math.Min(next, block.Bottom);
+                return next;
+            }
+            left = bestLeft;
+            right = bestRight;
+            return y;
+        }
+    }
+}

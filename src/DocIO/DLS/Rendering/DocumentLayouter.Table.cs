@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Syncfusion.Layouting;
+
+namespace Syncfusion.DocIO.DLS.Rendering
+{
+    /// <summary>Tables: column widths, cell margins, row heights, borders, rows split or moved to the next page, repeated header rows.</summary>
+    internal partial class DocumentLayouter
+    {
+        /// <summary>Where a table goes on: the row, and for a row split across pages where each cell goes on.</summary>
+        private class TablePos
+        {
+            internal int Row;
+            internal BodyPos[] Cells;
+        }
+
+        private TablePos LayoutTable(WTable table, TablePos start, Area area)
+        {
+            bool forced = area.IsAtTop;
+            int firstRow = start != null ? start.Row : 0;
+            float width = GetTableWidth(table, area.Width);
+            float x = area.X + table.TableFormat.LeftIndent;
+            if (table.TableFormat.HorizontalAlignment == RowAlignment.Center) x = area.X + (area.Width - width) / 2;
+            else if (table.TableFormat.HorizontalAlignment == RowAlignment.Right) x = area.Right - width;
+            table.m_layoutInfo = new LayoutInfo();
+            LayoutedWidget tableWidget = new LayoutedWidget(table, new RectangleF(x, area.Y, width, 0));
+            float y = area.Y;
+            Snapshot snapshot = TakeSnapshot(area);
+            if (firstRow > 0 || start != null && start.Cells != null)
+                for (int h = 0; h < table.Rows.Count && table.Rows[h].IsHeader && h < firstRow; h++)
+                {
+                    BodyPos[] rest;
+                    LayoutedWidget header = LayoutRow(table.Rows[h], null, x, ref y, area, true, out rest);
+                    if (header != null) tableWidget.AddChild(header);
+                }
+            int headerRows = tableWidget.ChildWidgets.Count;
+            TablePos next = null;
+            for (int r = firstRow; r < table.Rows.Count; r++)
+            {
+                BodyPos[] cells = r == firstRow && start != null ? start.Cells : null;
+                bool mustPlace = forced && tableWidget.ChildWidgets.Count == headerRows;
+                BodyPos[] rest;
+                LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, ref y, area, mustPlace, out rest);
+                if (row == null)
+                {
+                    next = new TablePos { Row = r, Cells = cells };
+                    break;
+                }
+                tableWidget.AddChild(row);
+                if (rest != null)
+                {
+                    next = new TablePos { Row = r, Cells = rest };
+                    break;
+                }
+            }
+            if (tableWidget.ChildWidgets.Count == headerRows)
+            {
+                Restore(area, snapshot);
+                return start ?? new TablePos();
+            }
+            ResolveBorders(tableWidget);
+            tableWidget.Bounds = new RectangleF(x, tableWidget.Bounds.Y, width, y - tableWidget.Bounds.Y);
+            area.Container.AddChild(tableWidget);
+            area.Y = y;
+            return next;
+        }
+
+        /// <summary>The table's width: its rows' cell widths (the widest row).</summary>
+        private float GetTableWidth(WTable table, float available)
+        {
+            float width = 0;
+            foreach (WTableRow row in table.Rows)
+            {
+                float rowWidth = 0;
+                float[] widths = GetCellWidths(row, available);
+                foreach (float w in widths) rowWidth += w;
+                width = Math.Max(width, rowWidth + row.RowFormat.BeforeWidth + row.RowFormat.AfterWidth);
+            }
+            return width;
+        }
+
+        /// <summary>The widths of a row's cells: their own width, else their grid columns, else an even share.</summary>
+        private float[] GetCellWidths(WTableRow row, float available)
+        {
+            float[] widths = new float[row.Cells.Count];
+            WTableColumnCollection grid = row.OwnerTable.TableGrid;
+            int unknown = 0;
+            float known = 0;
+            for (int i = 0; i < widths.Length; i++)
+            {
+                WTableCell cell = row.Cells[i];
+                float w = cell.Width;
+                if (w <= 0 && cell.PreferredWidth.WidthType != FtsWidth.None && cell.PreferredWidth.Width > 0)
+                    w = cell.PreferredWidth.GetWidth(available);
+                if (w <= 0 && grid.Count > 0)
+                {
+                    int column = cell.GetGridColumnIndex(), span = Math.Max((int)cell.GridSpan, 1);
+                    if (column >= 0 && column + span <= grid.Count)
+                        w = grid[column + span - 1].EndOffset - (column > 0 ? grid[column - 1].EndOffset : 0);
+                }
+                widths[i] = w;
+                if (w > 0) known += w; else unknown++;
+            }
+            for (int i = 0; i < widths.Length; i++)
+                if (widths[i] <= 0) widths[i] = Math.Max(0, available - known) / unknown;
+            return widths;
+        }
+
+        private static float GetPadding(WTableCell cell, int key, float defaultValue)
+        {
+            Paddings own = cell.CellFormat.Paddings, table = cell.OwnerRow.RowFormat.Paddings;
+            if (own.HasValue(key)) return (float)own.GetPropertyValue(key);
+            if (table.HasValue(key)) return (float)table.GetPropertyValue(key);
+            return defaultValue;
+        }
+
+        /// <summary>Lays a row out at y; null when it does not fit. rest is set when the row was split across pages.</summary>
+        private LayoutedWidget LayoutRow(WTableRow row, BodyPos[] start, float x, ref float y, Area area, bool mustPlace, out BodyPos[] rest)
+        {
+            rest = null;
+            RowFormat format = row.RowFormat;
+            float[] widths = GetCellWidths(row, area.Width);
+            bool exact = row.HeightType == TableRowHeightType.Exactly;
+            row.m_layoutInfo = new RowLayoutInfo { IsExactlyRowHeight = exact };
+            float rowHeight = Math.Abs(row.Height);
+            float spacing = format.CellSpacing;
+            Snapshot snapshot = TakeSnapshot(area);
+            LayoutedWidget rowWidget = new LayoutedWidget(row);
+            bool canSplit = format.IsBreakAcrossPages && !exact && area.IsBody;
+            BodyPos[] cellRest = new BodyPos[row.Cells.Count];
+            bool split = false, placedAny = false;
+            for (int pass = 0; pass < 2; pass++)
+            {
+                rowWidget.ChildWidgets.Clear();
+                float bottomLimit = pass == 0 ? float.MaxValue : area.Bottom;
+                float contentHeight = exact ? rowHeight : Math.Max(rowHeight, 0);
+                float cx = x + format.BeforeWidth;
+                for (int i = 0; i < row.Cells.Count; i++)
+                {
+                    WTableCell cell = row.Cells[i];
+                    float left = GetPadding(cell, Paddings.LeftKey, 5.4f), right = GetPadding(cell, Paddings.RightKey, 5.4f);
+                    float top = GetPadding(cell, Paddings.TopKey, 0), bottom = GetPadding(cell, Paddings.BottomKey, 0);
+                    CellLayoutInfo info = new CellLayoutInfo();
+                    info.Margins.Left = left; info.Margins.Right = right; info.Margins.Top = top; info.Margins.Bottom = bottom;
+                    info.Paddings.Left = left; info.Paddings.Right = right; info.Paddings.Top = top; info.Paddings.Bottom = bottom;
+                    info.IsRowMergeContinue = cell.CellFormat.VerticalMerge == CellMerge.Continue;
+                    info.IsRowMergeStart = cell.CellFormat.VerticalMerge == CellMerge.Start;
+                    info.IsVerticalText = cell.CellFormat.TextDirection != TextDirection.Horizontal && cell.CellFormat.TextDirection != TextDirection.HorizontalFarEast;
+                    info.CellContentLayoutingBounds = new RectangleF(cx + left, y + top, Math.Max(0, widths[i] - left - right), 0);
+                    cell.m_layoutInfo = info;
+                    LayoutedWidget outer = new LayoutedWidget(cell, new RectangleF(cx, y, widths[i], 0));
+                    BodyPos cellStart = start != null ? start[i] : null;
+                    IWidget innerWidget = cellStart != null ? (IWidget)new SplitWidgetContainer(cell, null, cellStart.Index) : cell;
+                    LayoutedWidget inner = new LayoutedWidget(innerWidget, new RectangleF(cx + left, y, Math.Max(0, widths[i] - left - right), 0));
+                    Area cellArea = new Area { X = cx + left, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true };
+                    BodyPos pos = info.IsRowMergeContinue || start != null && cellStart == null ? null
+                        : LayoutItems(cell.ChildEntities, cellStart ?? new BodyPos(), cellArea);
+                    cellRest[i] = pos;
+                    if (pos != null) split = true;
+                    if (inner.ChildWidgets.Count > 0) placedAny = true;
+                    contentHeight = exact ? contentHeight : Math.Max(contentHeight, cellArea.Y - y + bottom);
+                    outer.AddChild(inner);
+                    rowWidget.AddChild(outer);
+                    cx += widths[i] + spacing;
+                }
+                if (pass == 0 && y + contentHeight <= area.Bottom + 0.01f || pass == 0 && mustPlace && !canSplit)
+                {
+                    split = false;
+                    FinishRow(row, rowWidget, x, y, cx - x, contentHeight);
+                    y += contentHeight;
+                    return rowWidget;
+                }
+                if (pass == 0 && !canSplit)
+                    break;
+                if (pass == 1)
+                {
+                    if (!placedAny && !mustPlace)
+                        break;
+                    float height = Math.Max(area.Bottom - y, 0);
+                    if (!split)
+                        height = Math.Min(height, contentHeight);
+                    FinishRow(row, rowWidget, x, y, cx - x, height);
+                    y += height;
+                    if (split)
+                        rest = cellRest;
+                    return rowWidget;
+                }
+                split = false; placedAny = false;
+                Restore(area, snapshot);
+            }
+            Restore(area, snapshot);
+            return null;
+        }
+
+        /// <summary>Sets the row's and its cells' heights and places each cell's content by its vertical alignment.</summary>
+        private void FinishRow(WTableRow row, LayoutedWidget rowWidget, float x, float y, float width, float height)
+        {
+            rowWidget.Bounds = new RectangleF(x, y, width, height);
+            foreach (LayoutedWidget outer in rowWidget.ChildWidgets)
+            {
+                WTableCell cell = outer.Widget as WTableCell;
+                CellLayoutInfo info = cell.m_layoutInfo as CellLayoutInfo;
+                outer.Bounds = new RectangleF(outer.Bounds.X, y, outer.Bounds.Width, height);
+                LayoutedWidget inner = outer.ChildWidgets[0];
+                float used = 0;
+                foreach (LayoutedWidget child in inner.ChildWidgets)
+                    used = Math.Max(used, child.Bounds.Bottom - y - info.Margins.Top);
+                float free = height - info.Margins.Top - info.Margins.Bottom - used;
+                VerticalAlignment alignment = cell.CellFormat.VerticalAlignment;
+                if (free > 0 && alignment != VerticalAlignment.Top)
+                    foreach (LayoutedWidget child in inner.ChildWidgets)
+                        child.ShiftLocation(0, alignment == VerticalAlignment.Middle ? free / 2 : free);
+                inner.Bounds = new RectangleF(inner.Bounds.X, y, inner.Bounds.Width, height);
+                info.CellContentLayoutingBounds = new RectangleF(inner.Bounds.X, y + info.Margins.Top, inner.Bounds.Width, height - info.Margins.Top - info.Margins.Bottom);
+            }
+        }
+
+        /// <summary>Resolves each cell's borders (the heavier of two meeting borders) and merged cells' skipped edges.</summary>
+        private void ResolveBorders(LayoutedWidget tableWidget)
+        {
+            for (int r = 0; r < tableWidget.ChildWidgets.Count; r++)
+            {
+                LayoutedWidget row = tableWidget.ChildWidgets[r];
+                for (int c = 0; c < row.ChildWidgets.Count; c++)
+                {
+                    WTableCell cell = row.ChildWidgets[c].Widget as WTableCell;
+                    CellLayoutInfo info = cell.m_layoutInfo as CellLayoutInfo;
+                    info.LeftBorder = ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Left));
+                    info.RightBorder = ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Right));
+                    info.TopBorder = ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Top));
+                    info.BottomBorder = ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Bottom));
+                    if (c > 0)
+                    {
+                        CellLayoutInfo previous = (row.ChildWidgets[c - 1].Widget as WTableCell).m_layoutInfo as CellLayoutInfo;
+                        previous.RightBorder = info.LeftBorder = Heavier(previous.RightBorder, info.LeftBorder);
+                    }
+                    if (r > 0)
+                    {
+                        WTableCell above = FindCellAbove(tableWidget.ChildWidgets[r - 1], row.ChildWidgets[c].Bounds.X);
+                        if (above != null)
+                            info.TopBorder = Heavier((above.m_layoutInfo as CellLayoutInfo).BottomBorder, info.TopBorder);
+                    }
+                    info.SkipTopBorder = info.IsRowMergeContinue;
+                    WTableCell below = r + 1 < tableWidget.ChildWidgets.Count ? FindCellAbove(tableWidget.ChildWidgets[r + 1], row.ChildWidgets[c].Bounds.X) : null;
+                    info.SkipBottomBorder = below != null && (below.m_layoutInfo as CellLayoutInfo).IsRowMergeContinue;
+                }
+            }
+        }
+
+        private static WTableCell FindCellAbove(LayoutedWidget row, float x)
+        {
+            foreach (LayoutedWidget cell in row.ChildWidgets)
+                if (Math.Abs(cell.Bounds.X - x) < 1)
+                    return cell.Widget as WTableCell;
+            return null;
+        }
+
+        private static CellLayoutInfo.CellBorder ToCellBorder(Border border)
+        {
+            if (border == null || !border.IsBorderDefined)
+                return null;
+            float width = border.GetLineWidthValue();
+            return new CellLayoutInfo.CellBorder(border.BorderType, border.Color.IsEmpty ? Color.Black : border.Color, border.LineWidth, width);
+        }
+
+        private static CellLayoutInfo.CellBorder Heavier(CellLayoutInfo.CellBorder a, CellLayoutInfo.CellBorder b)
+            => a == null ? b : b == null ? a : a.RenderingLineWidth > b.RenderingLineWidth ? a : b;
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using Syncfusion.DocIO.Rendering;
+using Syncfusion.DocToPdfConverter.Rendering;
+using Syncfusion.Layouting;
+
+namespace Syncfusion.DocIO.DLS.Rendering
+{
+    /// <summary>Lays a document out into pages; base of the drawing contexts, which read its state.</summary>
+    internal partial class DocumentLayouter
+    {
+        /// <summary>An EQ field and the equation laid out for it.</summary>
+        internal class EquationField
+        {
+            internal WField EQFieldEntity { get; set; }
+            internal LayoutedEQFields LayouttedEQField { get; set; }
+        }
+
+        [ThreadStatic] private static List<BookmarkPosition> m_bookmarks;
+        [ThreadStatic] private static List<Dictionary<string, BookmarkHyperlink>> m_bookmarkHyperlinks;
+        [ThreadStatic] private static List<EquationField> m_equationFields;
+        [ThreadStatic] private static DrawingContext m_measurer;
+
+        /// <summary>The number (from 1) of the page being drawn.</summary>
+        [ThreadStatic] internal static int PageNumber;
+        /// <summary>True where GDI+ metafile playback is not available.</summary>
+        internal static bool IsAzureCompatible { get; set; }
+        internal static List<BookmarkPosition> Bookmarks => m_bookmarks ?? (m_bookmarks = new List<BookmarkPosition>());
+        internal static List<Dictionary<string, BookmarkHyperlink>> BookmarkHyperlinks => m_bookmarkHyperlinks ?? (m_bookmarkHyperlinks = new List<Dictionary<string, BookmarkHyperlink>>());
+        internal static List<EquationField> EquationFields => m_equationFields ?? (m_equationFields = new List<EquationField>());
+        /// <summary>The System.Drawing context that measures what is laid out.</summary>
+        internal static DrawingContext Measurer => m_measurer ?? (m_measurer = new DrawingContext());
+
+        /// <summary>Clears the per-document state before a new document is laid out and drawn.</summary>
+        internal static void ClearStatics()
+        {
+            m_bookmarks = null; m_bookmarkHyperlinks = null; m_equationFields = null; PageNumber = 0;
+        }
+
+        internal float GetSubSuperScriptFontSize(Font font) => font.Size / 1.5f;
+
+        internal SizeF MeasureTextRange(WTextRange textRange, string text)
+            => Measurer.MeasureString(text, textRange.CharacterFormat.GetFontToRender(textRange.ScriptType), null, textRange.CharacterFormat, false, textRange.ScriptType);
+
+        /// <summary>The tallest item of a line.</summary>
+        internal LayoutedWidget GetMaximumHeightWidget(LayoutedWidget line)
+        {
+            LayoutedWidget max = null;
+            foreach (LayoutedWidget child in line.ChildWidgets)
+                if (max == null || child.Bounds.Height > max.Bounds.Height) max = child;
+            return max;
+        }
+
+        internal bool IsTexBoxHaveBackgroundPicture(WTextBox textBox) => textBox.TextBoxFormat.FillEfects.ImageRecord != null;
+
+        internal Bitmap CreateBitmap(int width, int height) => new Bitmap(width, height);
+        internal Graphics GetGraphicsFromImage(Image image) => Graphics.FromImage(image);
+        internal SolidBrush CreateSolidBrush(Color color) => new SolidBrush(color);
+        internal ImageAttributes CreateImageAttributes() => new ImageAttributes();
+        internal GraphicsPath CreateGraphicsPath() => new GraphicsPath();
+
+        /// <summary>The colour of a fore colour laid over a back colour at the given percentage.</summary>
+        internal Color GetForeColor(Color foreColor, Color backColor, float percent)
+        {
+            Color fore = foreColor.IsEmpty ? Color.Black : foreColor, back = backColor.IsEmpty ? Color.White : backColor;
+            Func<int, int, int> mix = (f, b) => (int)Math.Round(b + (f - b) * percent / 100f);
+            return Color.FromArgb(mix(fore.R, back.R), mix(fore.G, back.G), mix(fore.B, back.B));
+        }
+
+        /// <summary>The one colour a shading texture is filled with: its dot percentage of fore over back.</summary>
+        internal Color GetTextureColor(TextureStyle texture, Color foreColor, Color backColor)
+        {
+            string name = texture.ToString();
+            if (texture == TextureStyle.TextureNone)
+                return backColor;
+            if (texture == TextureStyle.TextureSolid)
+                return foreColor.IsEmpty ? Color.Black : foreColor;
+            float percent = name.EndsWith("Percent")
+                ? float.Parse(name.Replace("Texture", "").Replace("Percent", "").Replace("Pt", "."), System.Globalization.CultureInfo.InvariantCulture)
+                : name.Contains("Dark") ? 50 : 25;
+            return GetForeColor(foreColor, backColor, percent);
+        }
+
+        /// <summary>The parts of bounds left and right of the given (left-to-right) floating items.</summary>
+        internal List<RectangleF> GetUncoveredRegions(RectangleF bounds, List<RectangleF> covered)
+        {
+            List<RectangleF> regions = new List<RectangleF>();
+            float x = bounds.X;
+            foreach (RectangleF item in covered)
+            {
+                if (item.X > x)
+                    regions.Add(new RectangleF(x, bounds.Y, Math.Min(item.X, bounds.Right) - x, bounds.Height));
+                x = Math.Max(x, item.Right);
+            }
+            if (x < bounds.Right)
+                regions.Add(new RectangleF(x, bounds.Y, bounds.Right - x, bounds.Height));
+            return regions;
+        }
+    }
+}

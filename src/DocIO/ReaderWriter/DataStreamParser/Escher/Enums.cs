@@ -1,0 +1,9 @@
+namespace Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher
+{
+    internal enum LineJoin
+    {
+        Round,
+        Bevel,
+        Miter
+    }
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Syncfusion.DocIO.DLS;
+using Syncfusion.DocIO.DLS.Rendering;
+using Syncfusion.DocToPdfConverter.Rendering;
+using Syncfusion.Pdf;
+using Syncfusion.Pdf.Interactive;
+
+namespace Syncfusion.DocToPDFConverter
+{
+    /// <summary>Converts a Word document to a PDF document: lays it out and draws each page.</summary>
+    internal class DocToPDFConverter
+    {
+        internal PdfDocument ConvertToPDF(WordDocument document)
+        {
+            WordDocument.RenderBaseHelper = new RenderBaseHelper();
+            DocumentLayouter.ClearStatics();
+            PDFDrawingContext.Bookmarks.Clear();
+            PageCollection pages = new DocumentLayouter().Layout(document);
+            PdfDocument pdf = new PdfDocument();
+            int autoTagCount = 0;
+            PDFDrawingContext context = null;
+            using (Bitmap bitmap = new Bitmap(1, 1))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                for (int i = 0; i < pages.Count; i++)
+                {
+                    Page page = pages[i];
+                    pdf.PageSettings.Size = page.Setup.PageSize;
+                    PdfPage pdfPage = pdf.Pages.Add();
+                    DocumentLayouter.PageNumber = page.Number;
+                    if (context == null)
+                    {
+                        context = new PDFDrawingContext(pdfPage.Graphics, graphics, GraphicsUnit.Point, pdf);
+                        context.ExportBookmarks = ExportBookmarkType.Bookmarks;
+                    }
+                    else
+                    {
+                        context.PDFGraphics = pdfPage.Graphics;
+                        context.PDFGraphics.PageUnit = GraphicsUnit.Point;
+                    }
+                    int linkCount = context.Hyperlinks.Count;
+                    context.Draw(page, ref autoTagCount);
+                    context.DrawPageBorder(i, pages);
+                    for (int j = linkCount; j < context.Hyperlinks.Count; j++)
+                        foreach (KeyValuePair<string, RectangleF> pair in context.Hyperlinks[j])
+                            pdfPage.Annotations.Add(new PdfUriAnnotation(pair.Value, pair.Key));
+                }
+            }
+            AddBookmarkLinks(pdf);
+            AddOutline(pdf);
+            return pdf;
+        }
+
+        /// <summary>Links from the laid-out references to bookmarks to where the bookmarks were drawn.</summary>
+        private static void AddBookmarkLinks(PdfDocument pdf)
+        {
+            foreach (Dictionary<string, DocumentLayouter.BookmarkHyperlink> links in DocumentLayouter.BookmarkHyperlinks)
+                foreach (DocumentLayouter.BookmarkHyperlink link in links.Values)
+                {
+                    if (link.IsTargetNull || link.TargetPageNumber < 1 || link.TargetPageNumber > pdf.Pages.Count
+                        || link.SourcePageNumber < 1 || link.SourcePageNumber > pdf.Pages.Count)
+                        continue;
+                    PdfDestination destination = new PdfDestination(pdf.Pages[link.TargetPageNumber - 1], link.TargetBounds.Location);
+                    pdf.Pages[link.SourcePageNumber - 1].Annotations.Add(new PdfDocumentLinkAnnotation(link.SourceBounds, destination));
+                }
+        }
+
+        /// <summary>The outline: the drawn bookmarks (headings by their level) in page order.</summary>
+        private static void AddOutline(PdfDocument pdf)
+        {
+            List<PdfBookmark> levels = new List<PdfBookmark> { pdf.Bookmarks };
+            foreach (BookmarkPosition position in PDFDrawingContext.Bookmarks)
+            {
+                if (position.PageNumber < 1 || position.PageNumber > pdf.Pages.Count)
+                    continue;
+                int level = System.Math.Max(1, System.Math.Min(position.BookmarkStyle, levels.Count));
+                PdfBookmark bookmark = levels[level - 1].Add(position.BookmarkName);
+                bookmark.Destination = new PdfDestination(pdf.Pages[position.PageNumber - 1], position.Bounds.Location);
+                levels.RemoveRange(level, levels.Count - level);
+                levels.Add(bookmark);
+            }
+        }
+    }
+}

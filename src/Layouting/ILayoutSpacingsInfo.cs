@@ -1,0 +1,8 @@
+namespace Syncfusion.Layouting
+{
+    internal interface ILayoutSpacingsInfo
+    {
+        Spacings Margins { get; }
+        Spacings Paddings { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Syncfusion.Layouting
+{
+    internal class LayoutedWidgetList : List<LayoutedWidget>
+    {
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Syncfusion.DocIO.DLS;
+using Syncfusion.DocIO.DLS.Rendering;
+using Syncfusion.Layouting;
+using Xunit;
+
+namespace docToPDF.Tests.Layout
+{
+    public class LayoutTests
+    {
+        private const string W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+        private const string Sect = "<w:sectPr><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\" w:header=\"720\" w:footer=\"720\"/>{0}</w:sectPr>";
+
+        private static string P(string text, string props = "") => "<w:p><w:pPr>" + props + "</w:pPr><w:r><w:t xml:space=\"preserve\">" + text + "</w:t></w:r></w:p>";
+
+        /// <summary>Writes a .docx with the given body (and header/footer parts) and lays it out.</summary>
+        private static PageCollection Layout(string body, string sectExtra = "", string header = null, string footer = null)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "layout_" + Guid.NewGuid().ToString("N") + ".docx");
+            string rels = "";
+            using (ZipArchive zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
+            {
+                Action<string, string> add = (name, xml) => { using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false))) w.Write(xml); };
+                string overrides = "<Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/>";
+                string refs = "";
+                foreach (var part in new[] { Tuple.Create("header", header), Tuple.Create("footer", footer) })
+                {
+                    if (part.Item2 == null) continue;
+                    string tag = part.Item1 == "header" ? "hdr" : "ftr";
+                    add("word/" + part.Item1 + "1.xml", "<w:" + tag + " xmlns:w=\"" + W + "\">" + part.Item2 + "</w:" + tag + ">");
+                    overrides += "<Override PartName=\"/word/" + part.Item1 + "1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml." + part.Item1 + "+xml\"/>";
+                    rels += "<Relationship Id=\"r" + part.Item1 + "\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/" + part.Item1 + "\" Target=\"" + part.Item1 + "1.xml\"/>";
+                    refs += "<w:" + part.Item1 + "Reference xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" w:type=\"default\" r:id=\"r" + part.Item1 + "\"/>";
+                }
+                add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>" + overrides + "</Types>");
+                add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>");
+                add("word/_rels/document.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" + rels + "</Relationships>");
+                add("word/document.xml", "<w:document xmlns:w=\"" + W + "\"><w:body>" + body + string.Format(Sect, refs + sectExtra) + "</w:body></w:document>");
+            }
+            try
+            {
+                WordDocument document = new WordDocument();
+                document.Open(path);
+                return new DocumentLayouter().Layout(document);
+            }
+            finally { File.Delete(path); }
+        }
+
+        private static IEnumerable<LayoutedWidget> Lines(Page page)
+            => page.PageWidgets[2].ChildWidgets.Where(p => p.Widget is WParagraph || p.Widget is SplitWidgetContainer).SelectMany(p => p.ChildWidgets);
+
+        private static string Long(int words) => string.Join(" ", Enumerable.Range(0, words).Select(i => "word" + i));
+
+        [Fact]
+        public void LongParagraphWrapsWithinTheClientWidth()
+        {
+            Page page = Layout(P(Long(80)))[0];
+            List<LayoutedWidget> lines = Lines(page).ToList();
+            Assert.True(lines.Count > 3);
+            foreach (LayoutedWidget line in lines)
+            {
+                Assert.True(line.ChildWidgets.Last().Bounds.Right <= 540 + 4);
+                Assert.True(line.ChildWidgets[0].Bounds.X >= 72 - 0.01f);
+            }
+            for (int i = 1; i < lines.Count; i++)
+                Assert.True(lines[i].Bounds.Y >= lines[i - 1].Bounds.Bottom - 0.01f);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TextGoesOnToTheNextPage(bool pageBreak)
+        {
+            string body = pageBreak ? P("first") + "<w:p><w:r><w:br w:type=\"page\"/></w:r></w:p>" + P("second") : string.Concat(Enumerable.Repeat(P(Long(60)), 12));
+            PageCollection pages = Layout(body);
+            Assert.True(pages.Count >= 2);
+            foreach (Page page in pages)
+                foreach (LayoutedWidget line in Lines(page))
+                    Assert.True(line.Bounds.Bottom <= 792 - 72 + 0.5f);
+            if (pageBreak)
+                Assert.Contains(Lines(pages[1]), l => l.ChildWidgets.Any(i => i.Widget is WTextRange && (i.Widget as WTextRange).Text == "second"));
+        }
+
+        [Fact]
+        public void TableCellsSitSideBySideAndARowThatDoesNotFitMovesOn()
+        {
+            string cell = "<w:tc><w:tcPr><w:tcW w:w=\"4000\" w:type=\"dxa\"/></w:tcPr>" + P("cell") + "</w:tc>";
+            string row = "<w:tr>" + cell + cell + "</w:tr>";
+            string tall = "<w:tr><w:trPr><w:cantSplit/><w:trHeight w:val=\"4000\"/></w:trPr>" + cell + cell + "</w:tr>";
+            PageCollection pages = Layout("<w:tbl><w:tblGrid><w:gridCol w:w=\"4000\"/><w:gridCol w:w=\"4000\"/></w:tblGrid>" + row + string.Concat(Enumerable.Repeat(tall, 4)) + "</w:tbl>");
+            LayoutedWidget table = pages[0].PageWidgets[2].ChildWidgets.First(w => w.Widget is WTable);
+            LayoutedWidget first = table.ChildWidgets[0];
+            Assert.Equal(2, first.ChildWidgets.Count);
+            Assert.Equal(first.ChildWidgets[0].Bounds.Y, first.ChildWidgets[1].Bounds.Y);
+            Assert.Equal(first.ChildWidgets[0].Bounds.Right, first.ChildWidgets[1].Bounds.X, 1);
+            Assert.Equal(200, first.ChildWidgets[0].Bounds.Width, 1);
+            Assert.True(pages.Count == 2 && table.ChildWidgets.Count == 4);
+            Assert.True(table.ChildWidgets.Last().Bounds.Bottom <= 720.5f);
+            Assert.Equal(72, pages[1].PageWidgets[2].ChildWidgets[0].ChildWidgets[0].Bounds.Y, 1);
+        }
+
+        [Fact]
+        public void HeaderLiesAboveTheBodyAndFooterBelowIt()
+        {
+            Page page = Layout(P("body"), header: P("head"), footer: P("foot"))[0];
+            LayoutedWidget header = page.PageWidgets[0], footer = page.PageWidgets[1], body = page.PageWidgets[2];
+            Assert.IsType<HeaderFooter>(header.Widget);
+            Assert.Equal(36, header.Bounds.Y, 1);
+            Assert.True(header.Bounds.Height > 0 && header.Bounds.Bottom <= body.Bounds.Y + 0.01f);
+            Assert.True(footer.Bounds.Y >= body.ChildWidgets[0].Bounds.Bottom);
+            Assert.Equal(792 - 36, footer.Bounds.Bottom, 1);
+        }
+
+        [Theory]
+        [InlineData("center")]
+        [InlineData("right")]
+        public void AlignedLineIsPlacedInTheLine(string alignment)
+        {
+            Page page = Layout(P("middle", "<w:jc w:val=\"" + alignment + "\"/>"))[0];
+            LayoutedWidget item = Lines(page).First().ChildWidgets[0];
+            if (alignment == "center")
+                Assert.Equal(72 + 468 / 2f, item.Bounds.X + item.Bounds.Width / 2, 0);
+            else
+                Assert.Equal(72 + 468, item.Bounds.Right, 0);
+        }
+
+        [Fact]
+        public void JustifiedLinesFillTheWidthButTheLastLineDoesNot()
+        {
+            List<LayoutedWidget> lines = Lines(Layout(P(Long(60), "<w:jc w:val=\"both\"/>"))[0]).ToList();
+            Assert.InRange(lines[0].ChildWidgets.Last().Bounds.Right, 539.5f, 544);
+            Assert.True(lines[0].ChildWidgets[0].SubWidth > 0 && !lines[0].ChildWidgets[0].IsLastLine);
+            Assert.True(lines.Last().ChildWidgets[0].IsLastLine && lines.Last().ChildWidgets.Last().Bounds.Right < 530);
+        }
+
+        [Fact]
+        public void TabMovesTextToTheTabStop()
+        {
+            LayoutedWidget line = Lines(Layout("<w:p><w:pPr><w:tabs><w:tab w:val=\"right\" w:pos=\"4320\"/></w:tabs></w:pPr><w:r><w:t>a</w:t></w:r><w:r><w:tab/></w:r><w:r><w:t>end</w:t></w:r></w:p>")[0]).First();
+            Assert.Equal(72 + 216, line.ChildWidgets.Last().Bounds.Right, 0);
+            Assert.IsAssignableFrom<TabsLayoutInfo>(line.ChildWidgets[1].Widget.LayoutInfo);
+        }
+    }
+}
