@@ -200,6 +200,7 @@ namespace docToPDF
             
             if (File.Exists(outputPdfFilePath) && !overwrite)
             {
+                existFiles.Add(outputPdfFilePath);
                 // Second-level stamp without a year: converting "a.doc" on 3 March at 14:05:09
                 // gives "a_0303140509.pdf" in the same output folder.
                 string timeStamp = DateTime.Now.ToString("MMddHHmmss");
