@@ -19,7 +19,6 @@ namespace Syncfusion.DocToPDFConverter
             PageCollection pages = new DocumentLayouter().Layout(document);
             PdfDocument pdf = new PdfDocument();
             int autoTagCount = 0;
-            PDFDrawingContext context = null;
             using (Bitmap bitmap = new Bitmap(1, 1))
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
@@ -29,22 +28,14 @@ namespace Syncfusion.DocToPDFConverter
                     pdf.PageSettings.Size = page.Setup.PageSize;
                     PdfPage pdfPage = pdf.Pages.Add();
                     DocumentLayouter.PageNumber = page.Number;
-                    if (context == null)
-                    {
-                        context = new PDFDrawingContext(pdfPage.Graphics, graphics, GraphicsUnit.Point, pdf);
-                        context.ExportBookmarks = ExportBookmarkType.Bookmarks;
-                    }
-                    else
-                    {
-                        context.PDFGraphics = pdfPage.Graphics;
-                        context.PDFGraphics.PageUnit = GraphicsUnit.Point;
-                    }
-                    int linkCount = context.Hyperlinks.Count;
+                    PDFDrawingContext context = new PDFDrawingContext(pdfPage.Graphics, graphics, GraphicsUnit.Point, pdf);
+                    context.ExportBookmarks = ExportBookmarkType.Bookmarks;
                     context.Draw(page, ref autoTagCount);
                     context.DrawPageBorder(i, pages);
-                    for (int j = linkCount; j < context.Hyperlinks.Count; j++)
-                        foreach (KeyValuePair<string, RectangleF> pair in context.Hyperlinks[j])
+                    foreach (Dictionary<string, RectangleF> link in context.Hyperlinks)
+                        foreach (KeyValuePair<string, RectangleF> pair in link)
                             pdfPage.Annotations.Add(new PdfUriAnnotation(pair.Value, pair.Key));
+                    context.Close();
                 }
             }
             AddBookmarkLinks(pdf);

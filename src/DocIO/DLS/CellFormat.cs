@@ -52,6 +52,16 @@ namespace Syncfusion.DocIO.DLS
             return f;
         }
 
+        /// <summary>A cell's unset values come from the table style's conditional formats that apply to it, then the style.</summary>
+        internal override bool TryGetValue(int key, out object value)
+        {
+            if (m_propertiesHash.TryGetValue(key, out value)) return true;
+            if (m_owner is WTableCell cell)
+                foreach (ConditionalFormat c in cell.GetConditionalFormats())
+                    if (c.CellFormat.m_propertiesHash.TryGetValue(key, out value)) return true;
+            return base.TryGetValue(key, out value);
+        }
+
         /// <summary>A cell falls back on its table style's cell format.</summary>
         protected override FormatBase GetImplicitBase()
         {

@@ -335,10 +335,11 @@ namespace Syncfusion.DocIO.DLS
         Watermark
     }
 
+    [System.Flags]
     internal enum ExportBookmarkType
     {
-        Bookmarks,
-        Headings
+        Bookmarks = 1,
+        Headings = 2
     }
 
     internal enum FFDOCXTriggerElements

@@ -5,7 +5,7 @@ namespace Syncfusion.DocIO.DLS
     internal enum Path2DCommandType { MoveTo, LineTo, ArcTo, QuadBezTo, CubicBezTo, Close }
 
     /// <summary>One command of a custom geometry path. Values are x,y pairs in path units, or for
-    /// ArcTo: width radius, height radius, start angle, swing angle (angles in degrees).</summary>
+    /// ArcTo: width radius, height radius, start angle, swing angle (angles in 60000ths of a degree).</summary>
     internal class Path2DCommand
     {
         internal Path2DCommand(Path2DCommandType type, params double[] values)

@@ -210,6 +210,13 @@ namespace Syncfusion.DocIO.DLS
             WParagraph p = (WParagraph)base.CloneImpl();
             p.m_items = new ParagraphItemCollection(Document, p);
             p.m_items.CloneFrom(m_items);
+            for (int i = 0; i < m_items.Count; i++)
+                if (m_items[i] is WField f && p.m_items[i] is WField c)
+                {
+                    int s = m_items.IndexOf(f.FieldSeparator), e = m_items.IndexOf(f.FieldEnd);
+                    if (s >= 0) c.FieldSeparator = (WFieldMark)p.m_items[s];
+                    if (e >= 0) c.FieldEnd = (WFieldMark)p.m_items[e];
+                }
             p.m_paraFormat = (WParagraphFormat)m_paraFormat.CloneFor(p);
             p.m_breakFormat = (WCharacterFormat)m_breakFormat.CloneFor(p);
             p.m_listFormat = new WListFormat(Document, p);

@@ -111,6 +111,14 @@ namespace Syncfusion.DocIO.DLS
             WTableRow row = OwnerRow;
             if (row == null || side == Border.BorderPositions.DiagonalDown || side == Border.BorderPositions.DiagonalUp) return own;
             WTable table = row.OwnerTable;
+            foreach (ConditionalFormat c in GetConditionalFormats())
+            {
+                bool rows = c.Type == ConditionalFormattingType.WholeTable || c.Type >= ConditionalFormattingType.OddRowBanding && c.Type <= ConditionalFormattingType.EvenRowBanding || c.Type == ConditionalFormattingType.FirstRow || c.Type == ConditionalFormattingType.LastRow;
+                bool cols = c.Type == ConditionalFormattingType.WholeTable || c.Type >= ConditionalFormattingType.OddColumnBanding && c.Type <= ConditionalFormattingType.EvenColumnBanding || c.Type == ConditionalFormattingType.FirstColumn || c.Type == ConditionalFormattingType.LastColumn;
+                Border.BorderPositions inner = rows && (side == Border.BorderPositions.Left && Index > 0 || side == Border.BorderPositions.Right && Index < row.Cells.Count - 1) ? Border.BorderPositions.Vertical
+                    : cols && (side == Border.BorderPositions.Top && row.Index > 0 || side == Border.BorderPositions.Bottom && row.Index < table.Rows.Count - 1) ? Border.BorderPositions.Horizontal : side;
+                if (c.CellFormat.Borders[inner].PropertiesHash.Count > 0) return c.CellFormat.Borders[inner];
+            }
             bool edge;
             switch (side)
             {

@@ -118,10 +118,19 @@ namespace Syncfusion.DocIO.DLS
         {
             byte[] data = File.ReadAllBytes(path);
             if (data.Length >= 8 && data[0] == 0xD0 && data[1] == 0xCF && data[2] == 0x11 && data[3] == 0xE0 && data[4] == 0xA1 && data[5] == 0xB1 && data[6] == 0x1A && data[7] == 0xE1)
-                throw new NotImplementedException("Word 97-2003 (.doc) documents are not supported yet.");
+            {
+                Sections.Clear();
+                new ReaderWriter.WordReader().Read(data, this);
+                ActualFormatType = FormatType.Doc;
+                ResetCaches();
+                return;
+            }
             int start = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
             if (data.Length >= start + 5 && System.Text.Encoding.ASCII.GetString(data, start, 5) == "{\\rtf")
-                throw new NotImplementedException("RTF documents are not supported yet.");
+            {
+                new RtfStructure.RtfParser().Read(data, start, this);
+                return;
+            }
             Sections.Clear();
             using (MemoryStream stream = new MemoryStream(data))
                 new DocxParser().Read(stream, this);

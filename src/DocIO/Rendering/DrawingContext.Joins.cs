@@ -36,25 +36,44 @@ namespace Syncfusion.DocIO.Rendering
                 text = text.Substring(0, 4000);
             format = format ?? StringFormt;
             Font measureFont = font;
-            if (charFormat != null)
+            TextProperties properties = charFormat != null ? GetTextProperties(charFormat) : null;
+            if (properties != null)
             {
-                if (charFormat.AllCaps)
+                if (properties.AllCaps)
                     text = text.ToUpper();
-                if (charFormat.SubSuperScript != SubSuperScript.None)
+                if (properties.IsSubSuperScript)
                     measureFont = charFormat.Document.FontSettings.GetFont(font.Name, GetSubSuperScriptFontSize(font), font.Style, scriptType);
             }
             SizeF size = new SizeF(MeasureGdi(text, measureFont, format).Width, MeasureGdi(text.Substring(0, 1), font, format).Height);
-            if (charFormat != null)
+            if (properties != null)
             {
-                if (charFormat.SmallCaps && !isMeasureFromSmallCapString)
+                if (properties.SmallCaps && !isMeasureFromSmallCapString)
                     size.Width = MeasureSmallCaps(text, measureFont, format, charFormat, scriptType);
-                if (charFormat.Scaling != 100 && charFormat.Scaling > 0)
-                    size.Width *= charFormat.Scaling / 100f;
-                size.Width += text.Length * charFormat.CharacterSpacing;
+                if (properties.Scaling != 100 && properties.Scaling > 0)
+                    size.Width *= properties.Scaling / 100f;
+                size.Width += text.Length * properties.CharacterSpacing;
             }
             if (text == "\u001F")
                 size.Width = 0;
             return size;
+        }
+
+        /// <summary>The character properties that change a measured width, read once per format.</summary>
+        private class TextProperties
+        {
+            internal bool AllCaps, SmallCaps, IsSubSuperScript;
+            internal float Scaling, CharacterSpacing;
+        }
+
+        private readonly Dictionary<WCharacterFormat, TextProperties> m_textProperties = new Dictionary<WCharacterFormat, TextProperties>();
+
+        private TextProperties GetTextProperties(WCharacterFormat format)
+        {
+            TextProperties properties;
+            if (!m_textProperties.TryGetValue(format, out properties))
+                m_textProperties[format] = properties = new TextProperties { AllCaps = format.AllCaps, SmallCaps = format.SmallCaps,
+                    IsSubSuperScript = format.SubSuperScript != SubSuperScript.None, Scaling = format.Scaling, CharacterSpacing = format.CharacterSpacing };
+            return properties;
         }
 
         private float MeasureSmallCaps(string text, Font font, StringFormat format, WCharacterFormat charFormat, FontScriptType scriptType)
@@ -81,7 +100,7 @@ namespace Syncfusion.DocIO.Rendering
         }
 
         private Graphics m_pixelGraphics;
-        private readonly Dictionary<string, Font> m_scaledFonts = new Dictionary<string, Font>();
+        private readonly Dictionary<Font, Font> m_scaledFonts = new Dictionary<Font, Font>();
 
         /// <summary>Measures in points with a font 100 times larger on a pixel-unit Graphics, which keeps glyph
         /// advances free of pixel rounding and of the page-unit handling that some GDI+ builds ignore.</summary>
@@ -92,13 +111,39 @@ namespace Syncfusion.DocIO.Rendering
                 m_pixelGraphics = GetGraphicsFromImage(CreateBitmap(1, 1));
                 m_pixelGraphics.PageUnit = GraphicsUnit.Pixel;
             }
-            string key = font.Name + "|" + font.SizeInPoints + "|" + (int)font.Style;
             Font scaled;
-            if (!m_scaledFonts.TryGetValue(key, out scaled))
-                m_scaledFonts[key] = scaled = new Font(font.FontFamily, font.SizeInPoints * 100, font.Style, GraphicsUnit.Pixel);
-            SizeF size = m_pixelGraphics.MeasureString(text, scaled, new PointF(0, 0), format);
-            return new SizeF(size.Width / 100, size.Height / 100);
+            Dictionary<char, SizeF> advances;
+            if (!m_scaledFonts.TryGetValue(font, out scaled))
+            {
+                m_scaledFonts[font] = scaled = new Font(font.FontFamily, font.SizeInPoints * 100, font.Style, GraphicsUnit.Pixel);
+                m_charSizes[font] = new Dictionary<char, SizeF>();
+            }
+            advances = m_charSizes[font];
+            bool isSimple = text.Length <= 200;
+            foreach (char c in text)
+                if (c >= 0x0590 && !(c >= 0x2000 && c < 0x2100) || char.IsSurrogate(c)) { isSimple = false; break; }
+            if (!isSimple)
+            {
+                SizeF size = m_pixelGraphics.MeasureString(text, scaled, new PointF(0, 0), format);
+                return new SizeF(size.Width / 100, size.Height / 100);
+            }
+            // Text of simple scripts is as wide as its characters' advances, which are measured once per font.
+            float width = 0, height = 0;
+            foreach (char c in text)
+            {
+                SizeF size;
+                if (!advances.TryGetValue(c, out size))
+                {
+                    size = m_pixelGraphics.MeasureString(c.ToString(), scaled, new PointF(0, 0), format);
+                    advances[c] = size = new SizeF(size.Width / 100, size.Height / 100);
+                }
+                width += size.Width;
+                height = Math.Max(height, size.Height);
+            }
+            return new SizeF(width, height);
         }
+
+        private readonly Dictionary<Font, Dictionary<char, SizeF>> m_charSizes = new Dictionary<Font, Dictionary<char, SizeF>>();
 
         /// <summary>The size of text drawn with the substitute font (the font that holds its characters).</summary>
         private SizeF MeasureString(string text, Font originalFont, Font substituteFont, StringFormat format, WCharacterFormat charFormat, FontScriptType scriptType)

@@ -179,10 +179,12 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 PDFGraphics.DrawRectangle(new PdfSolidBrush(row.RowFormat.BackColor), ltWidget.Bounds);
         }
 
-        /// <summary>Fills the cell's shading over the cell box (the cell widget that a row holds).</summary>
+        /// <summary>Fills the cell's shading over the cell box (the cell widget that a row holds); a merged cell's
+        /// start cell fills the rows it is stretched over, unless the merge goes on from the previous page.</summary>
         internal void DrawTableCell(WTableCell cell, LayoutedWidget ltWidget)
         {
-            if (ltWidget.Owner == null || !(ltWidget.Owner.Widget is WTableRow))
+            if (ltWidget.Owner == null || !(ltWidget.Owner.Widget is WTableRow)
+                || cell.CellFormat.VerticalMerge == CellMerge.Continue && ltWidget.Owner.Owner != null && ltWidget.Owner.Owner.ChildWidgets.IndexOf(ltWidget.Owner) > 0)
                 return;
             if (cell.CellFormat.TextureStyle != TextureStyle.TextureNone)
                 DrawTextureStyle(cell.CellFormat.TextureStyle, cell.CellFormat.ForeColor, cell.CellFormat.BackColor, ltWidget.Bounds);

@@ -888,7 +888,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         private byte m_bFlag1;
         internal float m_pageMarginLeft;
 
-        private string m_commentId = string.Empty;
+        private string m_commentId;
         private List<PointF[]> m_commentMarks = new List<PointF[]>();
         internal List<KeyValuePair<string, bool>> m_previousLineCommentStartMarks = new List<KeyValuePair<string,bool>>();
 

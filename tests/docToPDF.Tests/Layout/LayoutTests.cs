@@ -51,8 +51,10 @@ namespace docToPDF.Tests.Layout
             finally { File.Delete(path); }
         }
 
+        private static IEnumerable<LayoutedWidget> Items(Page page) => page.PageWidgets[2].ChildWidgets.SelectMany(column => column.ChildWidgets);
+
         private static IEnumerable<LayoutedWidget> Lines(Page page)
-            => page.PageWidgets[2].ChildWidgets.Where(p => p.Widget is WParagraph || p.Widget is SplitWidgetContainer).SelectMany(p => p.ChildWidgets);
+            => Items(page).Where(p => p.Widget is WParagraph || p.Widget is SplitWidgetContainer).SelectMany(p => p.ChildWidgets);
 
         private static string Long(int words) => string.Join(" ", Enumerable.Range(0, words).Select(i => "word" + i));
 
@@ -93,7 +95,7 @@ namespace docToPDF.Tests.Layout
             string row = "<w:tr>" + cell + cell + "</w:tr>";
             string tall = "<w:tr><w:trPr><w:cantSplit/><w:trHeight w:val=\"4000\"/></w:trPr>" + cell + cell + "</w:tr>";
             PageCollection pages = Layout("<w:tbl><w:tblGrid><w:gridCol w:w=\"4000\"/><w:gridCol w:w=\"4000\"/></w:tblGrid>" + row + string.Concat(Enumerable.Repeat(tall, 4)) + "</w:tbl>");
-            LayoutedWidget table = pages[0].PageWidgets[2].ChildWidgets.First(w => w.Widget is WTable);
+            LayoutedWidget table = Items(pages[0]).First(w => w.Widget is WTable);
             LayoutedWidget first = table.ChildWidgets[0];
             Assert.Equal(2, first.ChildWidgets.Count);
             Assert.Equal(first.ChildWidgets[0].Bounds.Y, first.ChildWidgets[1].Bounds.Y);
@@ -101,7 +103,7 @@ namespace docToPDF.Tests.Layout
             Assert.Equal(200, first.ChildWidgets[0].Bounds.Width, 1);
             Assert.True(pages.Count == 2 && table.ChildWidgets.Count == 4);
             Assert.True(table.ChildWidgets.Last().Bounds.Bottom <= 720.5f);
-            Assert.Equal(72, pages[1].PageWidgets[2].ChildWidgets[0].ChildWidgets[0].Bounds.Y, 1);
+            Assert.Equal(72, Items(pages[1]).First().ChildWidgets[0].Bounds.Y, 1);
         }
 
         [Fact]
@@ -112,7 +114,7 @@ namespace docToPDF.Tests.Layout
             Assert.IsType<HeaderFooter>(header.Widget);
             Assert.Equal(36, header.Bounds.Y, 1);
             Assert.True(header.Bounds.Height > 0 && header.Bounds.Bottom <= body.Bounds.Y + 0.01f);
-            Assert.True(footer.Bounds.Y >= body.ChildWidgets[0].Bounds.Bottom);
+            Assert.True(footer.Bounds.Y >= Items(page).Last().Bounds.Bottom);
             Assert.Equal(792 - 36, footer.Bounds.Bottom, 1);
         }
 
@@ -144,6 +146,26 @@ namespace docToPDF.Tests.Layout
             LayoutedWidget line = Lines(Layout("<w:p><w:pPr><w:tabs><w:tab w:val=\"right\" w:pos=\"4320\"/></w:tabs></w:pPr><w:r><w:t>a</w:t></w:r><w:r><w:tab/></w:r><w:r><w:t>end</w:t></w:r></w:p>")[0]).First();
             Assert.Equal(72 + 216, line.ChildWidgets.Last().Bounds.Right, 0);
             Assert.IsAssignableFrom<TabsLayoutInfo>(line.ChildWidgets[1].Widget.LayoutInfo);
+        }
+
+        [Fact]
+        public void TextFlowsIntoTheSecondColumn()
+        {
+            LayoutedWidget body = Layout(P(Long(900)), "<w:cols w:num=\"2\" w:space=\"720\"/>")[0].PageWidgets[2];
+            Assert.Equal(2, body.ChildWidgets.Count);
+            LayoutedWidget line = body.ChildWidgets[1].ChildWidgets[0].ChildWidgets[0];
+            Assert.Equal(72 + 216 + 36, line.Bounds.X, 0);
+            Assert.True(body.ChildWidgets[0].ChildWidgets[0].ChildWidgets.All(l => l.Bounds.Right <= 72 + 216.5f));
+        }
+
+        [Fact]
+        public void KeepWithNextMovesTheLastParagraphOfAPageOn()
+        {
+            Func<int, string> body = keep => string.Concat(Enumerable.Range(0, 90).Select(i => P("p" + i, i == keep ? "<w:keepNext/>" : "")));
+            int n = Items(Layout(body(-1))[0]).Count();
+            PageCollection pages = Layout(body(n - 1));
+            Assert.Equal(n - 1, Items(pages[0]).Count());
+            Assert.Equal("p" + (n - 1), ((WParagraph)Items(pages[1]).First().Widget).Text);
         }
     }
 }

@@ -85,16 +85,5 @@ namespace docToPDF.Tests.Model
             Assert.Equal(levels, toc.TOCLevels.Count);
             Assert.Equal(lastStyle, toc.TOCLevels[levels][0]);
         }
-
-        [Theory]
-        [InlineData(new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1, 0 })]
-        [InlineData(new byte[] { (byte)'{', (byte)'\\', (byte)'r', (byte)'t', (byte)'f', (byte)'1' })]
-        public void OpenReportsDocAndRtfAsNotImplemented(byte[] content)
-        {
-            string path = Path.GetTempFileName();
-            File.WriteAllBytes(path, content);
-            try { Assert.Throws<NotImplementedException>(() => new WordDocument().Open(path)); }
-            finally { File.Delete(path); }
-        }
     }
 }

@@ -48,6 +48,10 @@ namespace docToPDF.Tests.Reader
             return xml.Append("</Relationships>").ToString();
         }
 
+        /// <summary>A theme part: accent1 4472C4, major font Georgia, minor font Cambria.</summary>
+        internal const string ThemePart = "<a:theme xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><a:themeElements><a:clrScheme name=\"c\"><a:dk1><a:sysClr val=\"windowText\" lastClr=\"000000\"/></a:dk1>"
+            + "<a:accent1><a:srgbClr val=\"4472C4\"/></a:accent1></a:clrScheme><a:fontScheme name=\"f\"><a:majorFont><a:latin typeface=\"Georgia\"/></a:majorFont><a:minorFont><a:latin typeface=\"Cambria\"/></a:minorFont></a:fontScheme></a:themeElements></a:theme>";
+
         /// <summary>A part with the w root element and the usual namespaces.</summary>
         internal static string Part(string root, string content)
         {

@@ -63,7 +63,7 @@ namespace docToPDF.Tests.Reader
             string styles = "<w:docDefaults><w:pPrDefault><w:pPr><w:spacing w:after=\"160\"/></w:pPr></w:pPrDefault></w:docDefaults>"
                 + "<w:style w:type=\"paragraph\" w:default=\"1\" w:styleId=\"Normal\"><w:name w:val=\"Normal\"/></w:style>"
                 + "<w:style w:type=\"table\" w:styleId=\"Grid\"><w:name w:val=\"Table Grid\"/><w:pPr><w:spacing w:after=\"0\"/></w:pPr><w:tblPr><w:tblBorders><w:top w:val=\"single\" w:sz=\"4\"/></w:tblBorders></w:tblPr>"
-                + "<w:tblStylePr w:type=\"firstRow\"><w:rPr><w:b/></w:rPr><w:tcPr><w:shd w:val=\"clear\" w:fill=\"0000FF\"/></w:tcPr></w:tblStylePr></w:style>";
+                + "<w:tblStylePr w:type=\"firstRow\"><w:rPr><w:b/></w:rPr><w:tcPr><w:tcBorders><w:bottom w:val=\"double\" w:sz=\"4\"/></w:tcBorders><w:shd w:val=\"clear\" w:fill=\"0000FF\"/></w:tcPr></w:tblStylePr></w:style>";
             string row = "<w:tr><w:tc>" + P(R("x")) + "</w:tc></w:tr>";
             WordDocument doc = Open("<w:tbl><w:tblPr><w:tblStyle w:val=\"Grid\"/><w:tblLook w:firstRow=\"1\"/></w:tblPr><w:tblGrid><w:gridCol w:w=\"2000\"/></w:tblGrid>" + row + row + "</w:tbl>" + P(R("y")),
                 "word/styles.xml", Part("styles", styles));
@@ -75,7 +75,9 @@ namespace docToPDF.Tests.Reader
             Assert.True(((WTextRange)header.Items[0]).CharacterFormat.Bold);
             Assert.False(((WTextRange)body.Items[0]).CharacterFormat.Bold);
             Assert.Equal(TableStyleOptions.FirstRow, t.TableLook);
-            Assert.Equal(Color.Blue.ToArgb(), t.TableStyle.ConditionalFormats[ConditionalFormattingType.FirstRow].CellFormat.BackColor.ToArgb());
+            Assert.Equal(Color.Blue.ToArgb(), t.Rows[0].Cells[0].CellFormat.BackColor.ToArgb());
+            Assert.True(t.Rows[1].Cells[0].CellFormat.BackColor.IsEmpty);
+            Assert.Equal(BorderStyle.Double, t.Rows[0].Cells[0].GetCellBorder(Border.BorderPositions.Bottom).BorderType);
         }
 
         [Fact]
@@ -102,17 +104,17 @@ namespace docToPDF.Tests.Reader
         public void ShapesAndTextBoxesTakeTheirFormatAndText()
         {
             string shape = "<w:r><w:drawing><wp:inline><wp:extent cx=\"914400\" cy=\"457200\"/><wp:docPr id=\"2\" name=\"s\"/><a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessingShape\"><wps:wsp>"
-                + "<wps:spPr><a:prstGeom prst=\"ellipse\"/><a:solidFill><a:srgbClr val=\"00FF00\"/></a:solidFill><a:ln w=\"25400\"><a:solidFill><a:srgbClr val=\"0000FF\"/></a:solidFill></a:ln></wps:spPr>"
+                + "<wps:spPr><a:prstGeom prst=\"ellipse\"/><a:solidFill><a:schemeClr val=\"accent1\"><a:lumMod val=\"75000\"/></a:schemeClr></a:solidFill><a:ln w=\"25400\"><a:solidFill><a:srgbClr val=\"0000FF\"/></a:solidFill></a:ln></wps:spPr>"
                 + "<wps:txbx><w:txbxContent>" + P(R("in shape")) + "</w:txbxContent></wps:txbx><wps:bodyPr anchor=\"ctr\"/></wps:wsp></a:graphicData></a:graphic></wp:inline></w:drawing></w:r>";
             string textBox = "<w:r><mc:AlternateContent><mc:Choice Requires=\"wps\"><w:drawing><wp:inline><wp:extent cx=\"914400\" cy=\"457200\"/><wp:docPr id=\"3\" name=\"t\"/><a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessingShape\"><wps:wsp>"
                 + "<wps:spPr><a:prstGeom prst=\"rect\"/><a:ln w=\"25400\"/></wps:spPr><wps:txbx><w:txbxContent>" + P(R("boxed")) + "</w:txbxContent></wps:txbx><wps:bodyPr/></wps:wsp></a:graphicData></a:graphic></wp:inline></w:drawing></mc:Choice>"
                 + "<mc:Fallback><w:pict><v:shape id=\"tb\" type=\"#_x0000_t202\" style=\"position:absolute;margin-left:10pt;margin-top:5pt;width:72pt;height:36pt;z-index:1\" fillcolor=\"yellow\" strokecolor=\"red\" strokeweight=\"2pt\">"
                 + "<v:textbox inset=\"0,0,0,0\"><w:txbxContent>" + P(R("boxed")) + "</w:txbxContent></v:textbox></v:shape></w:pict></mc:Fallback></mc:AlternateContent></w:r>";
-            WordDocument doc = Open(P(shape + textBox));
+            WordDocument doc = Open(P(shape + textBox), "word/theme/theme1.xml", ThemePart);
             Shape ellipse = (Shape)Para(doc, 0).Items[0];
             Assert.Equal(AutoShapeType.Oval, ellipse.AutoShapeType);
             Assert.Equal(72f, ellipse.Width);
-            Assert.Equal(Color.Lime.ToArgb(), ellipse.FillFormat.Color.ToArgb());
+            Assert.Equal(Color.FromArgb(47, 85, 151).ToArgb(), ellipse.FillFormat.Color.ToArgb());
             Assert.Equal(2f, ellipse.LineFormat.Weight);
             Assert.Equal(Color.Blue.ToArgb(), ellipse.LineFormat.Color.ToArgb());
             Assert.Equal("in shape", ellipse.TextBody.Paragraphs[0].Text);
@@ -123,8 +125,43 @@ namespace docToPDF.Tests.Reader
             Assert.Equal(10f, box.TextBoxFormat.HorizontalPosition);
             Assert.Equal(TextWrappingStyle.InFrontOfText, box.TextBoxFormat.TextWrappingStyle);
             Assert.Equal(Color.Yellow.ToArgb(), box.TextBoxFormat.FillColor.ToArgb());
+            Assert.Equal(BackgroundType.Color, box.TextBoxFormat.FillEfects.Type);
             Assert.Equal(2f, box.TextBoxFormat.LineWidth);
             Assert.Equal(0f, box.TextBoxFormat.InternalMargin.Left);
+        }
+
+        private static string Wsp(string preset, string text) => "<wps:wsp><wps:spPr><a:prstGeom prst=\"" + preset + "\"/><a:ln w=\"12700\"/></wps:spPr>"
+            + (text != null ? "<wps:txbx><w:txbxContent>" + P(R(text)) + "</w:txbxContent></wps:txbx>" : "") + "<wps:bodyPr/></wps:wsp>";
+
+        private static string Graphic(string kind, string content) => "<w:drawing><wp:inline><wp:extent cx=\"9525\" cy=\"9525\"/><a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessing"
+            + kind + "\">" + content + "</a:graphicData></a:graphic></wp:inline></w:drawing>";
+
+        [Theory]
+        [InlineData("pentagon", "RegularPentagon")]
+        [InlineData("homePlate", "Pentagon")]
+        [InlineData("star24", "Star24Point")]
+        [InlineData("ellipseRibbon2", "CurvedUpRibbon")]
+        [InlineData("accentBorderCallout2", "LineCallout2BorderAndAccentBar")]
+        [InlineData("flowChartMultidocument", "FlowChartMultiDocument")]
+        public void PresetGeometriesGetTheirShapeTypesAndNoOutlineUnlessFilled(string preset, string type)
+        {
+            Shape shape = (Shape)Para(Open(P("<w:r>" + Graphic("Shape", Wsp(preset, null)) + "</w:r>")), 0).Items[0];
+            Assert.Equal(type, shape.AutoShapeType.ToString());
+            Assert.False(shape.Is2007Shape);
+            Assert.False(shape.LineFormat.Line);
+        }
+
+        [Fact]
+        public void GroupChildrenWithTextKeepTheirGeometryAndAChoiceWithAnEmptyFallbackIsKept()
+        {
+            string group = "<wpg:wgp xmlns:wpg=\"http://schemas.microsoft.com/office/word/2010/wordprocessingGroup\">" + Wsp("diamond", "d") + Wsp("rect", "r") + "</wpg:wgp>";
+            string choice = "<w:r><mc:AlternateContent><mc:Choice Requires=\"wps\">" + Graphic("Shape", Wsp("rect", "box")) + "</mc:Choice><mc:Fallback><w:pict/></mc:Fallback></mc:AlternateContent></w:r>";
+            WordDocument doc = Open(P("<w:r>" + Graphic("Group", group) + "</w:r>" + choice));
+            ChildShapeCollection children = ((GroupShape)Para(doc, 0).Items[0]).ChildShapes;
+            Assert.Equal(AutoShapeType.Diamond, children[0].AutoShapeType);
+            Assert.Equal(EntityType.AutoShape, children[0].ElementType);
+            Assert.Equal(EntityType.TextBox, children[1].ElementType);
+            Assert.Equal("box", ((Shape)Para(doc, 0).Items[1]).TextBody.Paragraphs[0].Text);
         }
 
         [Fact]

@@ -684,10 +684,10 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 else if (reader.LocalName == "AlternateContent" && reader.NodeType == XmlNodeType.EndElement)
                 {
                     isChoice = false;
-                    // When AlternateContent closes with no Fallback parsed, the Choice item is
-                    // added now, unless it is a shape that the check below reports as already
-                    // handled.
-                    if (isChoiceValueAdded && !isFallbackParsed && item == null && oldItem != null)
+                    // When AlternateContent closes with no Fallback parsed, or with a Fallback
+                    // that did not take over a Choice shape, the Choice item is added now, unless
+                    // it is a shape that the check below reports as already handled.
+                    if (isChoiceValueAdded && (!isFallbackParsed || !isChoiceParsed && oldItem is Shape) && item == null && oldItem != null)
                     {
                         if (IsChoiceItemNotAdded(oldItem))
                         {

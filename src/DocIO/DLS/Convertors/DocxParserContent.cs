@@ -262,8 +262,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
         private void ParseHyperlink(XmlReader reader, ParagraphItemCollection paraItems)
         {
             string id = reader.GetAttribute("id", R), anchor = Attr(reader, "anchor") ?? Attr(reader, "bookmark"), tooltip = Attr(reader, "tooltip") ?? Attr(reader, "screenTip");
-            string target = Attr(reader, "dest");
-            DictionaryEntryLookup(CurrentRelations, id, ref target);
+            string target = GetTarget(CurrentRelations, id) ?? Attr(reader, "dest");
             StringBuilder code = new StringBuilder("HYPERLINK");
             if (!string.IsNullOrEmpty(target))
                 code.Append(" \"").Append(target.Replace("\"", "%22")).Append('"');
@@ -275,12 +274,6 @@ namespace Syncfusion.DocIO.DLS.Convertors
             if (!reader.IsEmptyElement)
                 ParseParagraphItems(reader, paraItems, null, null, false);
             AddFieldEnd(paraItems, field);
-        }
-
-        private static void DictionaryEntryLookup(Dictionary<string, System.Collections.DictionaryEntry> relations, string id, ref string target)
-        {
-            if (id != null && relations.ContainsKey(id))
-                target = (string)relations[id].Value;
         }
 
         #endregion
@@ -621,8 +614,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
         private void ParseAlternateChunk(XmlReader reader, AlternateChunk chunk)
         {
             chunk.TargetId = reader.GetAttribute("id", R);
-            string target = null;
-            DictionaryEntryLookup(CurrentRelations, chunk.TargetId, ref target);
+            string target = GetTarget(CurrentRelations, chunk.TargetId);
             if (target != null)
             {
                 string extension = Path.GetExtension(target).ToLowerInvariant();

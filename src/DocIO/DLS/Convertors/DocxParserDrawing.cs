@@ -305,13 +305,11 @@ namespace Syncfusion.DocIO.DLS.Convertors
             if (shape is Shape)
             {
                 (shape as Shape).AutoShapeType = type;
-                (shape as Shape).Is2007Shape = true;
                 (shape as Shape).Path2DList = paths;
             }
             else
             {
                 (shape as ChildShape).AutoShapeType = type;
-                (shape as ChildShape).Is2007Shape = true;
                 (shape as ChildShape).Path2DList = paths;
             }
             ApplyTransform(Child(spPr, "xfrm"), shape);
@@ -332,7 +330,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 ParseSubDocument(reader, textBody, m_currentFile);
                 if (shape is ChildShape)
                 {
-                    (shape as ChildShape).ElementType = EntityType.TextBox;
+                    (shape as ChildShape).ElementType = type == AutoShapeType.Rectangle ? EntityType.TextBox : EntityType.AutoShape;
                     (shape as ChildShape).IsTextBoxShape = true;
                 }
             }
@@ -453,48 +451,24 @@ namespace Syncfusion.DocIO.DLS.Convertors
             return paths.Count > 0 ? paths : null;
         }
 
+        /// <summary>DrawingML preset names (with their AutoShapeType names) that differ from the member names other than by case.</summary>
+        private static readonly string[] s_presetNames = ("rect Rectangle roundRect RoundedRectangle ellipse Oval lineInv Line straightConnector1 StraightConnector bentConnector3 ElbowConnector curvedConnector3 CurvedConnector "
+            + "triangle IsoscelesTriangle rtTriangle RightTriangle pentagon RegularPentagon homePlate Pentagon plus Cross round1Rect RoundSingleCornerRectangle round2SameRect RoundSameSideCornerRectangle "
+            + "round2DiagRect RoundDiagonalCornerRectangle snip1Rect SnipSingleCornerRectangle snip2SameRect SnipSameSideCornerRectangle snip2DiagRect SnipDiagonalCornerRectangle snipRoundRect SnipAndRoundSingleCornerRectangle "
+            + "wedgeRectCallout RectangularCallout wedgeRoundRectCallout RoundedRectangularCallout wedgeEllipseCallout OvalCallout ribbon DownRibbon ribbon2 UpRibbon ellipseRibbon CurvedDownRibbon ellipseRibbon2 CurvedUpRibbon "
+            + "irregularSeal1 Explosion1 irregularSeal2 Explosion2 bracketPair DoubleBracket bracePair DoubleBrace corner L_Shape diagStripe DiagonalStripe noSmoking NoSymbol mathDivide MathDivision flowChartPunchedCard FlowChartCard "
+            + "flowChartMagneticTape FlowChartSequentialAccessStorage flowChartMagneticDrum FlowChartDirectAccessStorage flowChartOnlineStorage FlowChartStoredData callout1 LineCallout1NoBorder callout2 LineCallout2NoBorder "
+            + "callout3 LineCallout3NoBorder borderCallout1 LineCallout1 borderCallout2 LineCallout2 borderCallout3 LineCallout3 accentCallout1 LineCallout1AccentBar accentCallout2 LineCallout2AccentBar accentCallout3 LineCallout3AccentBar "
+            + "accentBorderCallout1 LineCallout1BorderAndAccentBar accentBorderCallout2 LineCallout2BorderAndAccentBar accentBorderCallout3 LineCallout3BorderAndAccentBar").Split(' ');
+
         private static AutoShapeType GetAutoShapeType(string preset)
         {
-            switch (preset)
-            {
-                case "rect": return AutoShapeType.Rectangle;
-                case "roundRect": return AutoShapeType.RoundedRectangle;
-                case "ellipse": return AutoShapeType.Oval;
-                case "line": return AutoShapeType.Line;
-                case "straightConnector1": return AutoShapeType.StraightConnector;
-                case "bentConnector3": return AutoShapeType.ElbowConnector;
-                case "curvedConnector3": return AutoShapeType.CurvedConnector;
-                case "triangle": return AutoShapeType.IsoscelesTriangle;
-                case "rtTriangle": return AutoShapeType.RightTriangle;
-                case "pentagon": return AutoShapeType.Pentagon;
-                case "homePlate": return AutoShapeType.Pentagon;
-                case "plus": return AutoShapeType.Cross;
-                case "star5": return AutoShapeType.Star5Point;
-                case "round1Rect": return AutoShapeType.RoundSingleCornerRectangle;
-                case "round2SameRect": return AutoShapeType.RoundSameSideCornerRectangle;
-                case "round2DiagRect": return AutoShapeType.RoundDiagonalCornerRectangle;
-                case "snip1Rect": return AutoShapeType.SnipSingleCornerRectangle;
-                case "snip2SameRect": return AutoShapeType.SnipSameSideCornerRectangle;
-                case "snip2DiagRect": return AutoShapeType.SnipDiagonalCornerRectangle;
-                case "snipRoundRect": return AutoShapeType.SnipAndRoundSingleCornerRectangle;
-                case "diamond": return AutoShapeType.Diamond;
-                case "parallelogram": return AutoShapeType.Parallelogram;
-                case "trapezoid": return AutoShapeType.Trapezoid;
-                case "hexagon": return AutoShapeType.Hexagon;
-                case "octagon": return AutoShapeType.Octagon;
-                case "wedgeRectCallout": return AutoShapeType.RectangularCallout;
-                case "wedgeRoundRectCallout": return AutoShapeType.RoundedRectangularCallout;
-                case "wedgeEllipseCallout": return AutoShapeType.OvalCallout;
-                case "cloudCallout": return AutoShapeType.CloudCallout;
-                case "lightningBolt": return AutoShapeType.LightningBolt;
-                case "smileyFace": return AutoShapeType.SmileyFace;
-                case "foldedCorner": return AutoShapeType.FoldedCorner;
-                case "lineInv": return AutoShapeType.Line;
-            }
-            AutoShapeType type;
             if (string.IsNullOrEmpty(preset))
                 return AutoShapeType.Rectangle;
-            return Enum.TryParse(char.ToUpperInvariant(preset[0]) + preset.Substring(1), out type) ? type : AutoShapeType.Unknown;
+            int index = Array.IndexOf(s_presetNames, preset);
+            string name = index >= 0 && index % 2 == 0 ? s_presetNames[index + 1] : preset.StartsWith("star") ? preset + "Point" : preset;
+            AutoShapeType type;
+            return Enum.TryParse(name, true, out type) ? type : AutoShapeType.Unknown;
         }
 
         /// <summary>Reads a:bodyPr: insets, anchoring, text direction, wrapping and autofit.</summary>
@@ -585,7 +559,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 int index = ToInt(lnRef.GetAttribute("idx")) - 1;
                 line.Weight = index < m_themeLineWidths.Count ? m_themeLineWidths[index] : 0.75f;
             }
-            else if (lnRef != null)
+            else
                 line.Line = false;
             if (ln == null)
                 return;

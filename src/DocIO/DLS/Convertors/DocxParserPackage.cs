@@ -30,6 +30,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
         private readonly Dictionary<string, Dictionary<string, DictionaryEntry>> m_fileRelations = new Dictionary<string, Dictionary<string, DictionaryEntry>>();
         private string m_majorLatinFontName, m_minorLatinFontName, m_majorEaFontName, m_minorEaFontName, m_majorCsFontName, m_minorCsFontName;
         private readonly List<float> m_themeLineWidths = new List<float>();
+        private readonly Dictionary<string, ImageRecord> m_images = new Dictionary<string, ImageRecord>();
 
         private WCharacterFormat m_currentRunFormat;
         private short m_gridCount;
@@ -162,14 +163,14 @@ namespace Syncfusion.DocIO.DLS.Convertors
             }
             foreach (string name in Children(reader))
             {
-                if (name != "background" && name != "fill")
-                    continue;
-                string id = reader.GetAttribute("id", R);
-                ImageRecord image = id != null ? GetImage(DocumentRelations, id) : null;
-                if (image != null)
+                foreach (string fill in Children(reader))
                 {
-                    m_doc.Background.Type = BackgroundType.Picture;
-                    m_doc.Background.ImageBytes = image.ImageBytes;
+                    ImageRecord image = fill == "fill" ? GetImage(DocumentRelations, reader.GetAttribute("id", R)) : null;
+                    if (image != null)
+                    {
+                        m_doc.Background.Type = BackgroundType.Picture;
+                        m_doc.Background.ImageBytes = image.ImageBytes;
+                    }
                 }
             }
         }
@@ -230,6 +231,13 @@ namespace Syncfusion.DocIO.DLS.Convertors
             return relations;
         }
 
+        /// <summary>The target of a relationship, or null.</summary>
+        private static string GetTarget(Dictionary<string, DictionaryEntry> relations, string id)
+        {
+            DictionaryEntry relation;
+            return id != null && relations.TryGetValue(id, out relation) ? (string)relation.Value : null;
+        }
+
         /// <summary>Relations of the part being read.</summary>
         private Dictionary<string, DictionaryEntry> CurrentRelations => GetFileRelations(m_currentFile);
 
@@ -264,8 +272,6 @@ namespace Syncfusion.DocIO.DLS.Convertors
             string folder = FolderOf(path);
             return FindPart(folder, path.Substring(folder.Length));
         }
-
-        private Dictionary<string, ImageRecord> m_images = new Dictionary<string, ImageRecord>();
 
         /// <summary>The image of a relationship, shared between items that use the same image part.</summary>
         private ImageRecord GetImage(Dictionary<string, DictionaryEntry> relations, string id)
@@ -348,11 +354,15 @@ namespace Syncfusion.DocIO.DLS.Convertors
                         break;
                     case "evenAndOddHeaders": settings.EvenAndOddHeaders = GetBooleanValue(reader, W); break;
                     case "mirrorMargins": settings.MirrorMargins = GetBooleanValue(reader, W); break;
+                    case "bordersDoNotSurroundHeader": m_doc.BordersSurroundHeader = !GetBooleanValue(reader, W); break;
+                    case "bordersDoNotSurroundFooter": m_doc.BordersSurroundFooter = !GetBooleanValue(reader, W); break;
                     case "compat":
                         foreach (string compat in Children(reader))
                         {
                             if (compat == "compatSetting" && Attr(reader, "name") == "compatibilityMode")
                                 settings.CompatibilityMode = Attr(reader, "val") == "12" || Attr(reader, "val") == "11" ? CompatibilityMode.Word2007 : Attr(reader, "val") == "14" ? CompatibilityMode.Word2010 : CompatibilityMode.Word2013;
+                            else if (compat == "doNotUseHTMLParagraphAutoSpacing")
+                                m_doc.DOP.Dop2000.Copts.DontUseHTMLParagraphAutoSpacing = GetBooleanValue(reader, W);
                         }
                         break;
                     case "docVars":

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 
 namespace Syncfusion.DocIO.DLS.Convertors
@@ -166,7 +165,9 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 {
                     case "numPicBullet":
                         id = Attr(reader, "numPicBulletId");
-                        ImageRecord image = GetImage(CurrentRelations, FindRelationId(ReadSingleNodeIntoStream(reader)));
+                        ImageRecord image;
+                        using (XmlReader bullet = reader.ReadSubtree())
+                            image = GetImage(CurrentRelations, FindRelationId(bullet));
                         if (id != null && image != null)
                         {
                             WPicture picture = new WPicture(m_doc);
@@ -330,10 +331,9 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 listFormat.ListLevelNumber = level;
         }
 
-        /// <summary>The first relationship id (r:id, r:embed) in a buffered element.</summary>
-        private string FindRelationId(Stream stream)
+        /// <summary>The first relationship id (r:id, r:embed) in the reader's element.</summary>
+        private string FindRelationId(XmlReader reader)
         {
-            XmlReader reader = UtilityMethods.CreateReader(stream);
             do
             {
                 if (reader.NodeType == XmlNodeType.Element)

@@ -64,8 +64,12 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 textBox.Name = id;
                 textBox.Visible = position.Visible;
                 Color color;
-                if (GetVmlColor(element.GetAttribute("fillcolor"), out color))
+                XmlElement stroke = Child(element, "stroke"), fillElement = Child(element, "fill");
+                if (GetVmlColor(Attribute(fillElement, "color") ?? element.GetAttribute("fillcolor"), out color))
+                {
                     format.FillColor = color;
+                    format.FillEfects.Type = BackgroundType.Color;
+                }
                 if (!GetBoolValue(Attribute(element, "filled") ?? "t"))
                     format.FillColor = Color.Empty;
                 if (GetVmlColor(element.GetAttribute("strokecolor"), out color))
@@ -73,9 +77,14 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 if (element.HasAttribute("strokeweight"))
                     format.LineWidth = VmlMeasure(element.GetAttribute("strokeweight"));
                 format.NoLine = !GetBoolValue(Attribute(element, "stroked") ?? "t");
-                XmlElement stroke = Child(element, "stroke");
                 if (stroke != null)
+                {
                     format.LineDashing = GetVmlDashing(stroke.GetAttribute("dashstyle"));
+                    if (GetVmlColor(stroke.GetAttribute("color"), out color))
+                        format.LineColor = color;
+                    if (stroke.HasAttribute("weight"))
+                        format.LineWidth = VmlMeasure(stroke.GetAttribute("weight"));
+                }
                 Dictionary<string, string> style = ParseVmlStyle(element.GetAttribute("style"));
                 format.AutoFit = style.ContainsKey("mso-fit-shape-to-text") && style["mso-fit-shape-to-text"] == "t";
                 format.TextDirection = style.ContainsKey("layout-flow") && style["layout-flow"].StartsWith("vertical") ? TextDirection.VerticalTopToBottom : TextDirection.Horizontal;
@@ -105,6 +114,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
             {
                 Shape shape = position;
                 shape.AutoShapeType = GetVmlAutoShapeType(shapeType);
+                shape.Is2007Shape = true;
                 shape.Name = id;
                 ParseVmlFill(element, shape.FillFormat);
                 ParseVmlLine(element, shape.LineFormat);
@@ -149,11 +159,12 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 {
                     XmlElement textContent = Descendant(Child(element, "textbox"), "txbxContent"), imageData = Child(element, "imagedata");
                     child.AutoShapeType = GetVmlAutoShapeType(GetVmlShapeType(element));
+                    child.Is2007Shape = true;
                     ParseVmlFill(element, child.FillFormat);
                     ParseVmlLine(element, child.LineFormat);
                     if (textContent != null)
                     {
-                        child.ElementType = EntityType.TextBox;
+                        child.ElementType = child.AutoShapeType == AutoShapeType.Rectangle ? EntityType.TextBox : EntityType.AutoShape;
                         child.IsTextBoxShape = true;
                         ParseInset(Child(element, "textbox"), child.TextFrame.InternalMargin);
                         ParseVmlText(textContent, child.TextBody);
@@ -344,6 +355,8 @@ namespace Syncfusion.DocIO.DLS.Convertors
             XmlElement fillElement = Child(element, "fill");
             if (fillElement == null)
                 return;
+            if (GetVmlColor(fillElement.GetAttribute("color"), out color))
+                fill.Color = color;
             if (fillElement.HasAttribute("opacity"))
                 fill.Transparency = 100 - VmlFraction(fillElement.GetAttribute("opacity"));
             string type = fillElement.GetAttribute("type");
@@ -371,6 +384,10 @@ namespace Syncfusion.DocIO.DLS.Convertors
             XmlElement stroke = Child(element, "stroke");
             if (stroke == null)
                 return;
+            if (GetVmlColor(stroke.GetAttribute("color"), out color))
+                line.Color = color;
+            if (stroke.HasAttribute("weight"))
+                line.Weight = VmlMeasure(stroke.GetAttribute("weight"));
             line.DashStyle = GetVmlDashing(stroke.GetAttribute("dashstyle"));
             if (stroke.GetAttribute("linestyle") == "thinThin")
                 line.Style = LineStyle.ThinThin;

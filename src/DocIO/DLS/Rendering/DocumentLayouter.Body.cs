@@ -61,7 +61,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 }
                 else
                     continue;
-                bool placedNothing = next != null && next == inner && area.Container.ChildWidgets.Count == before.Children;
+                bool placedNothing = next != null && m_pendingBreak == null && area.Container.ChildWidgets.Count == before.Children;
                 if (placedNothing && keepStart >= 0 && !(keep.Y <= area.Top + 0.01f && keep.Children == 0))
                 {
                     // Keep with next: the kept items move on with the item that did not fit.

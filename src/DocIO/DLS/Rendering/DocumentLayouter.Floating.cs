@@ -28,7 +28,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
         /// <summary>Places the paragraph's floating items; behind-text items go to the page's behind list.</summary>
         private void LayoutFloatingItems(WParagraph paragraph, List<Entity> items, Area area, float paragraphY)
         {
-            m_paragraphFloats = new List<LayoutedWidget>();
+            List<LayoutedWidget> floats = new List<LayoutedWidget>();
             foreach (Entity item in items)
             {
                 if (!IsFloating(item) || item.m_layoutInfo != null && item.m_layoutInfo.IsSkip)
@@ -38,10 +38,11 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 if (style == TextWrappingStyle.Behind && m_page != null)
                     m_page.BehindWidgets.Add(widget);
                 else
-                    m_paragraphFloats.Add(widget);
+                    floats.Add(widget);
                 if (style != TextWrappingStyle.Behind && style != TextWrappingStyle.InFrontOfText)
                     m_wrapFloats.Add(new WrapFloat { Bounds = GetWrapBounds(item, widget.Bounds), IsTopAndBottom = style == TextWrappingStyle.TopAndBottom });
             }
+            m_paragraphFloats = floats;
         }
 
         /// <summary>Takes the floats laid out for the paragraph being laid out (they are added to its first line).</summary>
@@ -117,13 +118,13 @@ namespace Syncfusion.DocIO.DLS.Rendering
             if (item is WTextBox)
             {
                 WTextBox textBox = item as WTextBox;
-                widget = LayoutTextBody(textBox, textBox.TextBoxBody, bounds, textBox.TextBoxFormat.InternalMargin);
+                widget = LayoutTextBody(textBox, textBox.TextBoxBody, bounds, bounds, textBox.TextBoxFormat.InternalMargin, textBox.TextBoxFormat.TextVerticalAlignment);
                 textBox.TextLayoutingBounds = bounds;
             }
             else if (item is Shape)
             {
                 Shape shape = item as Shape;
-                widget = LayoutTextBody(shape, shape.TextBody, bounds, shape.TextFrame.InternalMargin);
+                widget = LayoutTextBody(shape, shape.TextBody, bounds, shape.GetBoundsToLayoutShapeTextBody(shape.AutoShapeType, shape.ShapeGuide, bounds), shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment);
                 shape.TextLayoutingBounds = bounds;
             }
             else if (item is GroupShape)
@@ -138,7 +139,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     if (shape == null) continue;
                     RectangleF childBounds = new RectangleF(bounds.X + (shape.HorizontalPosition - c.OffsetX) * sx, bounds.Y + (shape.VerticalPosition - c.OffsetY) * sy, shape.Width * sx, shape.Height * sy);
                     shape.TextLayoutingBounds = childBounds;
-                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, shape.TextFrame.InternalMargin));
+                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, childBounds, shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment));
                 }
                 group.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
             }
@@ -150,24 +151,27 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return widget;
         }
 
-        /// <summary>Lays a text box's or shape's text body out inside its bounds less the internal margins.</summary>
-        private LayoutedWidget LayoutTextBody(ParagraphItem owner, WTextBody body, RectangleF bounds, InternalMargin margin)
+        /// <summary>Lays a text body out in the text part of a shape less the internal margins, aligned vertically.</summary>
+        private LayoutedWidget LayoutTextBody(ParagraphItem owner, WTextBody body, RectangleF bounds, RectangleF text, InternalMargin margin, VerticalAlignment align)
         {
             LayoutedWidget widget = new LayoutedWidget(owner, bounds);
             owner.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
             if (body == null)
                 return widget;
-            float left = margin.HasValue(InternalMargin.LeftKey) ? margin.Left : 7.2f, right = margin.HasValue(InternalMargin.RightKey) ? margin.Right : 7.2f;
-            float top = margin.HasValue(InternalMargin.TopKey) ? margin.Top : 3.6f, bottom = margin.HasValue(InternalMargin.BottomKey) ? margin.Bottom : 3.6f;
             LayoutedWidget content = new LayoutedWidget(owner, widget.Bounds);
-            Area area = new Area { X = bounds.X + left, Width = Math.Max(0, bounds.Width - left - right), Top = bounds.Y + top, Y = bounds.Y + top, Bottom = float.MaxValue, Container = content, IsInCell = true };
+            float top = text.Y + margin.Top, bottom = text.Bottom - margin.Bottom;
+            Area area = new Area { X = text.X + margin.Left, Width = Math.Max(0, text.Width - margin.Left - margin.Right), Top = top, Y = top, Bottom = float.MaxValue, Container = content, IsInCell = true };
             List<WrapFloat> saved = new List<WrapFloat>(m_wrapFloats);
             m_wrapFloats.Clear();
             LayoutItems(body.ChildEntities, new BodyPos(), area);
             m_wrapFloats.Clear();
             m_wrapFloats.AddRange(saved);
+            float free = bottom - area.Y, shift = align == VerticalAlignment.Middle ? free / 2 : align == VerticalAlignment.Bottom ? free : 0;
             foreach (LayoutedWidget child in content.ChildWidgets)
+            {
+                if (shift > 0) child.ShiftLocation(0, shift);
                 widget.AddChild(child);
+            }
             return widget;
         }
 

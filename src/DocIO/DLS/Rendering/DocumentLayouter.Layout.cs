@@ -17,8 +17,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
             internal bool IsBody;
             /// <summary>True in a table cell.</summary>
             internal bool IsInCell;
+            /// <summary>False where nothing may be placed beyond the bottom (a row cell that may move on whole).</summary>
+            internal bool CanForce = true;
             internal float Right => X + Width;
-            internal bool IsAtTop => Y <= Top + 0.01f;
+            internal bool IsAtTop => CanForce && Y <= Top + 0.01f;
         }
 
         /// <summary>Where laying out items stopped: the item, and the position inside it.</summary>
@@ -70,7 +72,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     if (section.BreakCode == SectionBreakCode.EvenPage && odd || section.BreakCode == SectionBreakCode.Oddpage && !odd && m_pages.Count > 1)
                         NewPage(section);
                 }
-                LayoutFlow(section.Body.ChildEntities, section);
+                LayoutFlow(section.Body.ChildEntities, section, s + 1 < document.Sections.Count && document.Sections[s + 1].BreakCode == SectionBreakCode.NoBreak);
                 if (s == document.Sections.Count - 1 && m_endnotes.Count > 0)
                     LayoutEndnotes(section);
             }
@@ -80,7 +82,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 SetSectionPages(pair.Key, pair.Value);
             foreach (Page page in m_pages)
             {
-                MarkLastItems(page);
+                GroupColumns(page);
                 foreach (LayoutedWidgetList list in new[] { page.PageWidgets, page.FootnoteWidgets, page.EndnoteWidgets, page.BehindWidgets })
                     foreach (LayoutedWidget widget in list)
                         SetListPositions(widget);
@@ -96,26 +98,73 @@ namespace Syncfusion.DocIO.DLS.Rendering
             widget.TextTag = (last - firstPage).ToString();
         }
 
-        /// <summary>Lays a sequence of body items out, going on to new columns and pages as they fill.</summary>
-        private void LayoutFlow(EntityCollection items, WSection section)
+        /// <summary>Lays a sequence of body items out, going on to new columns and pages as they fill;
+        /// with balance, the columns of the last page are evened out (a continuous section follows).</summary>
+        private void LayoutFlow(EntityCollection items, WSection section, bool balance)
         {
-            BodyPos pos = new BodyPos();
+            BodyPos pos = new BodyPos(), pageStart = pos;
+            Snapshot start = TakeBodySnapshot();
+            float maxY = m_y;
             while (true)
             {
-                Area area = new Area { X = m_columns[m_column].X, Width = m_columns[m_column].Width, Top = m_columns[m_column].Y, Y = m_y, Bottom = m_bodyBottom - m_footnoteHeight, Container = m_body, IsBody = true };
+                Area area = CreateColumnArea(m_bodyBottom - m_footnoteHeight);
                 pos = LayoutItems(items, pos, area);
                 m_y = area.Y;
+                maxY = Math.Max(maxY, m_y);
                 if (pos == null)
-                    return;
+                    break;
                 if (pos.Break != BreakType.PageBreak && m_column + 1 < m_columns.Count)
                 {
                     m_column++;
                     m_y = m_columns[m_column].Y;
                 }
                 else
+                {
                     NewPage(section);
+                    pageStart = pos;
+                    start = TakeBodySnapshot();
+                    maxY = m_y;
+                }
                 pos.Break = null;
             }
+            if (balance && m_columns.Count > 1)
+            {
+                float top = m_columns[0].Y, low = (maxY - top) / m_columns.Count, high = maxY - top;
+                for (int i = 0; i < 8 && high - low > 1; i++)
+                {
+                    float middle = (low + high) / 2;
+                    if (TryColumns(items, pageStart, start, top + middle, out maxY)) high = middle; else low = middle;
+                }
+                TryColumns(items, pageStart, start, top + high, out maxY);
+            }
+            m_y = maxY;
+        }
+
+        private Area CreateColumnArea(float bottom)
+            => new Area { X = m_columns[m_column].X, Width = m_columns[m_column].Width, Top = m_columns[m_column].Y, Y = m_y, Bottom = bottom, Container = m_body, IsBody = true };
+
+        private Snapshot TakeBodySnapshot() => TakeSnapshot(new Area { Container = m_body, Y = m_y, Bottom = m_bodyBottom });
+
+        /// <summary>Lays items out again from a page's start into its columns cut at bottom; true when all fit.</summary>
+        private bool TryColumns(EntityCollection items, BodyPos pos, Snapshot start, float bottom, out float maxY)
+        {
+            Restore(new Area { Container = m_body }, start);
+            m_y = start.Y;
+            maxY = m_y;
+            for (m_column = 0; m_column < m_columns.Count; m_column++)
+            {
+                m_y = m_column == 0 ? start.Y : m_columns[m_column].Y;
+                Area area = CreateColumnArea(Math.Min(bottom, m_bodyBottom - m_footnoteHeight));
+                pos = LayoutItems(items, pos, area);
+                maxY = Math.Max(maxY, area.Y);
+                if (pos == null)
+                    return true;
+                if (pos.Break == BreakType.PageBreak)
+                    break;
+                pos.Break = null;
+            }
+            m_column = m_columns.Count - 1;
+            return false;
         }
 
         /// <summary>Starts a page: its header, footer and body area with the section's columns.</summary>
@@ -141,7 +190,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             float footerTop = setup.PageSize.Height - setup.FooterDistance - footerWidget.Bounds.Height;
             footerWidget.ShiftLocation(0, footerTop - footerWidget.Bounds.Y);
             m_page.NumberOfBehindWidgetsInFooter = m_page.BehindWidgets.Count - m_page.NumberOfBehindWidgetsInHeader;
-            float top = Math.Max(Math.Abs(setup.Margins.Top), setup.Margins.Top < 0 ? 0 : headerWidget.Bounds.Bottom);
+            float top = Math.Max(Math.Abs(setup.Margins.Top), setup.Margins.Top < 0 || headerWidget.Bounds.Height <= 0 ? 0 : headerWidget.Bounds.Bottom);
             m_bodyBottom = setup.PageSize.Height - Math.Abs(setup.Margins.Bottom);
             if (setup.Margins.Bottom >= 0 && footerWidget.Bounds.Height > 0)
                 m_bodyBottom = Math.Min(m_bodyBottom, footerTop);
@@ -297,13 +346,40 @@ namespace Syncfusion.DocIO.DLS.Rendering
         }
         #endregion
 
-        /// <summary>Marks the last widget of each body level of a page (the drawing reads it for borders and shading).</summary>
-        private static void MarkLastItems(Page page)
+        /// <summary>Groups a page body's items into one widget per section and column (the drawing finds an item's column
+        /// from the section widget above it) and marks the last item of each as the last in the page.</summary>
+        private static void GroupColumns(Page page)
         {
-            if (page.PageWidgets.Count < 3 || page.PageWidgets[2].ChildWidgets.Count == 0)
-                return;
-            LayoutedWidgetList items = page.PageWidgets[2].ChildWidgets;
-            items[items.Count - 1].IsLastItemInPage = true;
+            LayoutedWidget body = page.PageWidgets[2];
+            List<LayoutedWidget> items = new List<LayoutedWidget>(body.ChildWidgets);
+            body.ChildWidgets.Clear();
+            LayoutedWidget column = null;
+            int columnIndex = -1;
+            foreach (LayoutedWidget item in items)
+            {
+                IWidget widget = item.Widget is SplitWidgetContainer ? (item.Widget as SplitWidgetContainer).RealWidgetContainer : item.Widget;
+                WSection section = (widget as Entity)?.GetOwnerSection(widget as Entity) as WSection ?? page.DocSection;
+                float x = body.Bounds.X, columnX = x, columnWidth = body.Bounds.Width;
+                int index = 0;
+                for (int c = 0; c < section.Columns.Count; c++, index++)
+                {
+                    columnX = x; columnWidth = section.Columns[c].Width;
+                    if (item.Bounds.X < x + section.Columns[c].Width + section.Columns[c].Space / 2 || c == section.Columns.Count - 1)
+                        break;
+                    x += section.Columns[c].Width + section.Columns[c].Space;
+                }
+                if (column == null || column.Widget != section || index != columnIndex)
+                {
+                    if (column != null) column.ChildWidgets[column.ChildWidgets.Count - 1].IsLastItemInPage = true;
+                    column = new LayoutedWidget(section, new RectangleF(columnX, item.Bounds.Y, columnWidth, 0));
+                    columnIndex = index;
+                    body.AddChild(column);
+                }
+                column.AddChild(item);
+                column.Bounds = RectangleF.FromLTRB(column.Bounds.X, column.Bounds.Y, column.Bounds.Right, Math.Max(column.Bounds.Bottom, item.Bounds.Bottom));
+            }
+            if (column != null)
+                column.ChildWidgets[column.ChildWidgets.Count - 1].IsLastItemInPage = true;
         }
     }
 }

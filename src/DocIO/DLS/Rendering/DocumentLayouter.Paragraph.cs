@@ -224,29 +224,41 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 return items;
             items = new List<Entity>();
             AddItems(paragraph.ChildEntities, items);
-            WFieldMark skipTo = null;
-            foreach (Entity item in items)
+            int skipTo = -1;
+            for (int i = 0; i < items.Count; i++)
             {
-                bool skip = skipTo != null;
-                if (item == skipTo)
-                    skipTo = null;
+                Entity item = items[i];
+                bool skip = i <= skipTo;
                 WField field = item as WField;
-                if (!skip && field != null && !(item is WCheckBox) && !(item is WDropDownFormField))
+                if (!skip && field != null)
                 {
-                    bool isComputed = field.FieldType == FieldType.FieldPage || field.FieldType == FieldType.FieldNumPages || field.FieldType == FieldType.FieldSectionPages;
-                    skipTo = isComputed || field.FieldSeparator == null ? field.FieldEnd : field.FieldSeparator;
-                    if (skipTo != null && !items.Contains(skipTo))
-                        skipTo = null;
+                    bool isComputed = field.FieldType == FieldType.FieldPage || field.FieldType == FieldType.FieldNumPages || field.FieldType == FieldType.FieldSectionPages || field.FieldType == FieldType.FieldExpression;
+                    skipTo = FindFieldMark(items, i, isComputed);
                 }
-                else if (!skip && item is WTextRange && !(item is WField) && (item as WTextRange).CharacterFormat.Hidden)
+                else if (!skip && item is WTextRange && (item as WTextRange).CharacterFormat.Hidden)
                     skip = true;
-                if (skip || item is WMath)
-                    item.m_layoutInfo = new LayoutInfo { IsSkip = skip };
-                else
-                    item.m_layoutInfo = null;
+                item.m_layoutInfo = skip || item is WMath ? new LayoutInfo { IsSkip = skip } : null;
             }
             m_paraItems[paragraph] = items;
             return items;
+        }
+
+        /// <summary>The index of the mark that ends a field's code (its separator, or its end when it has none or
+        /// when the result is computed here); nested fields in the code are passed over.</summary>
+        private static int FindFieldMark(List<Entity> items, int fieldIndex, bool toEnd)
+        {
+            int depth = 0;
+            for (int i = fieldIndex + 1; i < items.Count; i++)
+            {
+                WFieldMark mark = items[i] as WFieldMark;
+                if (items[i] is WField)
+                    depth++;
+                else if (mark != null && mark.Type == FieldMarkType.FieldEnd && depth > 0)
+                    depth--;
+                else if (mark != null && depth == 0 && (mark.Type == FieldMarkType.FieldEnd || !toEnd))
+                    return i;
+            }
+            return items.Count - 1;
         }
 
         private static void AddItems(EntityCollection collection, List<Entity> items)
@@ -307,6 +319,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             while (item < items.Count)
             {
                 Entity entity = items[item];
+                // Text after a right, centre or decimal tab first takes up the tab's own room.
+                float used = x - (pendingTab != null ? pendingTab.Width : 0);
                 if (entity.m_layoutInfo != null && entity.m_layoutInfo.IsSkip || IsFloating(entity))
                 {
                     item++; offset = 0;
@@ -356,7 +370,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     string rest = text.Substring(offset);
                     float height = GetFontHeight(range.CharacterFormat), ascent = GetFontAscent(range.CharacterFormat);
                     float restWidth = MeasureText(range, rest);
-                    if (x + MeasureText(range, rest.TrimEnd(' ')) <= width + 0.05f)
+                    if (used + MeasureText(range, rest.TrimEnd(' ')) <= width + 0.05f)
                     {
                         Piece piece = CreateTextPiece(range, text, offset, rest.Length, restWidth, height, ascent, prevTab);
                         line.Pieces.Add(piece);
@@ -370,7 +384,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                         item++; offset = 0;
                         continue;
                     }
-                    int fit = FitText(range, rest, width - x, width);
+                    int fit = FitText(range, rest, width - used, width);
                     if (fit <= 0 && line.Pieces.Count == 0)
                         fit = Math.Max(1, FitChars(range, rest, width - x));
                     if (fit > 0)
@@ -389,7 +403,9 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     break;
                 }
                 Piece inline = CreateInlinePiece(entity, paragraph);
-                if (x + inline.Width > width + 0.05f && line.Pieces.Count > 0 && inline.Width > 0)
+                if (entity is WMath && (entity as WMath).IsDisplay)
+                    inline.Width = Math.Max(inline.Width, width);
+                if (used + inline.Width > width + 0.05f && line.Pieces.Count > 0 && inline.Width > 0)
                 {
                     if (breakPieces > 0 && breakPieces < line.Pieces.Count)
                     {
@@ -655,8 +671,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 if (piece.Text != null && range != null && (piece.Start > 0 || piece.Length < GetDisplayText(range).Length))
                     widget = new SplitStringWidget(range, piece.Start, piece.Length);
                 float position = range != null ? range.CharacterFormat.Position : 0;
-                LayoutedWidget item = piece.Item is WMath ? new LayoutedMathWidget(widget) : new LayoutedWidget(widget);
+                LayoutedWidget item = piece.Widget is LayoutedMathWidget ? piece.Widget : new LayoutedWidget(widget);
                 item.Bounds = new RectangleF(x, baseline - piece.Ascent - position, width, piece.Height);
+                if (item is LayoutedMathWidget)
+                    MathLayouter.Place(item as LayoutedMathWidget, left, right);
                 item.HorizontalAlign = hAlign;
                 item.IsLastLine = isLast;
                 item.SubWidth = sub;
@@ -726,20 +744,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 size = Measurer.MeasureImage(entity as WPicture);
             else if (entity is WOleObject && (entity as WOleObject).OlePicture != null)
                 size = Measurer.MeasureImage((entity as WOleObject).OlePicture);
-            else if (entity is WTextBox)
+            else if (entity is WTextBox || entity is ShapeBase)
             {
-                WTextBox textBox = entity as WTextBox;
-                size = new SizeF(textBox.TextBoxFormat.Width, textBox.TextBoxFormat.Height);
-                piece.Widget = LayoutTextBody(textBox, textBox.TextBoxBody, new RectangleF(0, 0, size.Width, size.Height), textBox.TextBoxFormat.InternalMargin);
+                size = entity is WTextBox ? new SizeF((entity as WTextBox).TextBoxFormat.Width, (entity as WTextBox).TextBoxFormat.Height) : new SizeF((entity as ShapeBase).Width, (entity as ShapeBase).Height);
+                if (entity is WTextBox || entity is Shape || entity is GroupShape)
+                    piece.Widget = LayoutShapeWidget(entity as ParagraphItem, new RectangleF(PointF.Empty, size));
             }
-            else if (entity is Shape)
-            {
-                Shape shape = entity as Shape;
-                size = new SizeF(shape.Width, shape.Height);
-                piece.Widget = LayoutTextBody(shape, shape.TextBody, new RectangleF(0, 0, size.Width, size.Height), shape.TextFrame.InternalMargin);
-            }
-            else if (entity is ShapeBase)
-                size = new SizeF((entity as ShapeBase).Width, (entity as ShapeBase).Height);
             else if (entity is WCheckBox)
             {
                 float side = (entity as WCheckBox).CheckBoxSize > 0 ? (entity as WCheckBox).CheckBoxSize : format.GetFontSizeToRender();
@@ -750,6 +760,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 WDropDownFormField dropDown = entity as WDropDownFormField;
                 size = new SizeF(MeasureString(dropDown.DropDownValue, format), fontHeight);
                 piece.Ascent = fontAscent;
+            }
+            else if (entity is WField && (entity as WField).FieldType == FieldType.FieldExpression)
+            {
+                RectangleF bounds = new EQFieldLayouter(Measurer).Layout(entity as WField).Bounds;
+                size = new SizeF(bounds.Right, bounds.Height);
+                piece.Ascent = -bounds.Y;
             }
             else if (entity is WField)
             {
@@ -770,6 +786,11 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     size = new SizeF(0, fontHeight);
                 if (field.m_layoutInfo == null)
                     field.m_layoutInfo = new LayoutInfo { Size = size };
+            }
+            else if (entity is WMath)
+            {
+                piece.Widget = new MathLayouter(Measurer).Layout(entity as WMath, out piece.Ascent);
+                size = piece.Widget.Bounds.Size;
             }
             else if (entity is WSymbol)
             {
@@ -837,7 +858,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             if (level == null || string.IsNullOrEmpty(text))
                 return;
             WCharacterFormat format = new WCharacterFormat(m_doc);
-            format.ImportContainer(paragraph.BreakCharacterFormat);
+            format.ApplyBase(paragraph.BreakCharacterFormat);
             format.ImportContainer(level.CharacterFormat);
             string fontName = format.FontName;
             text = MapSymbolBullet(text, ref fontName);
@@ -923,17 +944,17 @@ namespace Syncfusion.DocIO.DLS.Rendering
         private float MeasureText(WTextRange range, string text) => text.Length == 0 ? 0 : MeasureTextRange(range, text).Width;
 
         private float MeasureString(string text, WCharacterFormat format)
-            => string.IsNullOrEmpty(text) ? 0 : Measurer.MeasureString(text, format.GetFontToRender(FontScriptType.English), null, format, false, FontScriptType.English).Width;
+            => string.IsNullOrEmpty(text) ? 0 : Measurer.MeasureString(text, GetFont(format, FontScriptType.English), null, format, false, FontScriptType.English).Width;
 
         /// <summary>The single line height of a format's font: its line spacing from the font's design metrics.</summary>
         private static float GetFontHeight(WCharacterFormat format)
         {
-            Font font = format.GetFontToRender(FontScriptType.English);
+            Font font = GetFont(format, FontScriptType.English);
             return font.SizeInPoints * font.FontFamily.GetLineSpacing(font.Style) / font.FontFamily.GetEmHeight(font.Style);
         }
 
         private float GetFontAscent(WCharacterFormat format)
-            => (float)Measurer.FontMetric.Ascent(format.GetFontToRender(FontScriptType.English), FontScriptType.English);
+            => (float)Measurer.FontMetric.Ascent(GetFont(format, FontScriptType.English), FontScriptType.English);
         #endregion
     }
 }

@@ -59,6 +59,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 Restore(area, snapshot);
                 return start ?? new TablePos();
             }
+            y = MergeCells(tableWidget, y, next != null);
             ResolveBorders(tableWidget);
             tableWidget.Bounds = new RectangleF(x, tableWidget.Bounds.Y, width, y - tableWidget.Bounds.Y);
             area.Container.AddChild(tableWidget);
@@ -97,7 +98,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 {
                     int column = cell.GetGridColumnIndex(), span = Math.Max((int)cell.GridSpan, 1);
                     if (column >= 0 && column + span <= grid.Count)
-                        w = grid[column + span - 1].EndOffset - (column > 0 ? grid[column - 1].EndOffset : 0);
+                        w = (grid[column + span - 1].EndOffset - (column > 0 ? grid[column - 1].EndOffset : 0)) / 20;
                 }
                 widths[i] = w;
                 if (w > 0) known += w; else unknown++;
@@ -153,13 +154,14 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     BodyPos cellStart = start != null ? start[i] : null;
                     IWidget innerWidget = cellStart != null ? (IWidget)new SplitWidgetContainer(cell, null, cellStart.Index) : cell;
                     LayoutedWidget inner = new LayoutedWidget(innerWidget, new RectangleF(cx + left, y, Math.Max(0, widths[i] - left - right), 0));
-                    Area cellArea = new Area { X = cx + left, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true };
+                    Area cellArea = new Area { X = cx + left, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true, CanForce = pass == 0 || mustPlace };
                     BodyPos pos = info.IsRowMergeContinue || start != null && cellStart == null ? null
                         : LayoutItems(cell.ChildEntities, cellStart ?? new BodyPos(), cellArea);
                     cellRest[i] = pos;
                     if (pos != null) split = true;
                     if (inner.ChildWidgets.Count > 0) placedAny = true;
-                    contentHeight = exact ? contentHeight : Math.Max(contentHeight, cellArea.Y - y + bottom);
+                    if (!exact && !IsMergedDown(cell))
+                        contentHeight = Math.Max(contentHeight, cellArea.Y - y + bottom);
                     outer.AddChild(inner);
                     rowWidget.AddChild(outer);
                     cx += widths[i] + spacing;
@@ -198,22 +200,70 @@ namespace Syncfusion.DocIO.DLS.Rendering
         {
             rowWidget.Bounds = new RectangleF(x, y, width, height);
             foreach (LayoutedWidget outer in rowWidget.ChildWidgets)
-            {
-                WTableCell cell = outer.Widget as WTableCell;
-                CellLayoutInfo info = cell.m_layoutInfo as CellLayoutInfo;
-                outer.Bounds = new RectangleF(outer.Bounds.X, y, outer.Bounds.Width, height);
-                LayoutedWidget inner = outer.ChildWidgets[0];
-                float used = 0;
-                foreach (LayoutedWidget child in inner.ChildWidgets)
-                    used = Math.Max(used, child.Bounds.Bottom - y - info.Margins.Top);
-                float free = height - info.Margins.Top - info.Margins.Bottom - used;
-                VerticalAlignment alignment = cell.CellFormat.VerticalAlignment;
-                if (free > 0 && alignment != VerticalAlignment.Top)
-                    foreach (LayoutedWidget child in inner.ChildWidgets)
-                        child.ShiftLocation(0, alignment == VerticalAlignment.Middle ? free / 2 : free);
-                inner.Bounds = new RectangleF(inner.Bounds.X, y, inner.Bounds.Width, height);
-                info.CellContentLayoutingBounds = new RectangleF(inner.Bounds.X, y + info.Margins.Top, inner.Bounds.Width, height - info.Margins.Top - info.Margins.Bottom);
-            }
+                FinishCell(outer, y, height);
+        }
+
+        /// <summary>Sets a cell's height and places its content by its vertical alignment.</summary>
+        private static void FinishCell(LayoutedWidget outer, float y, float height)
+        {
+            WTableCell cell = outer.Widget as WTableCell;
+            CellLayoutInfo info = cell.m_layoutInfo as CellLayoutInfo;
+            outer.Bounds = new RectangleF(outer.Bounds.X, y, outer.Bounds.Width, height);
+            LayoutedWidget inner = outer.ChildWidgets[0];
+            float top = y + info.Margins.Top, bottom = top;
+            foreach (LayoutedWidget child in inner.ChildWidgets)
+                bottom = Math.Max(bottom, child.Bounds.Bottom);
+            float first = inner.ChildWidgets.Count > 0 ? inner.ChildWidgets[0].Bounds.Y : top;
+            float free = height - info.Margins.Top - info.Margins.Bottom - (bottom - first);
+            VerticalAlignment alignment = cell.CellFormat.VerticalAlignment;
+            float shift = top + (free <= 0 || alignment == VerticalAlignment.Top ? 0 : alignment == VerticalAlignment.Middle ? free / 2 : free) - first;
+            foreach (LayoutedWidget child in inner.ChildWidgets)
+                child.ShiftLocation(0, shift);
+            inner.Bounds = new RectangleF(inner.Bounds.X, y, inner.Bounds.Width, height);
+            info.CellContentLayoutingBounds = new RectangleF(inner.Bounds.X, y + info.Margins.Top, inner.Bounds.Width, height - info.Margins.Top - info.Margins.Bottom);
+        }
+
+        /// <summary>True when the cell below this one (in the same grid column) continues its vertical merge.</summary>
+        private static bool IsMergedDown(WTableCell cell)
+        {
+            WTableRow next = cell.OwnerRow.NextSibling as WTableRow;
+            if (cell.CellFormat.VerticalMerge == CellMerge.None || next == null)
+                return false;
+            foreach (WTableCell below in next.Cells)
+                if (below.GetGridColumnIndex() == cell.GetGridColumnIndex())
+                    return below.CellFormat.VerticalMerge == CellMerge.Continue;
+            return false;
+        }
+
+        /// <summary>Stretches each vertically merged cell over its merged rows; the last of them grows when
+        /// the merged content needs more room (not when the merge goes on on the next page). Returns the table's new bottom.</summary>
+        private float MergeCells(LayoutedWidget tableWidget, float y, bool isSplit)
+        {
+            LayoutedWidgetList rows = tableWidget.ChildWidgets;
+            for (int r = 0; r < rows.Count; r++)
+                foreach (LayoutedWidget outer in rows[r].ChildWidgets)
+                {
+                    WTableCell cell = outer.Widget as WTableCell;
+                    int end = r;
+                    for (WTableCell below; end + 1 < rows.Count && IsMergedDown(cell) && (below = FindCellAbove(rows[end + 1], outer.Bounds.X)) != null; end++)
+                        cell = below;
+                    if (end == r)
+                        continue;
+                    LayoutedWidget inner = outer.ChildWidgets[0];
+                    float needed = inner.ChildWidgets.Count == 0 ? 0 : inner.ChildWidgets[inner.ChildWidgets.Count - 1].Bounds.Bottom
+                        - inner.ChildWidgets[0].Bounds.Y + outer.Bounds.Y + ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins.Top
+                        + ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins.Bottom;
+                    float grow = needed - rows[end].Bounds.Bottom;
+                    if (grow > 0 && !(isSplit && end == rows.Count - 1 && IsMergedDown(cell)) && !((RowLayoutInfo)((WTableRow)rows[end].Widget).m_layoutInfo).IsExactlyRowHeight)
+                    {
+                        FinishRow((WTableRow)rows[end].Widget, rows[end], rows[end].Bounds.X, rows[end].Bounds.Y, rows[end].Bounds.Width, rows[end].Bounds.Height + grow);
+                        for (int k = end + 1; k < rows.Count; k++)
+                            rows[k].ShiftLocation(0, grow);
+                        y += grow;
+                    }
+                    FinishCell(outer, outer.Bounds.Y, rows[end].Bounds.Bottom - outer.Bounds.Y);
+                }
+            return y;
         }
 
         /// <summary>Resolves each cell's borders (the heavier of two meeting borders) and merged cells' skipped edges.</summary>

@@ -37,13 +37,27 @@ namespace Syncfusion.DocIO.DLS.Rendering
         /// <summary>Clears the per-document state before a new document is laid out and drawn.</summary>
         internal static void ClearStatics()
         {
-            m_bookmarks = null; m_bookmarkHyperlinks = null; m_equationFields = null; PageNumber = 0;
+            m_bookmarks = null; m_bookmarkHyperlinks = null; m_equationFields = null; PageNumber = 0; m_fonts = null; m_measurer = null;
         }
 
         internal float GetSubSuperScriptFontSize(Font font) => font.Size / 1.5f;
 
         internal SizeF MeasureTextRange(WTextRange textRange, string text)
-            => Measurer.MeasureString(text, textRange.CharacterFormat.GetFontToRender(textRange.ScriptType), null, textRange.CharacterFormat, false, textRange.ScriptType);
+            => Measurer.MeasureString(text, GetFont(textRange.CharacterFormat, textRange.ScriptType), null, textRange.CharacterFormat, false, textRange.ScriptType);
+
+        [ThreadStatic] private static Dictionary<KeyValuePair<WCharacterFormat, Office.FontScriptType>, Font> m_fonts;
+
+        /// <summary>The font a character format renders a script with, resolved once per format.</summary>
+        internal static Font GetFont(WCharacterFormat format, Office.FontScriptType scriptType)
+        {
+            if (m_fonts == null)
+                m_fonts = new Dictionary<KeyValuePair<WCharacterFormat, Office.FontScriptType>, Font>();
+            KeyValuePair<WCharacterFormat, Office.FontScriptType> key = new KeyValuePair<WCharacterFormat, Office.FontScriptType>(format, scriptType);
+            Font font;
+            if (!m_fonts.TryGetValue(key, out font))
+                m_fonts[key] = font = format.GetFontToRender(scriptType);
+            return font;
+        }
 
         /// <summary>The tallest item of a line.</summary>
         internal LayoutedWidget GetMaximumHeightWidget(LayoutedWidget line)

@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using Syncfusion.DocIO.DLS;
+using Syncfusion.DocIO.ReaderWriter.Biff_Records;
+using Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher;
+
+namespace Syncfusion.DocIO.ReaderWriter
+{
+    /// <summary>The binary document reader: inline pictures (a PICF in the Data stream), floating pictures and text boxes (drawing records).</summary>
+    internal partial class WordReader
+    {
+        private readonly Dictionary<int, int[]> m_anchors = new Dictionary<int, int[]>();
+        private readonly Dictionary<int, ShapeContainer> m_shapes = new Dictionary<int, ShapeContainer>();
+        private readonly List<int> m_blipEntries = new List<int>();
+        private readonly Dictionary<int, int[]> m_textBoxStories = new Dictionary<int, int[]>();
+
+        #region Inline pictures
+
+        /// <summary>Reads the picture whose PICF is at an offset of the Data stream; null when it holds no image.</summary>
+        private WPicture ReadPicture(int offset)
+        {
+            if (offset < 0 || offset + 68 > m_data.Length)
+                return null;
+            int end = (int)Math.Min(m_data.Length, (long)offset + BitConverter.ToInt32(m_data, offset));
+            int pos = offset + BitConverter.ToUInt16(m_data, offset + 4);
+            if (BitConverter.ToInt16(m_data, offset + 6) == 0x66 && pos < end)
+                pos += 1 + m_data[pos];
+            WPicture picture = new WPicture(m_doc);
+            byte[] image = null;
+            int spid = ReadDrawingRecords(m_data, pos, end, ref image);
+            if (image == null)
+                return null;
+            picture.ImageBytes = image;
+            m_shapes.TryGetValue(spid, out ShapeContainer container);
+            picture.PictureShape.ShapeContainer = container;
+            Sprm picf = new Sprm(0, m_data, offset, 68);
+            int width = picf.ShortAt(28), height = picf.ShortAt(30), scaleX = (ushort)picf.ShortAt(32), scaleY = (ushort)picf.ShortAt(34);
+            int cropLeft = picf.ShortAt(36), cropTop = picf.ShortAt(38), cropRight = picf.ShortAt(40), cropBottom = picf.ShortAt(42);
+            if (width > 0 && height > 0)
+            {
+                picture.Width = (width - cropLeft - cropRight) * scaleX / 20000f;
+                picture.Height = (height - cropTop - cropBottom) * scaleY / 20000f;
+                picture.FillRectangle.LeftOffset = cropLeft * 100f / width;
+                picture.FillRectangle.TopOffset = cropTop * 100f / height;
+                picture.FillRectangle.RightOffset = cropRight * 100f / width;
+                picture.FillRectangle.BottomOffset = cropBottom * 100f / height;
+            }
+            PictureDescriptor descriptor = picture.PictureShape.PictureDescriptor;
+            BorderCode[] borders = { descriptor.BorderTop, descriptor.BorderLeft, descriptor.BorderBottom, descriptor.BorderRight };
+            for (int i = 0; i < 4; i++)
+            {
+                int type = picf.ByteAt(47 + i * 4);
+                borders[i].BorderType = type < s_borderStyles.Length ? s_borderStyles[type] : BorderStyle.None;
+                borders[i].LineWidth = picf.ByteAt(46 + i * 4);
+                borders[i].LineColorExt = GetIcoColor(picf.ByteAt(48 + i * 4));
+            }
+            return picture;
+        }
+
+        #endregion
+
+        #region Drawing records
+
+        /// <summary>Walks drawing records: shapes' options are kept by shape id, blip entries listed, the first image read
+        /// returned in image. Returns the id of the last shape met.</summary>
+        private int ReadDrawingRecords(byte[] source, int pos, int end, ref byte[] image)
+        {
+            int spid = -1;
+            ShapeContainer container = null;
+            while (pos + 8 <= end)
+            {
+                int instance = BitConverter.ToUInt16(source, pos) >> 4, type = BitConverter.ToUInt16(source, pos + 2);
+                int length = BitConverter.ToInt32(source, pos + 4), data = pos + 8;
+                if (length < 0 || data + length > end)
+                    length = end - data;
+                if (type >= 0xF000 && type <= 0xF004)
+                    spid = ReadDrawingRecords(source, data, data + length, ref image);
+                else if (type == 0xF00A && length >= 8)
+                {
+                    spid = BitConverter.ToInt32(source, data);
+                    m_shapes[spid] = container = container ?? new ShapeContainer();
+                }
+                else if (type == 0xF00B || type == 0xF122)
+                {
+                    container = container ?? new ShapeContainer();
+                    ShapeOptions options = type == 0xF00B ? container.ShapeOptions ?? new ShapeOptions() : new ShapeOptions();
+                    for (int i = 0; i < instance && i * 6 + 6 <= length; i++)
+                        options.Properties[BitConverter.ToUInt16(source, data + i * 6) & 0x3FFF] = BitConverter.ToUInt32(source, data + i * 6 + 2);
+                    if (type == 0xF00B)
+                        container.ShapeOptions = options;
+                    else
+                        container.ShapePosition = options;
+                }
+                else if (type == 0xF007 && length >= 36)
+                {
+                    if (source == m_table)
+                        m_blipEntries.Add(pos);
+                    else if (image == null)
+                        ReadDrawingRecords(source, data + 36 + source[data + 33], data + length, ref image);
+                }
+                else if (type >= 0xF018 && type <= 0xF117 && image == null)
+                    image = ReadBlip(source, type, instance, data, length);
+                pos = data + length;
+            }
+            return spid;
+        }
+
+        /// <summary>The image of a blip store entry (1-based): its own blip, or the one it points to in the WordDocument stream.</summary>
+        private byte[] GetStoredImage(int index)
+        {
+            if (index < 1 || index > m_blipEntries.Count)
+                return null;
+            int entry = m_blipEntries[index - 1], data = entry + 8, length = BitConverter.ToInt32(m_table, entry + 4);
+            byte[] image = null;
+            int nameEnd = data + 36 + m_table[data + 33];
+            if (length > nameEnd - data + 8)
+                ReadDrawingRecords(m_table, nameEnd, data + length, ref image);
+            else
+            {
+                int delay = BitConverter.ToInt32(m_table, data + 28), size = BitConverter.ToInt32(m_table, data + 20);
+                if (delay >= 0 && size > 0 && delay + size <= m_main.Length)
+                    ReadDrawingRecords(m_main, delay, delay + size, ref image);
+            }
+            return image;
+        }
+
+        /// <summary>The image file of a blip record: a metafile (inflated, a WMF given its placeable header) or a bitmap.</summary>
+        private static byte[] ReadBlip(byte[] source, int type, int instance, int data, int length)
+        {
+            int end = data + length, header = data + ((instance & 1) != 0 ? 32 : 16);
+            if (type >= 0xF01A && type <= 0xF01C)
+            {
+                if (header + 34 > end)
+                    return null;
+                byte[] metafile = new byte[end - header - 34];
+                Buffer.BlockCopy(source, header + 34, metafile, 0, metafile.Length);
+                if (source[header + 32] == 0)
+                {
+                    using (MemoryStream output = new MemoryStream())
+                    {
+                        using (DeflateStream inflater = new DeflateStream(new MemoryStream(metafile, 2, Math.Max(0, metafile.Length - 2)), CompressionMode.Decompress))
+                            inflater.CopyTo(output);
+                        metafile = output.ToArray();
+                    }
+                }
+                if (type != 0xF01B || metafile.Length < 4 || BitConverter.ToUInt32(metafile, 0) == 0x9AC6CDD7)
+                    return metafile;
+                int left = BitConverter.ToInt32(source, header + 4), top = BitConverter.ToInt32(source, header + 8);
+                int right = BitConverter.ToInt32(source, header + 12), bottom = BitConverter.ToInt32(source, header + 16);
+                int emuWidth = BitConverter.ToInt32(source, header + 20);
+                short inch = (short)(emuWidth > 0 && right > left ? Math.Min(32767L, (long)(right - left) * 914400 / emuWidth) : 1440);
+                byte[] placeable = new byte[22 + metafile.Length];
+                BitConverter.GetBytes(0x9AC6CDD7).CopyTo(placeable, 0);
+                short[] values = { 0, (short)left, (short)top, (short)right, (short)bottom, inch };
+                for (int i = 0; i < values.Length; i++)
+                    BitConverter.GetBytes(values[i]).CopyTo(placeable, 4 + i * 2);
+                ushort checksum = 0;
+                for (int i = 0; i < 10; i++)
+                    checksum ^= BitConverter.ToUInt16(placeable, i * 2);
+                BitConverter.GetBytes(checksum).CopyTo(placeable, 20);
+                metafile.CopyTo(placeable, 22);
+                return placeable;
+            }
+            int start = header + 1;
+            if (start >= end)
+                return null;
+            byte[] bitmap = new byte[end - start];
+            Buffer.BlockCopy(source, start, bitmap, 0, bitmap.Length);
+            if (type != 0xF01F || bitmap.Length < 40)
+                return bitmap;
+            int headerSize = BitConverter.ToInt32(bitmap, 0), bits = BitConverter.ToUInt16(bitmap, 14), colors = BitConverter.ToInt32(bitmap, 32);
+            int offset = 14 + headerSize + (colors > 0 ? colors : bits <= 8 ? 1 << bits : 0) * 4 + (BitConverter.ToInt32(bitmap, 16) == 3 ? 12 : 0);
+            byte[] file = new byte[14 + bitmap.Length];
+            file[0] = (byte)'B';
+            file[1] = (byte)'M';
+            BitConverter.GetBytes(file.Length).CopyTo(file, 2);
+            BitConverter.GetBytes(offset).CopyTo(file, 10);
+            bitmap.CopyTo(file, 14);
+            return file;
+        }
+
+        #endregion
+
+        #region Floating shapes
+
+        /// <summary>Reads the shape anchors (FSPA) of the main and header text, the drawing records and the text box stories.</summary>
+        private void ReadDrawings(int headerStart, int textBoxStart)
+        {
+            foreach (int index in new[] { 40, 41 })
+            {
+                int[] cps = ReadPlc(index, 26, out int data);
+                for (int i = 0; i + 1 < cps.Length; i++)
+                {
+                    int[] fspa = new int[6];
+                    for (int k = 0; k < 5; k++)
+                        fspa[k] = BitConverter.ToInt32(m_table, data + i * 26 + k * 4);
+                    fspa[5] = BitConverter.ToUInt16(m_table, data + i * 26 + 20);
+                    m_anchors[cps[i] + (index == 41 ? headerStart : 0)] = fspa;
+                }
+            }
+            int fc = m_fib.Fc(50), lcb = m_fib.Lcb(50);
+            if (lcb > 8 && fc + lcb <= m_table.Length)
+            {
+                byte[] image = null;
+                int pos = fc + 8 + BitConverter.ToInt32(m_table, fc + 4);
+                ReadDrawingRecords(m_table, fc, pos, ref image);
+                while (pos + 9 <= fc + lcb)
+                {
+                    int length = BitConverter.ToInt32(m_table, pos + 5);
+                    ReadDrawingRecords(m_table, pos + 1, Math.Min(fc + lcb, pos + 9 + length), ref image);
+                    pos += 9 + length;
+                }
+            }
+            foreach (int[] story in new[] { new[] { 56, textBoxStart }, new[] { 58, textBoxStart + m_fib.CcpTxbx } })
+            {
+                int[] cps = ReadPlc(story[0], 22, out int data);
+                for (int i = 0; i + 1 < cps.Length; i++)
+                    m_textBoxStories[BitConverter.ToInt32(m_table, data + i * 22 + 14)] = new[] { story[1] + cps[i], story[1] + cps[i + 1] };
+            }
+        }
+
+        /// <summary>The floating picture or text box anchored at a position; null for other shapes.</summary>
+        private ParagraphItem ReadShape(int cp)
+        {
+            if (!m_anchors.TryGetValue(cp, out int[] fspa) || !m_shapes.TryGetValue(fspa[0], out ShapeContainer shape) || shape.ShapeOptions == null)
+                return null;
+            Dictionary<int, uint> options = shape.ShapeOptions.Properties, position = shape.ShapePosition?.Properties ?? new Dictionary<int, uint>();
+            int flags = fspa[5], wrap = (flags >> 5) & 0xF;
+            bool below = (flags & 0x4000) != 0;
+            TextWrappingStyle wrapping = wrap == 1 ? TextWrappingStyle.TopAndBottom : wrap == 3 ? (below ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText)
+                : wrap == 4 ? TextWrappingStyle.Tight : wrap == 5 ? TextWrappingStyle.Through : TextWrappingStyle.Square;
+            int relH = position.TryGetValue(912, out uint h) ? (int)h : ((flags >> 1) & 3) == 0 ? 0 : ((flags >> 1) & 3) == 1 ? 1 : 2;
+            int relV = position.TryGetValue(914, out uint v) ? (int)v : ((flags >> 3) & 3) == 0 ? 0 : ((flags >> 3) & 3) == 1 ? 1 : 2;
+            HorizontalOrigin horizontal = relH == 0 ? HorizontalOrigin.Margin : relH == 1 ? HorizontalOrigin.Page : relH == 3 ? HorizontalOrigin.Character : HorizontalOrigin.Column;
+            VerticalOrigin vertical = relV == 0 ? VerticalOrigin.Margin : relV == 1 ? VerticalOrigin.Page : relV == 3 ? VerticalOrigin.Line : VerticalOrigin.Paragraph;
+            ShapeHorizontalAlignment alignH = position.TryGetValue(911, out h) && h <= 5 ? (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[h] : ShapeHorizontalAlignment.None;
+            ShapeVerticalAlignment alignV = position.TryGetValue(913, out v) && v <= 5 ? (ShapeVerticalAlignment)v : ShapeVerticalAlignment.None;
+            float x = fspa[1] / 20f, y = fspa[2] / 20f, width = (fspa[3] - fspa[1]) / 20f, height = (fspa[4] - fspa[2]) / 20f;
+            if (options.TryGetValue(260, out uint blip))
+            {
+                byte[] image = GetStoredImage((int)blip);
+                if (image == null)
+                    return null;
+                WPicture picture = new WPicture(m_doc);
+                picture.ImageBytes = image;
+                picture.Width = width;
+                picture.Height = height;
+                picture.HorizontalPosition = x;
+                picture.VerticalPosition = y;
+                picture.HorizontalOrigin = horizontal;
+                picture.VerticalOrigin = vertical;
+                picture.HorizontalAlignment = alignH;
+                picture.VerticalAlignment = alignV;
+                picture.TextWrappingStyle = wrapping;
+                picture.IsBelowText = below;
+                picture.PictureShape.ShapeContainer = shape;
+                return picture;
+            }
+            if (!options.TryGetValue(128, out uint text) || !m_textBoxStories.TryGetValue(fspa[0], out int[] story))
+                return null;
+            WTextBox textBox = new WTextBox(m_doc);
+            WTextBoxFormat format = textBox.TextBoxFormat;
+            format.Width = width;
+            format.Height = height;
+            format.HorizontalPosition = x;
+            format.VerticalPosition = y;
+            format.HorizontalOrigin = horizontal;
+            format.VerticalOrigin = vertical;
+            format.HorizontalAlignment = alignH;
+            format.VerticalAlignment = alignV;
+            format.TextWrappingStyle = wrapping;
+            format.IsBelowText = below;
+            format.FillColor = (shape.ShapeOptions.GetPropertyValue(447) & 0x10) == 0 && options.ContainsKey(447) ? Color.Empty
+                : options.TryGetValue(385, out uint fill) ? WordColor.ConvertRGBToColor(fill) : Color.White;
+            format.NoLine = !shape.ShapeOptions.LineProperties.Line;
+            if (options.TryGetValue(448, out uint line))
+                format.LineColor = WordColor.ConvertRGBToColor(line);
+            format.LineWidth = shape.ShapeOptions.GetPropertyValue(459) / 12700f;
+            int[] margins = { 129, 131, 130, 132 };
+            float[] values = new float[4];
+            for (int i = 0; i < 4; i++)
+                values[i] = (options.TryGetValue(margins[i], out uint m) ? m : i < 2 ? 91440u : 45720u) / 12700f;
+            format.InternalMargin.Left = values[0];
+            format.InternalMargin.Right = values[1];
+            format.InternalMargin.Top = values[2];
+            format.InternalMargin.Bottom = values[3];
+            ReadStory(story[0], story[1], textBox.TextBody, 4);
+            return textBox;
+        }
+
+        #endregion
+    }
+}

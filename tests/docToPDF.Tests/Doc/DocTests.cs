@@ -1,0 +1,172 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Diagnostics;
+using System.Text;
+using System.Text.RegularExpressions;
+using Syncfusion.DocIO.DLS;
+using Syncfusion.DocIO.ReaderWriter.Biff_Records;
+using Syncfusion.Layouting;
+using Xunit;
+
+namespace docToPDF.Tests.Doc
+{
+    /// <summary>Word 97-2003 files (made by LibreOffice from .docx and .fodt samples) read and converted.</summary>
+    public class DocTests
+    {
+        /// <summary>Runs the built docToPDF.exe under Mono, as a user does, and returns what it printed.</summary>
+        private static string Convert(string path)
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(WordDocument).Assembly.Location), "docToPDF.exe");
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + path + "\" -overwrite") { RedirectStandardOutput = true, UseShellExecute = false };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "doc_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Theory]
+        [InlineData("features.doc", "Header line|Title Heading|Plain bold italic underline strike red highlight E=mc2 H2O Sans14 CAPS charstyle.|Centered paragraph."
+            + "|• Bullet one|• Nested bullet|1. Number one|a) Sub a|b) Sub b|3. Number three|H1 H2 H3|Merged B2 C2|B3 C3|Link: site, note|Column text one|Column text two|End.|1 The footnote text.|Page 1 of 1", "HYPERLINK|PAGE|\u0002")]
+        [InlineData("tables.doc", "First page header|Second heading|I. Roman one|I.1 Sub one|II. Roman two|V. Restarted at five|Span two|Outer mid|in1 in2|after inner"
+            + "|Endnote here|Default header|After page break|Landscape section text.|i The endnote text.|Page III", "EMBED|PAGE ")]
+        [InlineData("objects.doc", "Logo header|Kept inserted words deleted words end.|Floating: Lorem ipsum|Text in the box", "\b")]
+        public void ConvertsWithTheProgram(string file, string expected, string forbidden)
+        {
+            string path = Path.Combine(TempDir(), file);
+            File.Copy(Reader.Docx.DataFile(file), path);
+            Assert.Contains("Successfully converted file 1 of 1", Convert(path));
+            string text = Regex.Replace(PdfTool.Run("pdftotext", "-layout \"" + Path.ChangeExtension(path, ".pdf") + "\" -"), "[ \t]+", " ");
+            foreach (string part in expected.Split('|'))
+                Assert.Contains(part, text);
+            foreach (string part in forbidden.Split('|'))
+                Assert.DoesNotContain(part, text);
+        }
+
+        [Fact]
+        public void ReadsFormattingIntoTheModel()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Reader.Docx.DataFile("features.doc"));
+            Assert.Equal(FormatType.Doc, doc.ActualFormatType);
+            Assert.Equal(3, doc.Sections.Count);
+            WSection section = doc.Sections[0];
+            Assert.Equal(new SizeF(612, 792), section.PageSetup.PageSize);
+            Assert.Equal(72, section.PageSetup.Margins.Left, 2);
+            Assert.Equal(2, doc.Sections[1].Columns.Count);
+            Assert.Equal(SectionBreakCode.NoBreak, doc.Sections[1].BreakCode);
+            Assert.Equal("Header line", section.HeadersFooters[HeaderFooterType.OddHeader].Paragraphs[0].Text);
+            WTextBody body = section.Body;
+            WParagraph heading = body.Paragraphs[0];
+            Assert.Equal("Heading 1", heading.StyleName);
+            WTextRange title = (WTextRange)heading.Items[0];
+            Assert.True(title.CharacterFormat.Bold);
+            Assert.Equal(18, title.CharacterFormat.FontSize);
+            Assert.Equal("Liberation Sans", title.CharacterFormat.FontName);
+            Assert.Equal(Color.FromArgb(0x1F, 0x38, 0x64).ToArgb(), title.CharacterFormat.TextColor.ToArgb());
+            WTextRange[] runs = body.Paragraphs[1].Items.OfType<WTextRange>().ToArray();
+            Func<string, WCharacterFormat> run = t => runs.First(r => r.Text == t).CharacterFormat;
+            Assert.True(run("italic").Italic);
+            Assert.Equal(UnderlineStyle.Single, run("underline").UnderlineStyle);
+            Assert.True(run("strike").Strikeout);
+            Assert.Equal(Color.Red.ToArgb(), run("red").TextColor.ToArgb());
+            Assert.Equal(SubSuperScript.SuperScript, run("2").SubSuperScript);
+            Assert.Equal(14, run("Sans14").FontSize);
+            Assert.True(run("caps").AllCaps);
+            Assert.Equal("Emph", run("charstyle").CharStyleName);
+            Assert.True(run("charstyle").Italic);
+            WParagraphFormat justified = body.Paragraphs[3].ParagraphFormat;
+            Assert.Equal(HorizontalAlignment.Justify, justified.HorizontalAlignment);
+            Assert.Equal(36, justified.LeftIndent, 1);
+            Assert.Equal(21.6f, justified.FirstLineIndent, 1);
+            Assert.Equal(12, justified.AfterSpacing, 1);
+            Assert.Equal(18, justified.LineSpacing, 1);
+            WParagraphFormat bordered = body.Paragraphs[4].ParagraphFormat;
+            Assert.Equal(BorderStyle.Single, bordered.Borders.Top.BorderType);
+            Assert.Equal(1.5f, bordered.Borders.Top.LineWidth);
+            Assert.Equal(Color.FromArgb(255, 255, 0x99).ToArgb(), bordered.BackColor.ToArgb());
+            Assert.Equal(TabLeader.Dotted, body.Paragraphs[5].ParagraphFormat.Tabs[1].TabLeader);
+            Assert.Equal(ListType.Bulleted, body.Paragraphs[7].GetListFormatValue().ListType);
+            Assert.Equal("b)", body.Paragraphs[12].ListString);
+            WTable table = body.ChildEntities.OfType<WTable>().Single();
+            Assert.Equal(new[] { 72f, 180, 108 }, table.Rows[1].Cells.Cast<WTableCell>().Select(c => c.Width));
+            Assert.Equal(CellMerge.Start, table.Rows[1].Cells[0].CellFormat.VerticalMerge);
+            Assert.Equal(CellMerge.Continue, table.Rows[2].Cells[0].CellFormat.VerticalMerge);
+            Assert.Equal(Color.FromArgb(0xC0, 0xC0, 0xFF).ToArgb(), table.Rows[0].Cells[0].CellFormat.BackColor.ToArgb());
+            WParagraph links = body.Paragraphs.First(p => p.Text.StartsWith("Link"));
+            WPicture picture = body.Paragraphs.SelectMany(p => p.Items.OfType<WPicture>()).Single();
+            Assert.Equal(new SizeF(72, 36), new SizeF(picture.Width, picture.Height));
+            Assert.Equal(0x89, picture.ImageBytes[0]);
+            Assert.Equal(2, links.Items.OfType<WField>().Count(f => f.FieldType == FieldType.FieldHyperlink));
+            Assert.Equal("bm1", links.Items.OfType<BookmarkStart>().Single().Name);
+            Assert.Equal("\u0002\tThe footnote text.", links.Items.OfType<WFootnote>().Single().TextBody.Paragraphs[0].Text);
+        }
+
+        [Fact]
+        public void ReadsDrawingsAndRevisionsIntoTheModel()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Reader.Docx.DataFile("objects.doc"));
+            WSection section = doc.Sections[0];
+            WPicture logo = section.HeadersFooters[HeaderFooterType.OddHeader].Paragraphs[0].Items.OfType<WPicture>().Single();
+            Assert.Equal(ShapeHorizontalAlignment.Right, logo.HorizontalAlignment);
+            Assert.Equal(TextWrappingStyle.TopAndBottom, logo.TextWrappingStyle);
+            WParagraph[] paragraphs = section.Body.Paragraphs.ToArray();
+            Assert.Equal(new[] { "Ann", "Bob" }, doc.Revisions.Select(r => r.Author));
+            Assert.Equal(RevisionType.Deletions, paragraphs[0].Items.OfType<WTextRange>().Single(r => r.Text == "deleted words ").ParaItemCharFormat.Revisions.Single().RevisionType);
+            WPicture picture = paragraphs[1].Items.OfType<WPicture>().Single();
+            Assert.Equal(new[] { 144f, 21.6f, 108, 54 }, new[] { picture.HorizontalPosition, picture.VerticalPosition, picture.Width, picture.Height });
+            Assert.Equal(TextWrappingStyle.Square, picture.TextWrappingStyle);
+            Assert.Equal(0x89, picture.ImageBytes[0]);
+            WTextBox box = paragraphs[2].Items.OfType<WTextBox>().Single();
+            Assert.Equal(new SizeF(144, 43.2f), new SizeF(box.TextBoxFormat.Width, box.TextBoxFormat.Height));
+            Assert.Equal("Text in the box", box.TextBody.Paragraphs[0].Text);
+        }
+
+        [Fact]
+        public void DecodesEightBitAndUnicodePieces()
+        {
+            byte[] main = new byte[64];
+            new byte[] { (byte)'a', (byte)'b', 0x93, (byte)'c' }.CopyTo(main, 16);
+            Encoding.Unicode.GetBytes("\u0416!").CopyTo(main, 32);
+            byte[] table = new byte[64];
+            table[3] = 2;
+            BitConverter.GetBytes(4 * 3 + 8 * 2).CopyTo(table, 4);
+            int[] cps = { 0, 4, 6 };
+            for (int i = 0; i < 3; i++)
+                BitConverter.GetBytes(cps[i]).CopyTo(table, 8 + i * 4);
+            BitConverter.GetBytes(0x40000000 | 32).CopyTo(table, 20 + 2);
+            BitConverter.GetBytes(32).CopyTo(table, 28 + 2);
+            PieceTable pieces = new PieceTable(table, 3, 33, main);
+            Assert.Equal("ab\u201Cc\u0416!", pieces.Text);
+            Assert.Equal(34, pieces.CpToFc(5, out int size));
+            Assert.Equal(2, size);
+            Assert.Equal(18, pieces.CpToFc(2, out size));
+        }
+
+        [Theory]
+        [InlineData("not a compound file")]
+        [InlineData("truncated")]
+        public void BrokenDocIsReportedAndTheBatchGoesOn(string content)
+        {
+            string dir = TempDir();
+            byte[] good = File.ReadAllBytes(Reader.Docx.DataFile("tables.doc"));
+            File.WriteAllBytes(Path.Combine(dir, "a.doc"), content == "truncated" ? good.Take(9000).ToArray() : Encoding.ASCII.GetBytes(content));
+            File.WriteAllBytes(Path.Combine(dir, "b.doc"), good);
+            string output = Convert(dir);
+            Assert.Contains("Failed to convert " + Path.Combine(dir, "a.doc"), output);
+            Assert.Matches(@"Successfully converted file \d of 2: .*b\.doc", output);
+            Assert.True(File.Exists(Path.Combine(dir, "b.pdf")));
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using Syncfusion.DocIO.DLS;
+using Xunit;
+
+namespace docToPDF.Tests.Rtf
+{
+    public class RtfTests
+    {
+        private const string Head = @"{\rtf1\ansi\deff0{\fonttbl{\f0 Liberation Serif;}{\f1\fcharset204 Liberation Sans;}}{\colortbl;\red255\green0\blue0;\red0\green0\blue255;}";
+
+        private static string Write(string body)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "rtf_" + Guid.NewGuid().ToString("N") + ".rtf");
+            File.WriteAllBytes(path, Encoding.GetEncoding(28591).GetBytes(Head + body + "}"));
+            return path;
+        }
+
+        [Theory]
+        [InlineData(@"\f1 \'cf\'f0\'e8\'e2\'e5\'f2 {\uc2\u1084\'3f\'3f\u1080\'3f\'3f\u1088??} \f0\u945?\emdash x\par", "Привет мир α—x", "?")]
+        [InlineData(@"{\b Bold} {\field{\*\fldinst HYPERLINK ""http://x.org""}{\fldrslt link}} {\*\unknown hidden}{\pntext 9.}{\*\bkmkstart b}end{\*\bkmkend b}\par", "Bold link end", "hidden|9.|HYPERLINK")]
+        [InlineData(@"\trowd\trgaph108\cellx2000\cellx4000\pard\intbl A1\cell B1\cell\row\intbl A2\cell B2\cell\row\pard After\par", "A1 B1|A2 B2|After", "")]
+        [InlineData(@"{\*\listtable{\list{\listlevel\levelnfc0\levelstartat3{\leveltext\'02\'00.;}\fi-360\li720}\listid7}}{\*\listoverridetable{\listoverride\listid7\ls1}}\pard\ls1{\listtext 1.}One\par\pard\ls1 Two\par", "3. One|4. Two", "1.")]
+        [InlineData(@"{\footer\pard Page {\field{\*\fldinst PAGE}{\fldrslt 9}}\par}\pard Body{\super\chftn}{\*\footnote\pard{\super\chftn} Note text\par}\par\page Next\par", "Body1|1 Note text|Page 1|Next|Page 2", "PAGE|9")]
+        public void ConvertsWithTheProgram(string body, string expected, string forbidden)
+        {
+            string path = Write(body);
+            Type program = typeof(WordDocument).Assembly.GetType("docToPDF.Program");
+            program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { path, "-overwrite" } });
+            string pdf = Path.ChangeExtension(path, ".pdf"), text = Regex.Replace(PdfTool.Run("pdftotext", "-layout \"" + pdf + "\" -"), "[ \t]+", " ");
+            File.Delete(path);
+            File.Delete(pdf);
+            foreach (string part in expected.Split('|'))
+                Assert.Contains(part, text);
+            foreach (string part in forbidden.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+                Assert.DoesNotContain(part, text);
+        }
+
+        [Fact]
+        public void ReadsFormattingIntoTheModel()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Write(@"{\stylesheet{\s0\fs20 Normal;}{\s1\sbasedon0\b\fs32\cf2 heading 1;}}\paperw11906\paperh16838\margl1134\sectd\cols2\colsx567
+{\header\pard Head\par}\pard\plain\s1\qc\sb240 Title\par
+\pard\plain\li720\fi-360\sa120\sl360\slmult1\tqr\tldot\tx5000\box\brdrs\brdrw20 {\f1\fs28\i\ul\cf1 Run}{\super x}\tab y\par
+\trowd\clcbpat2\clvmgf\cellx1440\cellx2880\pard\intbl a\cell b\cell\row\trowd\clvmrg\cellx1440\cellx2880\intbl\cell c\cell\row
+\pard {\pict\pngblip\picwgoal600\pichgoal300 89504e470d0a1a0a0000000d49484452000000020000000108020000007b40e8dd0000000d49444154789c63f8cfc000440008fe01ffc69e79f70000000049454e44ae426082}\par
+\sect\sectd\lndscpsxn\pgwsxn15840\pghsxn12240 {\footnote\ftnalt\pard End}\par"));
+            WSection first = doc.Sections[0], second = doc.Sections[1];
+            Assert.Equal(new SizeF(595.3f, 841.9f), first.PageSetup.PageSize);
+            Assert.Equal(56.7f, first.PageSetup.Margins.Left, 2);
+            Assert.Equal(2, first.Columns.Count);
+            Assert.Equal(28.35f, first.Columns[0].Space, 2);
+            Assert.Equal("Head", first.HeadersFooters[HeaderFooterType.OddHeader].Paragraphs[0].Text);
+            Assert.Equal("Head", second.HeadersFooters[HeaderFooterType.OddHeader].Paragraphs[0].Text);
+            Assert.Equal(new SizeF(792, 612), second.PageSetup.PageSize);
+            Assert.Equal(PageOrientation.Landscape, second.PageSetup.Orientation);
+
+            WParagraph title = first.Paragraphs[0];
+            WCharacterFormat titleRun = ((WTextRange)title.Items[0]).CharacterFormat;
+            Assert.Equal("Heading 1", title.StyleName);
+            Assert.Equal("Normal", title.ParaStyle.BaseStyle.Name);
+            Assert.True(titleRun.Bold);
+            Assert.Equal(16f, titleRun.FontSize);
+            Assert.Equal(Color.FromArgb(0, 0, 255), titleRun.TextColor);
+            Assert.Equal(HorizontalAlignment.Center, title.ParagraphFormat.HorizontalAlignment);
+            Assert.Equal(12f, title.ParagraphFormat.BeforeSpacing);
+
+            WParagraph body = first.Paragraphs[1];
+            WParagraphFormat pf = body.ParagraphFormat;
+            Assert.Equal(new[] { 36f, -18f, 6f, 18f }, new[] { pf.LeftIndent, pf.FirstLineIndent, pf.AfterSpacing, pf.LineSpacing });
+            Assert.Equal(LineSpacingRule.Multiple, pf.LineSpacingRule);
+            Assert.Equal(250f, pf.Tabs[0].Position);
+            Assert.Equal(TabJustification.Right, pf.Tabs[0].Justification);
+            Assert.Equal(BorderStyle.Single, pf.Borders.Left.BorderType);
+            Assert.Equal(1f, pf.Borders.Bottom.LineWidth);
+            WCharacterFormat run = ((WTextRange)body.Items[0]).CharacterFormat, next = ((WTextRange)body.Items[1]).CharacterFormat;
+            Assert.Equal("Liberation Sans", run.FontName);
+            Assert.Equal(14f, run.FontSize);
+            Assert.True(run.Italic && run.UnderlineStyle == UnderlineStyle.Single && run.TextColor == Color.FromArgb(255, 0, 0));
+            Assert.Equal(SubSuperScript.SuperScript, next.SubSuperScript);
+            Assert.False(next.Italic);
+            Assert.Equal(10f, next.FontSize);
+            Assert.Equal("\t", ((WTextRange)body.Items[2]).Text);
+
+            WTable table = (WTable)first.Body.ChildEntities[2];
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal(72f, table.Rows[0].Cells[1].Width);
+            Assert.Equal(Color.FromArgb(0, 0, 255), table.Rows[0].Cells[0].CellFormat.BackColor);
+            Assert.Equal(CellMerge.Continue, table.Rows[1].Cells[0].CellFormat.VerticalMerge);
+            Assert.Equal("c", table.Rows[1].Cells[1].Paragraphs[0].Text);
+
+            WPicture picture = (WPicture)first.Paragraphs[2].Items[0];
+            Assert.Equal(new[] { 30f, 15f }, new[] { picture.Width, picture.Height });
+            Assert.Equal(FootnoteType.Endnote, ((WFootnote)second.Paragraphs[0].Items[0]).FootnoteType);
+        }
+
+        [Fact]
+        public void ReadsAnUnclosedFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rtf");
+            File.WriteAllText(path, @"{\rtf1 {\b Hello} {\field{\*\fldinst PAGE");
+            WordDocument doc = new WordDocument();
+            doc.Open(path);
+            Assert.Equal("Hello ", doc.Sections[0].Paragraphs[0].Text.Substring(0, 6));
+        }
+    }
+}
