@@ -85,20 +85,6 @@ namespace Syncfusion.DocIO.Rendering
             return width;
         }
 
-        /// <summary>Runs of the text with the same case; the value is true for lower-case runs.</summary>
-        private static List<KeyValuePair<string, bool>> SplitByCase(string text)
-        {
-            List<KeyValuePair<string, bool>> runs = new List<KeyValuePair<string, bool>>();
-            int start = 0;
-            for (int i = 1; i <= text.Length; i++)
-                if (i == text.Length || char.IsLower(text[i]) != char.IsLower(text[start]))
-                {
-                    runs.Add(new KeyValuePair<string, bool>(text.Substring(start, i - start), char.IsLower(text[start])));
-                    start = i;
-                }
-            return runs;
-        }
-
         private Graphics m_pixelGraphics;
         private readonly Dictionary<Font, Font> m_scaledFonts = new Dictionary<Font, Font>();
 

@@ -558,15 +558,15 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             }
             if (charFormat != null && charFormat.IsKernFont)
             {
-                SizeF textSize = this.Graphics.MeasureString(text.ToString(), subSuperSctriptFont, new PointF(0, 0), format);
+                SizeF textSize = Measurer.MeasureString(text.ToString(), subSuperSctriptFont, format, scriptType);
                 layoutSize.Width = textSize.Width;
             }
             else
             {
-                SizeF textSize = GraphicsBmp.MeasureString(text, subSuperSctriptFont, new PointF(0, 0), format);
+                SizeF textSize = Measurer.MeasureString(text, subSuperSctriptFont, format, scriptType);
                 layoutSize.Width = textSize.Width;
             }
-            layoutSize.Height = this.Graphics.MeasureString(text[0].ToString(), font, new PointF(0, 0), format).Height;
+            layoutSize.Height = Measurer.MeasureString(text[0].ToString(), font, format, scriptType).Height;
             if (charFormat != null && charFormat.SmallCaps)
             {
                 this.MeasureSmallCapString(text, ref layoutSize, subSuperSctriptFont, format, charFormat, scriptType);

@@ -374,15 +374,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         {
             Font small = charFormat.Document.FontSettings.GetFont(font.Name, font.Size * 0.8f > 3 ? font.Size * 0.8f : 2, font.Style, scriptType);
             float width = 0;
-            int start = 0;
-            for (int i = 1; i <= text.Length; i++)
-                if (i == text.Length || char.IsLower(text[i]) != char.IsLower(text[start]))
-                {
-                    bool lower = char.IsLower(text[start]);
-                    string part = text.Substring(start, i - start);
-                    width += GraphicsBmp.MeasureString(lower ? part.ToUpper() : part, lower ? small : font, new PointF(0, 0), format).Width;
-                    start = i;
-                }
+            foreach (KeyValuePair<string, bool> run in SplitByCase(text))
+                width += Measurer.MeasureString(run.Value ? run.Key.ToUpper() : run.Key, run.Value ? small : font, format, scriptType).Width;
             size.Width = width;
         }
 

@@ -7,6 +7,7 @@ using System.Text;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.DLS.Rendering;
 using Syncfusion.Layouting;
+using docToPDF.Tests.Reader;
 using Xunit;
 
 namespace docToPDF.Tests.Layout
@@ -14,12 +15,12 @@ namespace docToPDF.Tests.Layout
     public class LayoutTests
     {
         private const string W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-        private const string Sect = "<w:sectPr><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\" w:header=\"720\" w:footer=\"720\"/>{0}</w:sectPr>";
+        private const string Sect = "<w:sectPr><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"{1}\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\" w:header=\"720\" w:footer=\"720\"/>{0}</w:sectPr>";
 
         private static string P(string text, string props = "") => "<w:p><w:pPr>" + props + "</w:pPr><w:r><w:t xml:space=\"preserve\">" + text + "</w:t></w:r></w:p>";
 
         /// <summary>Writes a .docx with the given body (and header/footer parts) and lays it out.</summary>
-        private static PageCollection Layout(string body, string sectExtra = "", string header = null, string footer = null)
+        private static PageCollection Layout(string body, string sectExtra = "", string header = null, string footer = null, int top = 1440)
         {
             string path = Path.Combine(Path.GetTempPath(), "layout_" + Guid.NewGuid().ToString("N") + ".docx");
             string rels = "";
@@ -40,7 +41,7 @@ namespace docToPDF.Tests.Layout
                 add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>" + overrides + "</Types>");
                 add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>");
                 add("word/_rels/document.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" + rels + "</Relationships>");
-                add("word/document.xml", "<w:document xmlns:w=\"" + W + "\"><w:body>" + body + string.Format(Sect, refs + sectExtra) + "</w:body></w:document>");
+                add("word/document.xml", "<w:document xmlns:w=\"" + W + "\"><w:body>" + body + string.Format(Sect, refs + sectExtra, top) + "</w:body></w:document>");
             }
             try
             {
@@ -140,12 +141,15 @@ namespace docToPDF.Tests.Layout
             Assert.True(lines.Last().ChildWidgets[0].IsLastLine && lines.Last().ChildWidgets.Last().Bounds.Right < 530);
         }
 
-        [Fact]
-        public void TabMovesTextToTheTabStop()
+        [Theory]
+        [InlineData(4320)]
+        [InlineData(9360)]
+        public void RightTabAlignsTheTextAfterItAtTheStop(int stop)
         {
-            LayoutedWidget line = Lines(Layout("<w:p><w:pPr><w:tabs><w:tab w:val=\"right\" w:pos=\"4320\"/></w:tabs></w:pPr><w:r><w:t>a</w:t></w:r><w:r><w:tab/></w:r><w:r><w:t>end</w:t></w:r></w:p>")[0]).First();
-            Assert.Equal(72 + 216, line.ChildWidgets.Last().Bounds.Right, 0);
-            Assert.IsAssignableFrom<TabsLayoutInfo>(line.ChildWidgets[1].Widget.LayoutInfo);
+            List<LayoutedWidget> lines = Lines(Layout("<w:p><w:pPr><w:tabs><w:tab w:val=\"right\" w:pos=\"" + stop + "\"/></w:tabs></w:pPr><w:r><w:t>a</w:t></w:r><w:r><w:tab/></w:r><w:r><w:t>end text</w:t></w:r></w:p>")[0]).ToList();
+            Assert.Single(lines);
+            Assert.Equal(72 + stop / 20f, lines[0].ChildWidgets.Last().Bounds.Right, 0);
+            Assert.IsAssignableFrom<TabsLayoutInfo>(lines[0].ChildWidgets[1].Widget.LayoutInfo);
         }
 
         [Fact]
@@ -156,6 +160,86 @@ namespace docToPDF.Tests.Layout
             LayoutedWidget line = body.ChildWidgets[1].ChildWidgets[0].ChildWidgets[0];
             Assert.Equal(72 + 216 + 36, line.Bounds.X, 0);
             Assert.True(body.ChildWidgets[0].ChildWidgets[0].ChildWidgets.All(l => l.Bounds.Right <= 72 + 216.5f));
+        }
+
+        [Fact]
+        public void TextAfterAColumnBreakStartsTheNextColumn()
+        {
+            LayoutedWidget body = Layout("<w:p><w:r><w:t>before</w:t></w:r><w:r><w:br w:type=\"column\"/></w:r><w:r><w:t>after</w:t></w:r></w:p>", "<w:cols w:num=\"2\" w:space=\"720\"/>")[0].PageWidgets[2];
+            Assert.Equal(2, body.ChildWidgets.Count);
+            LayoutedWidget line = body.ChildWidgets[1].ChildWidgets[0].ChildWidgets[0];
+            Assert.Equal(72 + 216 + 36, line.Bounds.X, 0);
+            Assert.Equal("after", (line.ChildWidgets.Last().Widget as SplitStringWidget)?.SplittedText ?? (line.ChildWidgets.Last().Widget as WTextRange).Text);
+        }
+
+        [Fact]
+        public void BodyStartsBelowTheHeaderOnlyWhenTheHeaderHasContent()
+        {
+            Assert.Equal(20, Layout(P("body"), top: 400)[0].PageWidgets[2].Bounds.Y, 1);
+            Page page = Layout(P("body"), header: "<w:p/>", top: 400)[0];
+            Assert.True(page.PageWidgets[0].Bounds.Bottom > 40);
+            Assert.Equal(page.PageWidgets[0].Bounds.Bottom, page.PageWidgets[2].Bounds.Y, 1);
+        }
+
+        [Fact]
+        public void MergedCellIsStretchedOverItsRowsAndTheLastRowHoldsItsRest()
+        {
+            Func<string, string, string> cell = (merge, text) => "<w:tc><w:tcPr><w:tcW w:w=\"3000\" w:type=\"dxa\"/>" + merge + "</w:tcPr>" + text + "</w:tc>";
+            string row = "<w:tr>" + cell("<w:vMerge/>", "<w:p/>") + cell("", P("b")) + "</w:tr>";
+            LayoutedWidget table = Items(Layout("<w:tbl><w:tblGrid><w:gridCol w:w=\"3000\"/><w:gridCol w:w=\"3000\"/></w:tblGrid><w:tr>" + cell("<w:vMerge w:val=\"restart\"/>", P("1") + P("2") + P("3") + P("4"))
+                + cell("", P("a")) + "</w:tr>" + row + row + "</w:tbl>")[0]).First(w => w.Widget is WTable);
+            float line = table.ChildWidgets[1].Bounds.Height;
+            Assert.Equal(line, table.ChildWidgets[0].Bounds.Height, 1);
+            Assert.Equal(2 * line, table.ChildWidgets[2].Bounds.Height, 1);
+            Assert.Equal(table.Bounds.Bottom, table.ChildWidgets[0].ChildWidgets[0].Bounds.Bottom, 1);
+        }
+
+        [Fact]
+        public void ListLabelTakesItsSizeFromTheParagraphStyle()
+        {
+            string styles = Docx.Part("styles", "<w:style w:type=\"paragraph\" w:styleId=\"Big\"><w:name w:val=\"Big\"/><w:rPr><w:sz w:val=\"56\"/></w:rPr></w:style>");
+            string numbering = Docx.Part("numbering", "<w:abstractNum w:abstractNumId=\"0\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:numFmt w:val=\"decimal\"/><w:lvlText w:val=\"%1.\"/></w:lvl></w:abstractNum><w:num w:numId=\"1\"><w:abstractNumId w:val=\"0\"/></w:num>");
+            WordDocument document = Docx.Open(Docx.P(Docx.R("item"), "<w:pStyle w:val=\"Big\"/><w:numPr><w:ilvl w:val=\"0\"/><w:numId w:val=\"1\"/></w:numPr>"), "word/styles.xml", styles, "word/numbering.xml", numbering,
+                "word/_rels/document.xml.rels", Docx.Rels("s", "styles", "styles.xml", "n", "numbering", "numbering.xml"));
+            new DocumentLayouter().Layout(document);
+            ParagraphLayoutInfo info = (ParagraphLayoutInfo)document.Sections[0].Paragraphs[0].m_layoutInfo;
+            Assert.Equal("1.", info.ListValue);
+            Assert.Equal(28, info.CharacterFormat.GetFontSizeToRender());
+        }
+
+        [Fact]
+        public void PdfHasTheOutlineTheLinksAndTheHighlight()
+        {
+            WordDocument document = Docx.Open(Docx.P("<w:hyperlink w:anchor=\"target\">" + Docx.R("inner") + "</w:hyperlink><w:hyperlink r:id=\"x\">" + Docx.R("outer") + "</w:hyperlink>" + Docx.R("marked", "<w:highlight w:val=\"yellow\"/>"))
+                + Docx.P("<w:r><w:br w:type=\"page\"/></w:r><w:bookmarkStart w:id=\"0\" w:name=\"target\"/>" + Docx.R("here") + "<w:bookmarkEnd w:id=\"0\"/>"),
+                "word/_rels/document.xml.rels", Docx.Rels("x", "hyperlink", "https://example.com/x"));
+            MemoryStream stream = new MemoryStream();
+            new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Save(stream);
+            string pdf = Encoding.GetEncoding(28591).GetString(stream.ToArray());
+            Assert.Contains("/URI(https://example.com/x)", pdf);
+            Assert.Contains("/Title (target)", pdf);
+            string page2 = System.Text.RegularExpressions.Regex.Match(pdf, @"(\d+) 0 R ?\]/Count 2").Groups[1].Value;
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdf, @"/Dest\[" + page2 + " 0 R").Count);
+            StringBuilder content = new StringBuilder();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(pdf, @"/FlateDecode/Length (\d+)>>stream\r?\n"))
+                using (DeflateStream inflate = new DeflateStream(new MemoryStream(stream.ToArray(), m.Index + m.Length + 2, int.Parse(m.Groups[1].Value) - 2), CompressionMode.Decompress))
+                    content.Append(new StreamReader(inflate, Encoding.GetEncoding(28591)).ReadToEnd());
+            Assert.Contains("1 1 0 rg", content.ToString());
+        }
+
+        [Fact]
+        public void PdfDrawingMeasuresTextAsTheLayoutDoes()
+        {
+            Syncfusion.Pdf.PdfDocument pdf = new Syncfusion.Pdf.PdfDocument();
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(1, 1))
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                var context = new Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext(pdf.Pages.Add().Graphics, graphics, System.Drawing.GraphicsUnit.Point, pdf);
+                System.Drawing.Font font = new System.Drawing.Font("Liberation Serif", 12);
+                foreach (WCharacterFormat format in new[] { null, new WCharacterFormat(new WordDocument()) { SmallCaps = true } })
+                    Assert.Equal(DocumentLayouter.Measurer.MeasureString("Small caps, text", font, null, format, false, Syncfusion.Office.FontScriptType.English).Width,
+                        context.MeasureString("Small caps, text", font, null, format, false, Syncfusion.Office.FontScriptType.English).Width, 2);
+            }
         }
 
         [Fact]

@@ -685,6 +685,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 item.IsContainsSpaceCharAtEnd = piece.Text != null && piece.Text.EndsWith(" ");
                 if (range != null)
                     item.CharacterRange = range.CharacterRange;
+                lw.IsTrackChanges |= piece.Item.IsInsertRevision || piece.Item.IsDeleteRevision;
                 lw.AddChild(item);
                 if (piece.Widget != null)
                     foreach (LayoutedWidget child in piece.Widget.ChildWidgets.ToArray())

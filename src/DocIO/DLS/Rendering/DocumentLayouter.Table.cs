@@ -249,11 +249,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
                         cell = below;
                     if (end == r)
                         continue;
-                    LayoutedWidget inner = outer.ChildWidgets[0];
-                    float needed = inner.ChildWidgets.Count == 0 ? 0 : inner.ChildWidgets[inner.ChildWidgets.Count - 1].Bounds.Bottom
-                        - inner.ChildWidgets[0].Bounds.Y + outer.Bounds.Y + ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins.Top
-                        + ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins.Bottom;
-                    float grow = needed - rows[end].Bounds.Bottom;
+                    LayoutedWidgetList content = outer.ChildWidgets[0].ChildWidgets;
+                    Spacings margins = ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins;
+                    float grow = content.Count == 0 ? 0 : outer.Bounds.Y + margins.Top + content[content.Count - 1].Bounds.Bottom - content[0].Bounds.Y
+                        + margins.Bottom - rows[end].Bounds.Bottom;
                     if (grow > 0 && !(isSplit && end == rows.Count - 1 && IsMergedDown(cell)) && !((RowLayoutInfo)((WTableRow)rows[end].Widget).m_layoutInfo).IsExactlyRowHeight)
                     {
                         FinishRow((WTableRow)rows[end].Widget, rows[end], rows[end].Bounds.X, rows[end].Bounds.Y, rows[end].Bounds.Width, rows[end].Bounds.Height + grow);

@@ -59,6 +59,22 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return font;
         }
 
+        /// <summary>Runs of small-caps text; the value is true for runs drawn upper-cased at the small size
+        /// (lower-case letters and spaces, as the PDF drawing groups them).</summary>
+        internal static List<KeyValuePair<string, bool>> SplitByCase(string text)
+        {
+            List<KeyValuePair<string, bool>> runs = new List<KeyValuePair<string, bool>>();
+            Func<char, bool> isSmall = c => !char.IsUpper(c) && (char.IsLetter(c) || c == ' ');
+            int start = 0;
+            for (int i = 1; i <= text.Length; i++)
+                if (i == text.Length || isSmall(text[i]) != isSmall(text[start]))
+                {
+                    runs.Add(new KeyValuePair<string, bool>(text.Substring(start, i - start), isSmall(text[start])));
+                    start = i;
+                }
+            return runs;
+        }
+
         /// <summary>The tallest item of a line.</summary>
         internal LayoutedWidget GetMaximumHeightWidget(LayoutedWidget line)
         {
