@@ -25,9 +25,15 @@ namespace Syncfusion.DocToPDFConverter
                 for (int i = 0; i < pages.Count; i++)
                 {
                     Page page = pages[i];
-                    pdf.PageSettings.Size = page.Setup.PageSize;
+                    SizeF size = page.Setup.PageSize;
+                    // With balloons the page widens to hold the markup area the drawing adds right of the margin.
+                    if (document.TrackChangesBalloonCount > 0)
+                        size.Width = System.Math.Max(size.Width, size.Width - page.Setup.Margins.Right + 260);
+                    pdf.PageSettings.Size = size;
                     PdfPage pdfPage = pdf.Pages.Add();
                     DocumentLayouter.PageNumber = page.Number;
+                    foreach (KeyValuePair<WTableCell, Layouting.ILayoutInfo> pair in page.CellLayoutInfos)
+                        pair.Key.m_layoutInfo = pair.Value;
                     PDFDrawingContext context = new PDFDrawingContext(pdfPage.Graphics, graphics, GraphicsUnit.Point, pdf);
                     context.ExportBookmarks = ExportBookmarkType.Bookmarks;
                     context.Draw(page, ref autoTagCount);

@@ -116,7 +116,7 @@ namespace docToPDF.Tests
             Assert.Matches(@"Subject:\s+Subj", info);
             Assert.Matches(@"Keywords:\s+k1 k2", info);
             Assert.Matches(@"Author:\s+Ann Author", info);
-            Assert.Matches(@"Creator:\s+draraVan docToPDF.exe", info);
+            Assert.Matches(@"Creator:\s+\S+ docToPDF\.exe", info);
             Assert.Matches(@"Producer:\s+Prod", info);
         }
 

@@ -89,13 +89,15 @@ namespace Syncfusion.DocIO.DLS
 
         internal override TextWrappingStyle GetTextWrappingStyle() => TextWrappingStyle;
 
-        /// <summary>The image of the bytes; a placeholder when they hold no readable image, null without bytes.</summary>
+        /// <summary>The image of the bytes (kept in its Tag, for metafile playback); a placeholder when they hold no readable image, null without bytes.</summary>
         internal Image GetImage(byte[] imageBytes, bool isImageFromScratch)
         {
             if (imageBytes == null || imageBytes.Length == 0) return null;
             try
             {
-                return Image.FromStream(new MemoryStream(imageBytes));
+                Image image = Image.FromStream(new MemoryStream(imageBytes));
+                image.Tag = imageBytes;
+                return image;
             }
             catch (Exception)
             {

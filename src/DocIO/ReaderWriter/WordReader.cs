@@ -20,6 +20,7 @@ namespace Syncfusion.DocIO.ReaderWriter
         private readonly Dictionary<byte[], List<Sprm>> m_sprmCache = new Dictionary<byte[], List<Sprm>>();
         private readonly SortedDictionary<int, List<ParagraphItem>> m_bookmarks = new SortedDictionary<int, List<ParagraphItem>>();
         private readonly Dictionary<int, int[]> m_notes = new Dictionary<int, int[]>();
+        private readonly Dictionary<int, WComment> m_comments = new Dictionary<int, WComment>();
         private Stack<WField> m_fields = new Stack<WField>();
         private int m_storyKind;
         private List<string> m_authors;
@@ -47,6 +48,7 @@ namespace Syncfusion.DocIO.ReaderWriter
             int ftn = m_fib.CcpText, hdd = ftn + m_fib.CcpFtn, edn = hdd + m_fib.CcpHdd + m_fib.CcpAtn;
             ReadNotes(Fib.PlcffndRef, Fib.PlcffndTxt, ftn, 1);
             ReadNotes(Fib.PlcfendRef, Fib.PlcfendTxt, edn, 2);
+            ReadComments(hdd + m_fib.CcpHdd);
             ReadDrawings(hdd, edn + m_fib.CcpEdn);
             ReadSections(hdd);
             if (m_doc.Sections.Count == 0)
@@ -96,8 +98,8 @@ namespace Syncfusion.DocIO.ReaderWriter
                 m_doc.Settings.DefaultTabWidth = tab / 20f;
         }
 
-        /// <summary>The strings of an STTB of the table stream (extended strings are UTF-16).</summary>
-        private List<string> ReadStrings(int index)
+        /// <summary>The strings of an STTB of the table stream (extended strings are UTF-16); extras gets where each string's extra data lies.</summary>
+        private List<string> ReadStrings(int index, List<int> extras = null)
         {
             List<string> names = new List<string>();
             int fc = m_fib.Fc(index), lcb = m_fib.Lcb(index);
@@ -111,7 +113,9 @@ namespace Syncfusion.DocIO.ReaderWriter
                 int chars = wide ? BitConverter.ToUInt16(m_table, pos) : m_table[pos];
                 pos += wide ? 2 : 1;
                 names.Add(wide ? Encoding.Unicode.GetString(m_table, pos, chars * 2) : Encoding.ASCII.GetString(m_table, pos, chars));
-                pos += chars * (wide ? 2 : 1) + extra;
+                pos += chars * (wide ? 2 : 1);
+                extras?.Add(pos);
+                pos += extra;
             }
             return names;
         }
@@ -148,6 +152,47 @@ namespace Syncfusion.DocIO.ReaderWriter
                 m_notes[refs[i]] = new int[] { storyStart + texts[i], storyStart + texts[i + 1], kind, BitConverter.ToInt16(m_table, data + i * 2) };
         }
 
+        /// <summary>Comments by the position of their reference: author, initials, date and text; the commented range becomes comment marks.</summary>
+        private void ReadComments(int storyStart)
+        {
+            int[] refs = ReadPlc(4, 30, out int data);
+            int[] texts = ReadPlc(5, 0, out int unused);
+            List<string> owners = new List<string>();
+            for (int pos = m_fib.Fc(36), end = pos + m_fib.Lcb(36); pos + 2 <= end; pos += 2 + owners[owners.Count - 1].Length * 2)
+                owners.Add(Encoding.Unicode.GetString(m_table, pos + 2, Math.Min(BitConverter.ToUInt16(m_table, pos) * 2, end - pos - 2)));
+            List<int> tags = new List<int>();
+            ReadStrings(37, tags);
+            int[] starts = ReadPlc(42, 4, out int bkf);
+            int[] ends = ReadPlc(43, 0, out unused);
+            int extra = m_fib.Fc(112), extraCount = m_fib.Lcb(112) / 18;
+            for (int i = 0; i + 1 < refs.Length && i + 1 < texts.Length; i++)
+            {
+                int atrd = data + i * 30, owner = BitConverter.ToUInt16(m_table, atrd + 20), tag = BitConverter.ToInt32(m_table, atrd + 26);
+                WComment comment = new WComment(m_doc);
+                comment.Format.UserInitials = Encoding.Unicode.GetString(m_table, atrd + 2, Math.Min(9, (int)BitConverter.ToUInt16(m_table, atrd)) * 2);
+                comment.Format.User = owner < owners.Count ? owners[owner] : string.Empty;
+                comment.Format.TagBkmk = i.ToString();
+                if (i < extraCount)
+                    comment.Format.DateTime = GetDate(BitConverter.ToInt32(m_table, extra + i * 18));
+                ReadStory(storyStart + texts[i], storyStart + texts[i + 1], comment.TextBody, 5);
+                m_comments[refs[i]] = comment;
+                int range = tag == -1 ? -1 : tags.FindIndex(at => BitConverter.ToInt32(m_table, at + 2) == tag), last = range >= 0 && range + 1 < starts.Length ? BitConverter.ToUInt16(m_table, bkf + range * 4) : -1;
+                if (last < 0 || last >= ends.Length)
+                    continue;
+                comment.CommentRangeStart = new WCommentMark(m_doc, comment.Format.TagBkmk) { Comment = comment };
+                comment.CommentRangeEnd = new WCommentMark(m_doc, comment.Format.TagBkmk, CommentMarkType.CommentEnd) { Comment = comment };
+                AddBookmarkItem(starts[range], comment.CommentRangeStart);
+                AddBookmarkItem(ends[last], comment.CommentRangeEnd);
+            }
+        }
+
+        /// <summary>A DTTM date; MinValue when it is empty or invalid.</summary>
+        private static DateTime GetDate(int date)
+        {
+            try { return date == 0 ? DateTime.MinValue : new DateTime(1900 + ((date >> 20) & 0x1FF), (date >> 16) & 0xF, (date >> 11) & 0x1F, (date >> 6) & 0x1F, date & 0x3F, 0); }
+            catch (ArgumentException) { return DateTime.MinValue; }
+        }
+
         #endregion
 
         #region Sections and stories
@@ -181,7 +226,7 @@ namespace Syncfusion.DocIO.ReaderWriter
         private static readonly HeaderFooterType[] s_headerTypes = { HeaderFooterType.EvenHeader, HeaderFooterType.OddHeader,
             HeaderFooterType.EvenFooter, HeaderFooterType.OddFooter, HeaderFooterType.FirstPageHeader, HeaderFooterType.FirstPageFooter };
 
-        /// <summary>Reads the paragraphs and tables of a range of text into a body (kind 0 main text, 1 footnote, 2 endnote, 3 header, 4 text box).
+        /// <summary>Reads the paragraphs and tables of a range of text into a body (kind 0 main text, 1 footnote, 2 endnote, 3 header, 4 text box, 5 comment).
         /// A story other than the main text ends with an extra paragraph mark, which is dropped.</summary>
         private void ReadStory(int start, int end, WTextBody body, int kind)
         {
@@ -386,11 +431,7 @@ namespace Syncfusion.DocIO.ReaderWriter
             string name = author >= 0 && author < m_authors.Count ? m_authors[author] : string.Empty;
             if (m_revision == null || m_revision.RevisionType != type || m_revision.Author != name)
             {
-                DateTime time = DateTime.MinValue;
-                if (date != 0)
-                    try { time = new DateTime(1900 + ((date >> 20) & 0x1FF), (date >> 16) & 0xF, (date >> 11) & 0x1F, (date >> 6) & 0x1F, date & 0x3F, 0); }
-                    catch (ArgumentException) { }
-                m_revision = m_doc.CreateNewChildRevision(type, name, time, null);
+                m_revision = m_doc.CreateNewChildRevision(type, name, GetDate(date), null);
             }
             item.RevisionsInternal.Add(m_revision);
             item.ParaItemCharFormat.Revisions.Add(m_revision);
@@ -422,6 +463,11 @@ namespace Syncfusion.DocIO.ReaderWriter
                     footnote.CustomMarker = c.ToString();
                 ReadStory(note[0], note[1], footnote.TextBody, note[2]);
                 return footnote;
+            }
+            if (c == '\u0005' && m_storyKind == 0 && m_comments.TryGetValue(cp, out WComment comment))
+            {
+                m_doc.Comments.Add(comment);
+                return comment;
             }
             switch (c)
             {

@@ -82,6 +82,8 @@ namespace Syncfusion.DocIO.ReaderWriter
                 {
                     spid = BitConverter.ToInt32(source, data);
                     m_shapes[spid] = container = container ?? new ShapeContainer();
+                    container.ShapeType = instance;
+                    container.Flags = BitConverter.ToInt32(source, data + 4);
                 }
                 else if (type == 0xF00B || type == 0xF122)
                 {
@@ -220,75 +222,6 @@ namespace Syncfusion.DocIO.ReaderWriter
                 for (int i = 0; i + 1 < cps.Length; i++)
                     m_textBoxStories[BitConverter.ToInt32(m_table, data + i * 22 + 14)] = new[] { story[1] + cps[i], story[1] + cps[i + 1] };
             }
-        }
-
-        /// <summary>The floating picture or text box anchored at a position; null for other shapes.</summary>
-        private ParagraphItem ReadShape(int cp)
-        {
-            if (!m_anchors.TryGetValue(cp, out int[] fspa) || !m_shapes.TryGetValue(fspa[0], out ShapeContainer shape) || shape.ShapeOptions == null)
-                return null;
-            Dictionary<int, uint> options = shape.ShapeOptions.Properties, position = shape.ShapePosition?.Properties ?? new Dictionary<int, uint>();
-            int flags = fspa[5], wrap = (flags >> 5) & 0xF;
-            bool below = (flags & 0x4000) != 0;
-            TextWrappingStyle wrapping = wrap == 1 ? TextWrappingStyle.TopAndBottom : wrap == 3 ? (below ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText)
-                : wrap == 4 ? TextWrappingStyle.Tight : wrap == 5 ? TextWrappingStyle.Through : TextWrappingStyle.Square;
-            int relH = position.TryGetValue(912, out uint h) ? (int)h : ((flags >> 1) & 3) == 0 ? 0 : ((flags >> 1) & 3) == 1 ? 1 : 2;
-            int relV = position.TryGetValue(914, out uint v) ? (int)v : ((flags >> 3) & 3) == 0 ? 0 : ((flags >> 3) & 3) == 1 ? 1 : 2;
-            HorizontalOrigin horizontal = relH == 0 ? HorizontalOrigin.Margin : relH == 1 ? HorizontalOrigin.Page : relH == 3 ? HorizontalOrigin.Character : HorizontalOrigin.Column;
-            VerticalOrigin vertical = relV == 0 ? VerticalOrigin.Margin : relV == 1 ? VerticalOrigin.Page : relV == 3 ? VerticalOrigin.Line : VerticalOrigin.Paragraph;
-            ShapeHorizontalAlignment alignH = position.TryGetValue(911, out h) && h <= 5 ? (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[h] : ShapeHorizontalAlignment.None;
-            ShapeVerticalAlignment alignV = position.TryGetValue(913, out v) && v <= 5 ? (ShapeVerticalAlignment)v : ShapeVerticalAlignment.None;
-            float x = fspa[1] / 20f, y = fspa[2] / 20f, width = (fspa[3] - fspa[1]) / 20f, height = (fspa[4] - fspa[2]) / 20f;
-            if (options.TryGetValue(260, out uint blip))
-            {
-                byte[] image = GetStoredImage((int)blip);
-                if (image == null)
-                    return null;
-                WPicture picture = new WPicture(m_doc);
-                picture.ImageBytes = image;
-                picture.Width = width;
-                picture.Height = height;
-                picture.HorizontalPosition = x;
-                picture.VerticalPosition = y;
-                picture.HorizontalOrigin = horizontal;
-                picture.VerticalOrigin = vertical;
-                picture.HorizontalAlignment = alignH;
-                picture.VerticalAlignment = alignV;
-                picture.TextWrappingStyle = wrapping;
-                picture.IsBelowText = below;
-                picture.PictureShape.ShapeContainer = shape;
-                return picture;
-            }
-            if (!options.TryGetValue(128, out uint text) || !m_textBoxStories.TryGetValue(fspa[0], out int[] story))
-                return null;
-            WTextBox textBox = new WTextBox(m_doc);
-            WTextBoxFormat format = textBox.TextBoxFormat;
-            format.Width = width;
-            format.Height = height;
-            format.HorizontalPosition = x;
-            format.VerticalPosition = y;
-            format.HorizontalOrigin = horizontal;
-            format.VerticalOrigin = vertical;
-            format.HorizontalAlignment = alignH;
-            format.VerticalAlignment = alignV;
-            format.TextWrappingStyle = wrapping;
-            format.IsBelowText = below;
-            format.FillColor = (shape.ShapeOptions.GetPropertyValue(447) & 0x10) == 0 && options.ContainsKey(447) ? Color.Empty
-                : options.TryGetValue(385, out uint fill) ? WordColor.ConvertRGBToColor(fill) : Color.White;
-            format.NoLine = !shape.ShapeOptions.LineProperties.Line;
-            if (options.TryGetValue(448, out uint line))
-                format.LineColor = WordColor.ConvertRGBToColor(line);
-            format.LineWidth = shape.ShapeOptions.GetPropertyValue(459) / 12700f;
-            int[] margins = { 129, 131, 130, 132 };
-            float[] values = new float[4];
-            for (int i = 0; i < 4; i++)
-                values[i] = (options.TryGetValue(margins[i], out uint m) ? m : i < 2 ? 91440u : 45720u) / 12700f;
-            format.InternalMargin.Left = values[0];
-            format.InternalMargin.Right = values[1];
-            format.InternalMargin.Top = values[2];
-            format.InternalMargin.Bottom = values[3];
-            ReadStory(story[0], story[1], textBox.TextBody, 4);
-            return textBox;
         }
 
         #endregion

@@ -3,7 +3,8 @@ using System.Drawing;
 
 namespace Syncfusion.Pdf.Graphics
 {
-    /// <summary>A metafile, drawn onto a bitmap of twice its drawn size in points (144 dpi) and written as that bitmap.</summary>
+    /// <summary>A metafile, drawn onto a bitmap of twice its drawn size in points (144 dpi) and written as that bitmap; its records are played
+    /// by MetafilePlayer when the image's Tag holds the file's bytes.</summary>
     public class PdfMetafile : PdfImage
     {
         internal PdfMetafile(Image metafile)
@@ -22,7 +23,8 @@ namespace Syncfusion.Pdf.Graphics
             using (Bitmap bitmap = new Bitmap(w, h))
             {
                 using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
-                    g.DrawImage(InternalImage, new Rectangle(0, 0, w, h));
+                    if (!(InternalImage.Tag is byte[] data && MetafilePlayer.Play(data, g, new RectangleF(0, 0, w, h))))
+                        g.DrawImage(InternalImage, new Rectangle(0, 0, w, h));
                 return PdfImageData.FromBitmap(bitmap);
             }
         }

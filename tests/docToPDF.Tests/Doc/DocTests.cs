@@ -41,6 +41,7 @@ namespace docToPDF.Tests.Doc
         [InlineData("tables.doc", "First page header|Second heading|I. Roman one|I.1 Sub one|II. Roman two|V. Restarted at five|Span two|Outer mid|in1 in2|after inner"
             + "|Endnote here|Default header|After page break|Landscape section text.|i The endnote text.|Page III", "EMBED|PAGE ")]
         [InlineData("objects.doc", "Logo header|Kept inserted words deleted words end.|Floating: Lorem ipsum|Text in the box", "\b")]
+        [InlineData("drawings.doc", "In frame|rect|Formula:|Shapes here:|Before commented words after.|Point comment.", "EMBED|First remark")]
         public void ConvertsWithTheProgram(string file, string expected, string forbidden)
         {
             string path = Path.Combine(TempDir(), file);
@@ -131,6 +132,78 @@ namespace docToPDF.Tests.Doc
             WTextBox box = paragraphs[2].Items.OfType<WTextBox>().Single();
             Assert.Equal(new SizeF(144, 43.2f), new SizeF(box.TextBoxFormat.Width, box.TextBoxFormat.Height));
             Assert.Equal("Text in the box", box.TextBody.Paragraphs[0].Text);
+        }
+
+        [Fact]
+        public void ReadsShapesTextBoxesAndCommentsIntoTheModel()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Reader.Docx.DataFile("drawings.doc"));
+            WParagraph[] paragraphs = doc.Sections[0].Body.Paragraphs.ToArray();
+            Shape[] shapes = paragraphs.SelectMany(p => p.Items.OfType<Shape>()).ToArray();
+            Assert.Equal(new[] { AutoShapeType.Rectangle, AutoShapeType.Oval, AutoShapeType.Line }, shapes.Select(s => s.AutoShapeType).ToArray());
+            Assert.Equal(new[] { 56.7f, 28.35f, 85, 56.65f }, new[] { shapes[0].HorizontalPosition, shapes[0].VerticalPosition, shapes[0].Width, shapes[0].Height });
+            Assert.Equal(Color.Red.ToArgb(), shapes[0].FillFormat.Color.ToArgb());
+            Assert.Equal(Color.Blue.ToArgb(), shapes[0].LineFormat.Color.ToArgb());
+            Assert.Equal(2.86f, shapes[0].LineFormat.Weight, 2);
+            Assert.Equal(TextWrappingStyle.TopAndBottom, shapes[0].WrapFormat.TextWrappingStyle);
+            Assert.True(shapes[1].IsBelowText);
+            Assert.False(shapes[2].FillFormat.Fill);
+            WTextBox[] boxes = paragraphs.SelectMany(p => p.Items.OfType<WTextBox>()).ToArray();
+            Assert.Equal(Color.FromArgb(0x72, 0x9F, 0xCF).ToArgb(), boxes[0].TextBoxFormat.FillColor.ToArgb());
+            Assert.True(boxes[1].TextBoxFormat.FillColor.IsEmpty);
+            Assert.Equal("In frame", boxes[1].TextBody.Paragraphs[0].Text);
+            Assert.Equal(new[] { "Ann Author", "Bob" }, doc.Comments.Select(c => c.Format.User));
+            Assert.Equal(new DateTime(2024, 3, 5, 10, 20, 0), doc.Comments[0].Format.DateTime);
+            Assert.Equal("Second remark", doc.Comments[1].TextBody.Paragraphs[0].Text);
+            Assert.Null(doc.Comments[1].CommentRangeStart);
+            WParagraph commented = paragraphs.First(p => p.Text.StartsWith("Before"));
+            Assert.Equal("Before |[|commented words|]|C| after.", string.Join("|", commented.Items.Cast<ParagraphItem>().Select(i => i is WTextRange t ? t.Text
+                : i is WCommentMark m ? (m.Type == CommentMarkType.CommentStart ? "[" : "]") + (m.Comment == doc.Comments[0] ? "" : "?") : i is WComment ? "C" : "?")));
+        }
+
+        /// <summary>Metafile text and lines are drawn by the metafile player (libgdiplus draws no metafile text); a WMF's window maps onto its frame.</summary>
+        [Theory]
+        [InlineData("emf")]
+        [InlineData("wmf")]
+        public void PlaysMetafileTextAndLines(string kind)
+        {
+            byte[] data;
+            if (kind == "emf")
+            {
+                WordDocument doc = new WordDocument();
+                doc.Open(Reader.Docx.DataFile("drawings.doc"));
+                data = doc.Sections[0].Body.Paragraphs.First(p => p.Text.StartsWith("Formula")).Items.OfType<WPicture>().Single().ImageBytes;
+            }
+            else
+            {
+                MemoryStream wmf = new MemoryStream();
+                BinaryWriter w = new BinaryWriter(wmf);
+                short[] placeable = { 0, 0, 0, 2000, 1000, 1440, 0, 0, 0 }, header = { 1, 9, 0x300, 0, 0, 0, 0, 0, 0 };
+                w.Write(0x9AC6CDD7);
+                Array.ForEach(placeable, w.Write);
+                Array.ForEach(header, w.Write);
+                short[][] records = { new short[] { 0x20C, 1000, 2000 }, new short[] { 0x2FB, -200, 0, 0, 0, 400, 0, 0, 0, 0 }, new short[] { 0x12D, 0 },
+                    new short[] { 0xA32, 300, 100, 5, 0, 0x6548, 0x6C6C, 0x6F }, new short[] { 0 } };
+                foreach (short[] record in records)
+                {
+                    w.Write(record.Length + 2);
+                    Array.ForEach(record, w.Write);
+                }
+                data = wmf.ToArray();
+            }
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Assert.True(Syncfusion.Pdf.Graphics.MetafilePlayer.Play(data, g, new RectangleF(0, 0, 200, 100)));
+                int[] dark = new int[2];
+                for (int x = 0; x < 200; x++)
+                    for (int y = 0; y < 100; y++)
+                        if (bitmap.GetPixel(x, y).A > 128 && bitmap.GetPixel(x, y).R < 128)
+                            dark[x / 100]++;
+                Assert.True(dark[0] > 20);
+                Assert.True(kind == "emf" || dark[1] == 0);
+            }
         }
 
         [Fact]

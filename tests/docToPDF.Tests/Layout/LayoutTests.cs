@@ -251,5 +251,90 @@ namespace docToPDF.Tests.Layout
             Assert.Equal(n - 1, Items(pages[0]).Count());
             Assert.Equal("p" + (n - 1), ((WParagraph)Items(pages[1]).First().Widget).Text);
         }
+        private static IEnumerable<LayoutedWidget> All(LayoutedWidget widget) => new[] { widget }.Concat(widget.ChildWidgets.SelectMany(All));
+
+        private static string Cell(string content, string props = "") => "<w:tc><w:tcPr><w:tcW w:w=\"3000\" w:type=\"dxa\"/>" + props + "</w:tcPr>" + content + "</w:tc>";
+
+        private static string Table(string rows) => "<w:tbl><w:tblGrid><w:gridCol w:w=\"3000\"/><w:gridCol w:w=\"3000\"/></w:tblGrid>" + rows + "</w:tbl>";
+
+        [Fact]
+        public void CommentsGetBalloonsBesideTheirLinesInTheMarkupAreaThatWidensThePage()
+        {
+            Func<int, string> mark = id => "<w:commentRangeStart w:id=\"" + id + "\"/>" + Docx.R("text") + "<w:commentRangeEnd w:id=\"" + id + "\"/><w:r><w:commentReference w:id=\"" + id + "\"/></w:r>";
+            string comment = "<w:comment w:id=\"{0}\" w:initials=\"JD\">" + Docx.P(Docx.R("note")) + "</w:comment>";
+            WordDocument document = Docx.Open(Docx.P(mark(0) + mark(1)), "word/comments.xml", Docx.Part("comments", string.Format(comment, 0) + string.Format(comment, 1)),
+                "word/_rels/document.xml.rels", Docx.Rels("c", "comments", "comments.xml"));
+            Page page = new DocumentLayouter().Layout(document)[0];
+            Assert.Equal(2, document.TrackChangesBalloonCount);
+            CommentsMarkups first = (CommentsMarkups)page.TrackChangesMarkups[0];
+            LayoutedWidget balloon = first.LtWidget, next = page.TrackChangesMarkups[1].LtWidget;
+            Assert.Equal(page.Setup.PageSize.Width - page.Setup.Margins.Right + 30, balloon.Bounds.X, 1);
+            Assert.Equal(first.Position.Y - first.ExtraSpacing, balloon.Bounds.Y, 1);
+            Assert.True(next.Bounds.Y >= balloon.Bounds.Bottom);
+            Assert.StartsWith("Commented [JD1]: note", ((WParagraph)balloon.ChildWidgets[0].Widget).Text);
+            Assert.Equal(page.Setup.PageSize.Width - page.Setup.Margins.Right + 260, new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Pages[0].Size.Width, 1);
+        }
+
+        [Fact]
+        public void MergedCellContentThatRunsPastThePageGoesOnOnTheNextPage()
+        {
+            string merged = string.Concat(Enumerable.Range(0, 70).Select(i => P("m" + i)));
+            string rows = "<w:tr>" + Cell(merged, "<w:vMerge w:val=\"restart\"/>") + Cell(P("a")) + "</w:tr>" + "<w:tr>" + Cell("<w:p/>", "<w:vMerge/>") + Cell(P("b")) + "</w:tr><w:tr>" + Cell(P("c")) + Cell(P("d")) + "</w:tr>";
+            PageCollection pages = Layout(Table(rows));
+            List<LayoutedWidget> texts = pages.SelectMany(p => All(p.PageWidgets[2])).Where(w => w.Widget is WTextRange).ToList();
+            Assert.Equal(Enumerable.Range(0, 70).Select(i => "m" + i).Concat(new[] { "a", "b", "c", "d" }).OrderBy(t => t), texts.Select(w => ((WTextRange)w.Widget).Text).OrderBy(t => t));
+            Assert.All(texts, w => Assert.True(w.Bounds.Bottom <= 720.5f));
+            Assert.Equal(2, pages.Count);
+        }
+
+        [Fact]
+        public void RowsMakeRoomForTheirBorders()
+        {
+            string thick = "<w:tcBorders><w:bottom w:val=\"single\" w:sz=\"48\"/></w:tcBorders>";
+            LayoutedWidget table = Items(Layout(Table("<w:tr>" + Cell(P("a"), thick) + Cell(P("b")) + "</w:tr><w:tr>" + Cell(P("c"), thick) + Cell(P("d")) + "</w:tr>"))[0]).First(w => w.Widget is WTable);
+            LayoutedWidget second = table.ChildWidgets[1];
+            Assert.Equal(second.Bounds.Y + 6, second.ChildWidgets[0].ChildWidgets[0].ChildWidgets[0].Bounds.Y, 1);
+            Assert.Equal(second.Bounds.Y, second.ChildWidgets[1].ChildWidgets[0].ChildWidgets[0].Bounds.Y, 1);
+            Assert.Equal(second.Bounds.Bottom + 6, table.Bounds.Bottom, 1);
+            Assert.Equal(6, ((CellLayoutInfo)((WTableCell)second.ChildWidgets[0].Widget).m_layoutInfo).BottomPadding, 1);
+        }
+
+        [Theory]
+        [InlineData(false, 14, 0)]
+        [InlineData(true, 28, 14)]
+        public void AutoSpacingFollowsHtmlRulesUnlessTheDocumentTurnsThemOff(bool noHtml, float gap, float cellTop)
+        {
+            string auto = "<w:spacing w:beforeAutospacing=\"1\" w:afterAutospacing=\"1\"/>";
+            WordDocument document = Docx.Open(Docx.P(Docx.R("a"), auto) + Docx.P(Docx.R("b"), auto) + Table("<w:tr>" + Cell(Docx.P(Docx.R("c"), auto)) + "</w:tr>"),
+                "word/settings.xml", Docx.Part("settings", noHtml ? "<w:compat><w:doNotUseHTMLParagraphAutoSpacing/></w:compat>" : ""), "word/_rels/document.xml.rels", Docx.Rels("s", "settings", "settings.xml"));
+            List<LayoutedWidget> lines = Lines(new DocumentLayouter().Layout(document)[0]).ToList();
+            Assert.Equal(gap, lines[1].Bounds.Y - lines[0].Bounds.Bottom, 1);
+            ParagraphLayoutInfo cell = (ParagraphLayoutInfo)((WTable)document.Sections[0].Body.ChildEntities[2]).Rows[0].Cells[0].Paragraphs[0].m_layoutInfo;
+            Assert.Equal(cellTop, cell.TopMargin);
+            Assert.Equal(cellTop, cell.Margins.Top);
+        }
+
+        [Fact]
+        public void TextOfADiamondInAGroupGoesInTheDiamond()
+        {
+            string group = "<w:r><w:pict><v:group style=\"position:absolute;margin-left:40pt;margin-top:100pt;width:200pt;height:100pt;mso-position-horizontal-relative:page;mso-position-vertical-relative:page\" coordsize=\"200,100\">"
+                + "<v:shapetype id=\"_x0000_t4\" coordsize=\"21600,21600\" o:spt=\"4\" path=\"m,10800l10800,l21600,10800l10800,21600xe\"/><v:shape type=\"#_x0000_t4\" style=\"position:absolute;left:0;top:0;width:200;height:100\">"
+                + "<v:textbox><w:txbxContent>" + Docx.P(Docx.R("in")) + "</w:txbxContent></v:textbox></v:shape></v:group></w:pict></w:r>";
+            Page page = new DocumentLayouter().Layout(Docx.Open(Docx.P(group)))[0];
+            LayoutedWidget shape = All(page.PageWidgets[2]).First(w => w.Widget is ChildShape);
+            LayoutedWidget text = All(shape).First(w => w.Widget is WTextRange);
+            Assert.True(text.Bounds.X >= shape.Bounds.X + 50 && text.Bounds.Y >= shape.Bounds.Y + 25, text.Bounds + " in " + shape.Bounds);
+        }
+
+        [Fact]
+        public void ContinuousSectionStartsBelowTheBalancedColumns()
+        {
+            string section = "<w:p><w:pPr><w:sectPr><w:type w:val=\"continuous\"/><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\"/><w:cols w:num=\"2\" w:space=\"720\"/></w:sectPr></w:pPr></w:p>";
+            LayoutedWidget body = Layout(P(Long(100)) + section + P("after"), "<w:type w:val=\"continuous\"/>")[0].PageWidgets[2];
+            Assert.Equal(3, body.ChildWidgets.Count);
+            LayoutedWidget left = body.ChildWidgets[0], right = body.ChildWidgets[1];
+            Assert.True(right.Bounds.X > left.Bounds.Right && Math.Abs(left.Bounds.Height - right.Bounds.Height) < 15);
+            Assert.True(body.ChildWidgets[2].Bounds.Y >= Math.Max(left.Bounds.Bottom, right.Bounds.Bottom) - 0.01f);
+        }
     }
 }

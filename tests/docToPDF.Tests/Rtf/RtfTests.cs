@@ -25,6 +25,7 @@ namespace docToPDF.Tests.Rtf
         [InlineData(@"{\b Bold} {\field{\*\fldinst HYPERLINK ""http://x.org""}{\fldrslt link}} {\*\unknown hidden}{\pntext 9.}{\*\bkmkstart b}end{\*\bkmkend b}\par", "Bold link end", "hidden|9.|HYPERLINK")]
         [InlineData(@"\trowd\trgaph108\cellx2000\cellx4000\pard\intbl A1\cell B1\cell\row\intbl A2\cell B2\cell\row\pard After\par", "A1 B1|A2 B2|After", "")]
         [InlineData(@"{\*\listtable{\list{\listlevel\levelnfc0\levelstartat3{\leveltext\'02\'00.;}\fi-360\li720}\listid7}}{\*\listoverridetable{\listoverride\listid7\ls1}}\pard\ls1{\listtext 1.}One\par\pard\ls1 Two\par", "3. One|4. Two", "1.")]
+        [InlineData(@"A{\shp{\*\shpinst\shpright2000\shpbottom600{\sp{\sn shapeType}{\sv 202}}{\shptxt In box\par}}{\shprslt Alt}}\par", "In box", "Alt")]
         [InlineData(@"{\footer\pard Page {\field{\*\fldinst PAGE}{\fldrslt 9}}\par}\pard Body{\super\chftn}{\*\footnote\pard{\super\chftn} Note text\par}\par\page Next\par", "Body1|1 Note text|Page 1|Next|Page 2", "PAGE|9")]
         public void ConvertsWithTheProgram(string body, string expected, string forbidden)
         {
@@ -97,6 +98,33 @@ namespace docToPDF.Tests.Rtf
             WPicture picture = (WPicture)first.Paragraphs[2].Items[0];
             Assert.Equal(new[] { 30f, 15f }, new[] { picture.Width, picture.Height });
             Assert.Equal(FootnoteType.Endnote, ((WFootnote)second.Paragraphs[0].Items[0]).FootnoteType);
+        }
+
+        [Fact]
+        public void ReadsShapesAndFrames()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Write(@"\pgbrdropt33\pard\posx1440\posyc\absw2000\absh-400\pvpg F\par\pard{\field{\*\fldinst SHAPE}{\fldrslt{\shp{\*\shpinst\shpleft20\shptop40\shpright2020\shpbottom1040\shpwr2\shpz0
+{\sp{\sn shapeType}{\sv 202}}{\sp{\sn posrelh}{\sv 2}}{\sp{\sn fillColor}{\sv 255}}{\sp{\sn fLine}{\sv 0}}{\shptxt Box\par}}{\shprslt R}}}}
+{\shp{\*\shpinst\shpz0{\sp{\sn shapeType}{\sv 3}}{\sp{\sn lineWidth}{\sv 25400}}}}{\shp{\*\shpinst{\sp{\sn shapeType}{\sv 136}}}{\shprslt Alt}}\par"));
+            WPageSetup setup = doc.Sections[0].PageSetup;
+            Assert.Equal(Syncfusion.DocIO.PageBordersApplyType.FirstPage, setup.PageBordersApplyType);
+            Assert.Equal(PageBorderOffsetFrom.PageEdge, setup.PageBorderOffsetFrom);
+            WParagraphFormat frame = doc.Sections[0].Paragraphs[0].ParagraphFormat;
+            Assert.Equal(new[] { 72f, -8f, 100f, 20f }, new[] { frame.FrameX, frame.FrameY, frame.FrameWidth, frame.FrameHeight });
+            Assert.Equal(new byte[] { 2, 2, 1 }, new[] { frame.FrameHeightRule, frame.FrameHorizontalPos, frame.FrameVerticalPos });
+            ParagraphItemCollection items = doc.Sections[0].Paragraphs[1].Items;
+            Assert.Equal(3, items.Count);
+            WTextBoxFormat box = ((WTextBox)items[0]).TextBoxFormat;
+            Assert.Equal(new[] { 1f, 2f, 100f, 50f }, new[] { box.HorizontalPosition, box.VerticalPosition, box.Width, box.Height });
+            Assert.True(box.HorizontalOrigin == HorizontalOrigin.Page && box.TextWrappingStyle == TextWrappingStyle.Square && box.NoLine);
+            Assert.Equal(Color.FromArgb(255, 0, 0), box.FillColor);
+            Assert.Equal("Box", ((WTextBox)items[0]).TextBody.Paragraphs[0].Text);
+            Shape oval = (Shape)items[1];
+            Assert.Equal(AutoShapeType.Oval, oval.AutoShapeType);
+            Assert.Equal(2f, oval.LineFormat.Weight);
+            Assert.NotEqual(box.OrderIndex, oval.ZOrderPosition);
+            Assert.Equal("Alt", ((WTextRange)items[2]).Text);
         }
 
         [Fact]

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Xml;
 using Syncfusion.Layouting;
@@ -18,6 +21,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
         private readonly Dictionary<string, MemoryStream> m_endnotes = new Dictionary<string, MemoryStream>();
         private readonly Dictionary<string, string> m_bookmarkNames = new Dictionary<string, string>();
         private WMath m_currentMath;
+        private readonly Dictionary<AlternateChunk, Part> m_chunkParts = new Dictionary<AlternateChunk, Part>();
 
         #region Text items
 
@@ -602,11 +606,12 @@ namespace Syncfusion.DocIO.DLS.Convertors
         private AlternateChunk AddAlternateChunk(IEntity entity)
         {
             AlternateChunk chunk = new AlternateChunk(m_doc);
-            if (entity is WTableCell)
-                return (entity as WTableCell).AddAltChunk(chunk);
             WTextBody body = GetOwnerBody(entity);
-            body.ChildEntities.Add(chunk);
-            body.AlternateChunkCollection.Add(chunk);
+            if (entity is WTableCell)
+                (entity as WTableCell).AddAltChunk(chunk);
+            else
+                body.ChildEntities.Add(chunk);
+            (m_doc.LastSection?.Body ?? body).AlternateChunkCollection.Add(chunk);
             return chunk;
         }
 
@@ -615,12 +620,134 @@ namespace Syncfusion.DocIO.DLS.Convertors
         {
             chunk.TargetId = reader.GetAttribute("id", R);
             string target = GetTarget(CurrentRelations, chunk.TargetId);
+            m_chunkParts[chunk] = GetRelatedPart(CurrentRelations, chunk.TargetId);
             if (target != null)
             {
                 string extension = Path.GetExtension(target).ToLowerInvariant();
                 chunk.ContentType = extension == ".docx" || extension == ".docm" || extension == ".dotx" ? "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml"
                     : extension == ".rtf" ? "application/rtf" : extension == ".htm" || extension == ".html" || extension == ".mht" ? "text/html" : extension == ".txt" ? "text/plain" : "application/xml";
             }
+        }
+
+        /// <summary>Puts the content of each chunk that the sections list in the chunk's place.</summary>
+        private void ImportAlternateChunks()
+        {
+            int count = 0;
+            foreach (WSection section in m_doc.Sections)
+            {
+                foreach (AlternateChunk chunk in section.Body.AlternateChunkCollection)
+                {
+                    Part part;
+                    List<Entity> items = chunk.OwnerTextBody != null && m_chunkParts.TryGetValue(chunk, out part) && part?.DataStream != null
+                        ? ReadAlternateChunk(chunk.ContentType ?? string.Empty, UtilityMethods.CloneStream(part.DataStream), "AltChunk" + count++ + "_") : null;
+                    if (items == null)
+                        continue;
+                    WTextBody body = chunk.OwnerTextBody;
+                    int index = chunk.Index;
+                    chunk.RemoveSelf();
+                    WParagraph first = null;
+                    foreach (Entity item in items)
+                    {
+                        body.ChildEntities.Insert(index++, item);
+                        first = first ?? item as WParagraph;
+                    }
+                    for (int i = 0; first != null && i < chunk.AltChunkBookmarks.Count; i++)
+                        first.Items.Insert(i, chunk.AltChunkBookmarks[i]);
+                }
+                section.Body.AlternateChunkCollection.RemoveAll(chunk => chunk.Owner == null);
+            }
+        }
+
+        /// <summary>The body items of a .docx, RTF or plain-text chunk, read into a document of its own (styles,
+        /// lists, revisions and comments joining this one); null for another kind (HTML is not read).</summary>
+        private List<Entity> ReadAlternateChunk(string type, Stream stream, string prefix)
+        {
+            List<Entity> items = new List<Entity>();
+            if (type == "text/plain")
+            {
+                using (StreamReader reader = new StreamReader(stream, Encoding.UTF8, true))
+                    for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                        items.Add(new WParagraph(m_doc) { Text = line });
+                return items;
+            }
+            WordDocument doc = new WordDocument { m_AltChunkOwner = m_doc };
+            if (type.StartsWith("application/vnd.openxmlformats-officedocument.wordprocessingml.document"))
+                new DocxParser().Read(stream, doc);
+            else if (type == "application/rtf")
+                new RtfStructure.RtfParser().Read(((MemoryStream)stream).ToArray(), 0, doc);
+            else
+                return null;
+            foreach (WSection section in doc.Sections)
+                while (section.Body.Count > 0)
+                {
+                    items.Add(section.Body.ChildEntities[0]);
+                    section.Body.ChildEntities.RemoveAt(0);
+                }
+            foreach (ListStyle list in doc.ListStyles)
+                list.Name = prefix + list.Name;
+            foreach (ListOverrideStyle list in doc.ListOverrides)
+            {
+                list.Name = prefix + list.Name;
+                list.ListStyleName = prefix + list.ListStyleName;
+            }
+            List<object> found = MoveToDocument(new object[] { items, doc.Styles, doc.ListStyles, doc.ListOverrides, doc.Revisions, doc.Comments }, doc, prefix);
+            foreach (Style style in doc.Styles)
+                if (m_doc.Styles.FindByName(style.Name, style.StyleType) == null)
+                    m_doc.Styles.Add(style);
+            foreach (object item in found)
+            {
+                if (item is WParagraph)
+                    (item as WParagraph).ApplyStyle((item as WParagraph).StyleName, false);
+                else
+                    (item as DocxTableFormat).StyleName = (item as DocxTableFormat).StyleName;
+            }
+            m_doc.ListStyles.AddRange(doc.ListStyles);
+            m_doc.ListOverrides.AddRange(doc.ListOverrides);
+            m_doc.Revisions.AddRange(doc.Revisions);
+            m_doc.Comments.AddRange(doc.Comments);
+            return items;
+        }
+
+        /// <summary>Makes every model object reachable from the roots point at this document instead of the other;
+        /// list references get the prefix. Returns the paragraphs and table formats met, whose styles are looked up again.</summary>
+        private List<object> MoveToDocument(object[] roots, WordDocument from, string prefix)
+        {
+            List<object> found = new List<object>();
+            ObjectIDGenerator ids = new ObjectIDGenerator();
+            Stack<object> stack = new Stack<object>(roots);
+            while (stack.Count > 0)
+            {
+                object o = stack.Pop();
+                bool isNew;
+                ids.GetId(o, out isNew);
+                if (!isNew)
+                    continue;
+                WListFormat listFormat = o as WListFormat;
+                if (listFormat != null)
+                {
+                    listFormat.CustomStyleName = listFormat.CustomStyleName == null ? null : prefix + listFormat.CustomStyleName;
+                    listFormat.LFOStyleName = listFormat.LFOStyleName == null ? null : prefix + listFormat.LFOStyleName;
+                }
+                if (o is WParagraph || o is DocxTableFormat)
+                    found.Add(o);
+                IDictionary dictionary = o as IDictionary;
+                foreach (IEnumerable items in dictionary != null ? new IEnumerable[] { dictionary.Keys, dictionary.Values } : new IEnumerable[] { o as IEnumerable })
+                    if (items != null && !(o is Array && o.GetType().GetElementType().IsPrimitive))
+                        foreach (object item in items)
+                            if (item != null && !item.GetType().IsValueType && !(item is string))
+                                stack.Push(item);
+                for (Type type = o.GetType(); type != null && type.Namespace != null && type.Namespace.StartsWith("Syncfusion."); type = type.BaseType)
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object value = field.GetValue(o);
+                        if (value == from)
+                            field.SetValue(o, m_doc);
+                        else if (value != null && !value.GetType().IsValueType && !(value is WordDocument) && !(value is string)
+                            && (value is IEnumerable || value.GetType().Namespace?.StartsWith("Syncfusion.") == true))
+                            stack.Push(value);
+                    }
+            }
+            return found;
         }
 
         /// <summary>Reads an inline sdt: properties, end format and content; the reader stops on its end tag.</summary>

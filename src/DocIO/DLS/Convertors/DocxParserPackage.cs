@@ -106,6 +106,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 throw new ZipException("The package has no main document part.");
             m_documentPath = mainPath.Substring(5);
             ParseDocument(package);
+            ImportAlternateChunks();
             if (m_doc.Sections.Count == 0)
                 m_doc.AddSection().AddParagraph();
             LinkHeadersFooters();

@@ -139,7 +139,9 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     if (shape == null) continue;
                     RectangleF childBounds = new RectangleF(bounds.X + (shape.HorizontalPosition - c.OffsetX) * sx, bounds.Y + (shape.VerticalPosition - c.OffsetY) * sy, shape.Width * sx, shape.Height * sy);
                     shape.TextLayoutingBounds = childBounds;
-                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, childBounds, shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment));
+                    // An auto shape's text goes in the part its geometry leaves for text, as for a shape outside a group.
+                    RectangleF text = shape.ElementType == EntityType.AutoShape ? group.ConvertChildShapeToShape(shape).GetBoundsToLayoutShapeTextBody(shape.AutoShapeType, shape.ShapeGuide, childBounds) : childBounds;
+                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, text, shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment));
                 }
                 group.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
             }

@@ -80,9 +80,11 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 widget.TextTag = m_pages.Count.ToString();
             foreach (KeyValuePair<LayoutedWidget, int> pair in m_sectionPagesWidgets)
                 SetSectionPages(pair.Key, pair.Value);
+            document.TrackChangesBalloonCount = 0;
             foreach (Page page in m_pages)
             {
                 GroupColumns(page);
+                LayoutBalloons(page);
                 foreach (LayoutedWidgetList list in new[] { page.PageWidgets, page.FootnoteWidgets, page.EndnoteWidgets, page.BehindWidgets })
                     foreach (LayoutedWidget widget in list)
                         SetListPositions(widget);

@@ -169,10 +169,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 m_pendingBreak = null;
                 return isFirstPiece ? new ParaPos { Started = false } : start;
             }
-            FinishParagraph(paragraph, info, paraWidget, area, y + (done ? bottomBorder : 0), !done);
+            // In a cell the paragraph holds its spacing after (the cell's content height and alignment count it).
+            float after = done && paragraph.IsInCell ? info.Margins.Bottom : 0;
+            FinishParagraph(paragraph, info, paraWidget, area, y + (done ? bottomBorder : 0) + after, !done);
             if (done)
             {
-                area.Y += info.Margins.Bottom;
+                area.Y += info.Margins.Bottom - after;
                 return null;
             }
             return pos;
@@ -282,9 +284,14 @@ namespace Syncfusion.DocIO.DLS.Rendering
             info.FirstLineIndent = format.FirstLineIndent;
             WParagraph previous = paragraph.PreviousSibling as WParagraph;
             bool contextual = format.ContextualSpacing && previous != null && previous.StyleName == paragraph.StyleName;
-            info.Margins.Top = contextual ? 0 : format.SpaceBeforeAuto ? 14 : format.BeforeSpacing;
+            // Auto spacing is 14 pt; HTML rules (unless the document turns them off) leave it out at the top and foot of a
+            // cell and before a paragraph that follows auto spacing after.
+            bool html = !m_doc.DOP.Dop2000.Copts.DontUseHTMLParagraphAutoSpacing;
+            info.TopMargin = format.SpaceBeforeAuto && !(html && (paragraph.IsInCell && paragraph.PreviousSibling == null || previous != null && previous.ParagraphFormat.SpaceAfterAuto)) ? 14 : 0;
+            info.BottomMargin = format.SpaceAfterAuto && !(html && paragraph.IsInCell && paragraph.NextSibling == null) ? 14 : 0;
+            info.Margins.Top = contextual ? 0 : format.SpaceBeforeAuto ? info.TopMargin : format.BeforeSpacing;
             WParagraph next = paragraph.NextSibling as WParagraph;
-            info.Margins.Bottom = format.ContextualSpacing && next != null && next.StyleName == paragraph.StyleName ? 0 : format.SpaceAfterAuto ? 14 : format.AfterSpacing;
+            info.Margins.Bottom = format.ContextualSpacing && next != null && next.StyleName == paragraph.StyleName ? 0 : format.SpaceAfterAuto ? info.BottomMargin : format.AfterSpacing;
             Borders borders = format.Borders;
             if (borders.Left.BorderType != BorderStyle.None)
                 info.Paddings.Left = -(borders.Left.Space + borders.Left.GetLineWidthValue());

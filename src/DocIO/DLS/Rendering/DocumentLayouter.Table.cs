@@ -31,7 +31,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 for (int h = 0; h < table.Rows.Count && table.Rows[h].IsHeader && h < firstRow; h++)
                 {
                     BodyPos[] rest;
-                    LayoutedWidget header = LayoutRow(table.Rows[h], null, x, ref y, area, true, out rest);
+                    LayoutedWidget header = LayoutRow(table.Rows[h], null, x, ref y, area, true, GetLastRow(tableWidget), out rest);
                     if (header != null) tableWidget.AddChild(header);
                 }
             int headerRows = tableWidget.ChildWidgets.Count;
@@ -41,13 +41,17 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 BodyPos[] cells = r == firstRow && start != null ? start.Cells : null;
                 bool mustPlace = forced && tableWidget.ChildWidgets.Count == headerRows;
                 BodyPos[] rest;
-                LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, ref y, area, mustPlace, out rest);
+                LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, ref y, area, mustPlace, GetLastRow(tableWidget), out rest);
                 if (row == null)
                 {
                     next = new TablePos { Row = r, Cells = cells };
                     break;
                 }
                 tableWidget.AddChild(row);
+                BodyPos[] carry = FitMergedContent(tableWidget, headerRows, forced, ref y, area);
+                if (carry != null)
+                    for (int i = 0; i < carry.Length; i++)
+                        if (carry[i] != null) (rest = rest ?? new BodyPos[carry.Length])[i] = carry[i];
                 if (rest != null)
                 {
                     next = new TablePos { Row = r, Cells = rest };
@@ -59,8 +63,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 Restore(area, snapshot);
                 return start ?? new TablePos();
             }
-            y = MergeCells(tableWidget, y, next != null);
-            ResolveBorders(tableWidget);
+            if (next != null)
+                CarryMergedContent(table, tableWidget, headerRows, forced, next);
+            MergeCells(tableWidget);
+            y += ResolveBorders(tableWidget, headerRows);
             tableWidget.Bounds = new RectangleF(x, tableWidget.Bounds.Y, width, y - tableWidget.Bounds.Y);
             area.Container.AddChild(tableWidget);
             area.Y = y;
@@ -116,8 +122,15 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return defaultValue;
         }
 
-        /// <summary>Lays a row out at y; null when it does not fit. rest is set when the row was split across pages.</summary>
-        private LayoutedWidget LayoutRow(WTableRow row, BodyPos[] start, float x, ref float y, Area area, bool mustPlace, out BodyPos[] rest)
+        private static LayoutedWidget GetLastRow(LayoutedWidget tableWidget) => tableWidget.ChildWidgets.Count > 0 ? tableWidget.ChildWidgets[tableWidget.ChildWidgets.Count - 1] : null;
+
+        /// <summary>The width a drawn border takes (0 for none).</summary>
+        private static float GetBorderWidth(CellLayoutInfo.CellBorder border)
+            => border == null || border.BorderType == BorderStyle.None || border.BorderType == BorderStyle.Cleared ? 0 : border.RenderingLineWidth;
+
+        /// <summary>Lays a row out at y below the row above (null for the first on the page); null when it does not fit.
+        /// rest is set when the row was split across pages.</summary>
+        private LayoutedWidget LayoutRow(WTableRow row, BodyPos[] start, float x, ref float y, Area area, bool mustPlace, LayoutedWidget above, out BodyPos[] rest)
         {
             rest = null;
             RowFormat format = row.RowFormat;
@@ -143,20 +156,25 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     float left = GetPadding(cell, Paddings.LeftKey, 5.4f), right = GetPadding(cell, Paddings.RightKey, 5.4f);
                     float top = GetPadding(cell, Paddings.TopKey, 0), bottom = GetPadding(cell, Paddings.BottomKey, 0);
                     CellLayoutInfo info = new CellLayoutInfo();
-                    info.Margins.Left = left; info.Margins.Right = right; info.Margins.Top = top; info.Margins.Bottom = bottom;
+                    // The top border (the heavier of this cell's and the bottom of the cell above) is drawn inside the cell, above its text.
+                    WTableCell upper = above != null ? FindCellAbove(above, cx) : null;
+                    float borderTop = GetBorderWidth(Heavier(upper != null ? ToCellBorder(upper.GetCellBorder(Border.BorderPositions.Bottom)) : null, ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Top))));
+                    info.Margins.Left = left; info.Margins.Right = right; info.Margins.Top = top + borderTop; info.Margins.Bottom = bottom;
                     info.Paddings.Left = left; info.Paddings.Right = right; info.Paddings.Top = top; info.Paddings.Bottom = bottom;
                     info.IsRowMergeContinue = cell.CellFormat.VerticalMerge == CellMerge.Continue;
                     info.IsRowMergeStart = cell.CellFormat.VerticalMerge == CellMerge.Start;
                     info.IsVerticalText = cell.CellFormat.TextDirection != TextDirection.Horizontal && cell.CellFormat.TextDirection != TextDirection.HorizontalFarEast;
+                    top += borderTop;
                     info.CellContentLayoutingBounds = new RectangleF(cx + left, y + top, Math.Max(0, widths[i] - left - right), 0);
                     cell.m_layoutInfo = info;
                     LayoutedWidget outer = new LayoutedWidget(cell, new RectangleF(cx, y, widths[i], 0));
                     BodyPos cellStart = start != null ? start[i] : null;
-                    IWidget innerWidget = cellStart != null ? (IWidget)new SplitWidgetContainer(cell, null, cellStart.Index) : cell;
+                    WTableCell source = info.IsRowMergeContinue && cellStart != null ? GetMergeStart(cell) : cell;
+                    IWidget innerWidget = cellStart != null ? (IWidget)new SplitWidgetContainer(source, null, cellStart.Index) : cell;
                     LayoutedWidget inner = new LayoutedWidget(innerWidget, new RectangleF(cx + left, y, Math.Max(0, widths[i] - left - right), 0));
                     Area cellArea = new Area { X = cx + left, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true, CanForce = pass == 0 || mustPlace };
-                    BodyPos pos = info.IsRowMergeContinue || start != null && cellStart == null ? null
-                        : LayoutItems(cell.ChildEntities, cellStart ?? new BodyPos(), cellArea);
+                    BodyPos pos = cellStart == null && (info.IsRowMergeContinue || start != null) ? null
+                        : LayoutItems(source.ChildEntities, m_cellStarts[outer] = cellStart ?? new BodyPos(), cellArea);
                     cellRest[i] = pos;
                     if (pos != null) split = true;
                     if (inner.ChildWidgets.Count > 0) placedAny = true;
@@ -235,39 +253,126 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return false;
         }
 
-        /// <summary>Stretches each vertically merged cell over its merged rows; the last of them grows when
-        /// the merged content needs more room (not when the merge goes on on the next page). Returns the table's new bottom.</summary>
-        private float MergeCells(LayoutedWidget tableWidget, float y, bool isSplit)
+        /// <summary>Stretches each vertically merged cell over its merged rows on the page.</summary>
+        private static void MergeCells(LayoutedWidget tableWidget)
         {
             LayoutedWidgetList rows = tableWidget.ChildWidgets;
             for (int r = 0; r < rows.Count; r++)
                 foreach (LayoutedWidget outer in rows[r].ChildWidgets)
                 {
-                    WTableCell cell = outer.Widget as WTableCell;
                     int end = r;
-                    for (WTableCell below; end + 1 < rows.Count && IsMergedDown(cell) && (below = FindCellAbove(rows[end + 1], outer.Bounds.X)) != null; end++)
-                        cell = below;
-                    if (end == r)
-                        continue;
-                    LayoutedWidgetList content = outer.ChildWidgets[0].ChildWidgets;
-                    Spacings margins = ((CellLayoutInfo)(outer.Widget as WTableCell).m_layoutInfo).Margins;
-                    float grow = content.Count == 0 ? 0 : outer.Bounds.Y + margins.Top + content[content.Count - 1].Bounds.Bottom - content[0].Bounds.Y
-                        + margins.Bottom - rows[end].Bounds.Bottom;
-                    if (grow > 0 && !(isSplit && end == rows.Count - 1 && IsMergedDown(cell)) && !((RowLayoutInfo)((WTableRow)rows[end].Widget).m_layoutInfo).IsExactlyRowHeight)
-                    {
-                        FinishRow((WTableRow)rows[end].Widget, rows[end], rows[end].Bounds.X, rows[end].Bounds.Y, rows[end].Bounds.Width, rows[end].Bounds.Height + grow);
-                        for (int k = end + 1; k < rows.Count; k++)
-                            rows[k].ShiftLocation(0, grow);
-                        y += grow;
-                    }
-                    FinishCell(outer, outer.Bounds.Y, rows[end].Bounds.Bottom - outer.Bounds.Y);
+                    for (LayoutedWidget below = outer; end + 1 < rows.Count && IsMergedDown(below.Widget as WTableCell) && (below = FindCellWidget(rows[end + 1], outer.Bounds.X)) != null; end++) { }
+                    if (end > r)
+                        FinishCell(outer, outer.Bounds.Y, rows[end].Bounds.Bottom - outer.Bounds.Y);
                 }
-            return y;
+        }
+
+        private readonly Dictionary<LayoutedWidget, BodyPos> m_cellStarts = new Dictionary<LayoutedWidget, BodyPos>();
+
+        /// <summary>The cell on the page that holds the content of the vertical merge the given cell belongs to.</summary>
+        private static LayoutedWidget GetMergeHolder(LayoutedWidgetList rows, int r, LayoutedWidget outer)
+        {
+            for (LayoutedWidget above; r > 0 && (outer.Widget as WTableCell).CellFormat.VerticalMerge == CellMerge.Continue
+                && (above = FindCellWidget(rows[--r], outer.Bounds.X)) != null && IsMergedDown(above.Widget as WTableCell); )
+                outer = above;
+            return outer;
+        }
+
+        /// <summary>The cell that starts the vertical merge a cell continues.</summary>
+        private static WTableCell GetMergeStart(WTableCell cell)
+        {
+            for (WTableRow row = cell.OwnerRow.PreviousSibling as WTableRow; row != null && cell.CellFormat.VerticalMerge == CellMerge.Continue; row = row.PreviousSibling as WTableRow)
+            {
+                WTableCell above = null;
+                foreach (WTableCell c in row.Cells)
+                    if (c.GetGridColumnIndex() == cell.GetGridColumnIndex()) above = c;
+                if (above == null) break;
+                cell = above;
+            }
+            return cell;
+        }
+
+        /// <summary>Lays a merged cell's content out again down to bottom; returns where it goes on (null when all fit).</summary>
+        private BodyPos CutCellContent(LayoutedWidget holder, float bottom, bool force)
+        {
+            BodyPos start;
+            if (!m_cellStarts.TryGetValue(holder, out start))
+                return null;
+            LayoutedWidget inner = holder.ChildWidgets[0];
+            WTableCell cell = holder.Widget as WTableCell, source = inner.Widget is SplitWidgetContainer ? (inner.Widget as SplitWidgetContainer).RealWidgetContainer as WTableCell : cell;
+            float top = holder.Bounds.Y + ((CellLayoutInfo)cell.m_layoutInfo).Margins.Top;
+            inner.ChildWidgets.Clear();
+            return LayoutItems(source.ChildEntities, start, new Area { X = inner.Bounds.X, Width = inner.Bounds.Width, Top = top, Y = top, Bottom = bottom, Container = inner, IsInCell = true, CanForce = force });
+        }
+
+        /// <summary>Grows the last placed row to hold the merged cells that end in it; where that runs past the page's foot,
+        /// the row is cut there and the merged content left over is returned by cell, to go on in the row on the next page.</summary>
+        private BodyPos[] FitMergedContent(LayoutedWidget tableWidget, int headerRows, bool forced, ref float y, Area area)
+        {
+            LayoutedWidgetList rows = tableWidget.ChildWidgets;
+            LayoutedWidget row = rows[rows.Count - 1];
+            if (((RowLayoutInfo)((WTableRow)row.Widget).m_layoutInfo).IsExactlyRowHeight)
+                return null;
+            float need = 0;
+            List<LayoutedWidget> holders = new List<LayoutedWidget>();
+            foreach (LayoutedWidget outer in row.ChildWidgets)
+            {
+                LayoutedWidget holder = GetMergeHolder(rows, rows.Count - 1, outer);
+                LayoutedWidgetList content = holder.ChildWidgets[0].ChildWidgets;
+                holders.Add(holder);
+                if (holder != outer && !IsMergedDown(outer.Widget as WTableCell) && content.Count > 0)
+                    need = Math.Max(need, content[content.Count - 1].Bounds.Bottom + ((CellLayoutInfo)(holder.Widget as WTableCell).m_layoutInfo).Margins.Bottom - row.Bounds.Bottom);
+            }
+            if (need <= 0)
+                return null;
+            bool cut = area.IsBody && row.Bounds.Bottom + need > area.Bottom + 0.01f && row.Bounds.Bottom <= area.Bottom + 0.01f;
+            float height = cut ? area.Bottom - row.Bounds.Y : row.Bounds.Height + need;
+            y += height - row.Bounds.Height;
+            FinishRow((WTableRow)row.Widget, row, row.Bounds.X, row.Bounds.Y, row.Bounds.Width, height);
+            if (!cut)
+                return null;
+            BodyPos[] carry = new BodyPos[row.ChildWidgets.Count];
+            for (int c = 0; c < carry.Length; c++)
+                if (holders[c] != row.ChildWidgets[c] && !IsMergedDown(row.ChildWidgets[c].Widget as WTableCell))
+                    carry[c] = CutCellContent(holders[c], area.Bottom - ((CellLayoutInfo)(holders[c].Widget as WTableCell).m_layoutInfo).Margins.Bottom, forced && holders[c].Bounds.Y <= rows[headerRows].Bounds.Y + 0.01f);
+            return carry;
+        }
+
+        /// <summary>Cuts the merged cells that go on past the page at the table's foot; what is left goes on in the cell
+        /// that continues the merge on the next page.</summary>
+        private void CarryMergedContent(WTable table, LayoutedWidget tableWidget, int headerRows, bool forced, TablePos next)
+        {
+            LayoutedWidgetList rows = tableWidget.ChildWidgets;
+            if (rows.Count <= headerRows)
+                return;
+            LayoutedWidget last = rows[rows.Count - 1];
+            WTableRow target = table.Rows[next.Row];
+            foreach (LayoutedWidget outer in last.ChildWidgets)
+            {
+                WTableCell cell = outer.Widget as WTableCell;
+                int index = -1;
+                for (int i = 0; i < target.Cells.Count; i++)
+                    if (target.Cells[i].GetGridColumnIndex() == cell.GetGridColumnIndex()) index = i;
+                if (!IsMergedDown(cell) || index < 0 || next.Cells != null && next.Cells[index] != null)
+                    continue;
+                LayoutedWidget holder = GetMergeHolder(rows, rows.Count - 1, outer);
+                BodyPos pos = CutCellContent(holder, last.Bounds.Bottom - ((CellLayoutInfo)(holder.Widget as WTableCell).m_layoutInfo).Margins.Bottom, forced && holder.Bounds.Y <= rows[headerRows].Bounds.Y + 0.01f);
+                if (pos == null)
+                    continue;
+                if (next.Cells == null)
+                {
+                    next.Cells = new BodyPos[target.Cells.Count];
+                    for (int i = 0; i < next.Cells.Length; i++)
+                        next.Cells[i] = target.Cells[i].CellFormat.VerticalMerge == CellMerge.Continue ? null : new BodyPos();
+                }
+                next.Cells[index] = pos;
+            }
         }
 
         /// <summary>Resolves each cell's borders (the heavier of two meeting borders) and merged cells' skipped edges.</summary>
-        private void ResolveBorders(LayoutedWidget tableWidget)
+        private float ResolveBorders(LayoutedWidget tableWidget, int headerRows)
         {
+            float bottomBorder = 0;
             for (int r = 0; r < tableWidget.ChildWidgets.Count; r++)
             {
                 LayoutedWidget row = tableWidget.ChildWidgets[r];
@@ -284,24 +389,35 @@ namespace Syncfusion.DocIO.DLS.Rendering
                         CellLayoutInfo previous = (row.ChildWidgets[c - 1].Widget as WTableCell).m_layoutInfo as CellLayoutInfo;
                         previous.RightBorder = info.LeftBorder = Heavier(previous.RightBorder, info.LeftBorder);
                     }
-                    if (r > 0)
+                    WTableCell above = r > 0 ? FindCellAbove(tableWidget.ChildWidgets[r - 1], row.ChildWidgets[c].Bounds.X) : null;
+                    if (above != null)
+                        info.TopBorder = Heavier((above.m_layoutInfo as CellLayoutInfo).BottomBorder, info.TopBorder);
+                    // A merge going on from the previous page starts again at the top of this one.
+                    if (r == headerRows && info.IsRowMergeContinue)
                     {
-                        WTableCell above = FindCellAbove(tableWidget.ChildWidgets[r - 1], row.ChildWidgets[c].Bounds.X);
-                        if (above != null)
-                            info.TopBorder = Heavier((above.m_layoutInfo as CellLayoutInfo).BottomBorder, info.TopBorder);
+                        info.IsRowMergeContinue = false;
+                        info.IsRowMergeStart = true;
                     }
-                    info.SkipTopBorder = info.IsRowMergeContinue;
+                    info.SkipTopBorder = info.IsRowMergeContinue && above != null && IsMergedDown(above);
+                    if (m_page != null)
+                        m_page.CellLayoutInfos[cell] = info;
                     WTableCell below = r + 1 < tableWidget.ChildWidgets.Count ? FindCellAbove(tableWidget.ChildWidgets[r + 1], row.ChildWidgets[c].Bounds.X) : null;
-                    info.SkipBottomBorder = below != null && (below.m_layoutInfo as CellLayoutInfo).IsRowMergeContinue;
+                    info.SkipBottomBorder = below != null && r + 1 > headerRows && (below.m_layoutInfo as CellLayoutInfo).IsRowMergeContinue;
+                    // The last row's bottom border is drawn below the row, in room the table keeps for it.
+                    if (r == tableWidget.ChildWidgets.Count - 1)
+                        bottomBorder = Math.Max(bottomBorder, info.BottomPadding = GetBorderWidth(info.BottomBorder));
                 }
             }
+            return bottomBorder;
         }
 
-        private static WTableCell FindCellAbove(LayoutedWidget row, float x)
+        private static WTableCell FindCellAbove(LayoutedWidget row, float x) => FindCellWidget(row, x)?.Widget as WTableCell;
+
+        private static LayoutedWidget FindCellWidget(LayoutedWidget row, float x)
         {
             foreach (LayoutedWidget cell in row.ChildWidgets)
                 if (Math.Abs(cell.Bounds.X - x) < 1)
-                    return cell.Widget as WTableCell;
+                    return cell;
             return null;
         }
 

@@ -22,6 +22,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
         internal int NumberOfBehindWidgetsInFooter { get; set; }
         internal LayoutedWidgetList FootnoteWidgets { get; } = new LayoutedWidgetList();
         internal LayoutedWidgetList EndnoteWidgets { get; } = new LayoutedWidgetList();
+        /// <summary>The layout info of each table cell on the page, set again before the page is drawn (a row split over pages has one per page).</summary>
+        internal Dictionary<WTableCell, ILayoutInfo> CellLayoutInfos { get; } = new Dictionary<WTableCell, ILayoutInfo>();
         internal List<TrackChangesMarkups> TrackChangesMarkups { get; } = new List<TrackChangesMarkups>();
         internal Image BackgroundImage { get; set; }
         internal Color BackgroundColor { get; set; }

@@ -237,7 +237,14 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                         m_doc.DefParaFormat.ImportContainer(m_state.Para);
                     break;
                 case "field": ReadField(null); break;
-                case "fldinst": StartField(Walk(null)); break;
+                case "fldinst":
+                    string code = Walk(null);
+                    // A SHAPE field only wraps the shape in its result: the result is read as plain content.
+                    if (m_fieldDepth > 0 && m_field == null && code.Trim().StartsWith("SHAPE"))
+                        m_field = new WField(m_doc);
+                    else
+                        StartField(code);
+                    break;
                 case "fldrslt":
                     StartField(string.Empty);
                     Body();
@@ -269,9 +276,9 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                         AddItem(picture);
                     break;
                 case "shp": ReadShape(); break;
-                case "shpinst": m_shape = ScanPicture() ?? m_shape; break;
+                case "shpinst": ReadShapeInstance(); break;
                 case "shprslt":
-                    if (m_shape != null)
+                    if (m_shp?.Item != null)
                         SkipGroup();
                     else
                         Body();
@@ -557,7 +564,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 StartField(page);
                 AddText("1");
             }
-            if (m_field != null)
+            if (m_field?.Owner != null)
             {
                 WFieldMark end = new WFieldMark(m_doc, FieldMarkType.FieldEnd);
                 m_field.FieldEnd = end;

@@ -189,7 +189,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "brdrbtw": m_border = new[] { f.Borders.Horizontal }; break;
                 case "brdrbar": m_border = new[] { f.Borders.Vertical }; break;
                 case "box": m_border = new[] { f.Borders.Top, f.Borders.Left, f.Borders.Bottom, f.Borders.Right }; break;
-                default: return BorderWord(w, p);
+                default: return FrameWord(w, p) || BorderWord(w, p);
             }
             return true;
         }
@@ -292,7 +292,11 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     case "pgbrdrb": m_border = new[] { setup.Borders.Bottom }; break;
                     case "pgbrdrl": m_border = new[] { setup.Borders.Left }; break;
                     case "pgbrdrr": m_border = new[] { setup.Borders.Right }; break;
-                    case "pgbrdropt": setup.PageBorderOffsetFrom = (p & 32) != 0 ? PageBorderOffsetFrom.PageEdge : PageBorderOffsetFrom.Text; break;
+                    case "pgbrdropt":
+                        setup.PageBordersApplyType = (p & 7) == 1 ? PageBordersApplyType.FirstPage : (p & 7) == 2 ? PageBordersApplyType.AllExceptFirstPage : PageBordersApplyType.AllPages;
+                        setup.IsFrontPageBorder = (p & 24) == 0;
+                        setup.PageBorderOffsetFrom = (p & 32) != 0 ? PageBorderOffsetFrom.PageEdge : PageBorderOffsetFrom.Text;
+                        break;
                     default: return false;
                 }
             }
@@ -413,6 +417,10 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     row.HeightType = p < 0 ? TableRowHeightType.Exactly : p > 0 ? TableRowHeightType.AtLeast : TableRowHeightType.Auto;
                     break;
                 case "trhdr": row.IsHeaderRow = on; break;
+                case "rtlrow":
+                case "ltrrow":
+                    row.Bidi = w == "rtlrow";
+                    break;
                 case "trautofit": row.IsAutoResized = on; break;
                 case "trpaddl": row.Paddings.Left = p / 20f; break;
                 case "trpaddt": row.Paddings.Top = p / 20f; break;

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace Syncfusion.DocIO.DLS.RtfStructure
 {
-    /// <summary>The RTF reader: font, colour, style, list and revision tables, old-style numbering, pictures and shapes.</summary>
+    /// <summary>The RTF reader: font, colour, style, list and revision tables, old-style numbering and pictures.</summary>
     internal partial class RtfParser
     {
         /// <summary>An old-style (\pn) numbering of a paragraph.</summary>
@@ -26,8 +26,6 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
         private readonly List<Tuple<WListFormat, int, int>> m_listRefs = new List<Tuple<WListFormat, int, int>>();
         private readonly List<string> m_authors = new List<string>();
         private Pn m_pn;
-        private WPicture m_shape;
-        private int[] m_shapeProps;
 
         private string StyleName(int number) => m_paraStyles.TryGetValue(number, out string name) ? name : "Normal";
 
@@ -410,7 +408,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
 
         #endregion
 
-        #region Pictures and shapes
+        #region Pictures
 
         /// <summary>Reads a \pict group; a PNG or JPEG picture at its goal size and scale, null for other kinds.</summary>
         private WPicture ReadPicture()
@@ -461,80 +459,6 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 return null;
             picture.Width = (size[0] > 0 ? size[0] / 20f : own.Width) * size[2] / 100;
             picture.Height = (size[1] > 0 ? size[1] / 20f : own.Height) * size[3] / 100;
-            return picture;
-        }
-
-        /// <summary>Reads a \shp group: a shape with a picture is placed as a floating picture; any other shows its \shprslt.</summary>
-        private void ReadShape()
-        {
-            WPicture outer = m_shape;
-            int[] props = m_shapeProps;
-            m_shape = null;
-            m_shapeProps = new[] { 0, 0, 0, 0, (int)HorizontalOrigin.Column, (int)VerticalOrigin.Paragraph, 3, 0 };
-            Body();
-            WPicture picture = m_shape;
-            if (picture != null)
-            {
-                int[] s = m_shapeProps;
-                if (s[2] > s[0] && s[3] > s[1])
-                {
-                    picture.Width = (s[2] - s[0]) / 20f;
-                    picture.Height = (s[3] - s[1]) / 20f;
-                }
-                picture.HorizontalPosition = s[0] / 20f;
-                picture.VerticalPosition = s[1] / 20f;
-                picture.HorizontalOrigin = (HorizontalOrigin)s[4];
-                picture.VerticalOrigin = (VerticalOrigin)s[5];
-                picture.IsBelowText = s[7] != 0;
-                picture.TextWrappingStyle = s[6] == 1 ? TextWrappingStyle.TopAndBottom : s[6] == 2 ? TextWrappingStyle.Square : s[6] == 4 ? TextWrappingStyle.Tight
-                    : s[6] == 5 ? TextWrappingStyle.Through : picture.IsBelowText ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText;
-                AddItem(picture);
-            }
-            m_shape = outer;
-            m_shapeProps = props;
-        }
-
-        /// <summary>Reads the rest of a shape group: its position words, and the first picture inside.</summary>
-        private WPicture ScanPicture()
-        {
-            WPicture picture = null;
-            for (int depth = 1; depth > 0;)
-            {
-                RtfTokenType t = Next();
-                if (t == RtfTokenType.Eof)
-                    break;
-                if (t == RtfTokenType.GroupEnd)
-                    depth--;
-                else if (t == RtfTokenType.GroupStart)
-                {
-                    if (GroupWord(out bool star) != "pict")
-                        depth++;
-                    else
-                    {
-                        WPicture inner = ReadPicture();
-                        picture = picture ?? inner;
-                    }
-                }
-                else if (t == RtfTokenType.ControlWord && m_shapeProps != null)
-                {
-                    int p = m_lexer.Param;
-                    switch (m_lexer.Value)
-                    {
-                        case "shpleft": m_shapeProps[0] = p; break;
-                        case "shptop": m_shapeProps[1] = p; break;
-                        case "shpright": m_shapeProps[2] = p; break;
-                        case "shpbottom": m_shapeProps[3] = p; break;
-                        case "shpbxmargin": m_shapeProps[4] = (int)HorizontalOrigin.Margin; break;
-                        case "shpbxpage": m_shapeProps[4] = (int)HorizontalOrigin.Page; break;
-                        case "shpbxcolumn": m_shapeProps[4] = (int)HorizontalOrigin.Column; break;
-                        case "shpbymargin": m_shapeProps[5] = (int)VerticalOrigin.Margin; break;
-                        case "shpbypage": m_shapeProps[5] = (int)VerticalOrigin.Page; break;
-                        case "shpbypara": m_shapeProps[5] = (int)VerticalOrigin.Paragraph; break;
-                        case "shpwr": m_shapeProps[6] = p; break;
-                        case "shpfblwtxt": m_shapeProps[7] = p; break;
-                    }
-                }
-            }
             return picture;
         }
 

@@ -8,6 +8,9 @@ namespace Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher
         internal ShapeOptions ShapeOptions { get; set; }
         /// <summary>Second option table (position and picture border colours).</summary>
         internal ShapeOptions ShapePosition { get; set; }
+        /// <summary>The shape type (MSOSPT) and the FSP flags (0x40 flip horizontal, 0x80 flip vertical).</summary>
+        internal int ShapeType { get; set; }
+        internal int Flags { get; set; }
 
         /// <summary>The value of an option from the main table, or its default.</summary>
         internal uint GetPropertyValue(int key) => ShapeOptions != null ? ShapeOptions.GetPropertyValue(key) : ShapeOptions.GetDefault(key);
