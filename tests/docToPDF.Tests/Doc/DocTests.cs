@@ -41,7 +41,7 @@ namespace docToPDF.Tests.Doc
         [InlineData("tables.doc", "First page header|Second heading|I. Roman one|I.1 Sub one|II. Roman two|V. Restarted at five|Span two|Outer mid|in1 in2|after inner"
             + "|Endnote here|Default header|After page break|Landscape section text.|i The endnote text.|Page III", "EMBED|PAGE ")]
         [InlineData("objects.doc", "Logo header|Kept inserted words deleted words end.|Floating: Lorem ipsum|Text in the box", "\b")]
-        [InlineData("drawings.doc", "In frame|rect|Formula:|Shapes here:|Before commented words after.|Point comment.", "EMBED|First remark")]
+        [InlineData("drawings.doc", "In frame|rect|Formula:|Shapes here:|Before commented words after.|Point comment.|First remark", "EMBED")]
         public void ConvertsWithTheProgram(string file, string expected, string forbidden)
         {
             string path = Path.Combine(TempDir(), file);
