@@ -14,6 +14,13 @@ namespace Syncfusion.DocToPDFConverter
         internal PdfDocument ConvertToPDF(WordDocument document)
         {
             WordDocument.RenderBaseHelper = new RenderBaseHelper();
+            // Characters the run's font lacks are drawn, and measured, in a font that has them.
+            List<FallbackFont> fallbackFonts = document.FontSettings.FallbackFonts;
+            if (fallbackFonts.Count == 0)
+            {
+                fallbackFonts.Add(new FallbackFont(0x0100, 0x2DFF, "DejaVu Sans, Arial Unicode MS, Segoe UI Symbol, OpenSymbol"));
+                fallbackFonts.Add(new FallbackFont(0x2E80, 0xFFEF, "Noto Sans CJK SC, WenQuanYi Zen Hei, Droid Sans Fallback, SimSun, MS Gothic, Arial Unicode MS, DejaVu Sans"));
+            }
             DocumentLayouter.ClearStatics();
             PDFDrawingContext.Bookmarks.Clear();
             PageCollection pages = new DocumentLayouter().Layout(document);
@@ -36,6 +43,7 @@ namespace Syncfusion.DocToPDFConverter
                         pair.Key.m_layoutInfo = pair.Value;
                     PDFDrawingContext context = new PDFDrawingContext(pdfPage.Graphics, graphics, GraphicsUnit.Point, pdf);
                     context.ExportBookmarks = ExportBookmarkType.Bookmarks;
+                    context.FallbackFonts = fallbackFonts;
                     context.Draw(page, ref autoTagCount);
                     context.DrawPageBorder(i, pages);
                     foreach (Dictionary<string, RectangleF> link in context.Hyperlinks)

@@ -110,8 +110,19 @@ namespace Syncfusion.DocIO.Rendering
                 if (c >= 0x0590 && !(c >= 0x2000 && c < 0x2100) || char.IsSurrogate(c)) { isSimple = false; break; }
             if (!isSimple)
             {
-                SizeF size = m_pixelGraphics.MeasureString(text, scaled, new PointF(0, 0), format);
-                return new SizeF(size.Width / 100, size.Height / 100);
+                // Short texts of other scripts (words, mostly) are measured once per font.
+                Dictionary<string, SizeF> words;
+                SizeF size;
+                if (!m_wordSizes.TryGetValue(font, out words))
+                    m_wordSizes[font] = words = new Dictionary<string, SizeF>();
+                if (text.Length > 64 || !words.TryGetValue(text, out size))
+                {
+                    size = m_pixelGraphics.MeasureString(text, scaled, new PointF(0, 0), format);
+                    size = new SizeF(size.Width / 100, size.Height / 100);
+                    if (text.Length <= 64)
+                        words[text] = size;
+                }
+                return size;
             }
             // Text of simple scripts is as wide as its characters' advances, which are measured once per font.
             float width = 0, height = 0;
@@ -130,6 +141,7 @@ namespace Syncfusion.DocIO.Rendering
         }
 
         private readonly Dictionary<Font, Dictionary<char, SizeF>> m_charSizes = new Dictionary<Font, Dictionary<char, SizeF>>();
+        private readonly Dictionary<Font, Dictionary<string, SizeF>> m_wordSizes = new Dictionary<Font, Dictionary<string, SizeF>>();
 
         /// <summary>The size of text drawn with the substitute font (the font that holds its characters).</summary>
         private SizeF MeasureString(string text, Font originalFont, Font substituteFont, StringFormat format, WCharacterFormat charFormat, FontScriptType scriptType)

@@ -382,11 +382,12 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         internal PdfFont GetFallbackPdfFont(PdfFont pdfFont, Font font, string text, FontScriptType scriptType, PdfStringFormat format)
             => GetFallbackPdfFont(pdfFont, font, text, scriptType, format, FallbackFonts, FontStreams, EmbedFonts || EmbedCompleteFonts, EmbedCompleteFonts);
 
-        /// <summary>The first fallback font whose Unicode range holds every character of the text, or the given font.</summary>
+        /// <summary>The given font when it has glyphs for the text; else the first font of the first fallback whose Unicode range
+        /// holds every character of the text that has them all.</summary>
         internal PdfFont GetFallbackPdfFont(PdfFont pdfFont, Font font, string text, FontScriptType scriptType, PdfStringFormat format,
             List<FallbackFont> fallbackFonts, Dictionary<string, Stream> fontStreams, bool embedFont, bool embedCompleteFont)
         {
-            if (fallbackFonts == null || string.IsNullOrEmpty(text))
+            if (fallbackFonts == null || string.IsNullOrEmpty(text) || (pdfFont as PdfTrueTypeFont)?.HasGlyphs(text) != false)
                 return pdfFont;
             foreach (FallbackFont fallback in fallbackFonts)
             {
@@ -398,9 +399,9 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     string fontName = name.Trim();
                     if (fontName.Length == 0 || fontName == pdfFont.Name) continue;
-                    Font candidate = new Font(fontName, font.Size, font.Style);
-                    if (candidate.Name == fontName)
-                        return CreatePdfFont(candidate, embedFont, embedCompleteFont, text);
+                    PdfFont candidate = CreatePdfFont(new Font(fontName, font.Size, font.Style), embedFont, embedCompleteFont, text);
+                    if ((candidate as PdfTrueTypeFont)?.HasGlyphs(text) != false)
+                        return candidate;
                 }
             }
             return pdfFont;

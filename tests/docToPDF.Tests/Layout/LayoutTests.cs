@@ -336,5 +336,87 @@ namespace docToPDF.Tests.Layout
             Assert.True(right.Bounds.X > left.Bounds.Right && Math.Abs(left.Bounds.Height - right.Bounds.Height) < 15);
             Assert.True(body.ChildWidgets[2].Bounds.Y >= Math.Max(left.Bounds.Bottom, right.Bounds.Bottom) - 0.01f);
         }
+
+        [Theory]
+        [InlineData("w:hAnchor=\"text\" w:x=\"1440\" w:vAnchor=\"text\"", 144, 72)]
+        [InlineData("w:hAnchor=\"margin\" w:xAlign=\"right\" w:vAnchor=\"margin\" w:y=\"1440\"", 396, 144)]
+        [InlineData("w:hAnchor=\"page\" w:xAlign=\"center\" w:vAnchor=\"page\" w:y=\"2880\"", 234, 144)]
+        public void FramedParagraphIsPlacedAtItsPositionAndTextWrapsBesideIt(string frame, float x, float y)
+        {
+            List<LayoutedWidget> items = Items(Layout(P("framed", "<w:framePr w:w=\"2880\" w:wrap=\"around\" " + frame + "/>") + P(Long(150)))[0]).ToList();
+            System.Drawing.RectangleF bounds = items[0].Bounds;
+            Assert.Equal(new[] { x, y, 144 }, new[] { bounds.X, bounds.Y, items[0].ChildWidgets[0].Bounds.Width }, new FloatNear());
+            Assert.Equal(72, items[1].Bounds.Y, 1);
+            Assert.Contains(items[1].ChildWidgets, l => l.Bounds.Y < bounds.Bottom && l.Bounds.Bottom > bounds.Y);
+            Assert.DoesNotContain(items[1].ChildWidgets, l => l.ChildWidgets.Any(w => w.Bounds.IntersectsWith(bounds)));
+        }
+
+        [Fact]
+        public void ColumnSectionBreakGoesOnInTheNextColumnOfThePage()
+        {
+            string cols = "<w:cols w:num=\"2\" w:space=\"720\"/>";
+            PageCollection pages = Layout(P("one") + P("", "<w:sectPr><w:pgSz w:w=\"12240\" w:h=\"15840\"/><w:pgMar w:top=\"1440\" w:right=\"1440\" w:bottom=\"1440\" w:left=\"1440\"/>" + cols + "</w:sectPr>") + P("two"), "<w:type w:val=\"nextColumn\"/>" + cols);
+            Assert.Single(pages);
+            Assert.Equal(new[] { 72f, 72 + 216 + 36 }, new[] { Lines(pages[0]).First().Bounds.X, Lines(pages[0]).Last().Bounds.X });
+            Assert.Equal(72, Lines(pages[0]).Last().Bounds.Y, 1);
+        }
+
+        [Fact]
+        public void RightToLeftRunsAndTableCellsAreInDisplayOrder()
+        {
+            string rtl = "<w:rtl/>", cells = "<w:tr>" + Cell(P("a")) + Cell(P("b")) + "</w:tr>";
+            Page page = Layout(P(Docx.R("שלום ", rtl) + Docx.R("world") + Docx.R(" עולם 12", rtl), "<w:bidi/>") + P(Docx.R("x שלום עולם y"))
+                + Table(cells).Replace("<w:tblGrid>", "<w:tblPr><w:bidiVisual/></w:tblPr><w:tblGrid>"))[0];
+            Func<LayoutedWidget, string> text = w => (w.Widget as SplitStringWidget)?.SplittedText ?? (w.Widget as WTextRange).Text;
+            List<LayoutedWidget> lines = Lines(page).ToList();
+            for (int i = 0; i < 2; i++)
+            {
+                List<LayoutedWidget> words = lines[i].ChildWidgets.Where(w => text(w).Trim().Length > 0).OrderBy(w => w.Bounds.X).ToList();
+                Assert.Equal(i == 0 ? "12|עולם|world|שלום" : "x|עולם|שלום|y", string.Join("|", words.Select(w => text(w).Trim())));
+                Assert.All(words, w => Assert.Equal(text(w).Any(c => c >= 0x590) ? Syncfusion.Office.CharacterRangeType.RTL : Syncfusion.Office.CharacterRangeType.None, w.CharacterRange));
+            }
+            Assert.Equal(540, lines[0].ChildWidgets.Max(w => w.Bounds.Right), 1);
+            LayoutedWidget row = Items(page).Last().ChildWidgets[0];
+            Assert.True(row.ChildWidgets[0].Bounds.X > row.ChildWidgets[1].Bounds.X);
+        }
+
+        [Theory]
+        [InlineData(@"\qr", 540)]
+        [InlineData(@"\ql", 72)]
+        public void RtfAlignsARightToLeftParagraphAsSeen(string align, float edge)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "layout_" + Guid.NewGuid().ToString("N") + ".rtf");
+            File.WriteAllText(path, @"{\rtf1\ansi\paperw12240\margl1440\margr1440\pard\rtlpar" + align + @" text\par}");
+            WordDocument document = new WordDocument();
+            document.Open(path);
+            File.Delete(path);
+            LayoutedWidget text = Lines(new DocumentLayouter().Layout(document)[0]).Single().ChildWidgets.Single();
+            Assert.Equal(edge, edge > 72 ? text.Bounds.Right : text.Bounds.X, 1);
+        }
+
+        [Fact]
+        public void TextTheFontLacksIsDrawnAndMeasuredInAFallbackFont()
+        {
+            WordDocument document = Docx.Open(Docx.P(Docx.R("a★★★★")));
+            MemoryStream stream = new MemoryStream();
+            new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Save(stream);
+            Assert.Contains("DejaVuSans", Encoding.GetEncoding(28591).GetString(stream.ToArray()));
+            LayoutedWidget stars = Lines(new DocumentLayouter().Layout(document)[0]).Single().ChildWidgets.Last();
+            System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans", document.Sections[0].Paragraphs[0].BreakCharacterFormat.GetFontSizeToRender());
+            Assert.Equal(DocumentLayouter.Measurer.MeasureString("★★★★", font, null, Syncfusion.Office.FontScriptType.English).Width, stars.Bounds.Width, 1);
+        }
+
+        [Fact]
+        public void FieldWithoutTextOfItsOwnIsNoTallerThanItsText()
+        {
+            string field = "<w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText>SHAPE</w:instrText></w:r><w:r><w:fldChar w:fldCharType=\"separate\"/></w:r><w:r><w:fldChar w:fldCharType=\"end\"/></w:r>";
+            Assert.Equal(Lines(Layout(P("text"))[0]).First().Bounds.Height, Lines(Layout("<w:p>" + field + Docx.R("text") + "</w:p>")[0]).First().Bounds.Height, 2);
+        }
+
+        private class FloatNear : IEqualityComparer<float>
+        {
+            public bool Equals(float a, float b) => Math.Abs(a - b) < 0.5f;
+            public int GetHashCode(float value) => 0;
+        }
     }
 }

@@ -36,14 +36,25 @@ namespace Syncfusion.DocIO.DLS.Rendering
         }
 
         /// <summary>Lays items out from pos into the area; returns where to go on, or null when all are laid out.</summary>
-        private BodyPos LayoutItems(EntityCollection items, BodyPos pos, Area area)
+        private BodyPos LayoutItems(EntityCollection items, BodyPos pos, Area area, int end = -1)
         {
             int keepStart = -1;
             Snapshot keep = default(Snapshot);
-            for (int i = pos.Index; i < items.Count; i++)
+            for (int i = pos.Index; i < (end < 0 ? items.Count : end); i++)
             {
                 Entity item = items[i];
                 object inner = i == pos.Index ? pos.Inner : null;
+                WParagraphFormat frame = end < 0 ? GetFrameFormat(item) : null;
+                if (frame != null)
+                {
+                    int last = i;
+                    while (last + 1 < items.Count && frame.IsInSameFrame(GetFrameFormat(items[last + 1]))) last++;
+                    if (!LayoutFrame(items, i, last + 1, frame, area))
+                        return new BodyPos { Index = i };
+                    i = last;
+                    keepStart = -1;
+                    continue;
+                }
                 Snapshot before = TakeSnapshot(area);
                 bool wasAtTop = area.IsAtTop && area.Container.ChildWidgets.Count == 0;
                 object next;

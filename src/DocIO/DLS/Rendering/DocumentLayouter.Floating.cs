@@ -177,6 +177,87 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return widget;
         }
 
+        /// <summary>The frame properties an item is laid out by: a framed paragraph's, or a framed table's first paragraph's.</summary>
+        private static WParagraphFormat GetFrameFormat(Entity item)
+        {
+            WParagraph paragraph = item as WParagraph;
+            WTable table = item as WTable;
+            if (table != null && table.IsFrame && !table.IsInCell)
+                paragraph = table.Rows[0].Cells[0].Paragraphs[0];
+            else if (paragraph == null || !paragraph.ParagraphFormat.IsInFrame())
+                return null;
+            return paragraph.ParagraphFormat.DropCap == 0 ? paragraph.ParagraphFormat : null;
+        }
+
+        /// <summary>Lays the items of a frame out at the frame's size and position (alignment codes -4, -8 ... or an offset from
+        /// the margin, page or column and the margin, page or text); text after it wraps around it.
+        /// False when a frame that goes with the text does not fit on the rest of the page.</summary>
+        private bool LayoutFrame(EntityCollection items, int first, int end, WParagraphFormat frame, Area area)
+        {
+            WPageSetup setup = m_section.PageSetup;
+            List<WrapFloat> saved = new List<WrapFloat>(m_wrapFloats);
+            m_wrapFloats.Clear();
+            LayoutedWidget box = new LayoutedWidget(area.Container.Widget);
+            Area inner = new Area { Width = frame.FrameWidth > 0 ? frame.FrameWidth : area.Width, Bottom = float.MaxValue, Container = box };
+            Snapshot start = TakeSnapshot(inner);
+            LayoutItems(items, new BodyPos { Index = first }, inner, end);
+            float width = inner.Width, height = inner.Y;
+            if (frame.FrameWidth <= 0)
+            {
+                width = 0;
+                foreach (LayoutedWidget item in box.ChildWidgets)
+                    width = Math.Max(width, GetContentRight(item));
+                width = Math.Min(area.Width, width + 0.5f);
+            }
+            Restore(inner, start);
+            height = frame.FrameHeightRule == 2 ? frame.FrameHeight : frame.FrameHeightRule == 1 ? Math.Max(frame.FrameHeight, height) : height;
+            bool even = m_doc.DOP.MirrorMargins && m_page != null && m_page.Number % 2 == 0;
+            float refX = frame.FrameHorizontalPos == 1 ? 0 : frame.FrameHorizontalPos == 0 && m_body != null ? m_body.Bounds.X : area.X;
+            float refWidth = frame.FrameHorizontalPos == 1 ? setup.PageSize.Width : frame.FrameHorizontalPos == 0 && m_body != null ? setup.ClientWidth : area.Width;
+            float fx = frame.FrameX, fy = frame.FrameY;
+            int hCode = fx <= 0 && fx >= -16 && fx % 4 == 0 ? (int)-fx / 4 : -1;
+            if (hCode == 3 || hCode == 4) hCode = hCode == 3 == even ? 2 : 0;
+            float x = hCode == 0 ? refX : hCode == 1 ? refX + (refWidth - width) / 2 : hCode == 2 ? refX + refWidth - width : refX + fx;
+            float y = area.Y + fy;
+            if (frame.FrameVerticalPos != 2)
+            {
+                float refY = frame.FrameVerticalPos == 1 ? 0 : Math.Abs(setup.Margins.Top), refHeight = frame.FrameVerticalPos == 1 ? setup.PageSize.Height : setup.ClientHeight;
+                int vCode = fy < 0 && fy >= -20 && fy % 4 == 0 ? (int)-fy / 4 : 0;
+                y = vCode == 0 ? refY + fy : vCode == 2 ? refY + (refHeight - height) / 2 : vCode == 3 || vCode == 5 ? refY + refHeight - height : refY;
+            }
+            else if (area.IsBody && y + height > area.Bottom + 0.01f && !area.IsAtTop)
+            {
+                m_wrapFloats.AddRange(saved);
+                return false;
+            }
+            Area placed = new Area { X = x, Width = width, Top = y, Y = y, Bottom = float.MaxValue, Container = area.Container };
+            LayoutItems(items, new BodyPos { Index = first }, placed, end);
+            m_wrapFloats.Clear();
+            m_wrapFloats.AddRange(saved);
+            float h = frame.FrameHorizontalDistanceFromText, v = frame.FrameVerticalDistanceFromText;
+            HeaderFooterType? header = (area.Container.Widget as HeaderFooter)?.Type;
+            // Text wraps around the frame; not in a footer or note, which are laid out away from their place and moved.
+            if (frame.WrapFrameAround != 3 && (area.IsBody || area.IsInCell || header == HeaderFooterType.OddHeader || header == HeaderFooterType.EvenHeader || header == HeaderFooterType.FirstPageHeader))
+                m_wrapFloats.Add(new WrapFloat { Bounds = RectangleF.FromLTRB(x - h, y - v, x + width + h, y + height + v), IsTopAndBottom = frame.WrapFrameAround == 1 });
+            return true;
+        }
+
+        /// <summary>The right end of a laid-out table, or of the text of a paragraph's longest line.</summary>
+        private static float GetContentRight(LayoutedWidget item)
+        {
+            if (item.Widget is WTable)
+                return item.Bounds.Right;
+            float right = 0;
+            foreach (LayoutedWidget line in item.ChildWidgets)
+            {
+                float x = line.Bounds.X;
+                foreach (LayoutedWidget child in line.ChildWidgets)
+                    x += IsFloating(child.Widget as Entity) ? 0 : child.Bounds.Width;
+                right = Math.Max(right, x);
+            }
+            return right;
+        }
+
         /// <summary>Narrows a line to the widest gap between the floats it meets; returns a lower y when the line must go below a float.</summary>
         private float FitBesideFloats(Area area, float y, float height, ref float left, ref float right, List<RectangleF> intersecting)
         {

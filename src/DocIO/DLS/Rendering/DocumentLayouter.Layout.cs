@@ -59,12 +59,16 @@ namespace Syncfusion.DocIO.DLS.Rendering
             {
                 WSection section = document.Sections[s];
                 bool continuous = m_page != null && section.BreakCode == SectionBreakCode.NoBreak;
+                // A column break goes on in the next column of the page when the new section has as many columns.
+                bool nextColumn = m_page != null && section.BreakCode == SectionBreakCode.NewColumn && m_column + 1 < m_columns.Count && section.Columns.Count == m_columns.Count;
                 m_section = section;
                 if (section.PageSetup.RestartPageNumbering || m_page == null)
                     m_displayNumberBase = m_pages.Count - (section.PageSetup.RestartPageNumbering ? section.PageSetup.PageStartingNumber - 1 : 0);
-                m_sectionStartPage = continuous ? m_pages.Count - 1 : m_pages.Count;
+                m_sectionStartPage = continuous || nextColumn ? m_pages.Count - 1 : m_pages.Count;
                 if (continuous)
                     StartColumns(section, m_y);
+                else if (nextColumn)
+                    m_y = m_columns[++m_column].Y;
                 else
                 {
                     NewPage(section);
@@ -107,6 +111,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             BodyPos pos = new BodyPos(), pageStart = pos;
             Snapshot start = TakeBodySnapshot();
             float maxY = m_y;
+            bool midColumns = m_column > 0;
             while (true)
             {
                 Area area = CreateColumnArea(m_bodyBottom - m_footnoteHeight);
@@ -126,10 +131,11 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     pageStart = pos;
                     start = TakeBodySnapshot();
                     maxY = m_y;
+                    midColumns = false;
                 }
                 pos.Break = null;
             }
-            if (balance && m_columns.Count > 1)
+            if (balance && m_columns.Count > 1 && !midColumns)
             {
                 float top = m_columns[0].Y, low = (maxY - top) / m_columns.Count, high = maxY - top;
                 for (int i = 0; i < 8 && high - low > 1; i++)
@@ -378,7 +384,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     body.AddChild(column);
                 }
                 column.AddChild(item);
-                column.Bounds = RectangleF.FromLTRB(column.Bounds.X, column.Bounds.Y, column.Bounds.Right, Math.Max(column.Bounds.Bottom, item.Bounds.Bottom));
+                column.Bounds = RectangleF.FromLTRB(column.Bounds.X, Math.Min(column.Bounds.Y, item.Bounds.Y), column.Bounds.Right, Math.Max(column.Bounds.Bottom, item.Bounds.Bottom));
             }
             if (column != null)
                 column.ChildWidgets[column.ChildWidgets.Count - 1].IsLastItemInPage = true;

@@ -31,6 +31,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             internal string TextTag;
             internal LayoutedWidget Widget;
             internal bool IsLineEnd;
+            /// <summary>The bidirectional level (odd for right-to-left).</summary>
+            internal int Level;
         }
 
         private class Line
@@ -98,6 +100,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     listWidth = GetListTab(paragraph, info, area, lineLeft);
                 Line line = null;
                 float textLeft = lineLeft + listWidth, lineHeight = 0, extra = 0;
+                // A right-to-left paragraph's indents and list label are at the right.
+                if (format.Bidi)
+                {
+                    textLeft = area.X + info.Margins.Right;
+                    lineRight = area.Right - info.Margins.Left - indent - listWidth;
+                }
                 List<RectangleF> intersecting = new List<RectangleF>();
                 for (int attempt = 0; attempt < 20; attempt++)
                 {
@@ -632,7 +640,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             IWidget lineWidget = lineOwner != null ? (IWidget)lineOwner : new SplitWidgetContainer(paragraph, start.Item < items.Count ? items[start.Item] : null, start.Item);
             LayoutedWidget lw = new LayoutedWidget(lineWidget, new RectangleF(left, y, right - left, height));
             m_lineEnds[lw] = new ParaPos { Item = line.EndItem, Offset = line.EndOffset };
-            HorizontalAlignment alignment = paragraph.ParagraphFormat.HorizontalAlignment;
+            bool rtl = paragraph.ParagraphFormat.Bidi;
+            HorizontalAlignment alignment = paragraph.ParagraphFormat.GetAlignmentToRender();
             bool isLast = line.EndsParagraph || line.Break == BreakType.PageBreak || line.Break == BreakType.ColumnBreak;
             float natural = 0, trailing = 0;
             int spaces = 0;
@@ -654,16 +663,26 @@ namespace Syncfusion.DocIO.DLS.Rendering
             }
             float free = right - left - (natural - trailing);
             bool justify = (alignment == HorizontalAlignment.Justify || alignment >= HorizontalAlignment.JustifyMedium) && !isLast || alignment == HorizontalAlignment.Distribute;
-            float x = left + (alignment == HorizontalAlignment.Center ? Math.Max(0, free) / 2 : alignment == HorizontalAlignment.Right ? Math.Max(0, free) : 0);
+            // A right-to-left line that is not stretched starts at the right; its trailing spaces go to the left end.
+            bool toRight = alignment == HorizontalAlignment.Right || rtl && !justify && alignment != HorizontalAlignment.Center && alignment != HorizontalAlignment.Left;
+            float x = left + (alignment == HorizontalAlignment.Center ? Math.Max(0, free) / 2 : toRight ? Math.Max(0, free) : 0) - (rtl ? trailing : 0);
             float perSpace = justify && spaces > 0 && free > 0 ? free / spaces : 0;
             HAlignment hAlign = alignment == HorizontalAlignment.Center ? HAlignment.Center : alignment == HorizontalAlignment.Right ? HAlignment.Right
                 : alignment == HorizontalAlignment.Distribute ? HAlignment.Distributed : justify || alignment == HorizontalAlignment.Justify ? HAlignment.Justify : HAlignment.Left;
             float baseline = y + extra + line.Ascent;
             // Text is placed in runs of one character class (below U+00FF or not), and justified text word by word with the
             // space each word gets, so that every piece is drawn exactly where it is laid out.
+            // Right-to-left text is cut where its bidirectional level changes and the pieces are put in display order.
+            int[][] levels = GetBidiLevels(line.Pieces, rtl);
             List<Piece> pieces = new List<Piece>();
-            foreach (Piece piece in line.Pieces)
-                pieces.AddRange(piece.Text != null ? SplitPiece(piece, piece == lastText, perSpace > 0) : new List<Piece> { piece });
+            for (int i = 0; i < line.Pieces.Count; i++)
+            {
+                Piece piece = line.Pieces[i];
+                piece.Level = levels != null ? levels[i][0] : 0;
+                pieces.AddRange(piece.Text != null ? SplitPiece(piece, piece == lastText, perSpace > 0, levels?[i]) : new List<Piece> { piece });
+            }
+            if (levels != null)
+                ReorderByLevels(pieces);
             if (perSpace > 0)
                 hAlign = HAlignment.Left;
             foreach (Piece piece in pieces)
@@ -691,7 +710,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 item.TextTag = piece.TextTag;
                 item.IsContainsSpaceCharAtEnd = piece.Text != null && piece.Text.EndsWith(" ");
                 if (range != null)
-                    item.CharacterRange = range.CharacterRange;
+                    item.CharacterRange = piece.Level % 2 == 1 && piece.Text != null ? CharacterRangeType.RTL : range.CharacterRange;
                 lw.IsTrackChanges |= piece.Item.IsInsertRevision || piece.Item.IsDeleteRevision;
                 lw.AddChild(item);
                 if (piece.Widget != null)
@@ -712,7 +731,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
         }
 
         /// <summary>A text piece cut where its characters change class, and after each word's spaces when justified.</summary>
-        private List<Piece> SplitPiece(Piece piece, bool isLineEnd, bool byWords)
+        private List<Piece> SplitPiece(Piece piece, bool isLineEnd, bool byWords, int[] levels)
         {
             List<Piece> parts = new List<Piece>();
             WTextRange range = piece.Item as WTextRange;
@@ -720,15 +739,85 @@ namespace Syncfusion.DocIO.DLS.Rendering
             int start = 0;
             for (int i = 1; i <= text.Length; i++)
             {
-                bool cut = i == text.Length || (text[i] < 0xFF) != (text[i - 1] < 0xFF) || byWords && text[i - 1] == ' ' && text[i] != ' ';
+                bool cut = i == text.Length || (text[i] < 0xFF) != (text[i - 1] < 0xFF) || byWords && text[i - 1] == ' ' && text[i] != ' ' || levels != null && levels[i] != levels[i - 1];
                 if (!cut)
                     continue;
                 string part = text.Substring(start, i - start);
                 parts.Add(new Piece { Item = piece.Item, Start = piece.Start + start, Length = part.Length, Text = part, Width = part.Length == text.Length ? piece.Width : MeasureText(range, part),
-                    Height = piece.Height, Ascent = piece.Ascent, PrevTab = piece.PrevTab, IsLineEnd = isLineEnd && i == text.Length });
+                    Height = piece.Height, Ascent = piece.Ascent, PrevTab = piece.PrevTab, IsLineEnd = isLineEnd && i == text.Length, Level = levels != null ? levels[start] : 0 });
                 start = i;
             }
             return parts;
+        }
+
+        /// <summary>The bidirectional level of each character of a line's pieces (one for a piece without text), by the Unicode
+        /// rules without explicit embeddings; null for a left-to-right paragraph's line without right-to-left text.</summary>
+        private static int[][] GetBidiLevels(List<Piece> pieces, bool rtl)
+        {
+            // Classes: 0 neutral, 1 left-to-right, 2 right-to-left, 3 number, 4 number separator.
+            List<int> classes = new List<int>();
+            bool any = rtl;
+            foreach (Piece piece in pieces)
+            {
+                if (string.IsNullOrEmpty(piece.Text))
+                {
+                    classes.Add(0);
+                    continue;
+                }
+                bool rtlRun = (piece.Item as WTextRange).CharacterFormat.Bidi;
+                foreach (char c in piece.Text)
+                {
+                    int k = c >= '0' && c <= '9' || c >= '\u0660' && c <= '\u0669' || c >= '\u06F0' && c <= '\u06F9' ? 3
+                        : c >= '\u0590' && c <= '\u08FF' || c >= '\uFB1D' && c <= '\uFDFF' || c >= '\uFE70' && c <= '\uFEFF' ? 2
+                        : char.IsLetter(c) || c > '\u2E7F' ? 1 : ".,:/".IndexOf(c) >= 0 ? 4 : rtlRun ? 2 : 0;
+                    any |= k == 2;
+                    classes.Add(k);
+                }
+            }
+            if (!any)
+                return null;
+            int n = classes.Count, baseClass = rtl ? 2 : 1;
+            for (int i = 0; i < n; i++)
+                if (classes[i] == 4)
+                    classes[i] = i > 0 && i + 1 < n && classes[i - 1] == 3 && classes[i + 1] == 3 ? 3 : 0;
+            // Numbers after left-to-right text are left-to-right.
+            for (int i = 0, strong = baseClass; i < n; i++)
+                if (classes[i] == 1 || classes[i] == 2) strong = classes[i];
+                else if (classes[i] == 3 && strong == 1) classes[i] = 1;
+            // Neutrals between two of one direction (numbers count as right-to-left) take it, others the paragraph's.
+            for (int i = 0; i < n; i++)
+            {
+                if (classes[i] != 0) continue;
+                int j = i;
+                while (j < n && classes[j] == 0) j++;
+                int before = i > 0 ? Math.Min(classes[i - 1], 2) : baseClass, after = j < n ? Math.Min(classes[j], 2) : baseClass;
+                for (int k = i; k < j; k++) classes[k] = before == after ? before : baseClass;
+                i = j - 1;
+            }
+            int[][] levels = new int[pieces.Count][];
+            for (int p = 0, i = 0; p < pieces.Count; p++)
+            {
+                levels[p] = new int[Math.Max(1, pieces[p].Text?.Length ?? 0)];
+                for (int k = 0; k < levels[p].Length; k++, i++)
+                    levels[p][k] = classes[i] == 2 ? 1 : classes[i] == 3 || rtl ? 2 : 0;
+            }
+            return levels;
+        }
+
+        /// <summary>Puts pieces in display order: from the highest level down to 1, each run at that level or higher is reversed.</summary>
+        private static void ReorderByLevels(List<Piece> pieces)
+        {
+            int max = 0;
+            foreach (Piece piece in pieces) max = Math.Max(max, piece.Level);
+            for (int level = max; level >= 1; level--)
+                for (int i = 0; i < pieces.Count; i++)
+                {
+                    if (pieces[i].Level < level) continue;
+                    int j = i;
+                    while (j < pieces.Count && pieces[j].Level >= level) j++;
+                    pieces.Reverse(i, j - i);
+                    i = j;
+                }
         }
 
         private static int CountSpaces(string text)
@@ -791,7 +880,11 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     piece.Ascent = GetFontAscent(resultFormat);
                 }
                 else
+                {
+                    // A field that shows no text of its own (its result items follow it) stands as high as its font, no higher.
                     size = new SizeF(0, fontHeight);
+                    piece.Ascent = fontAscent;
+                }
                 if (field.m_layoutInfo == null)
                     field.m_layoutInfo = new LayoutInfo { Size = size };
             }
@@ -949,7 +1042,31 @@ namespace Syncfusion.DocIO.DLS.Rendering
             public SizeF Measure(string text) => new SizeF(m_layouter.MeasureText(m_range, text), 0);
         }
 
-        private float MeasureText(WTextRange range, string text) => text.Length == 0 ? 0 : MeasureTextRange(range, text).Width;
+        /// <summary>The width of text as drawn: in runs of one character class (below U+00FF or not), each in its font or,
+        /// when that lacks the run's characters, its fallback font.</summary>
+        private float MeasureText(WTextRange range, string text)
+        {
+            WCharacterFormat format = range.CharacterFormat;
+            Font font = GetFont(format, range.ScriptType);
+            if (text.Length == 0)
+                return 0;
+            List<KeyValuePair<string, Font>> runs = new List<KeyValuePair<string, Font>>();
+            bool fallback = false;
+            for (int start = 0, i = IsLatin(text) ? int.MaxValue : 1; i <= text.Length; i++)
+                if (i == text.Length || (text[i] < 0xFF) != (text[i - 1] < 0xFF))
+                {
+                    string run = text.Substring(start, i - start);
+                    runs.Add(new KeyValuePair<string, Font>(run, GetFallbackFont(font, run, format, range.ScriptType)));
+                    fallback |= runs[runs.Count - 1].Value != font;
+                    start = i;
+                }
+            if (!fallback)
+                return Measurer.MeasureString(text, font, null, format, false, range.ScriptType).Width;
+            float width = 0;
+            foreach (KeyValuePair<string, Font> run in runs)
+                width += Measurer.MeasureString(run.Key, run.Value, null, format, false, range.ScriptType).Width;
+            return width;
+        }
 
         private float MeasureString(string text, WCharacterFormat format)
             => string.IsNullOrEmpty(text) ? 0 : Measurer.MeasureString(text, GetFont(format, FontScriptType.English), null, format, false, FontScriptType.English).Width;

@@ -31,7 +31,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 for (int h = 0; h < table.Rows.Count && table.Rows[h].IsHeader && h < firstRow; h++)
                 {
                     BodyPos[] rest;
-                    LayoutedWidget header = LayoutRow(table.Rows[h], null, x, ref y, area, true, GetLastRow(tableWidget), out rest);
+                    LayoutedWidget header = LayoutRow(table.Rows[h], null, x, width, ref y, area, true, GetLastRow(tableWidget), out rest);
                     if (header != null) tableWidget.AddChild(header);
                 }
             int headerRows = tableWidget.ChildWidgets.Count;
@@ -41,7 +41,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 BodyPos[] cells = r == firstRow && start != null ? start.Cells : null;
                 bool mustPlace = forced && tableWidget.ChildWidgets.Count == headerRows;
                 BodyPos[] rest;
-                LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, ref y, area, mustPlace, GetLastRow(tableWidget), out rest);
+                LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, width, ref y, area, mustPlace, GetLastRow(tableWidget), out rest);
                 if (row == null)
                 {
                     next = new TablePos { Row = r, Cells = cells };
@@ -129,8 +129,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             => border == null || border.BorderType == BorderStyle.None || border.BorderType == BorderStyle.Cleared ? 0 : border.RenderingLineWidth;
 
         /// <summary>Lays a row out at y below the row above (null for the first on the page); null when it does not fit.
-        /// rest is set when the row was split across pages.</summary>
-        private LayoutedWidget LayoutRow(WTableRow row, BodyPos[] start, float x, ref float y, Area area, bool mustPlace, LayoutedWidget above, out BodyPos[] rest)
+        /// rest is set when the row was split across pages. A right-to-left table's cells are placed from the right of its width.</summary>
+        private LayoutedWidget LayoutRow(WTableRow row, BodyPos[] start, float x, float tableWidth, ref float y, Area area, bool mustPlace, LayoutedWidget above, out BodyPos[] rest)
         {
             rest = null;
             RowFormat format = row.RowFormat;
@@ -143,7 +143,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             LayoutedWidget rowWidget = new LayoutedWidget(row);
             bool canSplit = format.IsBreakAcrossPages && !exact && area.IsBody;
             BodyPos[] cellRest = new BodyPos[row.Cells.Count];
-            bool split = false, placedAny = false;
+            bool split = false, placedAny = false, rtl = row.OwnerTable.TableFormat.Bidi;
             for (int pass = 0; pass < 2; pass++)
             {
                 rowWidget.ChildWidgets.Clear();
@@ -156,8 +156,9 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     float left = GetPadding(cell, Paddings.LeftKey, 5.4f), right = GetPadding(cell, Paddings.RightKey, 5.4f);
                     float top = GetPadding(cell, Paddings.TopKey, 0), bottom = GetPadding(cell, Paddings.BottomKey, 0);
                     CellLayoutInfo info = new CellLayoutInfo();
+                    float cellX = rtl ? 2 * x + tableWidth - cx - widths[i] : cx, textX = cellX + (rtl ? right : left);
                     // The top border (the heavier of this cell's and the bottom of the cell above) is drawn inside the cell, above its text.
-                    WTableCell upper = above != null ? FindCellAbove(above, cx) : null;
+                    WTableCell upper = above != null ? FindCellAbove(above, cellX) : null;
                     float borderTop = GetBorderWidth(Heavier(upper != null ? ToCellBorder(upper.GetCellBorder(Border.BorderPositions.Bottom)) : null, ToCellBorder(cell.GetCellBorder(Border.BorderPositions.Top))));
                     info.Margins.Left = left; info.Margins.Right = right; info.Margins.Top = top + borderTop; info.Margins.Bottom = bottom;
                     info.Paddings.Left = left; info.Paddings.Right = right; info.Paddings.Top = top; info.Paddings.Bottom = bottom;
@@ -165,14 +166,14 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     info.IsRowMergeStart = cell.CellFormat.VerticalMerge == CellMerge.Start;
                     info.IsVerticalText = cell.CellFormat.TextDirection != TextDirection.Horizontal && cell.CellFormat.TextDirection != TextDirection.HorizontalFarEast;
                     top += borderTop;
-                    info.CellContentLayoutingBounds = new RectangleF(cx + left, y + top, Math.Max(0, widths[i] - left - right), 0);
+                    info.CellContentLayoutingBounds = new RectangleF(textX, y + top, Math.Max(0, widths[i] - left - right), 0);
                     cell.m_layoutInfo = info;
-                    LayoutedWidget outer = new LayoutedWidget(cell, new RectangleF(cx, y, widths[i], 0));
+                    LayoutedWidget outer = new LayoutedWidget(cell, new RectangleF(cellX, y, widths[i], 0));
                     BodyPos cellStart = start != null ? start[i] : null;
                     WTableCell source = info.IsRowMergeContinue && cellStart != null ? GetMergeStart(cell) : cell;
                     IWidget innerWidget = cellStart != null ? (IWidget)new SplitWidgetContainer(source, null, cellStart.Index) : cell;
-                    LayoutedWidget inner = new LayoutedWidget(innerWidget, new RectangleF(cx + left, y, Math.Max(0, widths[i] - left - right), 0));
-                    Area cellArea = new Area { X = cx + left, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true, CanForce = pass == 0 || mustPlace };
+                    LayoutedWidget inner = new LayoutedWidget(innerWidget, new RectangleF(textX, y, Math.Max(0, widths[i] - left - right), 0));
+                    Area cellArea = new Area { X = textX, Width = inner.Bounds.Width, Top = y + top, Y = y + top, Bottom = bottomLimit == float.MaxValue ? float.MaxValue : bottomLimit - bottom, Container = inner, IsInCell = true, CanForce = pass == 0 || mustPlace };
                     BodyPos pos = cellStart == null && (info.IsRowMergeContinue || start != null) ? null
                         : LayoutItems(source.ChildEntities, m_cellStarts[outer] = cellStart ?? new BodyPos(), cellArea);
                     cellRest[i] = pos;
@@ -187,7 +188,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 if (pass == 0 && y + contentHeight <= area.Bottom + 0.01f || pass == 0 && mustPlace && !canSplit)
                 {
                     split = false;
-                    FinishRow(row, rowWidget, x, y, cx - x, contentHeight);
+                    FinishRow(row, rowWidget, rtl ? 2 * x + tableWidth - cx : x, y, cx - x, contentHeight);
                     y += contentHeight;
                     return rowWidget;
                 }
@@ -200,7 +201,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     float height = Math.Max(area.Bottom - y, 0);
                     if (!split)
                         height = Math.Min(height, contentHeight);
-                    FinishRow(row, rowWidget, x, y, cx - x, height);
+                    FinishRow(row, rowWidget, rtl ? 2 * x + tableWidth - cx : x, y, cx - x, height);
                     y += height;
                     if (split)
                         rest = cellRest;

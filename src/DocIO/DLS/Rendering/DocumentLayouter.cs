@@ -37,13 +37,43 @@ namespace Syncfusion.DocIO.DLS.Rendering
         /// <summary>Clears the per-document state before a new document is laid out and drawn.</summary>
         internal static void ClearStatics()
         {
-            m_bookmarks = null; m_bookmarkHyperlinks = null; m_equationFields = null; PageNumber = 0; m_fonts = null; m_measurer = null;
+            m_bookmarks = null; m_bookmarkHyperlinks = null; m_equationFields = null; PageNumber = 0; m_fonts = null; m_measurer = null; m_fallbackFonts = null;
         }
 
         internal float GetSubSuperScriptFontSize(Font font) => font.Size / 1.5f;
 
         internal SizeF MeasureTextRange(WTextRange textRange, string text)
-            => Measurer.MeasureString(text, GetFont(textRange.CharacterFormat, textRange.ScriptType), null, textRange.CharacterFormat, false, textRange.ScriptType);
+        {
+            WCharacterFormat format = textRange.CharacterFormat;
+            return Measurer.MeasureString(text, GetFallbackFont(GetFont(format, textRange.ScriptType), text, format, textRange.ScriptType), null, format, false, textRange.ScriptType);
+        }
+
+        [ThreadStatic] private static Dictionary<Font, Dictionary<string, Font>> m_fallbackFonts;
+
+        /// <summary>The font text is drawn in: the given font, or the document's fallback font that has the characters it lacks
+        /// (as the drawing chooses it; Latin-1 text keeps its font).</summary>
+        internal static Font GetFallbackFont(Font font, string text, WCharacterFormat format, Office.FontScriptType scriptType)
+        {
+            FontSettings settings = format.Document.FontSettings;
+            if (IsLatin(text) || settings.FallbackFonts.Count == 0 || WordDocument.RenderBaseHelper == null)
+                return font;
+            if (m_fallbackFonts == null)
+                m_fallbackFonts = new Dictionary<Font, Dictionary<string, Font>>();
+            Dictionary<string, Font> fonts;
+            if (!m_fallbackFonts.TryGetValue(font, out fonts))
+                m_fallbackFonts[font] = fonts = new Dictionary<string, Font>();
+            Font result;
+            if (!fonts.TryGetValue(text, out result))
+                fonts[text] = result = WordDocument.RenderBaseHelper.GetFallbackFont(font, text, scriptType, format, settings.FallbackFonts, settings.FontStreams);
+            return result;
+        }
+
+        internal static bool IsLatin(string text)
+        {
+            foreach (char c in text)
+                if (c >= 0x100) return false;
+            return true;
+        }
 
         [ThreadStatic] private static Dictionary<KeyValuePair<WCharacterFormat, Office.FontScriptType>, Font> m_fonts;
 

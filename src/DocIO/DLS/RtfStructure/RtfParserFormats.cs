@@ -128,7 +128,8 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "qr":
                 case "qj":
                 case "qd":
-                    f.HorizontalAlignment = (HorizontalAlignment)"lcrjd".IndexOf(w[1]);
+                    // RTF aligns left and right as seen; the model holds a right-to-left paragraph's start (right) as Left.
+                    f.HorizontalAlignment = (HorizontalAlignment)"lcrjd".IndexOf(w[1] == 'l' && f.Bidi ? 'r' : w[1] == 'r' && f.Bidi ? 'l' : w[1]);
                     break;
                 case "li": f.LeftIndent = p / 20f; break;
                 case "ri": f.RightIndent = p / 20f; break;
@@ -156,7 +157,13 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "nowidctlpar": f.WidowControl = false; break;
                 case "pagebb": f.PageBreakBefore = on; break;
                 case "contextualspace": f.ContextualSpacing = on; break;
-                case "rtlpar": f.Bidi = true; break;
+                case "rtlpar":
+                    if (f.HasKey(WParagraphFormat.BidiKey) && f.Bidi)
+                        break;
+                    HorizontalAlignment seen = f.HasKey(WParagraphFormat.HorizontalAlignmentKey) ? f.HorizontalAlignment : HorizontalAlignment.Left;
+                    f.HorizontalAlignment = seen == HorizontalAlignment.Left ? HorizontalAlignment.Right : seen == HorizontalAlignment.Right ? HorizontalAlignment.Left : seen;
+                    f.Bidi = true;
+                    break;
                 case "ltrpar": f.Bidi = false; break;
                 case "outlinelevel": f.OutlineLevel = p; break;
                 case "noline": f.SuppressLineNumbers = true; break;
