@@ -71,13 +71,16 @@ namespace Syncfusion.Layouting
                 foreach (LayoutedWidget child in m_children) child.InitLayoutInfoAll();
         }
 
-        /// <summary>The clip of a framed paragraph: the frame's width, and its height or at least the first line's.</summary>
+        /// <summary>The clip of a framed paragraph: the frame's width, and its height or at least the first line's, with room for the
+        /// borders drawn outside it (their spacing, line width and the drawing's 1.5 pt).</summary>
         internal RectangleF GetFrameClipBounds(RectangleF bounds, WParagraphFormat format, ParagraphLayoutInfo info, float lineHeight)
         {
             float x = bounds.X - info.Margins.Left - (info.FirstLineIndent < 0 ? -info.FirstLineIndent : 0);
             float width = format.FrameWidth != 0 ? format.FrameWidth : bounds.Right + info.Margins.Right - x;
             float height = format.FrameHeight != 0 ? format.FrameHeight : bounds.Height;
-            return new RectangleF(x, bounds.Y, width, height < lineHeight ? lineHeight : height);
+            Borders b = format.Borders;
+            System.Func<Border, float> room = border => border.IsBorderDefined ? border.Space + border.GetLineWidthValue() * 1.5f + 1.5f : 0;
+            return RectangleF.FromLTRB(x - room(b.Left), bounds.Y - room(b.Top), x + width + room(b.Right), bounds.Y + (height < lineHeight ? lineHeight : height) + room(b.Bottom));
         }
 
         /// <summary>The bounds of the nearest text body (body, header, footer, cell) that holds this widget.</summary>

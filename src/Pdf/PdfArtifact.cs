@@ -1,5 +1,4 @@
 using System.Drawing;
-using Syncfusion.Pdf.IO;
 
 namespace Syncfusion.Pdf
 {
@@ -27,13 +26,12 @@ namespace Syncfusion.Pdf
         public PdfAttached Attached { get; }
         public PdfArtifactSubType SubType { get; }
 
-        /// <summary>The marked-content operator with its properties, the box in default user space of a page of the given height.</summary>
-        internal string Operator(float pageHeight)
+        /// <summary>The marked-content operator with its properties, the box in default user space of the page.</summary>
+        internal string Operator(PdfPage page)
         {
-            RectangleF b = BoundingBox;
             if (!m_typed) return "/Artifact BMC\n";
-            return "/Artifact <</Type/" + ArtifactType + "/Subtype/" + SubType + "/BBox[" + PdfWriter.Num(b.Left) + " " + PdfWriter.Num(pageHeight - b.Bottom) + " "
-                + PdfWriter.Num(b.Right) + " " + PdfWriter.Num(pageHeight - b.Top) + "]" + (Attached != null ? "/Attached[/" + Attached.Edge + "]" : "") + ">> BDC\n";
+            return "/Artifact <</Type/" + ArtifactType + "/Subtype/" + SubType + "/BBox" + page.ToPdfRect(BoundingBox)
+                + (Attached != null ? "/Attached[/" + Attached.Edge + "]" : "") + ">> BDC\n";
         }
     }
 }

@@ -38,18 +38,7 @@ namespace Syncfusion.DocIO.DLS
         public override EntityType EntityType => EntityType.Field;
 
         /// <summary>The field code: set explicitly (simple fields) or read from the runs up to the separator.</summary>
-        internal string FieldCode
-        {
-            get
-            {
-                if (m_fieldCode != null) return m_fieldCode;
-                StringBuilder sb = new StringBuilder();
-                foreach (Entity e in GetRangeItems(false))
-                    if (e is WTextRange tr && !(e is WField)) sb.Append(tr.Text);
-                return sb.ToString();
-            }
-            set => m_fieldCode = value;
-        }
+        internal string FieldCode { get => m_fieldCode ?? GetRangeText(false); set => m_fieldCode = value; }
 
         internal FieldType FieldType
         {
@@ -95,18 +84,7 @@ namespace Syncfusion.DocIO.DLS
         internal bool IsLocal => LocalReference != null;
 
         /// <summary>The result text: set explicitly (e.g. by the layout for page numbers) or read from the result runs.</summary>
-        internal string FieldResult
-        {
-            get
-            {
-                if (m_result != null) return m_result;
-                StringBuilder sb = new StringBuilder();
-                foreach (Entity e in GetRangeItems(true))
-                    if (e is WTextRange tr && !(e is WField)) sb.Append(tr.Text);
-                return sb.ToString();
-            }
-            set => m_result = value;
-        }
+        internal string FieldResult { get => m_result ?? GetRangeText(true); set => m_result = value; }
 
         internal bool HasExplicitResult => m_result != null;
 
@@ -175,6 +153,15 @@ namespace Syncfusion.DocIO.DLS
             }
             if (sb.Length > 0) tokens.Add(sb.ToString());
             return tokens;
+        }
+
+        /// <summary>Text of the runs of the code (result false) or the result (true).</summary>
+        private string GetRangeText(bool result)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (Entity e in GetRangeItems(result))
+                if (e is WTextRange tr && !(e is WField)) sb.Append(tr.Text);
+            return sb.ToString();
         }
 
         /// <summary>The items after the field start: code (result false), result (true) or all (null),

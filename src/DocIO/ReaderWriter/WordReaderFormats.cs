@@ -199,12 +199,17 @@ namespace Syncfusion.DocIO.ReaderWriter
 
         private void ApplyParagraphSprms(WParagraphFormat format, WListFormat list, List<Sprm> sprms)
         {
+            bool physical = false, logical = false;
             foreach (Sprm sprm in sprms)
             {
                 switch (sprm.Code)
                 {
                     case 0x2403:
                     case 0x2461:
+                        if (sprm.Code == 0x2403 && logical)
+                            break;
+                        physical = sprm.Code == 0x2403;
+                        logical |= !physical;
                         format.HorizontalAlignment = sprm.Byte == 1 ? HorizontalAlignment.Center : sprm.Byte == 2 ? HorizontalAlignment.Right
                             : sprm.Byte == 3 ? HorizontalAlignment.Justify : sprm.Byte == 4 ? HorizontalAlignment.Distribute : sprm.Byte == 5 ? HorizontalAlignment.JustifyMedium
                             : sprm.Byte == 7 ? HorizontalAlignment.JustifyHigh : sprm.Byte == 8 ? HorizontalAlignment.JustifyLow : sprm.Byte == 9 ? HorizontalAlignment.ThaiJustify : HorizontalAlignment.Left;
@@ -289,6 +294,10 @@ namespace Syncfusion.DocIO.ReaderWriter
                         break;
                 }
             }
+            // sprmPJc80 aligns as seen; the model holds a right-to-left paragraph's start (right) as Left.
+            HorizontalAlignment seen = format.HorizontalAlignment;
+            if (physical && format.Bidi && (seen == HorizontalAlignment.Left || seen == HorizontalAlignment.Right))
+                format.HorizontalAlignment = seen == HorizontalAlignment.Left ? HorizontalAlignment.Right : HorizontalAlignment.Left;
         }
 
         private static readonly Border.BorderPositions[] s_paragraphSides = { Border.BorderPositions.Top, Border.BorderPositions.Left,

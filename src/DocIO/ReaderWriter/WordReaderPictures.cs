@@ -89,8 +89,25 @@ namespace Syncfusion.DocIO.ReaderWriter
                 {
                     container = container ?? new ShapeContainer();
                     ShapeOptions options = type == 0xF00B ? container.ShapeOptions ?? new ShapeOptions() : new ShapeOptions();
-                    for (int i = 0; i < instance && i * 6 + 6 <= length; i++)
-                        options.Properties[BitConverter.ToUInt16(source, data + i * 6) & 0x3FFF] = BitConverter.ToUInt32(source, data + i * 6 + 2);
+                    // Complex options keep their data after the table, in the order of the options.
+                    for (int i = 0, complex = data + instance * 6; i < instance && i * 6 + 6 <= length; i++)
+                    {
+                        int id = BitConverter.ToUInt16(source, data + i * 6), key = id & 0x3FFF;
+                        uint value = BitConverter.ToUInt32(source, data + i * 6 + 2);
+                        options.Properties[key] = value;
+                        if ((id & 0x8000) == 0)
+                            continue;
+                        // The size of a path array (vertices, segments ...) may leave out its 6-byte header.
+                        int count = complex + 6 <= data + length ? BitConverter.ToUInt16(source, complex) : 0, cb = count > 0 ? BitConverter.ToUInt16(source, complex + 4) : 0;
+                        if (key >= 325 && key <= 329 && value > 0 && count * (cb == 0xFFF0 ? 4 : cb) == value)
+                            value += 6;
+                        if (value <= data + length - complex)
+                        {
+                            options.ComplexData[key] = new byte[value];
+                            Array.Copy(source, complex, options.ComplexData[key], 0, value);
+                            complex += (int)value;
+                        }
+                    }
                     if (type == 0xF00B)
                         container.ShapeOptions = options;
                     else

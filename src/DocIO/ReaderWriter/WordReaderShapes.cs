@@ -21,8 +21,8 @@ namespace Syncfusion.DocIO.ReaderWriter
             Shape shape = new Shape(m_doc, s_shapeTypes.TryGetValue(container.ShapeType, out AutoShapeType type) ? type : AutoShapeType.Rectangle);
             shape.WrapFormat.TextWrappingStyle = wrap == 1 ? TextWrappingStyle.TopAndBottom : wrap == 3 ? (below ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText)
                 : wrap == 4 ? TextWrappingStyle.Tight : wrap == 5 ? TextWrappingStyle.Through : TextWrappingStyle.Square;
-            int relH = position.TryGetValue(912, out uint h) ? (int)h - 1 : ((flags >> 1) & 3) == 0 ? 0 : ((flags >> 1) & 3) == 1 ? 1 : 2;
-            int relV = position.TryGetValue(914, out uint v) ? (int)v - 1 : ((flags >> 3) & 3) == 0 ? 0 : ((flags >> 3) & 3) == 1 ? 1 : 2;
+            int relH = position.TryGetValue(912, out uint h) ? (int)h : ((flags >> 1) & 3) == 0 ? 0 : ((flags >> 1) & 3) == 1 ? 1 : 2;
+            int relV = position.TryGetValue(914, out uint v) ? (int)v : ((flags >> 3) & 3) == 0 ? 0 : ((flags >> 3) & 3) == 1 ? 1 : 2;
             shape.HorizontalOrigin = relH == 0 ? HorizontalOrigin.Margin : relH == 1 ? HorizontalOrigin.Page : relH == 3 ? HorizontalOrigin.Character : HorizontalOrigin.Column;
             shape.VerticalOrigin = relV == 0 ? VerticalOrigin.Margin : relV == 1 ? VerticalOrigin.Page : relV == 3 ? VerticalOrigin.Line : VerticalOrigin.Paragraph;
             shape.HorizontalAlignment = position.TryGetValue(911, out h) && h <= 5 ? (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[h] : ShapeHorizontalAlignment.None;
@@ -99,8 +99,10 @@ namespace Syncfusion.DocIO.ReaderWriter
                 ReadStory(story[0], story[1], textBox.TextBody, 4);
                 return textBox;
             }
-            if (container.ShapeType == 0 || container.ShapeType == 0xFFF)
+            if (container.ShapeType == 0xFFF || container.ShapeType == 0 && (shape.Path2DList = GetFreeform(options)) == null)
                 return null;
+            if (container.ShapeType == 0)
+                shape.AutoShapeType = AutoShapeType.Unknown;
             shape.Is2007Shape = true;
             shape.TextFrame.InternalMargin.Left = margins[0];
             shape.TextFrame.InternalMargin.Top = margins[1];
@@ -109,6 +111,44 @@ namespace Syncfusion.DocIO.ReaderWriter
             if (hasText)
                 ReadStory(story[0], story[1], shape.TextBody, 4);
             return shape;
+        }
+
+        /// <summary>The path of a freeform (vertices and segments in the geometry's space, geoLeft ... geoBottom); null without vertices.</summary>
+        private static List<Path2D> GetFreeform(ShapeOptions options)
+        {
+            if (!options.ComplexData.TryGetValue(325, out byte[] vertices) || vertices.Length < 6)
+                return null;
+            int count = BitConverter.ToUInt16(vertices, 0), size = BitConverter.ToUInt16(vertices, 4), left = (int)options.GetPropertyValue(320), top = (int)options.GetPropertyValue(321);
+            size = size == 0xFFF0 ? 4 : size;
+            List<double> points = new List<double>();
+            for (int i = 0, pos = 6; i < count && (size == 4 || size == 8) && pos + size <= vertices.Length; i++, pos += size)
+            {
+                points.Add((size == 8 ? BitConverter.ToInt32(vertices, pos) : BitConverter.ToInt16(vertices, pos)) - left);
+                points.Add((size == 8 ? BitConverter.ToInt32(vertices, pos + 4) : BitConverter.ToInt16(vertices, pos + 2)) - top);
+            }
+            // Without segment information the vertices make one polyline.
+            List<int> segments = new List<int> { 0x4000, Math.Max(points.Count / 2 - 1, 0) };
+            if (options.ComplexData.TryGetValue(326, out byte[] info) && info.Length >= 6)
+            {
+                segments.Clear();
+                int step = BitConverter.ToUInt16(info, 4) == 2 ? 2 : 4;
+                for (int pos = 6; pos + 2 <= info.Length && segments.Count < BitConverter.ToUInt16(info, 0); pos += step)
+                    segments.Add(BitConverter.ToUInt16(info, pos));
+            }
+            Path2D path = new Path2D { Width = (int)options.GetPropertyValue(322) - left, Height = (int)options.GetPropertyValue(323) - top };
+            int point = 0;
+            foreach (int segment in segments)
+            {
+                // Kinds: 0 line to, 1 curve to (3 vertices), 2 move to, 3 close, 4 end, 5 escape (its vertices are skipped).
+                int kind = segment >> 13, n = kind == 2 ? 1 : kind == 5 ? segment & 0xFF : Math.Max(segment & 0x1FFF, 1), take = kind == 1 ? 3 : 1;
+                if (kind == 3)
+                    path.Commands.Add(new Path2DCommand(Path2DCommandType.Close));
+                else if (kind == 5)
+                    point += n;
+                for (int i = 0; kind < 3 && i < n && (point + take) * 2 <= points.Count; i++, point += take)
+                    path.Commands.Add(new Path2DCommand(new[] { Path2DCommandType.LineTo, Path2DCommandType.CubicBezTo, Path2DCommandType.MoveTo }[kind], points.GetRange(point * 2, take * 2).ToArray()));
+            }
+            return path.Commands.Count > 1 ? new List<Path2D> { path } : null;
         }
 
         /// <summary>Fill (solid colour, opacity) and outline (colour, width, dashes, double line, join, arrowheads) from a shape's options.</summary>

@@ -206,18 +206,9 @@ namespace Syncfusion.OfficeChart.Calculate
 
         private string ReadCall(string text, ref int i, string name)
         {
-            int depth = 0, start = i;
-            bool inQuotes = false;
-            for (; i < text.Length; i++)
-            {
-                if (text[i] == TIC[0])
-                    inQuotes = !inQuotes;
-                else if (!inQuotes && text[i] == '(')
-                    depth++;
-                else if (!inQuotes && text[i] == ')' && --depth == 0)
-                    break;
-            }
-            if (depth != 0)
+            int start = i;
+            i = FindClose(text, i, '(', ')');
+            if (i == text.Length)
                 throw new ArgumentException(FormulaErrorStrings[mismatched_parentheses]);
             string[] args = SplitArguments(text.Substring(start + 1, i - start - 1), ',');
             i++;
@@ -231,6 +222,22 @@ namespace Syncfusion.OfficeChart.Calculate
             if (name.StartsWith("_XLFN."))
                 name = name.Substring(6);
             return "q" + name + "[" + string.Join(parseArgumentSeparator.ToString(), args) + "]";
+        }
+
+        /// <summary>Index of the bracket that closes the one at i (brackets in TIC quotes do not count), or the text's length.</summary>
+        private static int FindClose(string text, int i, char open, char close)
+        {
+            bool inQuotes = false;
+            for (int depth = 0; i < text.Length; i++)
+            {
+                if (text[i] == TIC[0])
+                    inQuotes = !inQuotes;
+                else if (!inQuotes && text[i] == open)
+                    depth++;
+                else if (!inQuotes && text[i] == close && --depth == 0)
+                    break;
+            }
+            return i;
         }
         #endregion
 
@@ -261,17 +268,8 @@ namespace Syncfusion.OfficeChart.Calculate
                 }
                 else if (c == 'q' && formula.IndexOf('[', i) > i)
                 {
-                    int open = formula.IndexOf('[', i), depth = 0;
-                    bool inQuotes = false;
-                    for (i = open; i < length; i++)
-                    {
-                        if (formula[i] == TIC[0])
-                            inQuotes = !inQuotes;
-                        else if (!inQuotes && formula[i] == '[')
-                            depth++;
-                        else if (!inQuotes && formula[i] == ']' && --depth == 0)
-                            break;
-                    }
+                    int open = formula.IndexOf('[', i);
+                    i = FindClose(formula, open, '[', ']');
                     stack.Push(CallFunction(formula.Substring(start + 1, open - start - 1), formula.Substring(open + 1, Math.Min(i, length) - open - 1)));
                     i++;
                 }

@@ -393,7 +393,7 @@ namespace Syncfusion.Pdf.Graphics
             if (element != null)
                 m_content.Append("/" + element.Role + " <</MCID " + m_page.Document.Mark(element, m_page) + ">> BDC\n");
             else if (tag is PdfArtifact)
-                m_content.Append(((PdfArtifact)tag).Operator(m_page.Size.Height));
+                m_content.Append(((PdfArtifact)tag).Operator(m_page));
         }
 
         private void End(PdfTag tag)

@@ -8,7 +8,7 @@ using Syncfusion.Pdf.Graphics.Fonts;
 
 namespace Syncfusion.Pdf.Graphics
 {
-    /// <summary>A TrueType font read from the system font folders (or a stream) and embedded whole.</summary>
+    /// <summary>A TrueType font read from the system font folders (or a stream), embedded as a subset of its used glyphs or whole.</summary>
     public class PdfTrueTypeFont : PdfFont
     {
         public PdfTrueTypeFont(Font font) : this(font, font.SizeInPoints)
@@ -20,9 +20,11 @@ namespace Syncfusion.Pdf.Graphics
             Init(TtfFile.Find(font.FontFamily.Name, font.Bold, font.Italic), size, Convert(font.Style));
         }
 
-        /// <summary>Every text is written as glyph ids with an embedded font, so the flags change nothing.</summary>
-        public PdfTrueTypeFont(Font font, bool unicode, bool useTrueType, bool embedComplete) : this(font, font.SizeInPoints)
+        /// <summary>Every text is written as glyph ids with an embedded font; only embedComplete matters: the whole file instead of a subset.</summary>
+        public PdfTrueTypeFont(Font font, bool unicode, bool useTrueType, bool embedComplete)
         {
+            TtfFile file = TtfFile.Find(font.FontFamily.Name, font.Bold, font.Italic);
+            Init(embedComplete ? file.Complete : file, font.SizeInPoints, Convert(font.Style));
         }
 
         public PdfTrueTypeFont(Stream fontStream, float size, bool unicode, PdfFontStyle style)
@@ -81,10 +83,21 @@ namespace Syncfusion.Pdf.Graphics
             }
         }
 
-        /// <summary>Writes a Type0 font with Identity-H glyph ids, the whole font file embedded, widths and a ToUnicode map.</summary>
+        /// <summary>Writes a Type0 font with Identity-H glyph ids, the font program (whole or a subset of the drawn glyphs), widths and a ToUnicode map.</summary>
         internal static void WriteFont(PdfWriter writer, int id, TtfFile file, SortedDictionary<int, string> glyphs)
         {
-            string name = PdfWriter.Name(file.PostScriptName);
+            byte[] program = file.EmbedComplete ? file.Data : file.Subset(glyphs.Keys);
+            string name = file.PostScriptName;
+            if (!file.EmbedComplete)
+            {
+                uint hash = 2166136261;
+                foreach (char c in name) hash = (hash ^ c) * 16777619;
+                foreach (int g in glyphs.Keys) hash = (hash ^ (uint)g) * 16777619;
+                char[] tag = new char[6];
+                for (int i = 0; i < 6; i++, hash /= 26) tag[i] = (char)('A' + hash % 26);
+                name = new string(tag) + "+" + name;
+            }
+            name = PdfWriter.Name(name);
             float scale = 1000f / file.UnitsPerEm;
             StringBuilder widths = new StringBuilder("[");
             StringBuilder map = new StringBuilder();
@@ -104,7 +117,7 @@ namespace Syncfusion.Pdf.Graphics
             if (count > 0) map.Append("endbfchar\n");
             int[] b = file.BBox;
             Func<int, string> em = v => ((int)Math.Round(v * scale)).ToString();
-            int fontFile = writer.Ref(null, f => writer.WriteStream(f, "/Length1 " + file.Data.Length, file.Data, true));
+            int fontFile = writer.Ref(null, f => writer.WriteStream(f, "/Length1 " + program.Length, program, true));
             int descriptor = writer.Ref(null, d => writer.WriteObject(d, "<</Type/FontDescriptor/FontName" + name + "/Flags " + ((file.IsSymbol ? 4 : 32) | (file.IsItalic ? 64 : 0))
                 + "/FontBBox[" + em(b[0]) + " " + em(b[1]) + " " + em(b[2]) + " " + em(b[3]) + "]/ItalicAngle " + PdfWriter.Num(file.ItalicAngle) + "/Ascent " + em(file.Ascent)
                 + "/Descent " + em(file.Descent) + "/CapHeight " + em(file.CapHeight) + "/StemV 80/FontFile2 " + PdfWriter.Ref(fontFile) + ">>"));

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Text;
+using Syncfusion.Compression;
 
 namespace Syncfusion.Pdf.IO
 {
@@ -44,7 +44,7 @@ namespace Syncfusion.Pdf.IO
         {
             if (compress)
             {
-                data = Compress(data);
+                data = ZlibCodec.Compress(data);
                 dictionary += "/Filter/FlateDecode";
             }
             Begin(id);
@@ -79,25 +79,6 @@ namespace Syncfusion.Pdf.IO
         {
             byte[] bytes = Encoding.GetEncoding("iso-8859-1").GetBytes(text);
             m_stream.Write(bytes, 0, bytes.Length);
-        }
-
-        /// <summary>zlib data: a 2-byte header, the deflate stream and the Adler-32 checksum.</summary>
-        internal static byte[] Compress(byte[] data)
-        {
-            MemoryStream output = new MemoryStream();
-            output.WriteByte(0x78);
-            output.WriteByte(0x9C);
-            using (DeflateStream deflate = new DeflateStream(output, CompressionMode.Compress, true))
-                deflate.Write(data, 0, data.Length);
-            uint a = 1, b = 0;
-            foreach (byte x in data)
-            {
-                a = (a + x) % 65521;
-                b = (b + a) % 65521;
-            }
-            uint adler = b << 16 | a;
-            for (int shift = 24; shift >= 0; shift -= 8) output.WriteByte((byte)(adler >> shift));
-            return output.ToArray();
         }
 
         internal static string Num(double value)

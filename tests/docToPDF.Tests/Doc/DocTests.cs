@@ -162,6 +162,22 @@ namespace docToPDF.Tests.Doc
                 : i is WCommentMark m ? (m.Type == CommentMarkType.CommentStart ? "[" : "]") + (m.Comment == doc.Comments[0] ? "" : "?") : i is WComment ? "C" : "?")));
         }
 
+        /// <summary>freeform.doc holds only the physical alignment (sprmPJc80): left and right swap in right-to-left paragraphs.</summary>
+        [Fact]
+        public void ReadsPhysicalAlignmentAndFreeforms()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Reader.Docx.DataFile("freeform.doc"));
+            WParagraph[] paragraphs = doc.Sections[0].Body.Paragraphs.ToArray();
+            Assert.Equal("Right Left Right", string.Join(" ", paragraphs.Take(3).Select(p => p.ParagraphFormat.HorizontalAlignment)));
+            Shape freeform = paragraphs[3].Items.OfType<Shape>().Single();
+            Assert.Equal(AutoShapeType.Unknown, freeform.AutoShapeType);
+            Assert.Equal(HorizontalOrigin.Column, freeform.HorizontalOrigin);
+            Path2D path = freeform.Path2DList.Single();
+            Assert.Equal(new[] { 4002.0, 3002 }, new[] { path.Width, path.Height });
+            Assert.Equal("M0,3001 L2001,0 L4001,3001 L2001,2001 L0,3001", string.Join(" ", path.Commands.Select(c => c.Type.ToString()[0] + string.Join(",", c.Values))));
+        }
+
         /// <summary>Metafile text and lines are drawn by the metafile player (libgdiplus draws no metafile text); a WMF's window maps onto its frame.</summary>
         [Theory]
         [InlineData("emf")]

@@ -41,7 +41,7 @@ namespace docToPDF.Tests.Layout
                 add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>" + overrides + "</Types>");
                 add("_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>");
                 add("word/_rels/document.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" + rels + "</Relationships>");
-                add("word/document.xml", "<w:document xmlns:w=\"" + W + "\"><w:body>" + body + string.Format(Sect, refs + sectExtra, top) + "</w:body></w:document>");
+                add("word/document.xml", "<w:document " + Docx.Ns + "><w:body>" + body + string.Format(Sect, refs + sectExtra, top) + "</w:body></w:document>");
             }
             try
             {
@@ -411,6 +411,78 @@ namespace docToPDF.Tests.Layout
         {
             string field = "<w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText>SHAPE</w:instrText></w:r><w:r><w:fldChar w:fldCharType=\"separate\"/></w:r><w:r><w:fldChar w:fldCharType=\"end\"/></w:r>";
             Assert.Equal(Lines(Layout(P("text"))[0]).First().Bounds.Height, Lines(Layout("<w:p>" + field + Docx.R("text") + "</w:p>")[0]).First().Bounds.Height, 2);
+        }
+
+        /// <summary>A floating 108 x 60 pt rectangle at x from the margin and y from the given origin.</summary>
+        private static string Float(string wrap, int x, string vFrom = "paragraph", int y = 0)
+            => "<w:r><w:drawing><wp:anchor distT=\"0\" distB=\"0\" distL=\"0\" distR=\"0\" behindDoc=\"0\"><wp:positionH relativeFrom=\"margin\"><wp:posOffset>" + x * 12700
+            + "</wp:posOffset></wp:positionH><wp:positionV relativeFrom=\"" + vFrom + "\"><wp:posOffset>" + y * 12700 + "</wp:posOffset></wp:positionV><wp:extent cx=\"1371600\" cy=\"762000\"/>"
+            + wrap + "<wp:docPr id=\"1\" name=\"s\"/><a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessingShape\"><wps:wsp><wps:spPr><a:prstGeom prst=\"rect\"/></wps:spPr><wps:bodyPr/></wps:wsp></a:graphicData></a:graphic></wp:anchor></w:drawing></w:r>";
+
+        private static IEnumerable<LayoutedWidget> Texts(LayoutedWidget line) => line.ChildWidgets.Where(w => w.Widget is WTextRange || w.Widget is SplitStringWidget);
+
+        [Theory]
+        [InlineData("bothSides", true, true, 200)]
+        [InlineData("bothSides", false, true, 20)]
+        [InlineData("left", true, false, 200)]
+        [InlineData("right", false, true, 200)]
+        [InlineData("largest", true, false, 200)]
+        public void TextWrapsOnTheSidesOfAFloatThatItsWrapTypeGivesWhereWordsFit(string side, bool left, bool right, int x)
+        {
+            float start = 72 + x, end = start + 108;
+            List<LayoutedWidget> beside = Lines(Layout("<w:p>" + Float("<wp:wrapSquare wrapText=\"" + side + "\"/>", x) + Docx.R(Long(150)) + "</w:p>")[0]).Where(l => l.Bounds.Y < 132).ToList();
+            Assert.Equal(left, beside.Any(l => l.Bounds.Right <= start + 0.01f && Texts(l).Any()));
+            Assert.Equal(right, beside.Any(l => l.Bounds.X >= end - 0.01f && Texts(l).Any()));
+            Assert.DoesNotContain(beside.SelectMany(Texts), w => w.Bounds.Right > start + 0.01f && w.Bounds.X < end - 0.01f);
+            if (left && right)
+                Assert.True(beside[0].Bounds.Right <= start + 0.01f && beside[1].Bounds.X >= end - 0.01f && beside[0].Bounds.Y == beside[1].Bounds.Y);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void FloatOrFrameAnchoredToTheMarginPushesBackTextBeforeIt(bool frame)
+        {
+            string item = frame ? P("framed", "<w:framePr w:w=\"2160\" w:h=\"1200\" w:hRule=\"exact\" w:wrap=\"around\" w:hAnchor=\"margin\" w:x=\"4000\" w:vAnchor=\"margin\" w:y=\"400\"/>")
+                : "<w:p>" + Float("<wp:wrapSquare wrapText=\"bothSides\"/>", 200, "margin", 20) + "</w:p>";
+            List<LayoutedWidget> lines = Items(Layout(P(Long(80)) + item)[0]).First().ChildWidgets.ToList();
+            System.Drawing.RectangleF box = new System.Drawing.RectangleF(272, 92, 108, 60);
+            Assert.DoesNotContain(lines.SelectMany(Texts), w => w.Bounds.IntersectsWith(box));
+            Assert.Contains(lines, l => l.Bounds.Y > 92 && l.Bounds.Y < 152 && l.Bounds.X >= 379.99f);
+        }
+
+        [Fact]
+        public void TabStopsOfARightToLeftParagraphAreMeasuredFromTheRight()
+        {
+            string props = "<w:bidi/><w:ind w:left=\"720\" w:right=\"1440\"/><w:tabs><w:tab w:val=\"left\" w:pos=\"2880\"/></w:tabs>", rtl = "<w:rtl/>";
+            List<LayoutedWidget> texts = Texts(Lines(Layout("<w:p><w:pPr>" + props + "</w:pPr>" + Docx.R("א", rtl) + "<w:r><w:rPr><w:rtl/></w:rPr><w:tab/></w:r>" + Docx.R("ב", rtl) + "</w:p>")[0]).Single()).ToList();
+            Assert.Equal(new[] { 504f, 396 }, texts.Where(w => ((WTextRange)w.Widget).Text != "\t").Select(w => w.Bounds.Right).OrderByDescending(r => r), new FloatNear());
+        }
+
+        [Fact]
+        public void FrameClipHoldsTheParagraphBorders()
+        {
+            string box = "<w:pBdr>" + string.Concat(new[] { "top", "left", "bottom", "right" }.Select(s => "<w:" + s + " w:val=\"single\" w:sz=\"12\" w:space=\"4\"/>")) + "</w:pBdr>";
+            LayoutedWidget frame = Items(Layout(P("framed", "<w:framePr w:w=\"2880\" w:hAnchor=\"margin\" w:x=\"1440\" w:vAnchor=\"margin\" w:y=\"1440\"/>" + box))[0]).First();
+            WParagraph paragraph = (WParagraph)frame.Widget;
+            System.Drawing.RectangleF clip = frame.GetFrameClipBounds(frame.Bounds, paragraph.ParagraphFormat, (ParagraphLayoutInfo)paragraph.m_layoutInfo, 12);
+            // The side borders are drawn 4 pt out, 1.5 pt wide, and a further 1.5 pt out by the drawing.
+            Assert.True(clip.Left <= 144 - 4 - 1.5f - 1.5f - 0.75f && clip.Right >= 288 + 4 + 1.5f + 1.5f + 0.75f);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DeletionsShownInBalloonsAndFormatChangesGetBalloons(bool showDeleted)
+        {
+            string author = " w:id=\"1\" w:author=\"A\"";
+            WordDocument document = Docx.Open(Docx.P(Docx.R("keep ") + "<w:del" + author + "><w:r><w:delText>gone</w:delText></w:r></w:del><w:r><w:rPr><w:b/><w:rPrChange" + author + "><w:rPr/></w:rPrChange></w:rPr><w:t>bold</w:t></w:r>"));
+            document.RevisionOptions.ShowDeletedText = showDeleted;
+            Page page = new DocumentLayouter().Layout(document)[0];
+            Assert.Equal((showDeleted ? "" : "Deleted: gone|") + "Formatted: Font: Bold", string.Join("|", page.TrackChangesMarkups.Select(m => ((WParagraph)m.LtWidget.ChildWidgets[0].Widget).Text)));
+            List<LayoutedWidget> texts = Texts(Lines(page).Single()).ToList();
+            Assert.Equal(showDeleted ? "keep gone bold" : "keep bold", string.Join(" ", texts.Select(w => ((WTextRange)w.Widget).Text.Trim())));
+            Assert.Equal(texts.Last().Bounds.X, page.TrackChangesMarkups[0].Position.X, 1);
         }
 
         private class FloatNear : IEqualityComparer<float>

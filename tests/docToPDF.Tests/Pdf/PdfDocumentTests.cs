@@ -95,6 +95,37 @@ namespace docToPDF.Tests
             File.Delete(path);
         }
 
+        [Fact]
+        public void FontsAreEmbeddedAsSubsetsUnlessCompleteIsAsked()
+        {
+            string[] paths = { PdfTool.TempPdf(), PdfTool.TempPdf() };
+            long fontBytes = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                PdfDocument doc = new PdfDocument();
+                doc.PageSettings.Size = new SizeF(300, 60);
+                PdfGraphics g = doc.Pages.Add().Graphics;
+                PdfTrueTypeFont latin = new PdfTrueTypeFont(new Font("Liberation Serif", 12), true, false, i == 1);
+                PdfTrueTypeFont other = new PdfTrueTypeFont(new Font("DejaVu Sans", 12), true, false, i == 1);
+                g.DrawString("Café Ünïcödé", latin, PdfBrushes.Black, new PointF(10, 10));
+                g.DrawString("Ελληνικά Кириллица", other, PdfBrushes.Black, new PointF(10, 30));
+                doc.Save(paths[i]);
+                fontBytes = latin.File.Data.Length + other.File.Data.Length;
+                string text = PdfTool.Run("pdftotext", "\"" + paths[i] + "\" -");
+                Assert.Contains("Café Ünïcödé", text);
+                Assert.Contains("Ελληνικά Кириллица", text);
+                PdfTool.Run("pdftoppm", "-png -r 72 -singlefile \"" + paths[i] + "\" \"" + paths[i] + "\"");
+            }
+            string fonts = PdfTool.Run("pdffonts", paths[0]);
+            Assert.Matches(@"\n[A-Z]{6}\+LiberationSerif +CID TrueType +Identity-H +yes yes yes", fonts);
+            Assert.Matches(@"\n[A-Z]{6}\+DejaVuSans +CID TrueType +Identity-H +yes yes yes", fonts);
+            Assert.Matches(@"\nLiberationSerif +CID TrueType +Identity-H +yes no +yes", PdfTool.Run("pdffonts", paths[1]));
+            Assert.InRange(new FileInfo(paths[0]).Length, 0, fontBytes / 20);
+            Assert.InRange(new FileInfo(paths[1]).Length, fontBytes / 4, fontBytes);
+            Assert.Equal(File.ReadAllBytes(paths[1] + ".png"), File.ReadAllBytes(paths[0] + ".png"));
+            foreach (string path in paths) { File.Delete(path); File.Delete(path + ".png"); }
+        }
+
         [Theory]
         [InlineData(StringAlignment.Near, false, 10)]
         [InlineData(StringAlignment.Center, false, 150)]

@@ -78,6 +78,21 @@ namespace docToPDF.Tests
             Assert.Equal(isItalic, file.IsItalic);
         }
 
+        // Where several files carry a family and style (Liberation 1.x and 2.x), the one fontconfig (and so the layout) uses.
+        [Theory]
+        [InlineData("Liberation Serif", false)]
+        [InlineData("Liberation Sans", true)]
+        public void FontFileIsTheOneFontconfigPicks(string family, bool bold)
+        {
+            if (!System.IO.File.Exists("/usr/bin/fc-match")) return;
+            var start = new System.Diagnostics.ProcessStartInfo("/usr/bin/fc-match", "-f %{file} \"" + family + (bold ? ":bold" : "") + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var fc = System.Diagnostics.Process.Start(start))
+            {
+                string path = fc.StandardOutput.ReadToEnd();
+                Assert.True(System.Linq.Enumerable.SequenceEqual(System.IO.File.ReadAllBytes(path), TtfFile.Find(family, bold, false).Data), path);
+            }
+        }
+
         [Fact]
         public void MissingStyleIsSimulatedAndWidthsComeFromTheFont()
         {

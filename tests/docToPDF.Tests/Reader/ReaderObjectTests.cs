@@ -221,24 +221,26 @@ namespace docToPDF.Tests.Reader
             Assert.Equal("inside", ((WTextRange)inline.ParagraphItems[0]).Text);
         }
 
+        /// <summary>A chunk's earlier sections end before the holding section, the first one taking the text before the chunk.</summary>
         [Fact]
-        public void AltChunksOfDocxRtfAndTextTakeTheirPlaceWithTheirOwnLists()
+        public void AltChunksOfDocxRtfAndTextTakeTheirPlaceWithTheirOwnListsAndSections()
         {
             string num = "<w:numPr><w:ilvl w:val=\"0\"/><w:numId w:val=\"1\"/></w:numPr>", numbering = "<w:abstractNum w:abstractNumId=\"0\"><w:lvl w:ilvl=\"0\"><w:start w:val=\"1\"/><w:numFmt w:val=\"{0}\"/><w:lvlText w:val=\"%1.\"/></w:lvl></w:abstractNum><w:num w:numId=\"1\"><w:abstractNumId w:val=\"0\"/></w:num>";
             MemoryStream chunk = new MemoryStream();
             using (ZipArchive zip = new ZipArchive(chunk, ZipArchiveMode.Create, true))
                 foreach (string[] part in new[] { new[] { "_rels/.rels", Rels("rId1", "officeDocument", "word/document.xml") },
-                    new[] { "word/document.xml", Part("document", "<w:body>" + P(R("one"), num) + "</w:body>") }, new[] { "word/numbering.xml", Part("numbering", string.Format(numbering, "lowerRoman")) } })
+                    new[] { "word/document.xml", Part("document", "<w:body>" + P(R("one"), num + "<w:sectPr><w:pgSz w:w=\"16838\" w:h=\"11906\"/><w:cols w:num=\"2\"/></w:sectPr>") + P(R("two")) + "</w:body>") }, new[] { "word/numbering.xml", Part("numbering", string.Format(numbering, "lowerRoman")) } })
                     using (StreamWriter writer = new StreamWriter(zip.CreateEntry(part[0]).Open()))
                         writer.Write(part[1]);
             WordDocument doc = Open(P(R("A"), num) + "<w:bookmarkStart w:id=\"0\" w:name=\"bm\"/><w:altChunk r:id=\"rId10\"/>" + P(R("B"), num) + "<w:altChunk r:id=\"rId11\"/><w:tbl><w:tr><w:tc><w:altChunk r:id=\"rId12\"/>" + P(R("z")) + "</w:tc></w:tr></w:tbl>",
                 "word/_rels/document.xml.rels", Rels("rId10", "aFChunk", "a.docx", "rId11", "aFChunk", "b.rtf", "rId12", "aFChunk", "c.txt"), "word/numbering.xml", Part("numbering", string.Format(numbering, "upperLetter")),
                 "word/a.docx", chunk.ToArray(), "word/b.rtf", "{\\rtf1 rtf\\par}", "word/c.txt", "x\r\ny");
-            Assert.Equal(new[] { "A", "one", "B", "rtf" }, doc.Sections[0].Paragraphs.Select(p => p.Text).Take(4));
-            Assert.Equal(new[] { "A.", "i.", "B." }, doc.Sections[0].Paragraphs.Select(p => p.ListString).Take(3));
+            Assert.Equal(new[] { "A", "one", "two", "B", "rtf" }, doc.Sections.Cast<WSection>().SelectMany(s => s.Paragraphs).Select(p => p.Text).Take(5));
+            Assert.Equal(new[] { "A.", "i.", "", "B." }, doc.Sections.Cast<WSection>().SelectMany(s => s.Paragraphs).Select(p => p.ListString).Take(4));
+            Assert.Equal(new[] { 841.9f, 2, 612, 0 }, doc.Sections.Cast<WSection>().SelectMany(s => new[] { s.PageSetup.PageSize.Width, s.Columns.Count }));
             Assert.Same(doc, Para(doc, 1).Document);
             Assert.IsType<BookmarkStart>(Para(doc, 1).Items[0]);
-            WTableCell cell = ((WTable)doc.Sections[0].Body.ChildEntities.Last()).Rows[0].Cells[0];
+            WTableCell cell = ((WTable)doc.Sections[1].Body.ChildEntities.Last()).Rows[0].Cells[0];
             Assert.Equal(new[] { "x", "y", "z" }, cell.Paragraphs.Select(p => p.Text));
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -11,6 +12,7 @@ namespace docToPDF.Tests.Rtf
 {
     public class RtfTests
     {
+        private const string Png = @"{\pict\pngblip\picwgoal600\pichgoal300 89504e470d0a1a0a0000000d49484452000000020000000108020000007b40e8dd0000000d49444154789c63f8cfc000440008fe01ffc69e79f70000000049454e44ae426082}";
         private const string Head = @"{\rtf1\ansi\deff0{\fonttbl{\f0 Liberation Serif;}{\f1\fcharset204 Liberation Sans;}}{\colortbl;\red255\green0\blue0;\red0\green0\blue255;}";
 
         private static string Write(string body)
@@ -26,6 +28,7 @@ namespace docToPDF.Tests.Rtf
         [InlineData(@"\trowd\trgaph108\cellx2000\cellx4000\pard\intbl A1\cell B1\cell\row\intbl A2\cell B2\cell\row\pard After\par", "A1 B1|A2 B2|After", "")]
         [InlineData(@"{\*\listtable{\list{\listlevel\levelnfc0\levelstartat3{\leveltext\'02\'00.;}\fi-360\li720}\listid7}}{\*\listoverridetable{\listoverride\listid7\ls1}}\pard\ls1{\listtext 1.}One\par\pard\ls1 Two\par", "3. One|4. Two", "1.")]
         [InlineData(@"A{\shp{\*\shpinst\shpright2000\shpbottom600{\sp{\sn shapeType}{\sv 202}}{\shptxt In box\par}}{\shprslt Alt}}\par", "In box", "Alt")]
+        [InlineData(@"A{\shpgrp{\*\shpinst\shpright4000\shpbottom2000{\sp{\sn groupRight}{\sv 100}}{\shp{\*\shpinst{\sp{\sn relRight}{\sv 100}}{\sp{\sn relBottom}{\sv 9000}}{\sp{\sn shapeType}{\sv 202}}{\shptxt In group\par}}}}{\shprslt Alt}}\par", "In group", "Alt")]
         [InlineData(@"{\footer\pard Page {\field{\*\fldinst PAGE}{\fldrslt 9}}\par}\pard Body{\super\chftn}{\*\footnote\pard{\super\chftn} Note text\par}\par\page Next\par", "Body1|1 Note text|Page 1|Next|Page 2", "PAGE|9")]
         public void ConvertsWithTheProgram(string body, string expected, string forbidden)
         {
@@ -49,7 +52,7 @@ namespace docToPDF.Tests.Rtf
 {\header\pard Head\par}\pard\plain\s1\qc\sb240 Title\par
 \pard\plain\li720\fi-360\sa120\sl360\slmult1\tqr\tldot\tx5000\box\brdrs\brdrw20 {\f1\fs28\i\ul\cf1 Run}{\super x}\tab y\par
 \trowd\clcbpat2\clvmgf\cellx1440\cellx2880\pard\intbl a\cell b\cell\row\trowd\clvmrg\cellx1440\cellx2880\intbl\cell c\cell\row
-\pard {\pict\pngblip\picwgoal600\pichgoal300 89504e470d0a1a0a0000000d49484452000000020000000108020000007b40e8dd0000000d49444154789c63f8cfc000440008fe01ffc69e79f70000000049454e44ae426082}\par
+\pard " + Png + @"\par
 \sect\sectd\lndscpsxn\pgwsxn15840\pghsxn12240 {\footnote\ftnalt\pard End}\par"));
             WSection first = doc.Sections[0], second = doc.Sections[1];
             Assert.Equal(new SizeF(595.3f, 841.9f), first.PageSetup.PageSize);
@@ -105,7 +108,7 @@ namespace docToPDF.Tests.Rtf
         {
             WordDocument doc = new WordDocument();
             doc.Open(Write(@"\pgbrdropt33\pard\posx1440\posyc\absw2000\absh-400\pvpg F\par\pard{\field{\*\fldinst SHAPE}{\fldrslt{\shp{\*\shpinst\shpleft20\shptop40\shpright2020\shpbottom1040\shpwr2\shpz0
-{\sp{\sn shapeType}{\sv 202}}{\sp{\sn posrelh}{\sv 2}}{\sp{\sn fillColor}{\sv 255}}{\sp{\sn fLine}{\sv 0}}{\shptxt Box\par}}{\shprslt R}}}}
+{\sp{\sn shapeType}{\sv 202}}{\sp{\sn posrelh}{\sv 1}}{\sp{\sn fillColor}{\sv 255}}{\sp{\sn fLine}{\sv 0}}{\shptxt Box\par}}{\shprslt R}}}}
 {\shp{\*\shpinst\shpz0{\sp{\sn shapeType}{\sv 3}}{\sp{\sn lineWidth}{\sv 25400}}}}{\shp{\*\shpinst{\sp{\sn shapeType}{\sv 136}}}{\shprslt Alt}}\par"));
             WPageSetup setup = doc.Sections[0].PageSetup;
             Assert.Equal(Syncfusion.DocIO.PageBordersApplyType.FirstPage, setup.PageBordersApplyType);
@@ -125,6 +128,41 @@ namespace docToPDF.Tests.Rtf
             Assert.Equal(2f, oval.LineFormat.Weight);
             Assert.NotEqual(box.OrderIndex, oval.ZOrderPosition);
             Assert.Equal("Alt", ((WTextRange)items[2]).Text);
+        }
+
+        [Fact]
+        public void ReadsWatermarksAndGroups()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Write(@"{\header\pard{\shp{\*\shpinst\shpright9000\shpbottom3000{\sp{\sn shapeType}{\sv 136}}{\sp{\sn rotation}{\sv -2949120}}{\sp{\sn fillColor}{\sv 192}}{\sp{\sn fillOpacity}{\sv 32768}}
+{\sp{\sn wzName}{\sv PowerPlusWaterMarkObject1}}{\sp{\sn gtextUNICODE}{\sv \u1044?RAFT}}{\sp{\sn gtextFont}{\sv Arial}}}{\shprslt Alt}}H\par}\pard{\shpgrp{\*\shpinst\shpleft1440\shpright5440\shpbottom2000
+{\sp{\sn groupLeft}{\sv 100}}{\sp{\sn groupRight}{\sv 300}}{\shp{\*\shpinst{\sp{\sn relLeft}{\sv 100}}{\sp{\sn relRight}{\sv 200}}{\sp{\sn shapeType}{\sv 3}}}}
+{\shpgrp{\*\shpinst{\sp{\sn relLeft}{\sv 200}}{\shp{\*\shpinst{\sp{\sn pib}{\sv " + Png + @"}}}}}}}{\shprslt Alt}}\par\sect\pard Two\par"));
+            TextWatermark mark = (TextWatermark)doc.Sections[1].HeadersFooters[HeaderFooterType.OddHeader].Watermark;
+            Assert.Same(doc.Watermark, mark);
+            Assert.Equal("\u0414RAFT Arial 315 True", string.Join(" ", mark.Text, mark.FontName, mark.Rotation, mark.Semitransparent));
+            Assert.Equal(Color.FromArgb(192, 0, 0), mark.Color);
+            Assert.Equal("H", doc.Sections[0].HeadersFooters[HeaderFooterType.OddHeader].Paragraphs[0].Text);
+            GroupShape group = (GroupShape)doc.Sections[0].Paragraphs[0].Items.Single();
+            Assert.Equal(new[] { 72f, 200f, 100f, 200f }, new[] { group.HorizontalPosition, group.Width, group.Coordinates.OffsetX, group.Coordinates.ExtentX });
+            ChildShape oval = group.ChildShapes[0];
+            Assert.Equal(new object[] { AutoShapeType.Oval, 100f, 100f }, new object[] { oval.AutoShapeType, oval.LeftMargin, oval.Width });
+            Assert.Equal(EntityType.Picture, ((ChildGroupShape)group.ChildShapes[1]).ChildShapes[0].ElementType);
+        }
+
+        /// <summary>The page background (a \background shape's fill colour or picture) shows only with \viewbksp.</summary>
+        [Theory]
+        [InlineData(@"\viewbksp1", @"{\sp{\sn fillColor}{\sv 255}}", "Color")]
+        [InlineData("", @"{\sp{\sn fillColor}{\sv 255}}", "None")]
+        [InlineData(@"\viewbksp1", @"{\sp{\sn fillType}{\sv 3}}{\sp{\sn fillBlip}{\sv " + Png + "}}", "Picture")]
+        public void ReadsThePageBackground(string view, string fill, string type)
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Write(view + @"{\*\background{\shp{\*\shpinst" + fill + @"}}}\pard A\par"));
+            Assert.Equal(type, doc.Background.Type.ToString());
+            Assert.True(type != "Color" || doc.Background.Color == Color.FromArgb(255, 0, 0));
+            Assert.Equal(type == "Picture", doc.Background.ImageBytes != null);
+            Assert.Equal("A", doc.Sections[0].Paragraphs.Single().Text);
         }
 
         [Fact]

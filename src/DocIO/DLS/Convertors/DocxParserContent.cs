@@ -629,27 +629,34 @@ namespace Syncfusion.DocIO.DLS.Convertors
             }
         }
 
-        /// <summary>Puts the content of each chunk that the sections list in the chunk's place.</summary>
+        /// <summary>Puts the content of each chunk that the sections list in the chunk's place. A chunk in a section's body
+        /// brings its section breaks: its earlier sections (the first one taking the text before the chunk) come before the holding section.</summary>
         private void ImportAlternateChunks()
         {
             int count = 0;
-            foreach (WSection section in m_doc.Sections)
+            foreach (WSection section in new List<Entity>(m_doc.Sections))
             {
                 foreach (AlternateChunk chunk in section.Body.AlternateChunkCollection)
                 {
                     Part part;
+                    List<WSection> sections = chunk.OwnerTextBody == section.Body ? new List<WSection>() : null;
                     List<Entity> items = chunk.OwnerTextBody != null && m_chunkParts.TryGetValue(chunk, out part) && part?.DataStream != null
-                        ? ReadAlternateChunk(chunk.ContentType ?? string.Empty, UtilityMethods.CloneStream(part.DataStream), "AltChunk" + count++ + "_") : null;
+                        ? ReadAlternateChunk(chunk.ContentType ?? string.Empty, UtilityMethods.CloneStream(part.DataStream), "AltChunk" + count++ + "_", sections) : null;
                     if (items == null)
                         continue;
                     WTextBody body = chunk.OwnerTextBody;
-                    int index = chunk.Index;
+                    int index = chunk.Index, start = index;
                     chunk.RemoveSelf();
                     WParagraph first = null;
-                    foreach (Entity item in items)
-                    {
-                        body.ChildEntities.Insert(index++, item);
+                    foreach (Entity item in sections?.Count > 0 ? sections[0].Body.ChildEntities : (IEnumerable<Entity>)items)
                         first = first ?? item as WParagraph;
+                    foreach (Entity item in items)
+                        body.ChildEntities.Insert(index++, item);
+                    for (int i = 0; i < sections?.Count; i++)
+                    {
+                        for (int j = 0; i == 0 && j < start; j++)
+                            sections[0].Body.ChildEntities.Insert(j, body.ChildEntities[0]);
+                        m_doc.Sections.Insert(section.Index, sections[i]);
                     }
                     for (int i = 0; first != null && i < chunk.AltChunkBookmarks.Count; i++)
                         first.Items.Insert(i, chunk.AltChunkBookmarks[i]);
@@ -659,8 +666,9 @@ namespace Syncfusion.DocIO.DLS.Convertors
         }
 
         /// <summary>The body items of a .docx, RTF or plain-text chunk, read into a document of its own (styles,
-        /// lists, revisions and comments joining this one); null for another kind (HTML is not read).</summary>
-        private List<Entity> ReadAlternateChunk(string type, Stream stream, string prefix)
+        /// lists, revisions and comments joining this one); null for another kind (HTML is not read). Given a list,
+        /// the chunk's sections but the last are kept whole in it, and only the last one's items are returned.</summary>
+        private List<Entity> ReadAlternateChunk(string type, Stream stream, string prefix, List<WSection> sections)
         {
             List<Entity> items = new List<Entity>();
             if (type == "text/plain")
@@ -678,11 +686,16 @@ namespace Syncfusion.DocIO.DLS.Convertors
             else
                 return null;
             foreach (WSection section in doc.Sections)
-                while (section.Body.Count > 0)
-                {
-                    items.Add(section.Body.ChildEntities[0]);
-                    section.Body.ChildEntities.RemoveAt(0);
-                }
+            {
+                if (sections != null && section != doc.LastSection)
+                    sections.Add(section);
+                else
+                    while (section.Body.Count > 0)
+                    {
+                        items.Add(section.Body.ChildEntities[0]);
+                        section.Body.ChildEntities.RemoveAt(0);
+                    }
+            }
             foreach (ListStyle list in doc.ListStyles)
                 list.Name = prefix + list.Name;
             foreach (ListOverrideStyle list in doc.ListOverrides)
@@ -690,7 +703,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 list.Name = prefix + list.Name;
                 list.ListStyleName = prefix + list.ListStyleName;
             }
-            List<object> found = MoveToDocument(new object[] { items, doc.Styles, doc.ListStyles, doc.ListOverrides, doc.Revisions, doc.Comments }, doc, prefix);
+            List<object> found = MoveToDocument(new object[] { items, sections ?? new List<WSection>(), doc.Styles, doc.ListStyles, doc.ListOverrides, doc.Revisions, doc.Comments }, doc, prefix);
             foreach (Style style in doc.Styles)
                 if (m_doc.Styles.FindByName(style.Name, style.StyleType) == null)
                     m_doc.Styles.Add(style);

@@ -72,6 +72,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 }
                 else
                     continue;
+                if (m_restart)
+                    return pos;
                 bool placedNothing = next != null && m_pendingBreak == null && area.Container.ChildWidgets.Count == before.Children;
                 if (placedNothing && keepStart >= 0 && !(keep.Y <= area.Top + 0.01f && keep.Children == 0))
                 {

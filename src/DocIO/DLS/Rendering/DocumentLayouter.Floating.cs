@@ -8,14 +8,18 @@ namespace Syncfusion.DocIO.DLS.Rendering
     /// <summary>Floating pictures, shapes, text boxes and charts: placed by position and wrap format; text wraps around them.</summary>
     internal partial class DocumentLayouter
     {
-        /// <summary>The room a floating item keeps free of text; TopAndBottom keeps its whole band free.</summary>
+        /// <summary>The room a floating item keeps free of text; TopAndBottom keeps its whole band free, Side the sides text takes.</summary>
         private struct WrapFloat
         {
             internal RectangleF Bounds;
             internal bool IsTopAndBottom;
+            internal TextWrappingType Side;
         }
 
         private readonly List<WrapFloat> m_wrapFloats = new List<WrapFloat>();
+        /// <summary>Floats of the page laid out again with them known from its start, as they lie over text placed before them.</summary>
+        private readonly Dictionary<Entity, WrapFloat> m_pageFloats = new Dictionary<Entity, WrapFloat>();
+        private bool m_canRestart, m_restart;
         private List<LayoutedWidget> m_paragraphFloats = new List<LayoutedWidget>();
 
         private static bool IsFloating(Entity item)
@@ -40,9 +44,28 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 else
                     floats.Add(widget);
                 if (style != TextWrappingStyle.Behind && style != TextWrappingStyle.InFrontOfText)
-                    m_wrapFloats.Add(new WrapFloat { Bounds = GetWrapBounds(item, widget.Bounds), IsTopAndBottom = style == TextWrappingStyle.TopAndBottom });
+                    AddWrapFloat(item, area, new WrapFloat { Bounds = GetWrapBounds(item, widget.Bounds), IsTopAndBottom = style == TextWrappingStyle.TopAndBottom,
+                        Side = item is WPicture ? (item as WPicture).TextWrappingType : item is WTextBox ? (item as WTextBox).TextBoxFormat.TextWrappingType : (item as ShapeBase).WrapFormat.TextWrappingType });
             }
             m_paragraphFloats = floats;
+        }
+
+        /// <summary>Adds a float text wraps around; one in the body over text placed before it on the page has the page laid out again.</summary>
+        private void AddWrapFloat(Entity item, Area area, WrapFloat wrap)
+        {
+            m_wrapFloats.Add(wrap);
+            if (!m_canRestart || !area.IsBody || m_pageFloats.ContainsKey(item))
+                return;
+            for (int c = 0; c <= m_column; c++)
+            {
+                float placedBottom = c < m_column ? m_bodyBottom : area.Y;
+                if (placedBottom > m_columns[c].Y && wrap.Bounds.IntersectsWith(RectangleF.FromLTRB(m_columns[c].X, m_columns[c].Y, m_columns[c].Right, placedBottom)))
+                {
+                    m_pageFloats[item] = wrap;
+                    m_restart = true;
+                    return;
+                }
+            }
         }
 
         /// <summary>Takes the floats laid out for the paragraph being laid out (they are added to its first line).</summary>
@@ -238,7 +261,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             HeaderFooterType? header = (area.Container.Widget as HeaderFooter)?.Type;
             // Text wraps around the frame; not in a footer or note, which are laid out away from their place and moved.
             if (frame.WrapFrameAround != 3 && (area.IsBody || area.IsInCell || header == HeaderFooterType.OddHeader || header == HeaderFooterType.EvenHeader || header == HeaderFooterType.FirstPageHeader))
-                m_wrapFloats.Add(new WrapFloat { Bounds = RectangleF.FromLTRB(x - h, y - v, x + width + h, y + height + v), IsTopAndBottom = frame.WrapFrameAround == 1 });
+                AddWrapFloat(items[first], area, new WrapFloat { Bounds = RectangleF.FromLTRB(x - h, y - v, x + width + h, y + height + v), IsTopAndBottom = frame.WrapFrameAround == 1, Side = TextWrappingType.Both });
             return true;
         }
 
@@ -258,42 +281,48 @@ namespace Syncfusion.DocIO.DLS.Rendering
             return right;
         }
 
-        /// <summary>Narrows a line to the widest gap between the floats it meets; returns a lower y when the line must go below a float.</summary>
-        private float FitBesideFloats(Area area, float y, float height, ref float left, ref float right, List<RectangleF> intersecting)
+        /// <summary>Narrows a line to the first gap beside the floats it meets (each float leaves text the sides its wrap type gives)
+        /// in reading order, after from when a row goes on; returns a lower y when the line must go below a float.</summary>
+        private float FitBesideFloats(float y, float height, bool rtl, float from, ref float left, ref float right, List<RectangleF> intersecting)
         {
-            List<RectangleF> blocks = new List<RectangleF>();
-            float below = y;
+            List<KeyValuePair<float, float>> blocks = new List<KeyValuePair<float, float>>();
+            float below = y, next = float.MaxValue;
             foreach (WrapFloat f in m_wrapFloats)
             {
                 if (f.Bounds.Bottom <= y || f.Bounds.Top >= y + height || f.Bounds.Right <= left || f.Bounds.Left >= right)
                     continue;
                 if (f.IsTopAndBottom)
+                {
                     below = Math.Max(below, f.Bounds.Bottom);
-                else
-                    blocks.Add(f.Bounds);
+                    continue;
+                }
+                intersecting.Add(f.Bounds);
+                next = Math.Min(next, f.Bounds.Bottom);
+                TextWrappingType side = f.Side != TextWrappingType.Largest ? f.Side : f.Bounds.Left - left >= right - f.Bounds.Right ? TextWrappingType.Left : TextWrappingType.Right;
+                blocks.Add(new KeyValuePair<float, float>(side == TextWrappingType.Right ? left : f.Bounds.Left, side == TextWrappingType.Left ? right : f.Bounds.Right));
             }
             if (below > y)
                 return below;
-            if (blocks.Count == 0)
+            if (blocks.Count == 0 && float.IsNaN(from))
                 return y;
-            blocks.Sort((a, b) => a.Left.CompareTo(b.Left));
-            intersecting.AddRange(blocks);
-            float bestLeft = left, bestRight = left, x = left;
-            foreach (RectangleF block in blocks)
+            blocks.Sort((a, b) => a.Key.CompareTo(b.Key));
+            List<KeyValuePair<float, float>> gaps = new List<KeyValuePair<float, float>>();
+            float x = left;
+            foreach (KeyValuePair<float, float> block in blocks)
             {
-                if (block.Left - x > bestRight - bestLeft) { bestLeft = x; bestRight = block.Left; }
-                x = Math.Max(x, block.Right);
+                if (block.Key - x >= 18) gaps.Add(new KeyValuePair<float, float>(x, block.Key));
+                x = Math.Max(x, block.Value);
             }
-            if (right - x > bestRight - bestLeft) { bestLeft = x; bestRight = right; }
-            if (bestRight - bestLeft < 18)
-            {
-                float next = float.MaxValue;
-                foreach (RectangleF block in blocks) next = Math.Min(next, block.Bottom);
-                return next;
-            }
-            left = bestLeft;
-            right = bestRight;
-            return y;
+            if (right - x >= 18 || blocks.Count == 0) gaps.Add(new KeyValuePair<float, float>(x, right));
+            if (rtl) gaps.Reverse();
+            foreach (KeyValuePair<float, float> gap in gaps)
+                if (float.IsNaN(from) || (rtl ? gap.Value <= from + 0.01f : gap.Key >= from - 0.01f))
+                {
+                    left = gap.Key;
+                    right = gap.Value;
+                    return y;
+                }
+            return next;
         }
     }
 }

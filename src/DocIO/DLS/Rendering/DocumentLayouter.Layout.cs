@@ -112,10 +112,22 @@ namespace Syncfusion.DocIO.DLS.Rendering
             Snapshot start = TakeBodySnapshot();
             float maxY = m_y;
             bool midColumns = m_column > 0;
+            int startColumn = m_column;
             while (true)
             {
                 Area area = CreateColumnArea(m_bodyBottom - m_footnoteHeight);
+                m_canRestart = true;
                 pos = LayoutItems(items, pos, area);
+                m_canRestart = false;
+                if (m_restart)
+                {
+                    m_restart = false;
+                    RestorePage(start);
+                    m_column = startColumn;
+                    pos = pageStart;
+                    maxY = m_y;
+                    continue;
+                }
                 m_y = area.Y;
                 maxY = Math.Max(maxY, m_y);
                 if (pos == null)
@@ -132,6 +144,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     start = TakeBodySnapshot();
                     maxY = m_y;
                     midColumns = false;
+                    startColumn = 0;
                 }
                 pos.Break = null;
             }
@@ -153,11 +166,18 @@ namespace Syncfusion.DocIO.DLS.Rendering
 
         private Snapshot TakeBodySnapshot() => TakeSnapshot(new Area { Container = m_body, Y = m_y, Bottom = m_bodyBottom });
 
+        /// <summary>Drops what was laid out on the page since start; the floats known for the page stay.</summary>
+        private void RestorePage(Snapshot start)
+        {
+            Restore(new Area { Container = m_body }, start);
+            m_wrapFloats.AddRange(m_pageFloats.Values);
+            m_y = start.Y;
+        }
+
         /// <summary>Lays items out again from a page's start into its columns cut at bottom; true when all fit.</summary>
         private bool TryColumns(EntityCollection items, BodyPos pos, Snapshot start, float bottom, out float maxY)
         {
-            Restore(new Area { Container = m_body }, start);
-            m_y = start.Y;
+            RestorePage(start);
             maxY = m_y;
             for (m_column = 0; m_column < m_columns.Count; m_column++)
             {
@@ -182,6 +202,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             m_pages.Add(m_page);
             m_footnoteHeight = 0;
             m_wrapFloats.Clear();
+            m_pageFloats.Clear();
             WPageSetup setup = section.PageSetup;
             if (m_doc.Background.Type == BackgroundType.Color)
                 m_page.BackgroundColor = m_doc.Background.Color;

@@ -7,6 +7,7 @@ using Syncfusion.Office;
 namespace Syncfusion.DocIO.DLS.Rendering
 {
     using TabJustification = Syncfusion.Layouting.TabJustification;
+    using Bidi = Syncfusion.Pdf.Graphics.Bidi;
 
     /// <summary>Paragraphs: breaking into lines, tabs, alignment, spacing, lists, borders.</summary>
     internal partial class DocumentLayouter
@@ -31,6 +32,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             internal string TextTag;
             internal LayoutedWidget Widget;
             internal bool IsLineEnd;
+            /// <summary>Deleted text shown in a balloon: an empty mark in the line.</summary>
+            internal bool IsDeletion;
             /// <summary>The bidirectional level (odd for right-to-left).</summary>
             internal int Level;
         }
@@ -42,6 +45,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             internal BreakType? Break;
             internal bool EndsParagraph;
             internal float Width, Ascent, Descent;
+            /// <summary>True when the first word or object does not fit the width (it is broken or runs over).</summary>
+            internal bool IsForced;
         }
 
         private BreakType? m_pendingBreak;
@@ -91,6 +96,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             int lineCount = 0;
             bool firstLine = isFirstPiece;
             float bottomBorder = info.SkipBottomBorder ? 0 : borders.Bottom.GetLineWidthValue() + borders.Bottom.Space;
+            // Beside a float that text wraps on both sides of, a row holds a line in each gap; from is the end of the row's last one.
+            float rowTop = y, from = float.NaN;
             while (true)
             {
                 float indent = firstLine ? info.FirstLineIndent : 0;
@@ -107,41 +114,57 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     lineRight = area.Right - info.Margins.Left - indent - listWidth;
                 }
                 List<RectangleF> intersecting = new List<RectangleF>();
+                float top = float.IsNaN(from) ? y : rowTop;
                 for (int attempt = 0; attempt < 20; attempt++)
                 {
                     float left = textLeft, right = lineRight;
                     float probeHeight = line == null ? GetFontHeight(paragraph.BreakCharacterFormat) : lineHeight;
                     intersecting.Clear();
-                    float below = FitBesideFloats(area, y, probeHeight, ref left, ref right, intersecting);
-                    if (below > y) { y = below; continue; }
-                    line = BuildLine(paragraph, items, pos, left, Math.Max(0, right - left), area.X, firstLine);
+                    float below = FitBesideFloats(top, probeHeight, format.Bidi, from, ref left, ref right, intersecting);
+                    if (below > top)
+                    {
+                        // Below the float, or (a row with no gap left) below the row.
+                        if (float.IsNaN(from) || y <= top) y = below;
+                        top = y;
+                        from = float.NaN;
+                        continue;
+                    }
+                    line = BuildLine(paragraph, items, pos, left, Math.Max(0, right - left), area, firstLine);
                     ComputeLineHeight(paragraph, line, out lineHeight, out extra);
+                    // A word or object that does not fit a gap beside a float leaves the gap for the next one.
+                    if (line.IsForced && right - left < lineRight - textLeft - 0.01f)
+                    {
+                        from = format.Bidi ? left : right;
+                        continue;
+                    }
                     float l2 = textLeft, r2 = lineRight;
-                    if (FitBesideFloats(area, y, lineHeight, ref l2, ref r2, new List<RectangleF>()) <= y && Math.Abs(l2 - left) < 0.01f && Math.Abs(r2 - right) < 0.01f)
+                    if (FitBesideFloats(top, lineHeight, format.Bidi, from, ref l2, ref r2, new List<RectangleF>()) <= top && Math.Abs(l2 - left) < 0.01f && Math.Abs(r2 - right) < 0.01f)
                     {
                         textLeft = left; lineRight = right;
                         break;
                     }
                 }
                 bool isLast = line.EndsParagraph;
-                float needed = y + lineHeight + (isLast ? bottomBorder : 0);
+                float needed = top + lineHeight + (isLast ? bottomBorder : 0);
                 bool mustPlace = forced && lineCount == 0;
                 if (needed > area.Bottom + 0.01f && !mustPlace)
                     break;
-                if (area.IsBody && !PlaceFootnotes(GetFootnotes(line), y + lineHeight, mustPlace))
+                if (area.IsBody && !PlaceFootnotes(GetFootnotes(line), top + lineHeight, mustPlace))
                     break;
                 if (area.IsBody)
                     area.Bottom = Math.Min(area.Bottom, m_bodyBottom - m_footnoteHeight);
-                LayoutedWidget lineWidget = PlaceLine(paragraph, info, line, pos, firstLine, textLeft, lineRight, y, lineHeight, extra, isFirstPiece && lineCount == 0 ? paragraph : null);
+                LayoutedWidget lineWidget = PlaceLine(paragraph, info, line, pos, firstLine, textLeft, lineRight, top, lineHeight, extra, isFirstPiece && lineCount == 0 ? paragraph : null);
                 lineWidget.IntersectingBounds.AddRange(intersecting);
                 paraWidget.AddChild(lineWidget);
                 if (lineCount == 0)
                     foreach (LayoutedWidget floating in floats)
                         lineWidget.AddChild(floating);
                 if (firstLine && !string.IsNullOrEmpty(info.ListValue))
-                    m_listY[paraWidget] = y + extra + line.Ascent - GetListAscent(info);
+                    m_listY[paraWidget] = top + extra + line.Ascent - GetListAscent(info);
                 lineCount++;
-                y += lineHeight;
+                y = Math.Max(y, top + lineHeight);
+                rowTop = top;
+                from = line.Break == BreakType.LineBreak || line.Break == BreakType.TextWrappingBreak ? float.NaN : format.Bidi ? textLeft : lineRight;
                 pos = new ParaPos { Item = line.EndItem, Offset = line.EndOffset };
                 firstLine = false;
                 if (line.Break != null && line.Break != BreakType.LineBreak && line.Break != BreakType.TextWrappingBreak && area.IsBody && !paragraph.IsInCell)
@@ -212,7 +235,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
         private bool IsOneLineLeft(WParagraph paragraph, List<Entity> items, ParaPos pos, Area area, ParagraphLayoutInfo info)
         {
             float left = area.X + info.Margins.Left, right = area.Right - info.Margins.Right;
-            return BuildLine(paragraph, items, pos, left, right - left, area.X, false).EndsParagraph;
+            return BuildLine(paragraph, items, pos, left, right - left, area, false).EndsParagraph;
         }
 
         private static bool HasVisibleItem(List<Entity> items, int from)
@@ -321,8 +344,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
 
         #region Lines
         /// <summary>Breaks one line from pos: fits items into width, splitting text at spaces.</summary>
-        private Line BuildLine(WParagraph paragraph, List<Entity> items, ParaPos pos, float lineX, float width, float columnX, bool firstLine)
+        private Line BuildLine(WParagraph paragraph, List<Entity> items, ParaPos pos, float lineX, float width, Area area, bool firstLine)
         {
+            // Tab stops are measured from the column's start edge: the right one in a right-to-left line, mirrored here.
+            float columnX = paragraph.ParagraphFormat.Bidi ? lineX + lineX + width - area.Right : area.X;
             Line line = new Line();
             float x = 0;
             int item = pos.Item, offset = pos.Offset;
@@ -338,6 +363,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 float used = x - (pendingTab != null ? pendingTab.Width : 0);
                 if (entity.m_layoutInfo != null && entity.m_layoutInfo.IsSkip || IsFloating(entity))
                 {
+                    item++; offset = 0;
+                    continue;
+                }
+                if (IsBalloonDeletion(entity))
+                {
+                    line.Pieces.Add(new Piece { Item = entity, IsDeletion = true });
                     item++; offset = 0;
                     continue;
                 }
@@ -401,7 +432,10 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     }
                     int fit = FitText(range, rest, width - used, width);
                     if (fit <= 0 && line.Pieces.Count == 0)
+                    {
                         fit = Math.Max(1, FitChars(range, rest, width - x));
+                        line.IsForced = true;
+                    }
                     if (fit > 0)
                     {
                         string part = rest.Substring(0, fit);
@@ -430,6 +464,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     break;
                 }
                 inline.PrevTab = prevTab;
+                line.IsForced |= used + inline.Width > width + 0.05f;
                 line.Pieces.Add(inline);
                 x += inline.Width;
                 if (inline.Width > 0)
@@ -697,7 +732,9 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 if (piece.Text != null && range != null && (piece.Start > 0 || piece.Length < GetDisplayText(range).Length))
                     widget = new SplitStringWidget(range, piece.Start, piece.Length);
                 float position = range != null ? range.CharacterFormat.Position : 0;
-                LayoutedWidget item = piece.Widget is LayoutedMathWidget ? piece.Widget : new LayoutedWidget(widget);
+                LayoutedWidget item = piece.Widget is LayoutedMathWidget ? piece.Widget : new LayoutedWidget(piece.IsDeletion ? new LeafEmtyWidget(SizeF.Empty) : widget);
+                if (piece.IsDeletion)
+                    m_deletionMarks[item] = range;
                 item.Bounds = new RectangleF(x, baseline - piece.Ascent - position, width, piece.Height);
                 if (item is LayoutedMathWidget)
                     MathLayouter.Place(item as LayoutedMathWidget, left, right);
@@ -768,56 +805,39 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 foreach (char c in piece.Text)
                 {
                     int k = c >= '0' && c <= '9' || c >= '\u0660' && c <= '\u0669' || c >= '\u06F0' && c <= '\u06F9' ? 3
-                        : c >= '\u0590' && c <= '\u08FF' || c >= '\uFB1D' && c <= '\uFDFF' || c >= '\uFE70' && c <= '\uFEFF' ? 2
-                        : char.IsLetter(c) || c > '\u2E7F' ? 1 : ".,:/".IndexOf(c) >= 0 ? 4 : rtlRun ? 2 : 0;
+                        : Bidi.IsRightToLeft(c) ? 2 : char.IsLetter(c) || c > '\u2E7F' ? 1 : ".,:/".IndexOf(c) >= 0 ? 4 : rtlRun ? 2 : 0;
                     any |= k == 2;
                     classes.Add(k);
                 }
             }
             if (!any)
                 return null;
-            int n = classes.Count, baseClass = rtl ? 2 : 1;
+            int n = classes.Count;
             for (int i = 0; i < n; i++)
                 if (classes[i] == 4)
                     classes[i] = i > 0 && i + 1 < n && classes[i - 1] == 3 && classes[i + 1] == 3 ? 3 : 0;
             // Numbers after left-to-right text are left-to-right.
-            for (int i = 0, strong = baseClass; i < n; i++)
+            for (int i = 0, strong = rtl ? 2 : 1; i < n; i++)
                 if (classes[i] == 1 || classes[i] == 2) strong = classes[i];
                 else if (classes[i] == 3 && strong == 1) classes[i] = 1;
-            // Neutrals between two of one direction (numbers count as right-to-left) take it, others the paragraph's.
-            for (int i = 0; i < n; i++)
-            {
-                if (classes[i] != 0) continue;
-                int j = i;
-                while (j < n && classes[j] == 0) j++;
-                int before = i > 0 ? Math.Min(classes[i - 1], 2) : baseClass, after = j < n ? Math.Min(classes[j], 2) : baseClass;
-                for (int k = i; k < j; k++) classes[k] = before == after ? before : baseClass;
-                i = j - 1;
-            }
+            int[] flat = Bidi.GetLevels(classes.ToArray(), rtl);
             int[][] levels = new int[pieces.Count][];
             for (int p = 0, i = 0; p < pieces.Count; p++)
             {
                 levels[p] = new int[Math.Max(1, pieces[p].Text?.Length ?? 0)];
-                for (int k = 0; k < levels[p].Length; k++, i++)
-                    levels[p][k] = classes[i] == 2 ? 1 : classes[i] == 3 || rtl ? 2 : 0;
+                Array.Copy(flat, i, levels[p], 0, levels[p].Length);
+                i += levels[p].Length;
             }
             return levels;
         }
 
-        /// <summary>Puts pieces in display order: from the highest level down to 1, each run at that level or higher is reversed.</summary>
+        /// <summary>Puts pieces in display order by their levels.</summary>
         private static void ReorderByLevels(List<Piece> pieces)
         {
-            int max = 0;
-            foreach (Piece piece in pieces) max = Math.Max(max, piece.Level);
-            for (int level = max; level >= 1; level--)
-                for (int i = 0; i < pieces.Count; i++)
-                {
-                    if (pieces[i].Level < level) continue;
-                    int j = i;
-                    while (j < pieces.Count && pieces[j].Level >= level) j++;
-                    pieces.Reverse(i, j - i);
-                    i = j;
-                }
+            List<Piece> logical = new List<Piece>(pieces);
+            int[] order = Bidi.GetVisualOrder(logical.ConvertAll(p => p.Level));
+            for (int i = 0; i < order.Length; i++)
+                pieces[i] = logical[order[i]];
         }
 
         private static int CountSpaces(string text)

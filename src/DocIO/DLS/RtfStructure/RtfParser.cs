@@ -275,10 +275,18 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     if (picture != null)
                         AddItem(picture);
                     break;
-                case "shp": ReadShape(); break;
+                case "shp":
+                case "shpgrp": ReadShape(word == "shpgrp"); break;
                 case "shpinst": ReadShapeInstance(); break;
+                case "background":
+                    m_background = true;
+                    Body();
+                    m_background = false;
+                    break;
                 case "shprslt":
-                    if (m_shp?.Item != null)
+                    if (m_shp != null && m_shp.Parent == null && !m_background)
+                        m_shp.Item = m_shp.Item ?? MakeGroup(m_shp);
+                    if (m_shp != null && (m_shp.Item != null || m_shp.Parent != null || m_background))
                         SkipGroup();
                     else
                         Body();
@@ -463,6 +471,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "ansicpg": m_ansiCp = p; break;
                 case "deff": m_deff = p; break;
                 case "deftab": m_doc.Settings.DefaultTabWidth = p / 20f; break;
+                case "viewbksp": m_viewBackground = on; break;
                 case "facingp": m_doc.Settings.EvenAndOddHeaders = true; break;
                 case "revised": m_state.Rev = on ? 1 : 0; break;
                 case "deleted": m_state.Rev = on ? 2 : 0; break;

@@ -391,10 +391,16 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 {
                     HeaderFooter headerFooter = sections[i].HeadersFooters[type];
                     if (headerFooter.LinkToPrevious && headerFooter.ChildEntities.Count == 0)
+                    {
                         foreach (Entity entity in sections[i - 1].HeadersFooters[type].ChildEntities)
                             headerFooter.ChildEntities.Add(entity.Clone());
+                        headerFooter.Watermark = headerFooter.Watermark ?? sections[i - 1].HeadersFooters[type].Watermark;
+                    }
                 }
             }
+            // The page background shows only when the document says so (\viewbksp).
+            if (!m_viewBackground)
+                m_doc.Background.Type = BackgroundType.None;
         }
 
         #endregion

@@ -16,7 +16,10 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
             internal WPicture Picture;
             internal ParagraphItem Item;
             internal int Wrap = 3, Side;
-            internal bool Text, Below;
+            internal bool Text, Below, Group;
+            /// <summary>The group (\shpgrp) this shape belongs to, and a group's members.</summary>
+            internal Shp Parent;
+            internal readonly List<Shp> Children = new List<Shp>();
         }
 
         private static readonly string[] s_shapeWords = { "shpleft", "shptop", "shpright", "shpbottom", "shpbxmargin", "shpbxpage", "shpbxcolumn",
@@ -37,17 +40,39 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
 
         private Shp m_shp;
         private int m_shapeCount;
+        private bool m_background, m_viewBackground;
 
-        /// <summary>Reads a \shp group; a shape read from its instance replaces its result (\shprslt).</summary>
-        private void ReadShape()
+        /// <summary>Reads a \shp or \shpgrp group; a shape read from its instance replaces its result (\shprslt).
+        /// A group's member joins its group; the shape of \background fills the page background.</summary>
+        private void ReadShape(bool group)
         {
             Shp outer = m_shp;
-            Shp shp = m_shp = new Shp { Shape = new Shape(m_doc) };
+            Shp shp = m_shp = new Shp { Shape = new Shape(m_doc), Group = group, Parent = outer != null && outer.Group ? outer : null };
             Body();
             m_shp = outer;
-            if (shp.Item != null)
+            if (shp.Parent != null)
+                shp.Parent.Children.Add(shp);
+            else if (m_background)
+            {
+                Background background = m_doc.Background;
+                if (shp.Picture != null)
+                {
+                    background.Type = BackgroundType.Picture;
+                    background.ImageBytes = shp.Picture.ImageBytes;
+                }
+                else if (Prop(shp, "fFilled", 1) != 0)
+                {
+                    background.Type = BackgroundType.Color;
+                    background.Color = PropColor(shp, "fillColor", 0xFFFFFF);
+                }
+            }
+            else if ((shp.Item = shp.Item ?? MakeGroup(shp)) != null && !(shp.Item is Watermark))
                 AddItem(shp.Item);
         }
+
+        private static long Prop(Shp s, string name, long def) => s.Props.TryGetValue(name, out string v) && long.TryParse(v, out long n) ? n : def;
+
+        private static Color PropColor(Shp s, string name, long def) => WordColor.ConvertRGBToColor((uint)(Prop(s, name, def) & 0xFFFFFF));
 
         /// <summary>Reads \shpinst: placement words, properties and text, and makes the shape's item.</summary>
         private void ReadShapeInstance()
@@ -92,14 +117,22 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                         s.Text = true;
                         ReadStory(s.Shape.TextBody);
                     }
+                    else if (word == "shp" || word == "shpgrp")
+                    {
+                        State saved = m_state;
+                        m_state = saved.Clone();
+                        ReadShape(word == "shpgrp");
+                        m_state = saved;
+                    }
                     else
                         SkipGroup();
                 }
             }
-            s.Item = MakeShape(s);
+            if (!s.Group && s.Parent == null)
+                s.Item = MakeShape(s);
         }
 
-        /// <summary>Reads {\sp{\sn name}{\sv value}}; a picture in the value becomes the shape's picture.</summary>
+        /// <summary>Reads {\sp{\sn name}{\sv value}}; a picture in the value becomes the shape's picture (the background's fill picture too).</summary>
         private void ReadProperty()
         {
             string name = null, value = string.Empty;
@@ -112,13 +145,13 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     name = Walk(null).Trim();
                 else if (word != "sv")
                     SkipGroup();
+                else if (name != "pib" && (name != "fillBlip" || !m_background))
+                    value = Walk(null);
                 else
                 {
                     for (t = Next(); t != RtfTokenType.GroupEnd && t != RtfTokenType.Eof; t = Next())
                     {
-                        if (t == RtfTokenType.Text)
-                            value += m_lexer.Value;
-                        else if (t == RtfTokenType.GroupStart && GroupWord(out star) == "pict" && name == "pib")
+                        if (t == RtfTokenType.GroupStart && GroupWord(out star) == "pict")
                             m_shp.Picture = m_shp.Picture ?? ReadPicture();
                         else if (t == RtfTokenType.GroupStart)
                             SkipGroup();
@@ -129,22 +162,22 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 m_shp.Props[name] = value.Trim();
         }
 
-        /// <summary>The item a shape gives: a floating picture, a text box (text box or rectangle with text), an autoshape, or null.</summary>
+        /// <summary>The item a shape gives: a floating picture, a text box (text box or rectangle with text), an autoshape,
+        /// a header's watermark, or null.</summary>
         private ParagraphItem MakeShape(Shp s)
         {
             Shape shape = s.Shape;
-            Func<string, long, long> num = (name, def) => s.Props.TryGetValue(name, out string v) && long.TryParse(v, out long n) ? n : def;
-            Func<string, long, Color> color = (name, def) => WordColor.ConvertRGBToColor((uint)(num(name, def) & 0xFFFFFF));
-            int type = (int)num("shapeType", s.Picture != null ? 75 : 0), anchor = (int)num("anchorText", 0);
+            Func<string, long, long> num = (name, def) => Prop(s, name, def);
+            int type = (int)num("shapeType", s.Picture != null ? 75 : 0);
             long posH = num("posrelh", -1), posV = num("posrelv", -1), side = Math.Min(Math.Max(s.Side, 0), 3);
             shape.Width = (s.Box[2] - s.Box[0]) / 20f;
             shape.Height = (s.Box[3] - s.Box[1]) / 20f;
             shape.HorizontalPosition = s.Box[0] / 20f;
             shape.VerticalPosition = s.Box[1] / 20f;
-            if (posH > 0 && posH < 5)
-                shape.HorizontalOrigin = new[] { HorizontalOrigin.Margin, HorizontalOrigin.Page, HorizontalOrigin.Column, HorizontalOrigin.Character }[posH - 1];
-            if (posV > 0 && posV < 5)
-                shape.VerticalOrigin = new[] { VerticalOrigin.Margin, VerticalOrigin.Page, VerticalOrigin.Paragraph, VerticalOrigin.Line }[posV - 1];
+            if (posH >= 0 && posH < 4)
+                shape.HorizontalOrigin = new[] { HorizontalOrigin.Margin, HorizontalOrigin.Page, HorizontalOrigin.Column, HorizontalOrigin.Character }[posH];
+            if (posV >= 0 && posV < 4)
+                shape.VerticalOrigin = new[] { VerticalOrigin.Margin, VerticalOrigin.Page, VerticalOrigin.Paragraph, VerticalOrigin.Line }[posV];
             shape.HorizontalAlignment = (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[Math.Min(Math.Max(num("posh", 0), 0), 5)];
             shape.VerticalAlignment = (ShapeVerticalAlignment)Math.Min(Math.Max(num("posv", 0), 0), 5);
             shape.IsBelowText = s.Below || num("fBehindDocument", 0) != 0;
@@ -160,15 +193,9 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
             shape.FlipHorizontal = num("fFlipH", 0) != 0;
             shape.FlipVertical = num("fFlipV", 0) != 0;
             shape.Name = s.Props.TryGetValue("wzName", out string name) ? name : null;
-            bool filled = num("fFilled", 1) != 0 && type != 20, line = num("fLine", 1) != 0;
-            Color fill = color("fillColor", 0xFFFFFF), lineColor = color("lineColor", 0);
-            float lineWidth = num("lineWidth", 9525) / 12700f;
-            LineDashing dash = s_dashes[Math.Min(Math.Max(num("lineDashing", 0), 0), 10)];
-            InternalMargin margin = shape.TextFrame.InternalMargin;
-            margin.Left = num("dxTextLeft", 91440) / 12700f;
-            margin.Top = num("dyTextTop", 45720) / 12700f;
-            margin.Right = num("dxTextRight", 91440) / 12700f;
-            margin.Bottom = num("dyTextBottom", 45720) / 12700f;
+            FillAndLine(s, type, shape.FillFormat, shape.LineFormat, shape.TextFrame);
+            // A header's shape named as a watermark is the header's watermark, not an item.
+            HeaderFooter header = name != null && (name.StartsWith("PowerPlusWaterMarkObject") || name.StartsWith("WordPictureWatermark")) ? m_story.Body as HeaderFooter : null;
             if (s.Picture != null)
             {
                 WPicture picture = s.Picture;
@@ -191,7 +218,24 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 picture.FlipHorizontal = shape.FlipHorizontal;
                 picture.FlipVertical = shape.FlipVertical;
                 picture.Name = shape.Name;
+                if (header != null)
+                    return SetWatermark(header, new PictureWatermark(m_doc) { WordPicture = picture, Washout = s.Props.ContainsKey("pictureGain") || s.Props.ContainsKey("pictureBlackLevel") });
                 return picture;
+            }
+            if (header != null)
+            {
+                TextWatermark text = new TextWatermark(m_doc)
+                {
+                    Text = s.Props.TryGetValue("gtextUNICODE", out string value) ? value : string.Empty, Color = shape.FillFormat.Color,
+                    Semitransparent = num("fillOpacity", 65536) < 65536, Rotation = (shape.Rotation % 360 + 360) % 360, Width = shape.Width, Height = shape.Height,
+                    HorizontalPosition = shape.HorizontalPosition, VerticalPosition = shape.VerticalPosition, HorizontalOrigin = shape.HorizontalOrigin,
+                    VerticalOrigin = shape.VerticalOrigin, HorizontalAlignment = shape.HorizontalAlignment, VerticalAlignment = shape.VerticalAlignment, TextWrappingStyle = wrap.TextWrappingStyle
+                };
+                if (s.Props.TryGetValue("gtextFont", out value))
+                    text.FontName = value;
+                if (s.Props.ContainsKey("gtextSize"))
+                    text.Size = num("gtextSize", 0) / 65536f;
+                return SetWatermark(header, text);
             }
             if (type == 202 || type == 1 && s.Text)
             {
@@ -216,18 +260,16 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 f.Rotation = shape.Rotation;
                 f.FlipHorizontal = shape.FlipHorizontal;
                 f.FlipVertical = shape.FlipVertical;
-                f.FillColor = filled ? fill : Color.Empty;
-                if (filled)
+                f.FillColor = shape.FillFormat.Fill ? shape.FillFormat.Color : Color.Empty;
+                if (shape.FillFormat.Fill)
                     f.FillEfects.Type = BackgroundType.Color;
-                f.NoLine = !line;
-                f.LineColor = lineColor;
-                f.LineWidth = lineWidth;
-                f.LineDashing = dash;
-                f.InternalMargin.Left = margin.Left;
-                f.InternalMargin.Top = margin.Top;
-                f.InternalMargin.Right = margin.Right;
-                f.InternalMargin.Bottom = margin.Bottom;
-                f.TextVerticalAlignment = (VerticalAlignment)(anchor % 3);
+                LineFormat line = shape.LineFormat;
+                f.NoLine = !line.Line;
+                f.LineColor = line.Color;
+                f.LineWidth = line.Weight;
+                f.LineDashing = line.DashStyle;
+                f.InternalMargin.ImportContainer(shape.TextFrame.InternalMargin);
+                f.TextVerticalAlignment = shape.TextFrame.TextVerticalAlignment;
                 f.AutoFit = num("fFitShapeToText", 0) != 0;
                 box.m_textBody = shape.TextBody;
                 shape.TextBody.SetOwner(box);
@@ -237,20 +279,97 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 return null;
             shape.AutoShapeType = autoShape;
             shape.Is2007Shape = true;
-            shape.FillFormat.Fill = filled;
-            shape.FillFormat.Color = fill;
-            shape.FillFormat.Transparency = 100 - num("fillOpacity", 65536) * 100 / 65536f;
-            LineFormat lf = shape.LineFormat;
-            lf.Line = line;
-            lf.Color = lineColor;
-            lf.Weight = lineWidth;
-            lf.DashStyle = dash;
-            Func<string, ArrowheadStyle> arrow = key => new[] { ArrowheadStyle.ArrowheadNone, ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadStealth,
-                ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadOpen }[Math.Min(Math.Max(num(key, 0), 0), 5)];
-            lf.BeginArrowheadStyle = arrow("lineStartArrowhead");
-            lf.EndArrowheadStyle = arrow("lineEndArrowhead");
-            shape.TextFrame.TextVerticalAlignment = (VerticalAlignment)(anchor % 3);
             return shape;
+        }
+
+        /// <summary>Fill, outline, text margins and text anchoring of a shape or group member from its properties.</summary>
+        private static void FillAndLine(Shp s, int type, FillFormat fill, LineFormat line, TextFrame frame)
+        {
+            fill.Fill = Prop(s, "fFilled", 1) != 0 && type != 20;
+            fill.Color = PropColor(s, "fillColor", 0xFFFFFF);
+            fill.Transparency = 100 - Prop(s, "fillOpacity", 65536) * 100 / 65536f;
+            line.Line = Prop(s, "fLine", 1) != 0;
+            line.Color = PropColor(s, "lineColor", 0);
+            line.Weight = Prop(s, "lineWidth", 9525) / 12700f;
+            line.DashStyle = s_dashes[Math.Min(Math.Max(Prop(s, "lineDashing", 0), 0), 10)];
+            Func<string, ArrowheadStyle> arrow = key => new[] { ArrowheadStyle.ArrowheadNone, ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadStealth,
+                ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadTriangle, ArrowheadStyle.ArrowheadOpen }[Math.Min(Math.Max(Prop(s, key, 0), 0), 5)];
+            line.BeginArrowheadStyle = arrow("lineStartArrowhead");
+            line.EndArrowheadStyle = arrow("lineEndArrowhead");
+            InternalMargin margin = frame.InternalMargin;
+            margin.Left = Prop(s, "dxTextLeft", 91440) / 12700f;
+            margin.Top = Prop(s, "dyTextTop", 45720) / 12700f;
+            margin.Right = Prop(s, "dxTextRight", 91440) / 12700f;
+            margin.Bottom = Prop(s, "dyTextBottom", 45720) / 12700f;
+            frame.TextVerticalAlignment = (VerticalAlignment)(Prop(s, "anchorText", 0) % 3);
+        }
+
+        private Watermark SetWatermark(HeaderFooter header, Watermark watermark)
+        {
+            header.Watermark = watermark;
+            if (m_doc.Watermark == null)
+                m_doc.Watermark = watermark;
+            return watermark;
+        }
+
+        /// <summary>A group shape (\shpgrp) placed as its instance says, with its members; null for a shape or an empty group.</summary>
+        private GroupShape MakeGroup(Shp s)
+        {
+            if (!s.Group || s.Children.Count == 0)
+                return null;
+            MakeShape(s);
+            Shape p = s.Shape;
+            GroupShape group = new GroupShape(m_doc)
+            {
+                Width = p.Width, Height = p.Height, HorizontalPosition = p.HorizontalPosition, VerticalPosition = p.VerticalPosition, HorizontalOrigin = p.HorizontalOrigin,
+                VerticalOrigin = p.VerticalOrigin, HorizontalAlignment = p.HorizontalAlignment, VerticalAlignment = p.VerticalAlignment, WrapFormat = p.WrapFormat,
+                ZOrderPosition = p.ZOrderPosition, IsBelowText = p.IsBelowText, Rotation = p.Rotation, FlipHorizontal = p.FlipHorizontal, FlipVertical = p.FlipVertical, Name = p.Name
+            };
+            AddMembers(s, group.ChildShapes, group.Coordinates);
+            return group;
+        }
+
+        /// <summary>The members of a group in its coordinate space (groupLeft ... groupBottom); each member is placed by relLeft ... relBottom.</summary>
+        private void AddMembers(Shp s, ChildShapeCollection children, GroupCoordinates coordinates)
+        {
+            coordinates.OffsetX = Prop(s, "groupLeft", 0);
+            coordinates.OffsetY = Prop(s, "groupTop", 0);
+            coordinates.ExtentX = Prop(s, "groupRight", 20000) - coordinates.OffsetX;
+            coordinates.ExtentY = Prop(s, "groupBottom", 20000) - coordinates.OffsetY;
+            foreach (Shp m in s.Children)
+            {
+                ChildShape child = m.Group ? new ChildGroupShape(m_doc) : new ChildShape(m_doc);
+                child.LeftMargin = Prop(m, "relLeft", 0);
+                child.TopMargin = Prop(m, "relTop", 0);
+                child.Width = Prop(m, "relRight", 0) - child.LeftMargin;
+                child.Height = Prop(m, "relBottom", 0) - child.TopMargin;
+                child.Rotation = Prop(m, "rotation", 0) / 65536f;
+                child.FlipHorizontal = Prop(m, "fRelFlipH", 0) != 0;
+                child.FlipVertical = Prop(m, "fRelFlipV", 0) != 0;
+                child.Name = m.Props.TryGetValue("wzName", out string name) ? name : null;
+                int type = (int)Prop(m, "shapeType", 1);
+                if (child is ChildGroupShape group)
+                    AddMembers(m, group.ChildShapes, group.Coordinates);
+                else if (m.Picture != null)
+                {
+                    child.ElementType = EntityType.Picture;
+                    child.ImageRecord = new ImageRecord(m.Picture.ImageBytes);
+                }
+                else
+                {
+                    child.AutoShapeType = s_shapeTypes.TryGetValue(type, out AutoShapeType autoShape) ? autoShape : AutoShapeType.Rectangle;
+                    child.Is2007Shape = true;
+                    FillAndLine(m, type, child.FillFormat, child.LineFormat, child.TextFrame);
+                    if (m.Text)
+                    {
+                        child.IsTextBoxShape = true;
+                        child.ElementType = type == 202 || type == 1 ? EntityType.TextBox : EntityType.AutoShape;
+                        while (m.Shape.TextBody.Count > 0)
+                            child.TextBody.ChildEntities.Add(m.Shape.TextBody.ChildEntities[0]);
+                    }
+                }
+                children.Add(child);
+            }
         }
 
         /// <summary>A frame word of a paragraph (\posx, \absw, \phpg ...); false for other words.</summary>

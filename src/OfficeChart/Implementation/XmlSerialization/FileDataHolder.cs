@@ -1,6 +1,6 @@
 using System.IO;
-using System.IO.Compression;
 using System.Xml.Linq;
+using Syncfusion.Compression.Zip;
 
 namespace Syncfusion.OfficeChart.Implementation.XmlSerialization
 {
@@ -22,15 +22,14 @@ namespace Syncfusion.OfficeChart.Implementation.XmlSerialization
         {
             if (stream.CanSeek)
                 stream.Position = 0;
-            using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Read, true))
-            {
-                string bookPath = ResolvePath(string.Empty, RelationCollection.Parse(Load(archive, "_rels/.rels")).FindTarget("/officeDocument") ?? "xl/workbook.xml");
-                string folder = bookPath.Substring(0, bookPath.LastIndexOf('/') + 1);
-                RelationCollection relations = RelationCollection.Parse(Load(archive, folder + "_rels/" + bookPath.Substring(folder.Length) + ".rels"));
-                string stringsPath = relations.FindTarget("/sharedStrings");
-                Parser.ParseWorkbook(Load(archive, bookPath), relations, Parser.ParseSharedStrings(stringsPath == null ? null : Load(archive, ResolvePath(folder, stringsPath))),
-                    target => Load(archive, ResolvePath(folder, target)));
-            }
+            ZipArchive archive = new ZipArchive();
+            archive.Open(stream);
+            string bookPath = ResolvePath(string.Empty, RelationCollection.Parse(Load(archive, "_rels/.rels")).FindTarget("/officeDocument") ?? "xl/workbook.xml");
+            string folder = bookPath.Substring(0, bookPath.LastIndexOf('/') + 1);
+            RelationCollection relations = RelationCollection.Parse(Load(archive, folder + "_rels/" + bookPath.Substring(folder.Length) + ".rels"));
+            string stringsPath = relations.FindTarget("/sharedStrings");
+            Parser.ParseWorkbook(Load(archive, bookPath), relations, Parser.ParseSharedStrings(stringsPath == null ? null : Load(archive, ResolvePath(folder, stringsPath))),
+                target => Load(archive, ResolvePath(folder, target)));
         }
 
         private static string ResolvePath(string folder, string target)
@@ -40,11 +39,11 @@ namespace Syncfusion.OfficeChart.Implementation.XmlSerialization
 
         private static XElement Load(ZipArchive archive, string path)
         {
-            ZipArchiveEntry entry = archive.GetEntry(path);
-            if (entry == null)
+            MemoryStream part = archive.Items.Find(item => item.Key == path).Value;
+            if (part == null)
                 return null;
-            using (Stream stream = entry.Open())
-                return XElement.Load(stream);
+            part.Position = 0;
+            return XElement.Load(part);
         }
     }
 }

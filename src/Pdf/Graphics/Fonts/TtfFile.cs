@@ -20,6 +20,7 @@ namespace Syncfusion.Pdf.Graphics.Fonts
         private readonly Dictionary<string, int> m_tables = new Dictionary<string, int>();
         private Dictionary<int, int> m_cmap;
         private int[] m_advances;
+        private TtfFile m_complete;
 
         internal byte[] Data { get { return m_data; } }
         internal string FamilyName { get; private set; }
@@ -33,6 +34,21 @@ namespace Syncfusion.Pdf.Graphics.Fonts
         internal bool IsBold { get; private set; }
         internal bool IsItalic { get; private set; }
         internal bool IsSymbol { get; private set; }
+        /// <summary>Whether the whole file is embedded rather than a subset of the used glyphs.</summary>
+        internal bool EmbedComplete { get; private set; }
+        /// <summary>The same font, embedded whole.</summary>
+        internal TtfFile Complete
+        {
+            get
+            {
+                if (EmbedComplete) return this;
+                lock (s_lock)
+                {
+                    if (m_complete == null) { m_complete = (TtfFile)MemberwiseClone(); m_complete.EmbedComplete = true; }
+                    return m_complete;
+                }
+            }
+        }
 
         internal TtfFile(byte[] data)
         {
@@ -109,6 +125,106 @@ namespace Syncfusion.Pdf.Graphics.Fonts
             return glyph < m_advances.Length ? m_advances[glyph] : 0;
         }
 
+        /// <summary>A font program with the same glyph ids that keeps only the outlines of the given glyphs, the glyphs they are built from and glyph 0.</summary>
+        internal byte[] Subset(IEnumerable<int> used)
+        {
+            int head = m_tables["head"], glyf = m_tables["glyf"], loca = m_tables["loca"], numGlyphs = U16(m_tables["maxp"] + 4);
+            bool longLoca = S16(head + 50) != 0;
+            Func<int, int> at = g => glyf + (longLoca ? (int)U32(loca + 4 * g) : 2 * U16(loca + 2 * g));
+            bool[] keep = new bool[numGlyphs];
+            Stack<int> todo = new Stack<int>(used);
+            todo.Push(0);
+            while (todo.Count > 0)
+            {
+                int g = todo.Pop();
+                if (g < 0 || g >= numGlyphs || keep[g]) continue;
+                keep[g] = true;
+                int p = at(g);
+                int end = at(g + 1);
+                if (end <= p || S16(p) >= 0) continue;
+                for (int flags = 0x20, q = p + 10; (flags & 0x20) != 0 && q + 4 <= end; )
+                {
+                    flags = U16(q);
+                    todo.Push(U16(q + 2));
+                    q += 4 + ((flags & 1) != 0 ? 4 : 2) + ((flags & 8) != 0 ? 2 : (flags & 0x40) != 0 ? 4 : (flags & 0x80) != 0 ? 8 : 0);
+                }
+            }
+            MemoryStream glyphs = new MemoryStream();
+            int[] offsets = new int[numGlyphs + 1];
+            for (int g = 0; g < numGlyphs; g++)
+            {
+                offsets[g] = (int)glyphs.Length;
+                int p = at(g), length = at(g + 1) - p;
+                if (!keep[g] || length <= 0) continue;
+                glyphs.Write(m_data, p, length);
+                while (glyphs.Length % 4 != 0) glyphs.WriteByte(0);
+            }
+            offsets[numGlyphs] = (int)glyphs.Length;
+            bool shortLoca = glyphs.Length <= 0x1FFFE;
+            byte[] newLoca = new byte[(numGlyphs + 1) * (shortLoca ? 2 : 4)];
+            for (int g = 0; g <= numGlyphs; g++)
+                if (shortLoca) Put(newLoca, 2 * g, offsets[g] / 2, 2);
+                else Put(newLoca, 4 * g, offsets[g], 4);
+            SortedDictionary<string, byte[]> tables = new SortedDictionary<string, byte[]>(StringComparer.Ordinal);
+            for (int i = 0, n = U16(4); i < n; i++)
+            {
+                string tag = Encoding.ASCII.GetString(m_data, 12 + 16 * i, 4);
+                if (Array.IndexOf(new[] { "head", "hhea", "hmtx", "maxp", "cvt ", "fpgm", "prep" }, tag) < 0) continue;
+                byte[] table = new byte[U32(24 + 16 * i)];
+                Buffer.BlockCopy(m_data, (int)U32(20 + 16 * i), table, 0, table.Length);
+                tables[tag] = table;
+            }
+            byte[] newHead = tables["head"], hmtx = tables["hmtx"];
+            Put(newHead, 8, 0, 4);
+            Put(newHead, 50, shortLoca ? 0 : 1, 2);
+            for (int g = 0, numMetrics = U16(m_tables["hhea"] + 34); g < numGlyphs; g++)
+                if (!keep[g])
+                {
+                    int p = g < numMetrics ? 4 * g : 2 * (g + numMetrics), length = g < numMetrics ? 4 : 2;
+                    if (p + length <= hmtx.Length) Array.Clear(hmtx, p, length);
+                }
+            tables["glyf"] = glyphs.ToArray();
+            tables["loca"] = newLoca;
+            int count = tables.Count, pow = 1, log = 0;
+            while (pow * 2 <= count) { pow *= 2; log++; }
+            MemoryStream font = new MemoryStream();
+            byte[] dir = new byte[12 + 16 * count];
+            Put(dir, 0, 0x10000, 4);
+            Put(dir, 4, count, 2);
+            Put(dir, 6, 16 * pow, 2);
+            Put(dir, 8, log, 2);
+            Put(dir, 10, 16 * (count - pow), 2);
+            font.Write(dir, 0, dir.Length);
+            int entry = 12, headAt = 0;
+            foreach (KeyValuePair<string, byte[]> t in tables)
+            {
+                Encoding.ASCII.GetBytes(t.Key, 0, 4, dir, entry);
+                Put(dir, entry + 4, CheckSum(t.Value), 4);
+                if (t.Key == "head") headAt = (int)font.Length;
+                Put(dir, entry + 8, font.Length, 4);
+                Put(dir, entry + 12, t.Value.Length, 4);
+                entry += 16;
+                font.Write(t.Value, 0, t.Value.Length);
+                while (font.Length % 4 != 0) font.WriteByte(0);
+            }
+            byte[] data = font.ToArray();
+            Buffer.BlockCopy(dir, 0, data, 0, dir.Length);
+            Put(data, headAt + 8, 0xB1B0AFBA - CheckSum(data), 4);
+            return data;
+        }
+
+        private static long CheckSum(byte[] data)
+        {
+            uint sum = 0;
+            for (int i = 0; i < data.Length; i++) sum += (uint)data[i] << 24 - 8 * (i % 4);
+            return sum;
+        }
+
+        private static void Put(byte[] data, int offset, long value, int count)
+        {
+            for (int i = count - 1; i >= 0; i--, value >>= 8) data[offset + i] = (byte)value;
+        }
+
         private Dictionary<int, int> ReadCmap()
         {
             int cmap = m_tables["cmap"], best = -1, bestRank = 0;
@@ -149,7 +265,7 @@ namespace Syncfusion.Pdf.Graphics.Fonts
         private static Dictionary<string, string[]> IndexFonts()
         {
             Dictionary<string, string[]> families = new Dictionary<string, string[]>();
-            Dictionary<string, int> ranks = new Dictionary<string, int>();
+            Dictionary<string, long> ranks = new Dictionary<string, long>();
             foreach (string folder in s_fontFolders)
             {
                 if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) continue;
@@ -163,13 +279,15 @@ namespace Syncfusion.Pdf.Graphics.Fonts
                     {
                         string family, subfamily;
                         int style;
-                        if (!ReadFace(path, out family, out subfamily, out style)) continue;
+                        long version;
+                        if (!ReadFace(path, out family, out subfamily, out style, out version)) continue;
                         string key = family.ToLowerInvariant();
                         string[] faces;
                         if (!families.TryGetValue(key, out faces)) families[key] = faces = new string[4];
                         string sub = subfamily.ToLowerInvariant().Replace("oblique", "italic");
-                        int rank = Array.IndexOf(new[] { "regular", "book", "normal", "roman", "bold", "italic", "bold italic" }, sub) >= 0 ? 2 : 1;
-                        int old;
+                        // A plain style name first, then (as fontconfig picks) the newest head-table font revision.
+                        long rank = (Array.IndexOf(new[] { "regular", "book", "normal", "roman", "bold", "italic", "bold italic" }, sub) >= 0 ? 2L : 1L) << 32 | version;
+                        long old;
                         ranks.TryGetValue(key + style, out old);
                         if (rank > old) { faces[style] = path; ranks[key + style] = rank; }
                     }
@@ -179,10 +297,11 @@ namespace Syncfusion.Pdf.Graphics.Fonts
             return families;
         }
 
-        private static bool ReadFace(string path, out string family, out string subfamily, out int style)
+        private static bool ReadFace(string path, out string family, out string subfamily, out int style, out long version)
         {
             family = subfamily = null;
             style = 0;
+            version = 0;
             using (FileStream stream = File.OpenRead(path))
             {
                 byte[] header = ReadAt(stream, 0, 12);
@@ -200,8 +319,9 @@ namespace Syncfusion.Pdf.Graphics.Fonts
                 }
                 if (!glyf || nameOffset < 0 || headOffset < 0) return false;
                 string[] names = ReadNames(ReadAt(stream, nameOffset, nameLength), 0);
-                byte[] head = ReadAt(stream, headOffset + 44, 2);
-                style = head[1] & 3;
+                byte[] head = ReadAt(stream, headOffset, 46);
+                style = head[45] & 3;
+                version = BigEndian(head, 4, 4);
                 family = names[1];
                 subfamily = names[2] ?? "";
                 return family != null;

@@ -22,15 +22,19 @@ namespace Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher
         private const int LineStyleBooleans = 511;
 
         internal Dictionary<int, uint> Properties { get; } = new Dictionary<int, uint>();
+        /// <summary>The data of complex options (arrays such as the vertices of a freeform) by option id.</summary>
+        internal Dictionary<int, byte[]> ComplexData { get; } = new Dictionary<int, byte[]>();
         internal LineProperties LineProperties => new LineProperties(this);
 
         internal uint GetPropertyValue(int key) => Properties.TryGetValue(key, out uint v) ? v : GetDefault(key);
 
-        /// <summary>Defaults of the options: line width 9525 EMU (0.75 pt), round joins, flat caps.</summary>
+        /// <summary>Defaults of the options: geometry right and bottom 21600, line width 9525 EMU (0.75 pt), round joins, flat caps.</summary>
         internal static uint GetDefault(int key)
         {
             switch (key)
             {
+                case 322:
+                case 323: return 21600;
                 case 459: return 9525;
                 case 470: return 2;
                 case 471: return 2;
