@@ -20,6 +20,8 @@ namespace Syncfusion.DocToPDFConverter
             {
                 fallbackFonts.Add(new FallbackFont(0x0100, 0x2DFF, "DejaVu Sans, Arial Unicode MS, Segoe UI Symbol, OpenSymbol"));
                 fallbackFonts.Add(new FallbackFont(0x2E80, 0xFFEF, "Noto Sans CJK SC, WenQuanYi Zen Hei, Droid Sans Fallback, SimSun, MS Gothic, Arial Unicode MS, DejaVu Sans"));
+                // Text spanning both ranges, e.g. Arabic shaped to presentation forms beside a tatweel.
+                fallbackFonts.Add(new FallbackFont(0x0100, 0xFFEF, "DejaVu Sans, Arial Unicode MS"));
             }
             DocumentLayouter.ClearStatics();
             PDFDrawingContext.Bookmarks.Clear();

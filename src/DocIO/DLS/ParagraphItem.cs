@@ -15,13 +15,13 @@ namespace Syncfusion.DocIO.DLS
 
         internal WParagraph OwnerParagraph => Owner as WParagraph;
 
-        /// <summary>The paragraph that holds the item, through inline content controls and xml items.</summary>
+        /// <summary>The paragraph that holds the item, through inline content controls, xml items and groups.</summary>
         internal WParagraph GetOwnerParagraphValue()
         {
             Entity e = Owner;
             while (e != null && !(e is WParagraph))
             {
-                if (!(e is InlineContentControl || e is XmlParagraphItem)) return null;
+                if (!(e is InlineContentControl || e is XmlParagraphItem || e is GroupShape || e is ChildGroupShape)) return null;
                 e = e.Owner;
             }
             return e as WParagraph;

@@ -81,9 +81,10 @@ namespace Syncfusion.DocIO.DLS
             }
         }
 
-        private static string ToRoman(int n)
+        /// <summary>Roman numerals, M repeated from 4000 on; 0, negatives and numbers past Word's 32767 as digits.</summary>
+        internal static string ToRoman(int n)
         {
-            if (n <= 0 || n >= 4000) return n.ToString();
+            if (n <= 0 || n > 32767) return n.ToString();
             int[] v = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
             string[] r = { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
             StringBuilder sb = new StringBuilder();
@@ -93,7 +94,7 @@ namespace Syncfusion.DocIO.DLS
         }
 
         /// <summary>A, B ... Z, AA, BB ... ZZ, AAA ...</summary>
-        private static string ToLetter(int n) => n <= 0 ? n.ToString() : new string((char)('A' + (n - 1) % 26), (n - 1) / 26 + 1);
+        internal static string ToLetter(int n) => n <= 0 ? n.ToString() : new string((char)('A' + (n - 1) % 26), (n - 1) / 26 + 1);
 
         private static string Suffix(int n) => n % 100 >= 11 && n % 100 <= 13 ? "th" : n % 10 == 1 ? "st" : n % 10 == 2 ? "nd" : n % 10 == 3 ? "rd" : "th";
 

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
-using System.IO.Compression;
+using Syncfusion.Compression;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.DocIO.ReaderWriter.Biff_Records;
 using Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher;
@@ -30,11 +29,10 @@ namespace Syncfusion.DocIO.ReaderWriter
                 pos += 1 + m_data[pos];
             WPicture picture = new WPicture(m_doc);
             byte[] image = null;
-            int spid = ReadDrawingRecords(m_data, pos, end, ref image);
+            ShapeContainer container = ReadDrawingRecords(m_data, pos, end, ref image);
             if (image == null)
                 return null;
             picture.ImageBytes = image;
-            m_shapes.TryGetValue(spid, out ShapeContainer container);
             picture.PictureShape.ShapeContainer = container;
             Sprm picf = new Sprm(0, m_data, offset, 68);
             int width = picf.ShortAt(28), height = picf.ShortAt(30), scaleX = (ushort)picf.ShortAt(32), scaleY = (ushort)picf.ShortAt(34);
@@ -65,11 +63,10 @@ namespace Syncfusion.DocIO.ReaderWriter
         #region Drawing records
 
         /// <summary>Walks drawing records: shapes' options are kept by shape id, blip entries listed, the first image read
-        /// returned in image. Returns the id of the last shape met.</summary>
-        private int ReadDrawingRecords(byte[] source, int pos, int end, ref byte[] image)
+        /// returned in image. Returns the last shape met; in a group's records (members given), the group's own shape with its members.</summary>
+        private ShapeContainer ReadDrawingRecords(byte[] source, int pos, int end, ref byte[] image, List<ShapeContainer> members = null)
         {
-            int spid = -1;
-            ShapeContainer container = null;
+            ShapeContainer container = null, last = null;
             while (pos + 8 <= end)
             {
                 int instance = BitConverter.ToUInt16(source, pos) >> 4, type = BitConverter.ToUInt16(source, pos + 2);
@@ -77,13 +74,26 @@ namespace Syncfusion.DocIO.ReaderWriter
                 if (length < 0 || data + length > end)
                     length = end - data;
                 if (type >= 0xF000 && type <= 0xF004)
-                    spid = ReadDrawingRecords(source, data, data + length, ref image);
+                {
+                    last = ReadDrawingRecords(source, data, data + length, ref image, type == 0xF003 ? new List<ShapeContainer>() : null);
+                    if (last != null)
+                        members?.Add(last);
+                }
                 else if (type == 0xF00A && length >= 8)
                 {
-                    spid = BitConverter.ToInt32(source, data);
-                    m_shapes[spid] = container = container ?? new ShapeContainer();
+                    last = container = container ?? new ShapeContainer();
+                    m_shapes[container.Id = BitConverter.ToInt32(source, data)] = container;
                     container.ShapeType = instance;
                     container.Flags = BitConverter.ToInt32(source, data + 4);
+                }
+                else if ((type == 0xF009 || type == 0xF00F) && length >= 16)
+                {
+                    container = container ?? new ShapeContainer();
+                    Rectangle bounds = Rectangle.FromLTRB(BitConverter.ToInt32(source, data), BitConverter.ToInt32(source, data + 4), BitConverter.ToInt32(source, data + 8), BitConverter.ToInt32(source, data + 12));
+                    if (type == 0xF009)
+                        container.GroupBounds = bounds;
+                    else
+                        container.ChildBounds = bounds;
                 }
                 else if (type == 0xF00B || type == 0xF122)
                 {
@@ -124,7 +134,10 @@ namespace Syncfusion.DocIO.ReaderWriter
                     image = ReadBlip(source, type, instance, data, length);
                 pos = data + length;
             }
-            return spid;
+            if (members == null || members.Count == 0)
+                return last;
+            members[0].Members.AddRange(members.GetRange(1, members.Count - 1));
+            return members[0];
         }
 
         /// <summary>The image of a blip store entry (1-based): its own blip, or the one it points to in the WordDocument stream.</summary>
@@ -157,14 +170,7 @@ namespace Syncfusion.DocIO.ReaderWriter
                 byte[] metafile = new byte[end - header - 34];
                 Buffer.BlockCopy(source, header + 34, metafile, 0, metafile.Length);
                 if (source[header + 32] == 0)
-                {
-                    using (MemoryStream output = new MemoryStream())
-                    {
-                        using (DeflateStream inflater = new DeflateStream(new MemoryStream(metafile, 2, Math.Max(0, metafile.Length - 2)), CompressionMode.Decompress))
-                            inflater.CopyTo(output);
-                        metafile = output.ToArray();
-                    }
-                }
+                    metafile = ZlibCodec.Inflate(metafile, 2, Math.Max(0, metafile.Length - 2)).ToArray();
                 if (type != 0xF01B || metafile.Length < 4 || BitConverter.ToUInt32(metafile, 0) == 0x9AC6CDD7)
                     return metafile;
                 int left = BitConverter.ToInt32(source, header + 4), top = BitConverter.ToInt32(source, header + 8);

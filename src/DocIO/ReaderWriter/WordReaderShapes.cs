@@ -18,23 +18,29 @@ namespace Syncfusion.DocIO.ReaderWriter
             Dictionary<int, uint> position = container.ShapePosition?.Properties ?? new Dictionary<int, uint>();
             int flags = fspa[5], wrap = (flags >> 5) & 0xF;
             bool below = (flags & 0x4000) != 0;
-            Shape shape = new Shape(m_doc, s_shapeTypes.TryGetValue(container.ShapeType, out AutoShapeType type) ? type : AutoShapeType.Rectangle);
-            shape.WrapFormat.TextWrappingStyle = wrap == 1 ? TextWrappingStyle.TopAndBottom : wrap == 3 ? (below ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText)
+            ShapeBase item = (container.Flags & 1) != 0 ? new GroupShape(m_doc) : (ShapeBase)new Shape(m_doc, ShapeContainer.ShapeTypes.TryGetValue(container.ShapeType, out AutoShapeType type) ? type : AutoShapeType.Rectangle);
+            item.WrapFormat.TextWrappingStyle = wrap == 1 ? TextWrappingStyle.TopAndBottom : wrap == 3 ? (below ? TextWrappingStyle.Behind : TextWrappingStyle.InFrontOfText)
                 : wrap == 4 ? TextWrappingStyle.Tight : wrap == 5 ? TextWrappingStyle.Through : TextWrappingStyle.Square;
             int relH = position.TryGetValue(912, out uint h) ? (int)h : ((flags >> 1) & 3) == 0 ? 0 : ((flags >> 1) & 3) == 1 ? 1 : 2;
             int relV = position.TryGetValue(914, out uint v) ? (int)v : ((flags >> 3) & 3) == 0 ? 0 : ((flags >> 3) & 3) == 1 ? 1 : 2;
-            shape.HorizontalOrigin = relH == 0 ? HorizontalOrigin.Margin : relH == 1 ? HorizontalOrigin.Page : relH == 3 ? HorizontalOrigin.Character : HorizontalOrigin.Column;
-            shape.VerticalOrigin = relV == 0 ? VerticalOrigin.Margin : relV == 1 ? VerticalOrigin.Page : relV == 3 ? VerticalOrigin.Line : VerticalOrigin.Paragraph;
-            shape.HorizontalAlignment = position.TryGetValue(911, out h) && h <= 5 ? (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[h] : ShapeHorizontalAlignment.None;
-            shape.VerticalAlignment = position.TryGetValue(913, out v) && v <= 5 ? (ShapeVerticalAlignment)v : ShapeVerticalAlignment.None;
-            shape.HorizontalPosition = fspa[1] / 20f;
-            shape.VerticalPosition = fspa[2] / 20f;
-            shape.Width = (fspa[3] - fspa[1]) / 20f;
-            shape.Height = (fspa[4] - fspa[2]) / 20f;
-            shape.IsBelowText = below;
-            shape.Rotation = (int)options.GetPropertyValue(4) / 65536f;
-            shape.FlipHorizontal = (container.Flags & 0x40) != 0;
-            shape.FlipVertical = (container.Flags & 0x80) != 0;
+            item.HorizontalOrigin = relH == 0 ? HorizontalOrigin.Margin : relH == 1 ? HorizontalOrigin.Page : relH == 3 ? HorizontalOrigin.Character : HorizontalOrigin.Column;
+            item.VerticalOrigin = relV == 0 ? VerticalOrigin.Margin : relV == 1 ? VerticalOrigin.Page : relV == 3 ? VerticalOrigin.Line : VerticalOrigin.Paragraph;
+            item.HorizontalAlignment = position.TryGetValue(911, out h) && h <= 5 ? (ShapeHorizontalAlignment)new[] { 0, 2, 1, 3, 4, 5 }[h] : ShapeHorizontalAlignment.None;
+            item.VerticalAlignment = position.TryGetValue(913, out v) && v <= 5 ? (ShapeVerticalAlignment)v : ShapeVerticalAlignment.None;
+            item.HorizontalPosition = fspa[1] / 20f;
+            item.VerticalPosition = fspa[2] / 20f;
+            item.Width = (fspa[3] - fspa[1]) / 20f;
+            item.Height = (fspa[4] - fspa[2]) / 20f;
+            item.IsBelowText = below;
+            item.Rotation = (int)options.GetPropertyValue(4) / 65536f;
+            item.FlipHorizontal = (container.Flags & 0x40) != 0;
+            item.FlipVertical = (container.Flags & 0x80) != 0;
+            if (item is GroupShape group)
+            {
+                ReadMembers(container, group.ChildShapes, group.Coordinates);
+                return group.ChildShapes.Count > 0 ? group : null;
+            }
+            Shape shape = (Shape)item;
             if (options.Properties.TryGetValue(260, out uint blip))
             {
                 byte[] image = GetStoredImage((int)blip);
@@ -59,9 +65,6 @@ namespace Syncfusion.DocIO.ReaderWriter
                 return picture;
             }
             ReadFillAndLine(options, shape.FillFormat, shape.LineFormat);
-            float[] margins = new float[4];
-            for (int i = 0; i < 4; i++)
-                margins[i] = (options.Properties.TryGetValue(129 + i, out uint m) ? m : i % 2 == 0 ? 91440u : 45720u) / 12700f;
             m_textBoxStories.TryGetValue(fspa[0], out int[] story);
             bool hasText = story != null && options.Properties.ContainsKey(128);
             if (hasText && (container.ShapeType == 202 || container.ShapeType == 1))
@@ -92,10 +95,7 @@ namespace Syncfusion.DocIO.ReaderWriter
                 format.LineDashing = line.DashStyle;
                 uint style = options.GetPropertyValue(461);
                 format.LineStyle = style <= 4 ? new[] { TextBoxLineStyle.Simple, TextBoxLineStyle.Double, TextBoxLineStyle.ThickThin, TextBoxLineStyle.ThinThick, TextBoxLineStyle.Triple }[style] : TextBoxLineStyle.Simple;
-                format.InternalMargin.Left = margins[0];
-                format.InternalMargin.Top = margins[1];
-                format.InternalMargin.Right = margins[2];
-                format.InternalMargin.Bottom = margins[3];
+                ReadMargins(options, format.InternalMargin);
                 ReadStory(story[0], story[1], textBox.TextBody, 4);
                 return textBox;
             }
@@ -104,51 +104,94 @@ namespace Syncfusion.DocIO.ReaderWriter
             if (container.ShapeType == 0)
                 shape.AutoShapeType = AutoShapeType.Unknown;
             shape.Is2007Shape = true;
-            shape.TextFrame.InternalMargin.Left = margins[0];
-            shape.TextFrame.InternalMargin.Top = margins[1];
-            shape.TextFrame.InternalMargin.Right = margins[2];
-            shape.TextFrame.InternalMargin.Bottom = margins[3];
+            ReadMargins(options, shape.TextFrame.InternalMargin);
             if (hasText)
                 ReadStory(story[0], story[1], shape.TextBody, 4);
             return shape;
         }
 
-        /// <summary>The path of a freeform (vertices and segments in the geometry's space, geoLeft ... geoBottom); null without vertices.</summary>
+        /// <summary>The members of a group in its coordinate space (FSPGR); each member is placed by its child anchor.</summary>
+        private void ReadMembers(ShapeContainer container, ChildShapeCollection children, GroupCoordinates coordinates)
+        {
+            Rectangle space = container.GroupBounds;
+            coordinates.OffsetX = space.X;
+            coordinates.OffsetY = space.Y;
+            coordinates.ExtentX = space.Width;
+            coordinates.ExtentY = space.Height;
+            foreach (ShapeContainer member in container.Members)
+            {
+                ShapeOptions options = member.ShapeOptions ?? new ShapeOptions();
+                ChildShape child = (member.Flags & 1) != 0 ? new ChildGroupShape(m_doc) : new ChildShape(m_doc);
+                Rectangle bounds = member.ChildBounds;
+                child.LeftMargin = bounds.X;
+                child.TopMargin = bounds.Y;
+                child.Width = bounds.Width;
+                child.Height = bounds.Height;
+                child.Rotation = (int)options.GetPropertyValue(4) / 65536f;
+                child.FlipHorizontal = (member.Flags & 0x40) != 0;
+                child.FlipVertical = (member.Flags & 0x80) != 0;
+                if (child is ChildGroupShape group)
+                    ReadMembers(member, group.ChildShapes, group.Coordinates);
+                else if (options.Properties.TryGetValue(260, out uint blip))
+                {
+                    byte[] image = GetStoredImage((int)blip);
+                    if (image == null)
+                        continue;
+                    child.ElementType = EntityType.Picture;
+                    child.ImageRecord = new ImageRecord(image);
+                }
+                else
+                {
+                    if (member.ShapeType == 0xFFF || member.ShapeType == 0 && (child.Path2DList = GetFreeform(options)) == null)
+                        continue;
+                    child.AutoShapeType = member.ShapeType == 0 ? AutoShapeType.Unknown : ShapeContainer.ShapeTypes.TryGetValue(member.ShapeType, out AutoShapeType type) ? type : AutoShapeType.Rectangle;
+                    child.Is2007Shape = true;
+                    ReadFillAndLine(options, child.FillFormat, child.LineFormat);
+                    ReadMargins(options, child.TextFrame.InternalMargin);
+                    if (m_textBoxStories.TryGetValue(member.Id, out int[] story) && options.Properties.ContainsKey(128))
+                    {
+                        child.IsTextBoxShape = true;
+                        child.ElementType = member.ShapeType == 202 || member.ShapeType == 1 ? EntityType.TextBox : EntityType.AutoShape;
+                        ReadStory(story[0], story[1], child.TextBody, 4);
+                    }
+                }
+                children.Add(child);
+            }
+        }
+
+        /// <summary>Text margins (dxTextLeft ... dyTextBottom; 0.1 in, 0.05 in by default).</summary>
+        private static void ReadMargins(ShapeOptions options, InternalMargin margin)
+        {
+            float[] m = new float[4];
+            for (int i = 0; i < 4; i++)
+                m[i] = (options.Properties.TryGetValue(129 + i, out uint value) ? value : i % 2 == 0 ? 91440u : 45720u) / 12700f;
+            margin.Left = m[0];
+            margin.Top = m[1];
+            margin.Right = m[2];
+            margin.Bottom = m[3];
+        }
+
+        /// <summary>The path of a freeform from its vertices and segments (binary arrays); null without vertices.</summary>
         private static List<Path2D> GetFreeform(ShapeOptions options)
         {
             if (!options.ComplexData.TryGetValue(325, out byte[] vertices) || vertices.Length < 6)
                 return null;
-            int count = BitConverter.ToUInt16(vertices, 0), size = BitConverter.ToUInt16(vertices, 4), left = (int)options.GetPropertyValue(320), top = (int)options.GetPropertyValue(321);
+            int count = BitConverter.ToUInt16(vertices, 0), size = BitConverter.ToUInt16(vertices, 4);
             size = size == 0xFFF0 ? 4 : size;
             List<double> points = new List<double>();
             for (int i = 0, pos = 6; i < count && (size == 4 || size == 8) && pos + size <= vertices.Length; i++, pos += size)
             {
-                points.Add((size == 8 ? BitConverter.ToInt32(vertices, pos) : BitConverter.ToInt16(vertices, pos)) - left);
-                points.Add((size == 8 ? BitConverter.ToInt32(vertices, pos + 4) : BitConverter.ToInt16(vertices, pos + 2)) - top);
+                points.Add(size == 8 ? BitConverter.ToInt32(vertices, pos) : BitConverter.ToInt16(vertices, pos));
+                points.Add(size == 8 ? BitConverter.ToInt32(vertices, pos + 4) : BitConverter.ToInt16(vertices, pos + 2));
             }
-            // Without segment information the vertices make one polyline.
-            List<int> segments = new List<int> { 0x4000, Math.Max(points.Count / 2 - 1, 0) };
+            List<int> segments = new List<int>();
             if (options.ComplexData.TryGetValue(326, out byte[] info) && info.Length >= 6)
             {
-                segments.Clear();
                 int step = BitConverter.ToUInt16(info, 4) == 2 ? 2 : 4;
                 for (int pos = 6; pos + 2 <= info.Length && segments.Count < BitConverter.ToUInt16(info, 0); pos += step)
                     segments.Add(BitConverter.ToUInt16(info, pos));
             }
-            Path2D path = new Path2D { Width = (int)options.GetPropertyValue(322) - left, Height = (int)options.GetPropertyValue(323) - top };
-            int point = 0;
-            foreach (int segment in segments)
-            {
-                // Kinds: 0 line to, 1 curve to (3 vertices), 2 move to, 3 close, 4 end, 5 escape (its vertices are skipped).
-                int kind = segment >> 13, n = kind == 2 ? 1 : kind == 5 ? segment & 0xFF : Math.Max(segment & 0x1FFF, 1), take = kind == 1 ? 3 : 1;
-                if (kind == 3)
-                    path.Commands.Add(new Path2DCommand(Path2DCommandType.Close));
-                else if (kind == 5)
-                    point += n;
-                for (int i = 0; kind < 3 && i < n && (point + take) * 2 <= points.Count; i++, point += take)
-                    path.Commands.Add(new Path2DCommand(new[] { Path2DCommandType.LineTo, Path2DCommandType.CubicBezTo, Path2DCommandType.MoveTo }[kind], points.GetRange(point * 2, take * 2).ToArray()));
-            }
-            return path.Commands.Count > 1 ? new List<Path2D> { path } : null;
+            return ShapeContainer.GetFreeform(points, segments, (int)options.GetPropertyValue(320), (int)options.GetPropertyValue(321), (int)options.GetPropertyValue(322), (int)options.GetPropertyValue(323));
         }
 
         /// <summary>Fill (solid colour, opacity) and outline (colour, width, dashes, double line, join, arrowheads) from a shape's options.</summary>
@@ -180,27 +223,5 @@ namespace Syncfusion.DocIO.ReaderWriter
         /// <summary>An RGB colour option; a colour given by scheme or system index takes the default.</summary>
         private static Color GetShapeColor(ShapeOptions options, int key, Color defaultColor)
             => options.Properties.TryGetValue(key, out uint value) && value >> 24 == 0 ? WordColor.ConvertRGBToColor(value) : defaultColor;
-
-        /// <summary>The preset geometries of shape types (MSOSPT) other than the rectangle.</summary>
-        private static readonly Dictionary<int, AutoShapeType> s_shapeTypes = GetShapeTypes(
-            "2 RoundedRectangle 3 Oval 4 Diamond 5 IsoscelesTriangle 6 RightTriangle 7 Parallelogram 8 Trapezoid 9 Hexagon 10 Octagon 11 Cross "
-            + "12 Star5Point 13 RightArrow 15 Pentagon 16 Cube 19 Arc 20 Line 21 Plaque 22 Can 23 Donut 32 StraightConnector 33 BentConnector2 "
-            + "34 ElbowConnector 35 BentConnector4 36 BentConnector5 37 CurvedConnector2 38 CurvedConnector 39 CurvedConnector4 "
-            + "40 CurvedConnector5 53 DownRibbon 54 UpRibbon 55 Chevron 56 RegularPentagon 57 NoSymbol 58 Star8Point 59 Star16Point "
-            + "60 Star32Point 61 RectangularCallout 62 RoundedRectangularCallout 63 OvalCallout 64 Wave 65 FoldedCorner 66 LeftArrow 67 DownArrow "
-            + "68 UpArrow 69 LeftRightArrow 70 UpDownArrow 71 Explosion1 72 Explosion2 73 LightningBolt 74 Heart 76 QuadArrow 84 Bevel "
-            + "85 LeftBracket 86 RightBracket 87 LeftBrace 88 RightBrace 92 Star24Point 95 BlockArc 96 SmileyFace 106 CloudCallout "
-            + "109 FlowChartProcess 110 FlowChartDecision 111 FlowChartData 112 FlowChartPredefinedProcess 114 FlowChartDocument "
-            + "116 FlowChartTerminator 117 FlowChartPreparation 120 FlowChartConnector 176 FlowChartAlternateProcess 183 Sun 184 Moon "
-            + "185 DoubleBracket 186 DoubleBrace 187 Star4Point 188 DoubleWave");
-
-        private static Dictionary<int, AutoShapeType> GetShapeTypes(string pairs)
-        {
-            string[] parts = pairs.Split(' ');
-            Dictionary<int, AutoShapeType> types = new Dictionary<int, AutoShapeType>();
-            for (int i = 0; i + 1 < parts.Length; i += 2)
-                types[int.Parse(parts[i])] = (AutoShapeType)Enum.Parse(typeof(AutoShapeType), parts[i + 1]);
-            return types;
-        }
     }
 }

@@ -31,6 +31,12 @@ namespace Syncfusion.Pdf.Graphics
             return c == 0x640 || i >= 0 && Counts[i] == '4';
         }
 
+        private static bool JoinsPrevious(char c)
+        {
+            int i = Index(c);
+            return c == 0x640 || i >= 0 && Counts[i] != '1';
+        }
+
         private static char Neighbour(string text, int i, int step)
         {
             for (i += step; i >= 0 && i < text.Length; i += step)
@@ -38,7 +44,7 @@ namespace Syncfusion.Pdf.Graphics
             return '\0';
         }
 
-        /// <summary>The shaped text in logical order; forms the font lacks are left as base letters.</summary>
+        /// <summary>The shaped text in logical order; forms the font (when given) lacks are left as base letters.</summary>
         internal static string Shape(string text, TtfFile font)
         {
             StringBuilder sb = new StringBuilder(text.Length);
@@ -47,11 +53,11 @@ namespace Syncfusion.Pdf.Graphics
                 char c = text[i];
                 int index = Index(c);
                 if (index < 0) { sb.Append(c); continue; }
-                bool prev = JoinsNext(Neighbour(text, i, -1)), next = Counts[index] == '4' && (Index(Neighbour(text, i, 1)) >= 0 || Neighbour(text, i, 1) == 0x640);
+                bool prev = JoinsNext(Neighbour(text, i, -1)), next = Counts[index] == '4' && JoinsPrevious(Neighbour(text, i, 1));
                 int alef = c == 0x644 && i + 1 < text.Length ? "\u0622\u0623\u0625\u0627".IndexOf(text[i + 1]) : -1;
                 int form = alef >= 0 ? 0xFEF5 + 2 * alef + (prev ? 1 : 0)
                     : s_first[index] + (Counts[index] == '1' ? 0 : prev && next ? 3 : prev ? 1 : next ? 2 : 0);
-                if (font.GetGlyph(form) == 0) { sb.Append(c); continue; }
+                if (font != null && font.GetGlyph(form) == 0) { sb.Append(c); continue; }
                 sb.Append((char)form);
                 if (alef >= 0) i++;
             }

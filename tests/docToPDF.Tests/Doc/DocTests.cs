@@ -42,6 +42,7 @@ namespace docToPDF.Tests.Doc
             + "|Endnote here|Default header|After page break|Landscape section text.|i The endnote text.|Page III", "EMBED|PAGE ")]
         [InlineData("objects.doc", "Logo header|Kept inserted words deleted words end.|Floating: Lorem ipsum|Text in the box", "\b")]
         [InlineData("drawings.doc", "In frame|rect|Formula:|Shapes here:|Before commented words after.|Point comment.|First remark", "EMBED")]
+        [InlineData("groups.doc", "Nested group below.|Inside", "\b")]
         public void ConvertsWithTheProgram(string file, string expected, string forbidden)
         {
             string path = Path.Combine(TempDir(), file);
@@ -176,6 +177,24 @@ namespace docToPDF.Tests.Doc
             Path2D path = freeform.Path2DList.Single();
             Assert.Equal(new[] { 4002.0, 3002 }, new[] { path.Width, path.Height });
             Assert.Equal("M0,3001 L2001,0 L4001,3001 L2001,2001 L0,3001", string.Join(" ", path.Commands.Select(c => c.Type.ToString()[0] + string.Join(",", c.Values))));
+        }
+
+        /// <summary>A group's members sit in its coordinate space (FSPGR) by their child anchors; a nested group keeps its own space.</summary>
+        [Fact]
+        public void ReadsGroupsWithTheirMembers()
+        {
+            WordDocument doc = new WordDocument();
+            doc.Open(Reader.Docx.DataFile("groups.doc"));
+            GroupShape group = doc.Sections[0].Paragraphs[0].Items.OfType<GroupShape>().Single();
+            Assert.Equal(new[] { 28.35f, 368.55f, 567, 7370 }, new[] { group.HorizontalPosition, group.Width, group.Coordinates.OffsetX, group.Coordinates.ExtentX });
+            ChildShape[] members = group.ChildShapes.Cast<ChildShape>().ToArray();
+            Assert.Equal("TextBox ChildGroupShape Picture", string.Join(" ", members.Select(m => m.ElementType)));
+            Assert.Equal(new[] { 567f, 2268, 1132 }, new[] { members[2].LeftMargin, members[2].TopMargin, members[2].Width });
+            Assert.Equal("Inside", members[0].TextBody.Paragraphs[0].Text);
+            ChildGroupShape nested = (ChildGroupShape)members[1];
+            Assert.Equal(new[] { 3402f, 4534 }, new[] { nested.Coordinates.OffsetX, nested.Coordinates.ExtentX });
+            Assert.Equal("Oval Unknown", string.Join(" ", nested.ChildShapes.Cast<ChildShape>().Select(m => m.AutoShapeType)));
+            Assert.Equal(3, nested.ChildShapes[1].Path2DList.Single().Commands.Count(c => c.Type == Path2DCommandType.LineTo));
         }
 
         /// <summary>Metafile text and lines are drawn by the metafile player (libgdiplus draws no metafile text); a WMF's window maps onto its frame.</summary>

@@ -485,6 +485,64 @@ namespace docToPDF.Tests.Layout
             Assert.Equal(texts.Last().Bounds.X, page.TrackChangesMarkups[0].Position.X, 1);
         }
 
+        [Theory]
+        [InlineData("lowerRoman", 0, "|i")]
+        [InlineData("upperRoman", 3999, "MMMCMXCIX|MMMM")]
+        [InlineData("upperLetter", 0, "|A")]
+        public void PageNumberOfTheSectionStyleShowsNothingForPageZero(string format, int start, string numbers)
+        {
+            string page = "<w:p><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText>PAGE</w:instrText></w:r><w:r><w:fldChar w:fldCharType=\"separate\"/></w:r>" + Docx.R("9") + "<w:r><w:fldChar w:fldCharType=\"end\"/></w:r></w:p>";
+            PageCollection pages = Layout(page + P("", "<w:pageBreakBefore/>") + page, "<w:pgNumType w:fmt=\"" + format + "\" w:start=\"" + start + "\"/>");
+            Assert.Equal(numbers, string.Join("|", pages.Cast<Page>().Select(p => Lines(p).SelectMany(l => l.ChildWidgets).Single(w => w.Widget is WField).TextTag)));
+        }
+
+        [Theory]
+        [InlineData("\u0640\u0643\u0640", "\u0640\uFEDC\u0640")]
+        [InlineData("\u0628\u0621\u0644\u0627", "\uFE8F\uFE80\uFEFB")]
+        public void ArabicLettersJoinTatweelButNotAHamzaAfterThem(string text, string shaped)
+            => Assert.Equal(shaped, new Syncfusion.DocIO.Rendering.ArabicShapeRenderer().Shape(text.ToCharArray(), 0));
+
+        [Fact]
+        public void MembersOfANestedGroupArePlacedInItsSpace()
+        {
+            Func<int, int, int, int, string, string> xfrm = (x, y, cx, cy, ch) => "<a:xfrm><a:off x=\"" + x + "\" y=\"" + y + "\"/><a:ext cx=\"" + cx + "\" cy=\"" + cy + "\"/>" + ch + "</a:xfrm>";
+            string rect = "<wps:wsp><wps:cNvSpPr/><wps:spPr>" + xfrm(500, 500, 500, 500, "") + "<a:prstGeom prst=\"rect\"/></wps:spPr><wps:bodyPr/></wps:wsp>";
+            string inner = "<wpg:grpSp><wpg:grpSpPr>" + xfrm(1270000, 0, 1270000, 1270000, "<a:chOff x=\"0\" y=\"0\"/><a:chExt cx=\"1000\" cy=\"1000\"/>") + "</wpg:grpSpPr>" + rect + "</wpg:grpSp>";
+            string group = "<w:r><w:drawing><wp:anchor behindDoc=\"0\"><wp:positionH relativeFrom=\"page\"><wp:posOffset>0</wp:posOffset></wp:positionH><wp:positionV relativeFrom=\"page\"><wp:posOffset>0</wp:posOffset></wp:positionV>"
+                + "<wp:extent cx=\"2540000\" cy=\"1270000\"/><wp:wrapNone/><wp:docPr id=\"1\" name=\"g\"/><a:graphic><a:graphicData uri=\"http://schemas.microsoft.com/office/word/2010/wordprocessingGroup\">"
+                + "<wpg:wgp xmlns:wpg=\"http://schemas.microsoft.com/office/word/2010/wordprocessingGroup\"><wpg:grpSpPr>" + xfrm(0, 0, 2540000, 1270000, "<a:chOff x=\"0\" y=\"0\"/><a:chExt cx=\"2540000\" cy=\"1270000\"/>") + "</wpg:grpSpPr>"
+                + inner + "</wpg:wgp></a:graphicData></a:graphic></wp:anchor></w:drawing></w:r>";
+            LayoutedWidget member = All(Layout("<w:p>" + group + "</w:p>")[0].PageWidgets[2]).Single(w => w.Widget is ChildShape && !(w.Widget is ChildGroupShape));
+            Assert.Equal(new[] { 150f, 50, 50, 50 }, new[] { member.Bounds.X, member.Bounds.Y, member.Bounds.Width, member.Bounds.Height }, new FloatNear());
+        }
+
+        [Fact]
+        public void TableRowsGoBelowAFloatLaidOutBeforeTheTable()
+        {
+            Page page = Layout("<w:p>" + Float("<wp:wrapSquare wrapText=\"bothSides\"/>", 0) + Docx.R("anchor") + "</w:p>" + Table("<w:tr>" + Cell(P(Long(20))) + Cell(P("b")) + "</w:tr>"))[0];
+            LayoutedWidget row = Items(page).Last().ChildWidgets[0];
+            Assert.True(row.Bounds.Y >= 132 - 0.01f, row.Bounds.ToString());
+            Assert.Equal(Items(page).Last().Bounds.Y, row.Bounds.Y);
+        }
+
+        [Fact]
+        public void BordersOfAFrameWithASetHeightGoRoundTheWholeFrame()
+        {
+            LayoutedWidget frame = Items(Layout(P("framed", "<w:framePr w:w=\"2880\" w:h=\"2000\" w:hRule=\"exact\" w:hAnchor=\"margin\" w:x=\"0\" w:vAnchor=\"margin\" w:y=\"0\"/><w:pBdr><w:top w:val=\"single\" w:sz=\"4\"/></w:pBdr>"))[0]).First();
+            Assert.Equal(172, frame.Bounds.Bottom, 1);
+        }
+
+        [Fact]
+        public void AnchorThatGoesOnToTheNextPageTakesItsFloatAlongAndLeavesNoGap()
+        {
+            int fit = Lines(Layout(string.Concat(Enumerable.Repeat(P("x"), 80)))[0]).Count();
+            PageCollection pages = Layout(string.Concat(Enumerable.Repeat(P("x"), fit - 1)) + "<w:p>" + Float("<wp:wrapTopAndBottom/>", 0, "page", 100) + Docx.R("anchor") + "</w:p>");
+            List<LayoutedWidget> lines = Lines(pages[0]).ToList();
+            Assert.Equal(fit - 1, lines.Count);
+            Assert.All(lines.Skip(1), l => Assert.Equal(lines[lines.IndexOf(l) - 1].Bounds.Bottom, l.Bounds.Y, 1));
+            Assert.Contains(Lines(pages[1]).First().ChildWidgets, w => w.Widget is Shape);
+        }
+
         private class FloatNear : IEqualityComparer<float>
         {
             public bool Equals(float a, float b) => Math.Abs(a - b) < 0.5f;

@@ -166,6 +166,21 @@ namespace docToPDF.Tests.Reader
             Assert.Equal("box", ((Shape)Para(doc, 0).Items[1]).TextBody.Paragraphs[0].Text);
         }
 
+        /// <summary>A VML shape without a preset type draws its path (absolute, relative and empty values; coordorigin; nf) in its coordsize;
+        /// a path with arcs keeps the rectangle.</summary>
+        [Theory]
+        [InlineData("coordsize=\"5002,4002\" path=\"m0,4001l2501,0,5001,4001e\"", "5002 True M0,4001 L2501,0 L5001,4001")]
+        [InlineData("coordsize=\"21600,21600\" path=\"m,l,21600r21600,l21600,xe\"", "21600 True M0,0 L0,21600 L21600,21600 L21600,0 C")]
+        [InlineData("coordorigin=\"10,10\" path=\"m10 10c20,0,30,0,40,10v10,0,20,0,30,10nfe\"", "1000 False M0,0 C10,-10,20,-10,30,0 C40,0,50,0,60,10")]
+        [InlineData("path=\"m0,0at0,0,10,10,0,0,10,10e\"", "Rectangle")]
+        public void VmlPathsBecomeCustomGeometry(string attributes, string expected)
+        {
+            Shape shape = (Shape)Para(Open(P("<w:r><w:pict><v:shape style=\"width:10pt;height:10pt\" " + attributes + "/></w:pict></w:r>")), 0).Items[0];
+            Path2D path = shape.Path2DList?.Single();
+            Assert.Equal(expected, path == null ? shape.AutoShapeType.ToString() : path.Width + " " + path.IsFill + " "
+                + string.Join(" ", path.Commands.Select(c => c.Type.ToString()[0] + string.Join(",", c.Values))));
+        }
+
         [Fact]
         public void EquationsBuildTheOfficeMathModel()
         {

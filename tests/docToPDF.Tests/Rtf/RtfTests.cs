@@ -150,6 +150,22 @@ namespace docToPDF.Tests.Rtf
             Assert.Equal(EntityType.Picture, ((ChildGroupShape)group.ChildShapes[1]).ChildShapes[0].ElementType);
         }
 
+        /// <summary>A freeform's vertices sit in its geometry's space; escape segments take no vertex, a curve takes three.</summary>
+        [Fact]
+        public void ReadsFreeforms()
+        {
+            const string Freeform = @"{\sp{\sn shapeType}{\sv 0}}{\sp{\sn geoLeft}{\sv 100}}{\sp{\sn geoRight}{\sv 5100}}{\sp{\sn pVerticies}{\sv 8;5;(100,4000);(1100,0);(4100,0);(5100,4000);(100,4000)}}"
+                + @"{\sp{\sn pSegmentInfo}{\sv 2;6;16384;45824;8193;1;24577;32768}}";
+            WordDocument doc = new WordDocument();
+            doc.Open(Write(@"{\shp{\*\shpinst\shpright2000\shpbottom1000" + Freeform + @"}}{\shpgrp{\*\shpinst\shpright2000\shpbottom1000{\shp{\*\shpinst" + Freeform + @"}}}}\par"));
+            Shape shape = doc.Sections[0].Paragraphs[0].Items.OfType<Shape>().Single();
+            ChildShape member = doc.Sections[0].Paragraphs[0].Items.OfType<GroupShape>().Single().ChildShapes[0];
+            Assert.Equal(new[] { AutoShapeType.Unknown, AutoShapeType.Unknown }, new[] { shape.AutoShapeType, member.AutoShapeType });
+            Path2D path = shape.Path2DList.Single();
+            Assert.Equal(new[] { 5000.0, 21600 }, new[] { path.Width, path.Height });
+            Assert.Equal("M0,4000 C1000,0,4000,0,5000,4000 L0,4000 C", string.Join(" ", path.Commands.Select(c => c.Type.ToString()[0] + string.Join(",", c.Values))));
+        }
+
         /// <summary>The page background (a \background shape's fill colour or picture) shows only with \viewbksp.</summary>
         [Theory]
         [InlineData(@"\viewbksp1", @"{\sp{\sn fillColor}{\sv 255}}", "Color")]

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Xml;
+using Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher;
 
 namespace Syncfusion.DocIO.DLS.Convertors
 {
@@ -113,7 +115,8 @@ namespace Syncfusion.DocIO.DLS.Convertors
             else
             {
                 Shape shape = position;
-                shape.AutoShapeType = GetVmlAutoShapeType(shapeType);
+                shape.AutoShapeType = GetVmlAutoShapeType(element, out List<Path2D> path);
+                shape.Path2DList = path;
                 shape.Is2007Shape = true;
                 shape.Name = id;
                 ParseVmlFill(element, shape.FillFormat);
@@ -158,7 +161,8 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 else
                 {
                     XmlElement textContent = Descendant(Child(element, "textbox"), "txbxContent"), imageData = Child(element, "imagedata");
-                    child.AutoShapeType = GetVmlAutoShapeType(GetVmlShapeType(element));
+                    child.AutoShapeType = GetVmlAutoShapeType(element, out List<Path2D> path);
+                    child.Path2DList = path;
                     child.Is2007Shape = true;
                     ParseVmlFill(element, child.FillFormat);
                     ParseVmlLine(element, child.LineFormat);
@@ -433,34 +437,45 @@ namespace Syncfusion.DocIO.DLS.Convertors
             return index >= 0 ? ToInt(type.Substring(index + 2)) : 0;
         }
 
-        private static AutoShapeType GetVmlAutoShapeType(int type)
+        /// <summary>The geometry of a VML shape: its preset type, or the path (with its coordsize) of a shape without one.</summary>
+        private static AutoShapeType GetVmlAutoShapeType(XmlElement element, out List<Path2D> path)
         {
-            switch (type)
+            int type = GetVmlShapeType(element);
+            path = type == 0 ? ParseVmlPath(element) : null;
+            return path != null ? AutoShapeType.Unknown : ShapeContainer.ShapeTypes.TryGetValue(type, out AutoShapeType shape) ? shape : AutoShapeType.Rectangle;
+        }
+
+        /// <summary>A VML path (m, l, c, their relative forms t, r, v, x, e, nf, ns) in the shape's coordinate space; null for other
+        /// commands (arcs, formulas) or no line.</summary>
+        private static List<Path2D> ParseVmlPath(XmlElement element)
+        {
+            string[] origin = (element.GetAttribute("coordorigin") + ",").Split(','), size = (element.GetAttribute("coordsize") + ",").Split(',');
+            Path2D path = new Path2D { Width = size[0].Length > 0 ? Measure(size[0], 1) : 1000, Height = size[1].Length > 0 ? Measure(size[1], 1) : 1000 };
+            double[] point = { 0, 0 };
+            string value = element.GetAttribute("path");
+            if (value.Contains("@"))
+                return null;
+            foreach (Match match in Regex.Matches(value, "(nf|ns|[mlctrvxe]|[a-z]{2})([^a-z]*)"))
             {
-                case 2: return AutoShapeType.RoundedRectangle;
-                case 3: return AutoShapeType.Oval;
-                case 4: return AutoShapeType.Diamond;
-                case 5: return AutoShapeType.IsoscelesTriangle;
-                case 6: return AutoShapeType.RightTriangle;
-                case 7: return AutoShapeType.Parallelogram;
-                case 8: return AutoShapeType.Trapezoid;
-                case 9: return AutoShapeType.Hexagon;
-                case 10: return AutoShapeType.Octagon;
-                case 11: return AutoShapeType.Cross;
-                case 12: return AutoShapeType.Star5Point;
-                case 13: return AutoShapeType.RightArrow;
-                case 20: return AutoShapeType.Line;
-                case 32: return AutoShapeType.StraightConnector;
-                case 34: return AutoShapeType.ElbowConnector;
-                case 38: return AutoShapeType.CurvedConnector;
-                case 56: return AutoShapeType.Pentagon;
-                case 66: return AutoShapeType.LeftArrow;
-                case 67: return AutoShapeType.DownArrow;
-                case 68: return AutoShapeType.UpArrow;
-                case 69: return AutoShapeType.LeftRightArrow;
-                case 70: return AutoShapeType.UpDownArrow;
-                default: return AutoShapeType.Rectangle;
+                string command = match.Groups[1].Value;
+                string[] values = Regex.Split(match.Groups[2].Value.Trim(), @"\s*,\s*|\s+");
+                int kind = "mtlrcv".IndexOf(command), count = kind < 4 ? 2 : 6;
+                if (command == "x")
+                    path.Commands.Add(new Path2DCommand(Path2DCommandType.Close));
+                else if (command.Length > 1 && command != "nf" && command != "ns")
+                    return null;
+                path.IsFill &= command != "nf";
+                path.IsStroke &= command != "ns";
+                for (int i = 0; kind >= 0 && i + count <= values.Length; i += count)
+                {
+                    double[] p = new double[count];
+                    for (int k = 0; k < count; k++)
+                        p[k] = Measure(values[i + k], 1) + (kind % 2 == 1 ? point[k % 2] : -Measure(origin[k % 2], 1));
+                    point = new[] { p[count - 2], p[count - 1] };
+                    path.Commands.Add(new Path2DCommand(kind < 2 ? Path2DCommandType.MoveTo : kind < 4 ? Path2DCommandType.LineTo : Path2DCommandType.CubicBezTo, p));
+                }
             }
+            return path.Commands.Count > 1 ? new List<Path2D> { path } : null;
         }
 
         private static Dictionary<string, string> ParseVmlStyle(string style)

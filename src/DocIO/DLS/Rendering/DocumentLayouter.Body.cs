@@ -43,6 +43,9 @@ namespace Syncfusion.DocIO.DLS.Rendering
             for (int i = pos.Index; i < (end < 0 ? items.Count : end); i++)
             {
                 Entity item = items[i];
+                // The anchor of a float that went on to the next page starts that page, so the float is not over this one's text.
+                if (i > pos.Index && m_movedFloats.Contains(item))
+                    return new BodyPos { Index = i };
                 object inner = i == pos.Index ? pos.Inner : null;
                 WParagraphFormat frame = end < 0 ? GetFrameFormat(item) : null;
                 if (frame != null)

@@ -19,6 +19,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
         private readonly List<WrapFloat> m_wrapFloats = new List<WrapFloat>();
         /// <summary>Floats of the page laid out again with them known from its start, as they lie over text placed before them.</summary>
         private readonly Dictionary<Entity, WrapFloat> m_pageFloats = new Dictionary<Entity, WrapFloat>();
+        /// <summary>Known floats of the page whose anchors went on to the next page, and those anchors (which then start it).</summary>
+        private readonly HashSet<Entity> m_movedFloats = new HashSet<Entity>();
         private bool m_canRestart, m_restart;
         private List<LayoutedWidget> m_paragraphFloats = new List<LayoutedWidget>();
 
@@ -54,7 +56,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
         private void AddWrapFloat(Entity item, Area area, WrapFloat wrap)
         {
             m_wrapFloats.Add(wrap);
-            if (!m_canRestart || !area.IsBody || m_pageFloats.ContainsKey(item))
+            if (!m_canRestart || !area.IsBody || m_pageFloats.ContainsKey(item) || m_movedFloats.Contains(item))
                 return;
             for (int c = 0; c <= m_column; c++)
             {
@@ -66,6 +68,28 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     return;
                 }
             }
+        }
+
+        /// <summary>Drops the known floats of the page that are not on it (their anchors went on); true when there were any.</summary>
+        private bool DropMovedFloats()
+        {
+            foreach (Entity item in new List<Entity>(m_pageFloats.Keys))
+                if (!Holds(m_body, item))
+                {
+                    m_pageFloats.Remove(item);
+                    m_movedFloats.Add(item);
+                    m_movedFloats.Add(item is ParagraphItem ? (item as ParagraphItem).GetOwnerParagraphValue() ?? item : item);
+                    m_restart = true;
+                }
+            return m_restart;
+        }
+
+        private static bool Holds(LayoutedWidget widget, Entity item)
+        {
+            if (widget.Widget == item) return true;
+            foreach (LayoutedWidget child in widget.ChildWidgets)
+                if (Holds(child, item)) return true;
+            return false;
         }
 
         /// <summary>Takes the floats laid out for the paragraph being laid out (they are added to its first line).</summary>
@@ -153,25 +177,33 @@ namespace Syncfusion.DocIO.DLS.Rendering
             else if (item is GroupShape)
             {
                 GroupShape group = item as GroupShape;
-                widget = new LayoutedWidget(group, bounds);
-                GroupCoordinates c = group.Coordinates;
-                float sx = c.ExtentX > 0 ? bounds.Width / c.ExtentX : 1, sy = c.ExtentY > 0 ? bounds.Height / c.ExtentY : 1;
-                foreach (Entity child in group.ChildShapes)
-                {
-                    ChildShape shape = child as ChildShape;
-                    if (shape == null) continue;
-                    RectangleF childBounds = new RectangleF(bounds.X + (shape.HorizontalPosition - c.OffsetX) * sx, bounds.Y + (shape.VerticalPosition - c.OffsetY) * sy, shape.Width * sx, shape.Height * sy);
-                    shape.TextLayoutingBounds = childBounds;
-                    // An auto shape's text goes in the part its geometry leaves for text, as for a shape outside a group.
-                    RectangleF text = shape.ElementType == EntityType.AutoShape ? group.ConvertChildShapeToShape(shape).GetBoundsToLayoutShapeTextBody(shape.AutoShapeType, shape.ShapeGuide, childBounds) : childBounds;
-                    widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, text, shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment));
-                }
+                widget = LayoutGroup(group, group.ChildShapes, group.Coordinates, bounds);
                 group.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
             }
             else
             {
                 widget = new LayoutedWidget(item, bounds);
                 item.m_layoutInfo = new LayoutInfo { Size = bounds.Size };
+            }
+            return widget;
+        }
+
+        /// <summary>A group's widget with its members placed by its child coordinate space; nested groups likewise.</summary>
+        private LayoutedWidget LayoutGroup(ShapeBase group, ChildShapeCollection shapes, GroupCoordinates c, RectangleF bounds)
+        {
+            LayoutedWidget widget = new LayoutedWidget(group, bounds);
+            float sx = c.ExtentX > 0 ? bounds.Width / c.ExtentX : 1, sy = c.ExtentY > 0 ? bounds.Height / c.ExtentY : 1;
+            foreach (Entity child in shapes)
+            {
+                ChildShape shape = child as ChildShape;
+                if (shape == null) continue;
+                RectangleF childBounds = new RectangleF(bounds.X + (shape.HorizontalPosition - c.OffsetX) * sx, bounds.Y + (shape.VerticalPosition - c.OffsetY) * sy, shape.Width * sx, shape.Height * sy);
+                ChildGroupShape inner = shape as ChildGroupShape;
+                if (inner != null) { widget.AddChild(LayoutGroup(inner, inner.ChildShapes, inner.Coordinates, childBounds)); continue; }
+                shape.TextLayoutingBounds = childBounds;
+                // An auto shape's text goes in the part its geometry leaves for text, as for a shape outside a group.
+                RectangleF text = shape.ElementType == EntityType.AutoShape ? shape.GetOwnerGroupShape().ConvertChildShapeToShape(shape).GetBoundsToLayoutShapeTextBody(shape.AutoShapeType, shape.ShapeGuide, childBounds) : childBounds;
+                widget.AddChild(LayoutTextBody(shape, shape.TextBody, childBounds, text, shape.TextFrame.InternalMargin, shape.TextFrame.TextVerticalAlignment));
             }
             return widget;
         }
@@ -254,7 +286,12 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 return false;
             }
             Area placed = new Area { X = x, Width = width, Top = y, Y = y, Bottom = float.MaxValue, Container = area.Container };
+            int placedFrom = area.Container.ChildWidgets.Count;
             LayoutItems(items, new BodyPos { Index = first }, placed, end);
+            // The borders of a frame with a set height go round the whole frame, not its text only.
+            LayoutedWidget last = area.Container.ChildWidgets.Count > placedFrom ? area.Container.ChildWidgets[area.Container.ChildWidgets.Count - 1] : null;
+            if (frame.FrameHeightRule != 0 && last != null && last.Widget is WParagraph && last.Bounds.Bottom < y + height)
+                last.Bounds = new RectangleF(last.Bounds.X, last.Bounds.Y, last.Bounds.Width, y + height - last.Bounds.Y);
             m_wrapFloats.Clear();
             m_wrapFloats.AddRange(saved);
             float h = frame.FrameHorizontalDistanceFromText, v = frame.FrameVerticalDistanceFromText;

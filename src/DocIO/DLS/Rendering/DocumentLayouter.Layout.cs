@@ -119,7 +119,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 m_canRestart = true;
                 pos = LayoutItems(items, pos, area);
                 m_canRestart = false;
-                if (m_restart)
+                if (m_restart || pos != null && (pos.Break == BreakType.PageBreak || m_column + 1 >= m_columns.Count) && DropMovedFloats())
                 {
                     m_restart = false;
                     RestorePage(start);
@@ -203,6 +203,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
             m_footnoteHeight = 0;
             m_wrapFloats.Clear();
             m_pageFloats.Clear();
+            m_movedFloats.Clear();
             WPageSetup setup = section.PageSetup;
             if (m_doc.Background.Type == BackgroundType.Color)
                 m_page.BackgroundColor = m_doc.Background.Color;
@@ -283,27 +284,17 @@ namespace Syncfusion.DocIO.DLS.Rendering
         private string GetPageNumberText()
         {
             int number = m_pages.Count - m_displayNumberBase;
-            switch (m_section.PageSetup.PageNumberStyle)
+            PageNumberStyle style = m_section.PageSetup.PageNumberStyle;
+            string text;
+            switch (style)
             {
-                case PageNumberStyle.RomanUpper: return ToRoman(number);
-                case PageNumberStyle.RomanLower: return ToRoman(number).ToLower();
-                case PageNumberStyle.LetterUpper: return ToLetters(number);
-                case PageNumberStyle.LetterLower: return ToLetters(number).ToLower();
+                case PageNumberStyle.RomanUpper: case PageNumberStyle.RomanLower: text = WListLevel.ToRoman(number); break;
+                case PageNumberStyle.LetterUpper: case PageNumberStyle.LetterLower: text = WListLevel.ToLetter(number); break;
                 default: return number.ToString();
             }
+            // A page counted from 0 shows nothing in these styles.
+            return number < 1 ? string.Empty : style == PageNumberStyle.RomanLower || style == PageNumberStyle.LetterLower ? text.ToLower() : text;
         }
-
-        internal static string ToRoman(int number)
-        {
-            string[] symbols = { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
-            int[] values = { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
-            System.Text.StringBuilder text = new System.Text.StringBuilder();
-            for (int i = 0; i < values.Length; i++)
-                for (; number >= values[i]; number -= values[i]) text.Append(symbols[i]);
-            return text.ToString();
-        }
-
-        internal static string ToLetters(int number) => number < 1 ? string.Empty : new string((char)('A' + (number - 1) % 26), (number - 1) / 26 + 1);
 
         #region Footnotes and endnotes
         /// <summary>Reserves room for the footnotes a line refers to; false when they do not fit on the page.</summary>

@@ -927,7 +927,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 string id;
                 if (!m_footnoteIds.TryGetValue(footnote, out id))
                 {
-                    id = footnote.IsAutoNumbered ? (footnote.FootnoteType == FootnoteType.Endnote ? ToRoman(++m_endnoteNumber).ToLower() : (++m_footnoteNumber).ToString()) : footnote.CustomMarker;
+                    id = footnote.IsAutoNumbered ? (footnote.FootnoteType == FootnoteType.Endnote ? WListLevel.ToRoman(++m_endnoteNumber).ToLower() : (++m_footnoteNumber).ToString()) : footnote.CustomMarker;
                     m_footnoteIds[footnote] = id;
                 }
                 WTextRange mark = new WTextRange(m_doc) { Text = id };

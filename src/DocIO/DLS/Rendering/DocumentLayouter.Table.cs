@@ -15,7 +15,19 @@ namespace Syncfusion.DocIO.DLS.Rendering
             internal BodyPos[] Cells;
         }
 
+        /// <summary>How many of the floats text wraps around were laid out before the table being laid out.</summary>
+        private int m_tableFloats;
+
         private TablePos LayoutTable(WTable table, TablePos start, Area area)
+        {
+            int outerFloats = m_tableFloats;
+            m_tableFloats = m_wrapFloats.Count;
+            TablePos next = LayoutTableRows(table, start, area);
+            m_tableFloats = outerFloats;
+            return next;
+        }
+
+        private TablePos LayoutTableRows(WTable table, TablePos start, Area area)
         {
             bool forced = area.IsAtTop;
             int firstRow = start != null ? start.Row : 0;
@@ -41,11 +53,23 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 BodyPos[] cells = r == firstRow && start != null ? start.Cells : null;
                 bool mustPlace = forced && tableWidget.ChildWidgets.Count == headerRows;
                 BodyPos[] rest;
+                Snapshot beforeRow = TakeSnapshot(area);
                 LayoutedWidget row = LayoutRow(table.Rows[r], cells, x, width, ref y, area, mustPlace, GetLastRow(tableWidget), out rest);
                 if (row == null)
                 {
                     next = new TablePos { Row = r, Cells = cells };
                     break;
+                }
+                // Cell text keeps clear of the floats laid out before the table: a row that meets one goes below it.
+                float below = row.Bounds.Y;
+                for (int f = 0; f < m_tableFloats; f++)
+                    if (m_wrapFloats[f].Bounds.IntersectsWith(row.Bounds)) below = Math.Max(below, m_wrapFloats[f].Bounds.Bottom);
+                if (below > row.Bounds.Y)
+                {
+                    Restore(area, beforeRow);
+                    y = below;
+                    r--;
+                    continue;
                 }
                 tableWidget.AddChild(row);
                 BodyPos[] carry = FitMergedContent(tableWidget, headerRows, forced, ref y, area);
@@ -67,7 +91,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                 CarryMergedContent(table, tableWidget, headerRows, forced, next);
             MergeCells(tableWidget);
             y += ResolveBorders(tableWidget, headerRows);
-            tableWidget.Bounds = new RectangleF(x, tableWidget.Bounds.Y, width, y - tableWidget.Bounds.Y);
+            tableWidget.Bounds = new RectangleF(x, tableWidget.ChildWidgets[0].Bounds.Y, width, y - tableWidget.ChildWidgets[0].Bounds.Y);
             area.Container.AddChild(tableWidget);
             area.Y = y;
             return next;
@@ -147,6 +171,8 @@ namespace Syncfusion.DocIO.DLS.Rendering
             for (int pass = 0; pass < 2; pass++)
             {
                 rowWidget.ChildWidgets.Clear();
+                List<WrapFloat> outside = m_wrapFloats.GetRange(0, m_tableFloats);
+                m_wrapFloats.RemoveRange(0, m_tableFloats);
                 float bottomLimit = pass == 0 ? float.MaxValue : area.Bottom;
                 float contentHeight = exact ? rowHeight : Math.Max(rowHeight, 0);
                 float cx = x + format.BeforeWidth;
@@ -185,6 +211,7 @@ namespace Syncfusion.DocIO.DLS.Rendering
                     rowWidget.AddChild(outer);
                     cx += widths[i] + spacing;
                 }
+                m_wrapFloats.InsertRange(0, outside);
                 if (pass == 0 && y + contentHeight <= area.Bottom + 0.01f || pass == 0 && mustPlace && !canSplit)
                 {
                     split = false;

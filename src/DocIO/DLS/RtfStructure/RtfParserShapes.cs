@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using Syncfusion.DocIO.ReaderWriter.DataStreamParser.Escher;
 
 namespace Syncfusion.DocIO.DLS.RtfStructure
 {
@@ -24,14 +26,6 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
 
         private static readonly string[] s_shapeWords = { "shpleft", "shptop", "shpright", "shpbottom", "shpbxmargin", "shpbxpage", "shpbxcolumn",
             "shpbymargin", "shpbypage", "shpbypara", "shpwr", "shpwrk", "shpfblwtxt", "shpz" };
-        private static readonly Dictionary<int, AutoShapeType> s_shapeTypes = new Dictionary<int, AutoShapeType>
-        {
-            { 2, AutoShapeType.RoundedRectangle }, { 3, AutoShapeType.Oval }, { 4, AutoShapeType.Diamond }, { 5, AutoShapeType.IsoscelesTriangle },
-            { 6, AutoShapeType.RightTriangle }, { 7, AutoShapeType.Parallelogram }, { 8, AutoShapeType.Trapezoid }, { 9, AutoShapeType.Hexagon },
-            { 10, AutoShapeType.Octagon }, { 11, AutoShapeType.Cross }, { 12, AutoShapeType.Star5Point }, { 13, AutoShapeType.RightArrow },
-            { 20, AutoShapeType.Line }, { 32, AutoShapeType.StraightConnector }, { 56, AutoShapeType.RegularPentagon }, { 66, AutoShapeType.LeftArrow },
-            { 67, AutoShapeType.DownArrow }, { 68, AutoShapeType.UpArrow }, { 69, AutoShapeType.LeftRightArrow }, { 70, AutoShapeType.UpDownArrow }
-        };
         private static readonly LineDashing[] s_dashes = { LineDashing.Solid, LineDashing.Dash, LineDashing.Dot, LineDashing.DashDot, LineDashing.DashDotDot,
             LineDashing.DotGEL, LineDashing.DashGEL, LineDashing.LongDashGEL, LineDashing.DashDotGEL, LineDashing.LongDashDotGEL, LineDashing.LongDashDotDotGEL };
         private static readonly string[] s_frameWords = { "posxl", "posxc", "posxr", "posxi", "posxo", "posyil", "posyt", "posyc", "posyb", "posyin", "posyout",
@@ -275,11 +269,19 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 shape.TextBody.SetOwner(box);
                 return box;
             }
-            if (!s_shapeTypes.TryGetValue(type, out AutoShapeType autoShape) && type != 1)
+            if (!ShapeContainer.ShapeTypes.TryGetValue(type, out AutoShapeType autoShape) && type != 1 && (type != 0 || (shape.Path2DList = GetFreeform(s)) == null))
                 return null;
-            shape.AutoShapeType = autoShape;
+            shape.AutoShapeType = type == 0 ? AutoShapeType.Unknown : autoShape;
             shape.Is2007Shape = true;
             return shape;
+        }
+
+        /// <summary>The path of a freeform from pVerticies ("8;n;(x,y);...") and pSegmentInfo ("2;n;info;...") in its geometry's space.</summary>
+        private static List<Path2D> GetFreeform(Shp s)
+        {
+            Func<string, List<double>> numbers = name => (s.Props.TryGetValue(name, out string value) ? value : string.Empty).Split(';').Skip(2)
+                .SelectMany(v => v.Trim('(', ')', ' ').Split(',')).Select(v => double.TryParse(v, out double n) ? n : 0).ToList();
+            return ShapeContainer.GetFreeform(numbers("pVerticies"), numbers("pSegmentInfo").ConvertAll(v => (int)v), Prop(s, "geoLeft", 0), Prop(s, "geoTop", 0), Prop(s, "geoRight", 21600), Prop(s, "geoBottom", 21600));
         }
 
         /// <summary>Fill, outline, text margins and text anchoring of a shape or group member from its properties.</summary>
@@ -357,7 +359,9 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 }
                 else
                 {
-                    child.AutoShapeType = s_shapeTypes.TryGetValue(type, out AutoShapeType autoShape) ? autoShape : AutoShapeType.Rectangle;
+                    child.AutoShapeType = ShapeContainer.ShapeTypes.TryGetValue(type, out AutoShapeType autoShape) ? autoShape : AutoShapeType.Rectangle;
+                    if (type == 0 && (child.Path2DList = GetFreeform(m)) != null)
+                        child.AutoShapeType = AutoShapeType.Unknown;
                     child.Is2007Shape = true;
                     FillAndLine(m, type, child.FillFormat, child.LineFormat, child.TextFrame);
                     if (m.Text)
