@@ -406,6 +406,12 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
 
 		private void AddHyperLink(WPicture picture, LayoutedWidget ltwidget)
 		{
+            // A picture outside the link's field result ends the link, as a text range does.
+            if (!IsValidFieldResult(this.currHyperlink.Field, picture))
+            {
+                this.currHyperlink = null;
+                return;
+            }
 			AddHyperLink(this.currHyperlink, ltwidget.Bounds);
             // A picture directly before the field end is the hyperlink's last item, so the current
             // hyperlink is cleared to keep it from applying to later content.

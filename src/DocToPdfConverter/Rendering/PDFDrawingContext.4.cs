@@ -739,17 +739,17 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         /// <remarks>If the condition fails for an LCID mapping field then it refers the field history to add the hyperLink for the LCID mapping Field.</remarks>
         private bool IsValidFieldResult(WField hyperLinkField, IWidget widget)
         {
-            WTextRange textRange = null;
-            if (widget is WTextRange)
-                textRange = widget as WTextRange;
+            ParagraphItem textRange = null;
+            if (widget is WTextRange || widget is WPicture)
+                textRange = widget as ParagraphItem;
             else if (widget is SplitStringWidget)
                 textRange = (widget as SplitStringWidget).RealStringWidget as WTextRange;
 
-            // A match is either the range itself or its owning paragraph inside the field range. A
-            // widget that is not a text range never matches.
+            // A match is either the range (or picture) itself or its owning paragraph inside the
+            // field range. Any other widget never matches.
             for (int i = 0; i < hyperLinkField.Range.Count && textRange != null; i++)
             {
-                if (hyperLinkField.Range.InnerList[i] is WTextRange && hyperLinkField.Range.InnerList[i] == textRange)
+                if (hyperLinkField.Range.InnerList[i] is ParagraphItem && hyperLinkField.Range.InnerList[i] == textRange)
                     return true;
                 else if (hyperLinkField.Range.InnerList[i] is WParagraph && hyperLinkField.Range.InnerList[i] == textRange.OwnerParagraph)
                     return true;

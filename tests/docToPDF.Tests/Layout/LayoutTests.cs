@@ -228,6 +228,16 @@ namespace docToPDF.Tests.Layout
         }
 
         [Fact]
+        public void APictureAfterALinkIsNotPartOfIt()
+        {
+            WordDocument document = Docx.Open(Docx.P("<w:bookmarkStart w:id=\"0\" w:name=\"intro\"/>" + Docx.R("Intro") + "<w:bookmarkEnd w:id=\"0\"/>")
+                + Docx.P(Docx.R("see ") + "<w:hyperlink w:anchor=\"intro\">" + Docx.R("the intro") + "</w:hyperlink>") + Docx.P(ReaderObjectTests.Drawing("inline", "", "")),
+                "word/_rels/document.xml.rels", Docx.Rels("rId9", "image", "media/image1.png"), "word/media/image1.png", ReaderObjectTests.Png());
+            Syncfusion.Pdf.Interactive.PdfAnnotation link = Assert.Single(new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Pages[0].Annotations);
+            Assert.True(link.Bounds.Height < 20 && link.Bounds.X > 72, link.Bounds.ToString());
+        }
+
+        [Fact]
         public void PdfDrawingMeasuresTextAsTheLayoutDoes()
         {
             Syncfusion.Pdf.PdfDocument pdf = new Syncfusion.Pdf.PdfDocument();

@@ -12,7 +12,7 @@ namespace docToPDF.Tests.Reader
 {
     public class ReaderObjectTests
     {
-        private static byte[] Png()
+        internal static byte[] Png()
         {
             using (Bitmap bitmap = new Bitmap(4, 2))
             using (MemoryStream stream = new MemoryStream())
@@ -22,7 +22,7 @@ namespace docToPDF.Tests.Reader
             }
         }
 
-        private static string Drawing(string anchor, string attributes, string position)
+        internal static string Drawing(string anchor, string attributes, string position)
         {
             string graphic = "<a:graphic><a:graphicData uri=\"http://schemas.openxmlformats.org/drawingml/2006/picture\"><pic:pic><pic:nvPicPr><pic:cNvPr id=\"1\" name=\"p\"/><pic:cNvPicPr/></pic:nvPicPr>"
                 + "<pic:blipFill><a:blip r:embed=\"rId9\"/><a:srcRect l=\"10000\"/></pic:blipFill><pic:spPr><a:xfrm><a:off x=\"0\" y=\"0\"/><a:ext cx=\"1270000\" cy=\"635000\"/></a:xfrm><a:prstGeom prst=\"rect\"/></pic:spPr></pic:pic></a:graphicData></a:graphic>";
