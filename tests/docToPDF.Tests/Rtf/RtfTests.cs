@@ -26,6 +26,8 @@ namespace docToPDF.Tests.Rtf
         [InlineData(@"\f1 \'cf\'f0\'e8\'e2\'e5\'f2 {\uc2\u1084\'3f\'3f\u1080\'3f\'3f\u1088??} \f0\u945?\emdash x\par", "Привет мир α—x", "?")]
         [InlineData(@"{\b Bold} {\field{\*\fldinst HYPERLINK ""http://x.org""}{\fldrslt link}} {\*\unknown hidden}{\pntext 9.}{\*\bkmkstart b}end{\*\bkmkend b}\par", "Bold link end", "hidden|9.|HYPERLINK")]
         [InlineData(@"\trowd\trgaph108\cellx2000\cellx4000\pard\intbl A1\cell B1\cell\row\intbl A2\cell B2\cell\row\pard After\par", "A1 B1|A2 B2|After", "")]
+        [InlineData(@"\trowd\cellx3000\cellx6000\pard\intbl out1\par\pard\intbl\itap2 in1\nestcell in2\nestcell{\*\nesttableprops\trowd\cellx1200\cellx2400\nestrow}{\nonesttables\par}\pard\intbl after\cell out2\cell\row\pard After\par", "out1 out2|in1 in2|after|After", "")]
+        [InlineData(@"Plain {\*\atrfstart 0}Commented Oscar{\*\atrfend 0}{\*\atnid R}{\*\atnauthor Reviewer}\chatn{\*\annotation{\*\atnref 0}{\*\atndate 0} Comment Tango}\par", "Commented Oscar|Commented [R1]: Comment Tango", "")]
         [InlineData(@"{\*\listtable{\list{\listlevel\levelnfc0\levelstartat3{\leveltext\'02\'00.;}\fi-360\li720}\listid7}}{\*\listoverridetable{\listoverride\listid7\ls1}}\pard\ls1{\listtext 1.}One\par\pard\ls1 Two\par", "3. One|4. Two", "1.")]
         [InlineData(@"A{\shp{\*\shpinst\shpright2000\shpbottom600{\sp{\sn shapeType}{\sv 202}}{\shptxt In box\par}}{\shprslt Alt}}\par", "In box", "Alt")]
         [InlineData(@"A{\shpgrp{\*\shpinst\shpright4000\shpbottom2000{\sp{\sn groupRight}{\sv 100}}{\shp{\*\shpinst{\sp{\sn relRight}{\sv 100}}{\sp{\sn relBottom}{\sv 9000}}{\sp{\sn shapeType}{\sv 202}}{\shptxt In group\par}}}}{\shprslt Alt}}\par", "In group", "Alt")]

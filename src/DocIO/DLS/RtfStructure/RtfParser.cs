@@ -8,7 +8,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
     internal partial class RtfParser
     {
         private static readonly HashSet<string> s_skip = new HashSet<string>(("info pntext listtext nonshppict xe tc tcn ftnsep ftnsepc aftnsep aftnsepc objdata "
-            + "objclass fldtype template filetbl falt panose pgdsctbl userprops docvar txe rxe pnseclvl atnid atnauthor annotation comment").Split(' '));
+            + "objclass fldtype template filetbl falt panose pgdsctbl userprops docvar txe rxe pnseclvl comment nonesttables").Split(' '));
         private static readonly Dictionary<string, char> s_chars = new Dictionary<string, char>
         {
             { "emdash", '\u2014' }, { "endash", '\u2013' }, { "bullet", '\u2022' }, { "lquote", '\u2018' }, { "rquote", '\u2019' },
@@ -22,7 +22,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
             internal WCharacterFormat Char;
             internal WParagraphFormat Para;
             internal string Style;
-            internal int List, Level, Uc = 1, Font = -1, CodePage, Ach, LineSpacing, Rev, Author;
+            internal int List, Level, Uc = 1, Font = -1, CodePage, Ach, LineSpacing, Rev, Author, Nest;
             internal bool InTable, Rtl, LineMultiple;
 
             internal State Clone()
@@ -34,9 +34,11 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
             }
         }
 
-        /// <summary>A text body being filled (main text, header, footnote) with its open paragraph and table.</summary>
+        /// <summary>A text body being filled (main text, header, footnote, a cell holding a nested table) with its open paragraph and table.</summary>
         private class Story
         {
+            internal Story Outer;
+            internal int Depth;
             internal WTextBody Body;
             internal WParagraph Para;
             internal WTable Table;
@@ -71,6 +73,8 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
         private readonly StringBuilder m_text = new StringBuilder();
         private readonly Dictionary<int, Encoding> m_encodings = new Dictionary<int, Encoding>();
         private Revision m_revision;
+        private string m_annotationId, m_annotationAuthor;
+        private readonly List<WCommentMark> m_commentMarks = new List<WCommentMark>();
 
         /// <summary>Reads the RTF content that starts at the given offset into the document.</summary>
         internal void Read(byte[] data, int start, WordDocument doc)
@@ -293,6 +297,39 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     break;
                 case "shppict": Body(); break;
                 case "pn": ReadPn(); break;
+                case "nesttableprops":
+                    RowDef outerRow = m_row;
+                    Body();
+                    m_row = outerRow;
+                    break;
+                case "atrfstart":
+                case "atrfend":
+                    WCommentMark mark = new WCommentMark(m_doc, Walk(null).Trim(), word == "atrfstart" ? CommentMarkType.CommentStart : CommentMarkType.CommentEnd);
+                    m_commentMarks.Add(mark);
+                    AddItem(mark);
+                    break;
+                case "atnid": m_annotationId = Walk(null).Trim(); break;
+                case "atnauthor": m_annotationAuthor = Walk(null).Trim(); break;
+                case "annotation":
+                    WComment comment = new WComment(m_doc);
+                    comment.Format.UserInitials = m_annotationId;
+                    comment.Format.User = m_annotationAuthor;
+                    AddItem(comment);
+                    ReadStory(comment.TextBody);
+                    foreach (WCommentMark commentMark in m_commentMarks.FindAll(m => m.CommentId == comment.Format.TagBkmk))
+                    {
+                        commentMark.Comment = comment;
+                        if (commentMark.Type == CommentMarkType.CommentStart)
+                            comment.CommentRangeStart = commentMark;
+                        else
+                            comment.CommentRangeEnd = commentMark;
+                    }
+                    break;
+                case "atnref":
+                    string tag = Walk(null).Trim();
+                    if (m_story.Body.Owner is WComment annotated)
+                        annotated.Format.TagBkmk = tag;
+                    break;
                 case "bkmkstart":
                 case "bkmkend":
                     string name = Walk(null).Trim();
@@ -443,12 +480,13 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                     NewSection();
                     break;
                 case "cell":
+                case "nestcell":
                     m_state.InTable = true;
                     EndParagraph();
                     m_story.Cell = null;
                     break;
-                case "nestcell": EndParagraph(); break;
-                case "row": EndRow(); break;
+                case "row":
+                case "nestrow": EndRow(); break;
                 case "line": AddItem(new Break(m_doc, BreakType.LineBreak)); break;
                 case "page": AddItem(new Break(m_doc, BreakType.PageBreak)); break;
                 case "column": AddItem(new Break(m_doc, BreakType.ColumnBreak)); break;
@@ -519,30 +557,45 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
             FlushText();
             if (m_story.Para != null)
                 EndParagraph();
+            Nest(0);
             EndTable();
         }
 
-        /// <summary>The open paragraph; a new one goes to the body, or to the current table cell for table text.</summary>
+        /// <summary>The open paragraph; a new one goes to the body, or to the current table cell (of the table at its \itap level) for table text.</summary>
         private WParagraph EnsureParagraph()
         {
-            Story s = m_story;
-            if (s.Para != null)
-                return s.Para;
-            WTextBody body = s.Body;
+            if (m_story.Para != null)
+                return m_story.Para;
+            Nest(m_state.InTable ? Math.Max(m_state.Nest, 1) - 1 : 0);
+            WTextBody body = m_story.Body;
             if (m_state.InTable)
-            {
-                if (s.Table == null)
-                {
-                    s.Table = new WTable(m_doc);
-                    body.ChildEntities.Add(s.Table);
-                }
-                if (s.Row == null)
-                    s.Row = s.Table.AddRow(false, false);
-                body = s.Cell ?? (s.Cell = s.Row.AddCell(false));
-            }
+                body = Cell();
             else
                 EndTable();
-            return s.Para = (WParagraph)body.AddParagraph();
+            return m_story.Para = (WParagraph)body.AddParagraph();
+        }
+
+        /// <summary>The open cell of the story's table; the table, row and cell are made when missing.</summary>
+        private WTableCell Cell()
+        {
+            Story s = m_story;
+            if (s.Table == null)
+            {
+                s.Table = new WTable(m_doc);
+                s.Body.ChildEntities.Add(s.Table);
+            }
+            if (s.Row == null)
+                s.Row = s.Table.AddRow(false, false);
+            return s.Cell ?? (s.Cell = s.Row.AddCell(false));
+        }
+
+        /// <summary>Ends nested tables, or opens a story in the current cell for each, until tables of the given depth are filled.</summary>
+        private void Nest(int depth)
+        {
+            for (; m_story.Depth > depth; m_story = m_story.Outer)
+                EndTable();
+            while (m_story.Depth < depth)
+                m_story = new Story { Body = Cell(), Outer = m_story, Depth = m_story.Depth + 1 };
         }
 
         /// <summary>Ends the open paragraph (an empty one when none is open) with the current paragraph formatting.</summary>

@@ -116,7 +116,7 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "pard":
                     m_state.Para = new WParagraphFormat(m_doc);
                     m_state.Style = StyleName(0);
-                    m_state.List = m_state.Level = m_state.LineSpacing = 0;
+                    m_state.List = m_state.Level = m_state.LineSpacing = m_state.Nest = 0;
                     m_state.InTable = m_state.LineMultiple = false;
                     m_pn = null;
                     m_tab = TabJustification.Left;
@@ -168,7 +168,10 @@ namespace Syncfusion.DocIO.DLS.RtfStructure
                 case "outlinelevel": f.OutlineLevel = p; break;
                 case "noline": f.SuppressLineNumbers = true; break;
                 case "intbl": m_state.InTable = true; break;
-                case "itap": m_state.InTable = p > 0; break;
+                case "itap":
+                    m_state.Nest = p;
+                    m_state.InTable = p > 0;
+                    break;
                 case "ls": m_state.List = p; break;
                 case "ilvl": m_state.Level = p; break;
                 case "tqr": m_tab = TabJustification.Right; break;
