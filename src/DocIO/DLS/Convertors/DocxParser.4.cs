@@ -776,12 +776,16 @@ namespace Syncfusion.DocIO.DLS.Convertors
                                             }
 
                                             // When no Props part matches, every XML part is tried
-                                            // in turn. The count and paths from the last part
-                                            // tried are kept.
+                                            // in turn. The count and paths from the first part
+                                            // that yields items are kept.
                                             if (itemsCount == 0)
                                             {
                                                 foreach (KeyValuePair<string, Part> part in partContainer.XmlParts)
+                                                {
                                                     GetXMLNodesForRepeatSection(ref tempPath, ref parentOfTempPath, ref itemsCount, partContainer, sdtRow, part.Key);
+                                                    if (itemsCount > 0)
+                                                        break;
+                                                }
                                             }
                                             // The first item was already parsed above, so
                                             // numbering of the copies starts at index 2.
