@@ -697,7 +697,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                                 CheckTrackChange(oldItem);
                             }
                             else
-                                this.PostParaItemsCollection.Add(item);
+                                this.PostParaItemsCollection.Add(oldItem);
                         }
                     }
                     // The AlternateContent state is reset so that the next block starts fresh.
