@@ -200,10 +200,10 @@ namespace Syncfusion.DocIO.DLS.Convertors
                             }
                         }
                         if (blockControls.Count > 0)
-                            keyValuePairs.Add(partName, blockControls);
+                            keyValuePairs.Add(partName, new List<BlockContentControl>(blockControls));
 
-                        // Because the dictionary holds this same list instance, the Clear also
-                        // empties the stored entry.
+                        // The dictionary holds a copy of the list, so the Clear leaves the
+                        // stored entry intact.
                         blockControls.Clear();
                     }
                 }
