@@ -1035,6 +1035,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 stream.Position = 0;
                 XmlDocument doc = new XmlDocument();
                 doc.PreserveWhitespace = true;
+                doc.XmlResolver = null;
                 doc.Load(stream);
                 return doc.DocumentElement;
             }
