@@ -192,9 +192,10 @@ namespace Syncfusion.DocIO.Rendering
             if ((originalText.Contains(ControlChar.NonBreakingSpace)))
             {
                 string tempText = originalText;
-                tempText = tempText.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.HyphenChar);
-                tempText = tempText.TrimEnd();
-                tempText = tempText.Replace(ControlChar.HyphenChar, ControlChar.NonBreakingSpaceChar);
+                int end = tempText.Length;
+                while (end > 0 && char.IsWhiteSpace(tempText[end - 1]) && tempText[end - 1] != ControlChar.NonBreakingSpaceChar)
+                    end--;
+                tempText = tempText.Substring(0, end);
 
                 modifiedText = tempText;
             }
