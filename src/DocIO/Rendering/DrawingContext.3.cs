@@ -335,6 +335,9 @@ namespace Syncfusion.DocIO.Rendering
             }
 
             EnsureComplexScript(charFormat);
+            // Handled AllCaps format
+            if (charFormat.AllCaps)
+                text = text.ToUpper();
             // Handled Emboss format and Engrave formats
             #region EMboss and Engrave
             if (charFormat.Emboss)
@@ -386,9 +389,6 @@ namespace Syncfusion.DocIO.Rendering
 
             }
             #endregion
-            // Handled AllCaps format
-            if (charFormat.AllCaps)
-                text = text.ToUpper();
             if (!IsOwnerParagraphEmpty(text))
             {
                 CharacterRangeType characterRange = ltWidget != null ? ltWidget.CharacterRange : default(CharacterRangeType);
@@ -439,9 +439,9 @@ namespace Syncfusion.DocIO.Rendering
 
             if ((this.ExportBookmarks & ExportBookmarkType.Headings) != 0)
             {
-                if (this.currParagraph != null || paraFormat != null)
+                if (this.currParagraph != null)
                 {
-                    // currParagraph is dereferenced here even when only paraFormat is set.
+                    // currParagraph is dereferenced here, so it must be set.
                     if (!this.currParagraph.IsInCell)
                     {
                         WParagraphStyle paraStyle = this.currParagraph.ParaStyle as WParagraphStyle;
