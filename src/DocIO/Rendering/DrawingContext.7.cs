@@ -286,10 +286,8 @@ namespace Syncfusion.DocIO.Rendering
                             X = bounds.X;
                         if (Y > bounds.Y)
                             Y = bounds.Y;
-                        if (existingBookmarkHyperlink.SourceBounds.Right < bounds.Right)
-                            width = bounds.Right - X;
-                        if (existingBookmarkHyperlink.SourceBounds.Bottom < bounds.Bottom)
-                            height = bounds.Bottom - Y;
+                        width = Math.Max(existingBookmarkHyperlink.SourceBounds.Right, bounds.Right) - X;
+                        height = Math.Max(existingBookmarkHyperlink.SourceBounds.Bottom, bounds.Bottom) - Y;
                         existingBookmarkHyperlink.SourceBounds = new RectangleF(X, Y, width, height);
                         UpdateBookmarkTargetBoundsAndPageNumber(existingBookmarkHyperlink, existingBookmarkHyperlink.HyperlinkValue);
                     }
