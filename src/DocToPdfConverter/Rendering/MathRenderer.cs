@@ -79,6 +79,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                             DrawDelimiterCharacter(delimiterFunctionWidget.BeginCharacter,
                                 delimiterFunctionWidget.Bounds.Height,
                                 delimiterProperties.ControlProperties as WCharacterFormat);
+                        float seperatorY = delimiterFunctionWidget.Seperator != null ? delimiterFunctionWidget.Seperator.Bounds.Y : 0;
                         for (int i = 0; i < delimiterFunctionWidget.Equation.Count; i++)
                         {
                             LayoutedOMathWidget delimiterWidget = delimiterFunctionWidget.Equation[i];
@@ -89,7 +90,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                             if (delimiterFunctionWidget.Seperator != null && i != delimiterFunctionWidget.Equation.Count - 1)
                             {
                                 delimiterFunctionWidget.Seperator.Bounds =
-                                    new System.Drawing.RectangleF(delimiterWidget.Bounds.Right, delimiterFunctionWidget.Seperator.Bounds.Y,
+                                    new System.Drawing.RectangleF(delimiterWidget.Bounds.Right, seperatorY,
                                         delimiterFunctionWidget.Seperator.Bounds.Width, delimiterFunctionWidget.Seperator.Bounds.Height);
                                 DrawDelimiterCharacter(delimiterFunctionWidget.Seperator,
                                     delimiterFunctionWidget.Bounds.Height,
