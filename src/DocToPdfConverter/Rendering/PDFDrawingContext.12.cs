@@ -103,10 +103,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                             // same amount whichever drawing branch runs.
                             SizeF unicodeSize = MeasureString(unicodeText, newFont, format, charFormat, false, true, scriptType);
                             chineseSize = unicodeSize.Width;
-                            // The small caps branch draws the whole text with the CJK font, not
-                            // just the pending run.
+                            // The small caps branch draws only the pending run with the fallback
+                            // font.
                             if (charFormat != null && charFormat.SmallCaps)
-                                DrawSmallCapString(scriptType, characterRangeType, text, charFormat, new RectangleF(new PointF(bounds.X, bounds.Y - yposVariation), bounds.Size), font, format, textBrush, false);
+                                DrawSmallCapString(scriptType, characterRangeType, unicodeText, charFormat, new RectangleF(new PointF(bounds.X, bounds.Y - yposVariation), bounds.Size), newFont, format, textBrush, false);
                             else
                             {
                                 //Draws the string in the graphics
@@ -176,7 +176,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 if (unicodeText != null)
                 {
                     if (charFormat != null && charFormat.SmallCaps)
-                        DrawSmallCapString(scriptType, characterRangeType, text, charFormat, new RectangleF(new PointF(bounds.X, bounds.Y - yposVariation), bounds.Size), font, format, textBrush, false);
+                        DrawSmallCapString(scriptType, characterRangeType, unicodeText, charFormat, new RectangleF(new PointF(bounds.X, bounds.Y - yposVariation), bounds.Size), newFont, format, textBrush, false);
                     else
                     {
                         //Draws the string in the graphics
