@@ -741,7 +741,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         {
             // Climb to the widget that sits directly under the section, or under a split container
             // of a section, so that its following siblings are the next paragraphs on the page.
-            while (!(layoutedWidget.Owner.Widget is WSection) && !(layoutedWidget.Widget is SplitWidgetContainer && (layoutedWidget.Widget as SplitWidgetContainer).RealWidgetContainer is WSection))
+            while (!(layoutedWidget.Owner.Widget is WSection) && !(layoutedWidget.Owner.Widget is SplitWidgetContainer && (layoutedWidget.Owner.Widget as SplitWidgetContainer).RealWidgetContainer is WSection))
             {
                 layoutedWidget = layoutedWidget.Owner;
             }
