@@ -443,7 +443,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                                 //draw diagonal down border
                                 {
                                     Border border = cell.CellFormat.Borders.DiagonalDown;
-                                    if (border.IsBorderDefined && border.BorderType != BorderStyle.Cleared || border.BorderType != BorderStyle.None)
+                                    if (border.IsBorderDefined && border.BorderType != BorderStyle.Cleared && border.BorderType != BorderStyle.None)
                                     {
                                         // Diagonal down runs from top-left to bottom-right, and
                                         // diagonal up from bottom-left to top-right. Both use the
@@ -455,7 +455,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                                 //draw diagonal up border
                                 {
                                     Border border = cell.CellFormat.Borders.DiagonalUp;
-                                    if (border.IsBorderDefined && border.BorderType != BorderStyle.Cleared || border.BorderType != BorderStyle.None)
+                                    if (border.IsBorderDefined && border.BorderType != BorderStyle.Cleared && border.BorderType != BorderStyle.None)
                                     {
                                         DrawBorder(border, new PointF(rect.Left, rect.Bottom), new PointF(rect.Right, rect.Top));
                                     }
