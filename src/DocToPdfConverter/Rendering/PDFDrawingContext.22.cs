@@ -208,8 +208,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             chebox.Checked = checkbox.Checked;
             chebox.ToolTip = checkbox.StatusBarHelp;
             chebox.Visible = checkbox.Enabled;
-            chebox.ForeColor = checkbox.CharacterFormat.HighlightColor;
-            chebox.BackColor = checkbox.CharacterFormat.TextColor;
+            chebox.ForeColor = checkbox.CharacterFormat.TextColor;
+            chebox.BackColor = checkbox.CharacterFormat.HighlightColor;
             chebox.BorderColor = Color.White;
             if (this.AutoTag)
                 chebox.PdfTag = CreateAutoTag(PdfTagType.Form, "", "", IsOverLappedShapeWidget(ltWidget));
@@ -659,7 +659,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             // Only a positive total angle or a flip installs a transform. A negative total leaves
             // the graphics state untouched.
             if (rotate > 0 || flipV || flipH)
-                PDFGraphics.Transform = GetTransformMatrix(rect, rotate, flipV, flipH);
+                PDFGraphics.Transform = GetTransformMatrix(rect, rotate, flipH, flipV);
 
         }
 
