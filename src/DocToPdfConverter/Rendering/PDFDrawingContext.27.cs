@@ -237,6 +237,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
             // Copies the source DPI so the new bitmap keeps the same physical size per pixel as
             // the image it replaces.
             newImage.SetResolution(srcImage.HorizontalResolution, srcImage.VerticalResolution);
+            using (System.Drawing.Graphics scaleGraphics = System.Drawing.Graphics.FromImage(newImage))
+            {
+                scaleGraphics.DrawImage(srcImage, new Rectangle(newX, newY, newWidth, newHeight));
+            }
 			PdfImage pdfImage = GetPdfImage(newImage);
 			PDFGraphics.DrawImage(pdfImage,new Rectangle(newX,newY,newWidth,newHeight));
             return newImage;
