@@ -240,6 +240,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                                 }
                                 else
                                 {
+                                    leftWidth = 0;
                                     // When the centred block cannot fit, the tab collapses to zero
                                     // width.
                                     centerLayout.TabWidth = 0;
