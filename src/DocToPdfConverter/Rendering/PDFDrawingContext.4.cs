@@ -708,14 +708,15 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
         internal string GetTrimmedText(string originalText)
         {
-            // A non-breaking space is swapped for a hyphen so TrimEnd keeps it, and then it is
-            // restored. Only ordinary trailing whitespace is removed.
+            // Trimming stops at a non-breaking space so it is kept. Only ordinary trailing
+            // whitespace is removed.
             if (originalText.Contains(ControlChar.NonBreakingSpace))
             {
                 string tempText = originalText;
-                tempText = tempText.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.HyphenChar);
-                tempText = tempText.TrimEnd();
-                tempText = tempText.Replace(ControlChar.HyphenChar, ControlChar.NonBreakingSpaceChar);
+                int length = tempText.Length;
+                while (length > 0 && tempText[length - 1] != ControlChar.NonBreakingSpaceChar && char.IsWhiteSpace(tempText[length - 1]))
+                    length--;
+                tempText = tempText.Substring(0, length);
 
                 return tempText;
             }
