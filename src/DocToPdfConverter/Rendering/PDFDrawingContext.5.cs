@@ -200,9 +200,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             text = string.Empty;
             SizeF dotSize1 = MeasureString("_", font, format, charFormat, true, false, Syncfusion.Office.FontScriptType.English);
             float dotSizeWidth = dotSize1.Width;
-            // A negative measured width is replaced by 0.1. A zero width is kept and would never
-            // advance the loop.
-            dotSizeWidth = dotSizeWidth < 0 ? DEF_DINOFFC_LISTTEXT_FACTOR : dotSizeWidth;
+            // A zero or negative measured width is replaced by 0.1, so the loop always advances.
+            dotSizeWidth = dotSizeWidth <= 0 ? DEF_DINOFFC_LISTTEXT_FACTOR : dotSizeWidth;
             float startPos = dotSizeWidth;
             SizeF spaceSize = MeasureString(" ", font, format, charFormat, true, false, Syncfusion.Office.FontScriptType.English);
             float limit = ltWidget.Bounds.Width - spaceSize.Width;
