@@ -37,13 +37,14 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
         private Matrix GetMatrixValuesFromSkia(Matrix matrix)
         {
-            Matrix skiaMatrix = new Matrix();
-            skiaMatrix.Elements[0] = matrix.Elements[0];
-            skiaMatrix.Elements[1] = matrix.Elements[3];
-            skiaMatrix.Elements[2] = matrix.Elements[1];
-            skiaMatrix.Elements[3] = matrix.Elements[4];
-            skiaMatrix.Elements[4] = matrix.Elements[2];
-            skiaMatrix.Elements[5] = matrix.Elements[5];
+            float[] elements = new float[6];
+            elements[0] = matrix.Elements[0];
+            elements[1] = matrix.Elements[3];
+            elements[2] = matrix.Elements[1];
+            elements[3] = matrix.Elements[4];
+            elements[4] = matrix.Elements[2];
+            elements[5] = matrix.Elements[5];
+            Matrix skiaMatrix = new Matrix(elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
             return skiaMatrix;
         }
 
