@@ -114,7 +114,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 // Right-to-left direction is withheld only for split words made of inversed
                 // characters when fonts are not embedded. Every other bidi run gets the
                 // right-to-left flag.
-                if (!(this.currTextRange.CharacterRange == CharacterRangeType.WordSplit && !(this.EmbedFonts || this.EmbedCompleteFonts) && IsInversedCharacter(text)))
+                if (!(this.currTextRange != null && this.currTextRange.CharacterRange == CharacterRangeType.WordSplit && !(this.EmbedFonts || this.EmbedCompleteFonts) && IsInversedCharacter(text)))
                     format.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
             }
             else
@@ -578,7 +578,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             // keeps a paragraph from being added once for each of its runs.
             if ((this.ExportBookmarks & ExportBookmarkType.Headings) != 0)
             {
-                if (this.currParagraph != null || paraFormat != null)
+                if (this.currParagraph != null)
                 {
                     if (!this.currParagraph.IsInCell)
                     {
