@@ -165,7 +165,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         num5 = 0;
                         while (num5 <= arg2.Length - 1)
                         {
-                            if (num5 + 1 != arg.Length)
+                            if (num5 + 1 <= arg2.Length)
                             {
                                 logicalOperatorStr = GetValueFromArg('\u0092'.ToString() + arg2[num5] + resultArr[num5] + stringValue + '\u0092');
                             }
@@ -310,9 +310,9 @@ namespace Syncfusion.OfficeChart.Calculate
                     }
                 }
 
-                // With more than two collected ranges, the two most recent ranges are combined
+                // With two or more collected ranges, the two most recent ranges are combined
                 // cell by cell with the operator and then both are removed from the list.
-                if (safeArgLSt.Count > 2 && logicalOperStr != string.Empty)
+                if (safeArgLSt.Count > 1 && logicalOperStr != string.Empty)
                 {
                     int num10 = 0;
                     string[] arg1Cells = GetCellsFromArgs(safeArgLSt[safeArgLSt.Count - 1]);
@@ -501,6 +501,7 @@ namespace Syncfusion.OfficeChart.Calculate
             double floatvalue;
             bool indexValue = false;
             double[] vector = null;
+            bool hasScalar = false;
             string[] safeArgArr = null;
             // A formula with no argument separator, sheet marker or range colon is treated as a
             // single array expression and handled by the arithmetic path alone.
@@ -713,12 +714,12 @@ namespace Syncfusion.OfficeChart.Calculate
 
                     if (double.TryParse(value.Replace(TIC, string.Empty), out floatvalue))
                     {
-                        // Standalone scalar arguments are multiplied together, but the first
-                        // positive value replaces the zero start instead of multiplying it; a zero
-                        // or negative first value leaves the running result at zero.
-                        if (result == 0 && floatvalue > 0)
+                        // Standalone scalar arguments are multiplied together; the first value
+                        // replaces the zero start instead of multiplying it.
+                        if (!hasScalar)
                         {
                             result = floatvalue;
+                            hasScalar = true;
                         }
                         else
                         {
@@ -807,7 +808,7 @@ namespace Syncfusion.OfficeChart.Calculate
 
             array1 = array2;
             // The element count must match the vector built by earlier arguments; on a mismatch
-            // the error string is set but the loop below still runs over the elements.
+            // the error string is set and the elements are not applied.
             if (vector != null && count != array1.Length)
             {
                 if (RethrowLibraryComputationExceptions)
@@ -816,6 +817,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 }
 
                 errorString = ErrorStrings[1].ToString();
+                return;
             }
             else if (vector == null)
             {
@@ -921,7 +923,7 @@ namespace Syncfusion.OfficeChart.Calculate
             else
             {
                 double factor = Math.Pow(10.0, -num3);
-                d = (Math.Round(num / factor)) * factor;
+                d = (Math.Round(num / factor, MidpointRounding.AwayFromZero)) * factor;
                 format.CurrencyDecimalDigits = 0;
             }
 
@@ -1007,7 +1009,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 // Negative decimal counts round to the left of the point, for example -1 turns
                 // 1234.5 into 1230.
                 double factor = Math.Pow(10.0, -num2);
-                num1 = (Math.Round(num1 / factor)) * factor;
+                num1 = (Math.Round(num1 / factor, MidpointRounding.AwayFromZero)) * factor;
                 format.NumberDecimalDigits = 0;
             }
 
