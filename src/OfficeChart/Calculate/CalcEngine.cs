@@ -290,7 +290,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         try
                         {
-                            lookUpCells.Add((GetValueFromArg(cell)));
+                            lookUpCells.Add((GetValueFromArg(cell).ToUpper()));
                         }
                         catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0].ToString()); } return ErrorStrings[0].ToString(); }
                     }
@@ -391,7 +391,11 @@ namespace Syncfusion.OfficeChart.Calculate
             {
                 //If the range in the result range is modified then it means that result value and the vector in the lookup vector are different.
                 //so need to take the result value corresponding to the row where the lookup value gets match.
-                if (args.Length == 2)
+                if (args.Length == 2 && args[1].IndexOf(':') == -1)
+                {
+                    resultRange = args[1];
+                }
+                else if (args.Length == 2)
                 {
                     int vectorColumnIndex = args[1].IndexOf(':');
                     int compareColumn1 = ColIndex(args[1].Substring(0, vectorColumnIndex));
@@ -1123,14 +1127,14 @@ namespace Syncfusion.OfficeChart.Calculate
             numChars = ComputedValue(numChars);
             int nc;
             //check to see if the number of characters is zero
-            if (int.Parse(numChars) == 0)
+            if ((int)double.Parse(numChars) == 0)
             {
                 text = string.Empty;
             }
             else
             {
                 //calculate the total number of characters to parse
-                nc = int.Parse(numChars) + (hasTics ? 1 : 0);
+                nc = (int)double.Parse(numChars) + (hasTics ? 1 : 0);
 
                 //make sure the number of characters does not exceed the string's length
                 nc = (text.Length >= nc) ? nc : text.Length;
