@@ -341,6 +341,13 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 }
             }            
 
+			#region Text All Caps
+            // Upper-casing happens before the emboss and engrave copies are drawn, so those
+            // copies match the main text.
+            if (charFormat.AllCaps)
+                text = text.ToUpper();
+			#endregion
+
             // Emboss draws a gray copy 0.2 points up and to the left before the main text, so the
             // main text covers most of it and leaves a thin edge.
             if (charFormat.Emboss)
@@ -476,13 +483,6 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 }
                 bnds = new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + yPosition, bounds.Width, bounds.Height);
             }
-
-			#region Text All Caps
-            // Upper-casing happens after the emboss and engrave copies have been drawn, so those
-            // copies keep the run's original case.
-            if (charFormat.AllCaps)
-                text = text.ToUpper();
-			#endregion
 
 			#region Text Drawing
 
