@@ -291,10 +291,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
                             x = bounds.X;
                         if (y > bounds.Y)
                             y = bounds.Y;
-                        if (bookmarkHyperlink.SourceBounds.Right < bounds.Right)
-                            width = bounds.Right - x;
-                        if (bookmarkHyperlink.SourceBounds.Bottom < bounds.Bottom)
-                            height = bounds.Bottom - y;
+                        width = Math.Max(bookmarkHyperlink.SourceBounds.Right, bounds.Right) - x;
+                        height = Math.Max(bookmarkHyperlink.SourceBounds.Bottom, bounds.Bottom) - y;
                         bookmarkHyperlink.SourceBounds = new RectangleF(x, y, width, height);
                         this.UpdateBookmarkTargetBoundsAndPageNumber(bookmarkHyperlink, bookmarkHyperlink.HyperlinkValue);
                     }
