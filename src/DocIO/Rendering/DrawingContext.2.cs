@@ -394,9 +394,9 @@ namespace Syncfusion.DocIO.Rendering
             float factor = DEF_DINOFFC_LISTTEXT_FACTOR;
             text = string.Empty;
             float charWidth = MeasureString("_", font, format, charFormat, true, false, FontScriptType.English).Width;
-            // A negative measured width falls back to a fixed factor so the loop cannot run
-            // forever.
-            charWidth = charWidth < 0 ? factor : charWidth;
+            // A zero or negative measured width falls back to a fixed factor so the loop cannot
+            // run forever.
+            charWidth = charWidth <= 0 ? factor : charWidth;
             float width = charWidth;
             float charSpaceWidth = MeasureString(" ", font, format, charFormat, true, false, FontScriptType.English).Width;
             float originalWidth = ltWidget.Bounds.Width - charSpaceWidth;
