@@ -238,6 +238,28 @@ namespace docToPDF.Tests.Layout
         }
 
         [Fact]
+        public void ALinkThatWrapsToTheMarginStillCoversTheEndOfItsFirstLine()
+        {
+            WordDocument document = Docx.Open(Docx.P("<w:bookmarkStart w:id=\"0\" w:name=\"intro\"/>" + Docx.R("Intro") + "<w:bookmarkEnd w:id=\"0\"/>")
+                + Docx.P(Docx.R("Some words that lead the line to the right half of the page before ") + "<w:hyperlink w:anchor=\"intro\">" + Docx.R("the link text that wraps onto the next line of the paragraph") + "</w:hyperlink>"));
+            Syncfusion.Pdf.Interactive.PdfAnnotation link = Assert.Single(new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Pages[0].Annotations);
+            Assert.True(link.Bounds.X < 80 && link.Bounds.Right > 500, link.Bounds.ToString());
+        }
+
+        [Fact]
+        public void CapitalsOfAnEmbossedRunAndHyphensBeforeANonBreakingSpaceAreDrawnAsWritten()
+        {
+            WordDocument document = Docx.Open(Docx.P(Docx.R("embossed caps", "<w:caps/><w:emboss/>")) + Docx.P(Docx.R("well-known 10\u00a0km")));
+            string path = PdfTool.TempPdf();
+            new Syncfusion.DocToPDFConverter.DocToPDFConverter().ConvertToPDF(document).Save(path);
+            string text = PdfTool.Run("pdftotext", "\"" + path + "\" -");
+            File.Delete(path);
+            Assert.DoesNotContain("embossed", text);
+            Assert.Contains("EMBOSSED CAPS", text);
+            Assert.Contains("well-known 10", text);
+        }
+
+        [Fact]
         public void PdfDrawingMeasuresTextAsTheLayoutDoes()
         {
             Syncfusion.Pdf.PdfDocument pdf = new Syncfusion.Pdf.PdfDocument();
