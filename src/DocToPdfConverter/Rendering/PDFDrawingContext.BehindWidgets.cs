@@ -80,10 +80,9 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 zOrderIndex = (widget as GroupShape).ZOrderPosition;
             else if (widget is Syncfusion.DocIO.DLS.WChart)
                 zOrderIndex = (widget as WChart).ZOrderPosition;
-            //Bug 924714: Object picture is highlighted with text behind, but unable to bring forward the object.
+            //An OLE object takes the order index of its picture.
             else if ((widget is WOleObject)&&(widget as WOleObject).OlePicture !=null)
                 zOrderIndex = (widget as WOleObject).OlePicture.OrderIndex;
-            //Bug 926062, 926063: Behind text and In front of text OLE object appears side by side
             if ((int.MaxValue == zOrderIndex) || (zOrderIndex == 0))
             {
                 // An index of 0 or int.MaxValue counts as unset. Such widgets get consecutive
@@ -130,7 +129,6 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             // picture that is not a shape also needs property 448, otherwise it gets 0.
             if (picture.PictureShape.ShapeContainer != null && picture.PictureShape.ShapeContainer.ShapeOptions != null && picture.PictureShape.ShapeContainer.ShapeOptions.LineProperties.Line)
             {
-                //Bug 887548: Border color issue Floating image Export to image/Pdf
                 if (picture.Document.ActualFormatType != FormatType.Doc && !picture.IsShape && !picture.PictureShape.ShapeContainer.ShapeOptions.Properties.ContainsKey(448))
                     return lineWidth;
                 // The value of property 459 is divided by 12700, the EMUs per point, so 12700

@@ -118,7 +118,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
                     //WML Text wrapping bounds does not contain any border width, Whereas, the execution border is being considered.
                     //If the thickness is greater than 2, Image will be clipped if it is exceeded the layouted bounds.To avoid that, 
-                    //We are excluding border size from both the sides. (ASPNETCORE-31712)
+                    //We are excluding border size from both the sides.
                     if (lineStrokeWidth > 0)
                         rect = new RectangleF((rect.X - lineStrokeWidth), (rect.Y - lineStrokeWidth), (rect.Width + (lineStrokeWidth * 2)), (rect.Height + (lineStrokeWidth * 2)));
                 }
@@ -253,7 +253,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     if (!paragraph.IsInCell || !IsTableInTextBoxOrShape(paragraph.GetOwnerEntity(), true))
                     {
                         WTableCell cell = paragraph.GetOwnerEntity() as WTableCell;
-                        //ASPNETCORE-41137 - Image is not clipping inside the nested table.
+                        //Image clipping inside a nested table.
                         if (!paragraph.IsInCell || cell == null || !cell.OwnerRow.OwnerTable.IsInCell || !(rect.Width < ltwidget.Owner.Owner.Owner.Bounds.Width))
                         {
                             //image bottom line is clipped in PDF, So increased some value to clip length(image clipping)
@@ -292,7 +292,6 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     }
                 }
             }
-            //ASPNETCORE-14477: GetImage for OverlappedBlipFillFormat method has been changed into Svg image. 
             //Drawing size of image needs to be changed as per the Picture shape height and width.
             if (picture.Owner is GroupShape || picture.Owner is ChildGroupShape)
                 size = new SizeF(rect.Width, rect.Height);
@@ -403,7 +402,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     // For upright rotated shapes the clip, not the layout rectangle, marks where
                     // the content actually sits.
                     RectangleF clipBound = Graphics.ClipBounds;
-                    //ASPNETCORE-30038 Updating shape rectangle based on the clip rectangle.
+                    //Updating shape rectangle based on the clip rectangle.
                     if (clipBound.Y > rect.Y && clipBound.Bottom < rect.Bottom)
                         rect.Y = clipBound.Y;
                     else if (clipBound.X > rect.X && clipBound.Right < rect.Right)
@@ -567,7 +566,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         //DocIOLib-15946: Before, this method was applicable only for Images.Now, its applicable for Shapes '.eg, FreeForm shape'
         public RectangleF GetBoundingBoxCoordinates(RectangleF bounds, float angle)
         {
-            //BINF-19279:Due to an exception that may be thrown with certain values , we have added the condition to
+            //Due to an exception that may be thrown with certain values , we have added the condition to
             //ensure that the image height and width are always greater than zero.
             if (bounds.Width > 0 && bounds.Height > 0)
             {
