@@ -23,7 +23,7 @@ namespace docToPDF
             Console.WriteLine("Use -overwrite to overwrite existing PDF files\n");
 
 
-            string directoryPath = ".";
+            string inputPath = ".";
             string outputDirectory = null;
             bool overwrite = false;
             string author = "https://wordconverter.example";
@@ -60,7 +60,7 @@ namespace docToPDF
                         if (i + 1 < args.Length) outputDirectory = args[++i];
                         break;
                     default:
-                        directoryPath = args[i];
+                        inputPath = args[i];
                         break;
                 }
             }
@@ -81,17 +81,17 @@ namespace docToPDF
             }
 
             List<string> existFiles = new List<string>();
-            bool isDefaultPath = string.IsNullOrEmpty(directoryPath) || directoryPath == ".";
+            bool isDefaultPath = string.IsNullOrEmpty(inputPath) || inputPath == ".";
 
             List<string> filesToProcess = new List<string>();
 
             try
             {
-                if (Directory.Exists(directoryPath))
+                if (Directory.Exists(inputPath))
                 {
                     // A directory is searched recursively, while a pattern (below) only matches
                     // the top level of its folder.
-                    foreach (var file in Directory.EnumerateFiles(directoryPath, "*.*", SearchOption.AllDirectories))
+                    foreach (var file in Directory.EnumerateFiles(inputPath, "*.*", SearchOption.AllDirectories))
                     {
                         // The extension check is case-insensitive and restricts the enumeration to
                         // the three supported formats.
@@ -103,15 +103,15 @@ namespace docToPDF
                         }
                     }
                 }
-                else if (File.Exists(directoryPath))
+                else if (File.Exists(inputPath))
                 {
-                    filesToProcess.Add(directoryPath);
+                    filesToProcess.Add(inputPath);
                 }
                 else
                 {
                     // Check if it is a file pattern
-                    string directoryName = Path.GetDirectoryName(directoryPath);
-                    string pattern = Path.GetFileName(directoryPath);
+                    string directoryName = Path.GetDirectoryName(inputPath);
+                    string pattern = Path.GetFileName(inputPath);
                     // A bare pattern such as "*.rtf" has no directory part and is searched in the
                     // current folder.
                     if (string.IsNullOrEmpty(directoryName)) directoryName = ".";
@@ -134,14 +134,14 @@ namespace docToPDF
                     {
                         // Neither a directory, a file nor a pattern in an existing folder, so
                         // nothing is converted.
-                        Console.WriteLine($"The specified path {directoryPath} does not exist.");
+                        Console.WriteLine($"The specified path {inputPath} does not exist.");
                         return;
                     }
                 }
             }
             catch (Exception ex)
             {
-                Console.WriteLine($"Error enumerating files in path {directoryPath}. Exception: {ex.Message}");
+                Console.WriteLine($"Error enumerating files in path {inputPath}. Exception: {ex.Message}");
                 return;
             }
 
@@ -195,8 +195,8 @@ namespace docToPDF
 
             // With -d, files from every subfolder land flat in one folder, so same-named sources
             // from different folders go through the existing-file rule above.
-            string outputFilePath = outputDirectory ?? Path.GetDirectoryName(filePath);
-            string outputPdfFilePath = Path.Combine(outputFilePath, Path.GetFileNameWithoutExtension(filePath) + ".pdf");
+            string outputFolder = outputDirectory ?? Path.GetDirectoryName(filePath);
+            string outputPdfFilePath = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(filePath) + ".pdf");
             
             if (File.Exists(outputPdfFilePath) && !overwrite)
             {
@@ -204,7 +204,7 @@ namespace docToPDF
                 // Second-level stamp without a year: converting "a.doc" on 3 March at 14:05:09
                 // gives "a_0303140509.pdf" in the same output folder.
                 string timeStamp = DateTime.Now.ToString("MMddHHmmss");
-                outputPdfFilePath = Path.Combine(outputFilePath, Path.GetFileNameWithoutExtension(filePath) + "_" + timeStamp + ".pdf");
+                outputPdfFilePath = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(filePath) + "_" + timeStamp + ".pdf");
             }
 
             WordDocument document = new WordDocument();
