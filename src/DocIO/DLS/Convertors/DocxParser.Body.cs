@@ -221,12 +221,12 @@ namespace Syncfusion.DocIO.DLS.Convertors
 									// told apart by the type attribute.
 									if (IsWord2003ML)
 									{
-										string viakey;
+										string typeAttribute;
 										switch (reader.LocalName)
 										{
 											case "annotation":
-												viakey = reader.GetAttribute("type", "http://schemas.microsoft.com/office/word/2003/wordml");
-												switch (viakey)
+												typeAttribute = reader.GetAttribute("type", "http://schemas.microsoft.com/office/word/2003/wordml");
+												switch (typeAttribute)
 												{
 													case "Word.Bookmark.Start":
 														ParseBookmarkStart(reader, null);
@@ -245,8 +245,8 @@ namespace Syncfusion.DocIO.DLS.Convertors
 																								
 											case "hdr":
 											case "ftr":
-												viakey = reader.GetAttribute("type", "http://schemas.microsoft.com/office/word/2003/wordml");
-												ParseHeaderFooter(m_doc.LastSection.HeadersFooters, reader, viakey, reader.LocalName == "hdr");
+												typeAttribute = reader.GetAttribute("type", "http://schemas.microsoft.com/office/word/2003/wordml");
+												ParseHeaderFooter(m_doc.LastSection.HeadersFooters, reader, typeAttribute, reader.LocalName == "hdr");
 												break;
 										}
 									}

@@ -498,10 +498,8 @@ namespace Syncfusion.DocIO.DLS.Convertors
                                 (item as WFootnote).MarkerCharacterFormat.ImportContainer(oldRunFormat);
                             break;
                         case "commentReference":
-                            XmlReader reader1 = reader;
-                            string attrib = "id";
                             string namespaceUri = this.IsStrict ? "http://purl.oclc.org/ooxml/wordprocessingml/main" : "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-                            string comment_id = reader1.GetAttribute(attrib, namespaceUri);
+                            string comment_id = reader.GetAttribute("id", namespaceUri);
                             // A comment reference whose id is not in Comments adds nothing.
                             if (!Comments.ContainsKey(comment_id))
                                 break;

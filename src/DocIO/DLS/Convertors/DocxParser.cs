@@ -264,7 +264,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
         {
             Dictionary<string, Part> sortedXmlParts = new Dictionary<string, Part>();
             Dictionary<string, Part> prevXmlParts = partContainer.XmlParts;
-            bool isStartWithZero = false;
+            bool isOutOfOrder = false;
             int lastNumber = 0;
             int maxnumber = 0;
             // Only relationships whose target contains "customxml/item" are considered. A key that
@@ -282,12 +282,12 @@ namespace Syncfusion.DocIO.DLS.Convertors
                     int number = 0;
                     // A suffix that does not parse leaves number at 0.
                     Int32.TryParse(relation.Replace("rid", ""), out number);
-                    if (!isStartWithZero)
+                    if (!isOutOfOrder)
                     {
                         // This becomes true once any id is lower than the one before it. For
                         // example, rId5 followed by rId2 sets it, while rId2 followed by rId5 does
                         // not.
-                        isStartWithZero = (number < lastNumber);
+                        isOutOfOrder = (number < lastNumber);
                     }
                     if (number > maxnumber)
                     {
@@ -297,7 +297,7 @@ namespace Syncfusion.DocIO.DLS.Convertors
                 }
             }
 
-            if (isStartWithZero)
+            if (isOutOfOrder)
             {
                 // Walks rId0 up to the highest id found. It stops early once every part has been
                 // placed.
