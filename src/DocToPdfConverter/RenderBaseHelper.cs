@@ -43,14 +43,14 @@ namespace Syncfusion.DocToPDFConverter
         {
             // Embedding is forced whenever the text holds any non-ASCII character, because UTF-8
             // then needs more bytes than there are chars: "é" takes 2 bytes for 1 char.
-            PdfTrueTypeFont font2 = new PdfTrueTypeFont(font, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), false, false);
-            Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext pDFDrawingContext = new Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext(isEmpty: true);
-            PdfFont fallbackPdfFont = pDFDrawingContext.GetFallbackPdfFont(font2, font, text, scriptType, new PdfStringFormat(), fallbackFonts, fontStreams, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), this.EmbedCompleteFonts);
+            PdfTrueTypeFont pdfFont = new PdfTrueTypeFont(font, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), false, false);
+            Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext drawingContext = new Syncfusion.DocToPdfConverter.Rendering.PDFDrawingContext(isEmpty: true);
+            PdfFont fallbackPdfFont = drawingContext.GetFallbackPdfFont(pdfFont, font, text, scriptType, new PdfStringFormat(), fallbackFonts, fontStreams, (this.EmbedFonts || this.EmbedCompleteFonts || Encoding.UTF8.GetByteCount(text) != text.Length), this.EmbedCompleteFonts);
             // This context exists only for the fallback lookup, so it is closed before returning.
-            pDFDrawingContext.Close();
+            drawingContext.Close();
             // A matching name means no fallback was chosen, so the original font is returned
             // unchanged.
-            if (font2.Name != fallbackPdfFont.Name)
+            if (pdfFont.Name != fallbackPdfFont.Name)
             {
                 // The fallback font keeps the original size and style.
                 return charFormat.Document.FontSettings.GetFont(fallbackPdfFont.Name, font.Size, font.Style, scriptType);
