@@ -137,7 +137,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         num4++;
                     }
 
-                    str10 = GetValueFromArg('\u0092'.ToString() + text + arg2 + stringValue + '\u0092');
+                    str10 = GetValueFromArg(BMARKER.ToString() + text + arg2 + stringValue + BMARKER);
                     foreach (char ch2 in tokens)
                     {
                         if (stringPos != tempr.Length && tempr[stringPos] == ch2)
@@ -167,7 +167,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             if (num5 + 1 <= arg2.Length)
                             {
-                                logicalOperatorStr = GetValueFromArg('\u0092'.ToString() + arg2[num5] + resultArr[num5] + stringValue + '\u0092');
+                                logicalOperatorStr = GetValueFromArg(BMARKER.ToString() + arg2[num5] + resultArr[num5] + stringValue + BMARKER);
                             }
 
                             rangeresult = rangeresult + logicalOperatorStr + ";";
@@ -182,7 +182,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     num5 = 0;
                     while (num5 <= safeArgArr.Length - 1)
                     {
-                        logicalOperatorStr = GetValueFromArg('\u0092'.ToString() + str2 + safeArgArr[num5] + stringValue + '\u0092');
+                        logicalOperatorStr = GetValueFromArg(BMARKER.ToString() + str2 + safeArgArr[num5] + stringValue + BMARKER);
                         rangeresult = rangeresult + logicalOperatorStr + ";";
                         num5++;
                     }
@@ -196,7 +196,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         num5 = 0;
                         while (num5 <= safeArgArr.Length - 1)
                         {
-                            logicalOperatorStr = GetValueFromArg('\u0092'.ToString() + second[num5] + safeArgArr[num5] + stringValue + '\u0092');
+                            logicalOperatorStr = GetValueFromArg(BMARKER.ToString() + second[num5] + safeArgArr[num5] + stringValue + BMARKER);
                             rangeresult = rangeresult + logicalOperatorStr + ";";
                             num5++;
                         }
@@ -210,7 +210,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     num5 = 0;
                     while (num5 <= safeArgArr.Length - 1)
                     {
-                        logicalOperatorStr = GetValueFromArg('\u0092'.ToString() + safeArgArr[num5] + stringValue + '\u0092');
+                        logicalOperatorStr = GetValueFromArg(BMARKER.ToString() + safeArgArr[num5] + stringValue + BMARKER);
                         rangeresult = rangeresult + logicalOperatorStr + ";";
                         num5++;
                     }
@@ -325,7 +325,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             if (num10 + 1 <= arg1Cells.Length)
                             {
-                                arg1 = GetValueFromArg('\u0092'.ToString() + arg1Cells[num10] + arg2Cells[num10] + logicalOperStr + '\u0092');
+                                arg1 = GetValueFromArg(BMARKER.ToString() + arg1Cells[num10] + arg2Cells[num10] + logicalOperStr + BMARKER);
                             }
 
                             rangeResultStr = rangeResultStr + arg1 + ";";
@@ -362,17 +362,17 @@ namespace Syncfusion.OfficeChart.Calculate
                                     // operator.
                                     if (arg2Cells[num10].ToString().StartsWith('-'.ToString()))
                                     {
-                                        arg1 = GetValueFromArg('\u0092'.ToString() + GetValueFromArg(arg1Cells[num10]) + "nu" + arg2Cells[num10].Replace("-", string.Empty) + logicalOperStr + '\u0092');
+                                        arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + "nu" + arg2Cells[num10].Replace("-", string.Empty) + logicalOperStr + BMARKER);
                                     }
                                     else
                                     {
-                                        arg1 = GetValueFromArg('\u0092'.ToString() + GetValueFromArg(arg1Cells[num10]) + "n" + Parse(arg2Cells[num10]) + logicalOperStr + '\u0092');
+                                        arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + "n" + Parse(arg2Cells[num10]) + logicalOperStr + BMARKER);
                                     }
                                 }
                             }
                             else if (num10 + 1 <= arg1Cells.Length)
                             {
-                                arg1 = GetValueFromArg('\u0092'.ToString() + GetValueFromArg(arg1Cells[num10]) + arg2Cells[num10] + logicalOperStr + '\u0092');
+                                arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + arg2Cells[num10] + logicalOperStr + BMARKER);
                             }
 
                             rangeResultStr = rangeResultStr + arg1 + ";";
@@ -449,7 +449,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             for (int num4 = 0; num4 <= safeArgArray1.Length - 1; num4++)
                             {
-                                intermediateResult = GetValueFromArg('\u0092'.ToString() + 'n' + safeArgArray1[num4] + 'n' + safeArgArray2[num4] + operat + '\u0092');
+                                intermediateResult = GetValueFromArg(BMARKER.ToString() + 'n' + safeArgArray1[num4] + 'n' + safeArgArray2[num4] + operat + BMARKER);
                                 oper = oper + intermediateResult + ";";
                             }
 
@@ -509,7 +509,7 @@ namespace Syncfusion.OfficeChart.Calculate
             {
                 if (!range.Contains('!'.ToString()) && !range.Contains(":"))
                 {
-                    range = range.Replace('\u0092'.ToString(), string.Empty);
+                    range = range.Replace(BMARKER.ToString(), string.Empty);
                     return PerformSumproductArithmetic(range);
                 }
             }
@@ -544,7 +544,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 string tempString = string.Empty;
                 if (str2.IndexOf(':') > -1 && !IsCellReference(str2))
                 {
-                    string str4 = str2.Replace('\u0092'.ToString(), string.Empty);
+                    string str4 = str2.Replace(BMARKER.ToString(), string.Empty);
                     string[] strArray3 = str4.Split(tokens, StringSplitOptions.RemoveEmptyEntries);
                     // More than one colon means several ranges are combined with operators; if the
                     // last operator-separated piece itself holds two colons, the arithmetic path
@@ -693,7 +693,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 {
                     if (str2.Contains(parseArgumentSeparator.ToString()) || str2.Contains(";") || str2.Contains("{"))
                     {
-                        string atemp2 = str2.Replace('\u0092'.ToString(), string.Empty);
+                        string atemp2 = str2.Replace(BMARKER.ToString(), string.Empty);
                         if (exteriorFormula)
                         {
                             atemp2 = atemp2.Replace("{", string.Empty).Replace("}", string.Empty);
@@ -1213,7 +1213,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 }
 
                 interiorresult = interiorresult.Remove(interiorresult.Length - 1) + "}";
-                return '\u0092' + interiorresult + '\u0092';
+                return BMARKER + interiorresult + BMARKER;
             }
             else if (argnum != 1)
             {

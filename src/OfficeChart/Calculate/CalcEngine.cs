@@ -12,7 +12,7 @@ namespace Syncfusion.OfficeChart.Calculate
     {
         internal string CalculateLookupVector(string lookupRange)
         {
-            lookupRange = lookupRange.Replace('\u0092'.ToString(), string.Empty);
+            lookupRange = lookupRange.Replace(BMARKER.ToString(), string.Empty);
             string precedent_value = string.Empty;
             string LookupValuelist = string.Empty;
             string OutValueList = string.Empty;
@@ -82,7 +82,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         for (int k = 0; k <= LookupValues.Length - 1; k++)
                         {
-                            LookupValuelist = LookupValuelist + GetValueFromArg('\u0092'.ToString() + LookupValues[k] + LookUp_Value + '\u0092'.ToString()) + ";";
+                            LookupValuelist = LookupValuelist + GetValueFromArg(BMARKER.ToString() + LookupValues[k] + LookUp_Value + BMARKER.ToString()) + ";";
                         }
                         i--;
                     }
@@ -92,7 +92,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             for (int j = 0; j <= LookupValues.Length - 1; j++)
                             {
-                                OutValueList = OutValueList + GetValueFromArg('\u0092'.ToString() + LookupValues[j] + LookUp_Value + '\u0092'.ToString()) + ";";
+                                OutValueList = OutValueList + GetValueFromArg(BMARKER.ToString() + LookupValues[j] + LookUp_Value + BMARKER.ToString()) + ";";
                             }
                             OutValueList = OutValueList.Remove(OutValueList.Length - 1);
 
@@ -116,7 +116,7 @@ namespace Syncfusion.OfficeChart.Calculate
                                         {
                                             if (q + 1 <= LookUpValue.Length)
                                             {
-                                                LookupValuelist = LookupValuelist + GetValueFromArg('\u0092'.ToString() + GetValueFromArg(LookUpValue[q]) + OutValue[q] + LookUp_Value + '\u0092'.ToString()) + ";";
+                                                LookupValuelist = LookupValuelist + GetValueFromArg(BMARKER.ToString() + GetValueFromArg(LookUpValue[q]) + OutValue[q] + LookUp_Value + BMARKER.ToString()) + ";";
                                             }
                                         }
                                     }
@@ -134,7 +134,7 @@ namespace Syncfusion.OfficeChart.Calculate
                             {
                                 // The stored bare value is joined to each list entry with "n" and
                                 // the operator, then evaluated, so each entry yields one result.
-                                OutValueList = OutValueList + GetValueFromArg('\u0092'.ToString() + precedent_value + "n" + lookUpValues[n] + lookupRange[i] + '\u0092'.ToString()) + ";";
+                                OutValueList = OutValueList + GetValueFromArg(BMARKER.ToString() + precedent_value + "n" + lookUpValues[n] + lookupRange[i] + BMARKER.ToString()) + ";";
                             }
                         }
                     }
@@ -331,7 +331,7 @@ namespace Syncfusion.OfficeChart.Calculate
             if (!resultRange.StartsWith(TIC) && !resultRange.EndsWith(TIC) && resultRange.Contains(":") && resultRange.IndexOfAny(tokens) > -1)
             {
                 string output = string.Empty;
-                resultRange = resultRange.Replace('\u0092'.ToString(), string.Empty);
+                resultRange = resultRange.Replace(BMARKER.ToString(), string.Empty);
                 // The bound is inclusive and the step back at the top of each pass resumes at the
                 // character where the last scan stopped, because the inner loops already advance
                 // i.
