@@ -598,7 +598,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     bool bothaveRowindex = !firstcellrow.Equals(-1) || lastcellrow.Equals(-1);
                     if (!bothaveRowindex.Equals(firstcellrow.Equals(-1) || !lastcellrow.Equals(-1)))
                     {
-                        return ErrorStrings[5].ToString();
+                        return ErrorStrings[5];
                     }
 
                     int firstcellcol = ColIndex(str2.Substring(0, index));
@@ -640,7 +640,7 @@ namespace Syncfusion.OfficeChart.Calculate
                             throw new ArgumentException(FormulaErrorStrings[bad_formula]);
                         }
 
-                        return ErrorStrings[1].ToString();
+                        return ErrorStrings[1];
                     }
 
                     if (vector == null)
@@ -738,7 +738,7 @@ namespace Syncfusion.OfficeChart.Calculate
                             throw new ArgumentException(FormulaErrorStrings[bad_formula]);
                         }
 
-                        return ErrorStrings[1].ToString();
+                        return ErrorStrings[1];
                     }
                 }
             }
@@ -816,7 +816,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     throw new ArgumentException(FormulaErrorStrings[bad_formula]);
                 }
 
-                errorString = ErrorStrings[1].ToString();
+                errorString = ErrorStrings[1];
                 return;
             }
             else if (vector == null)
@@ -896,10 +896,10 @@ namespace Syncfusion.OfficeChart.Calculate
             {
                 if (RethrowLibraryComputationExceptions)
                 {
-                    throw new ArgumentException(ErrorStrings[3].ToString());
+                    throw new ArgumentException(ErrorStrings[3]);
                 }
 
-                return ErrorStrings[5].ToString();
+                return ErrorStrings[5];
             }
 
             double num3;
@@ -967,7 +967,7 @@ namespace Syncfusion.OfficeChart.Calculate
             }
             else if (!double.TryParse(operand2.Replace(TIC, string.Empty), NumberStyles.Any, null, out num2) && num2 == 0)
             {
-                return ErrorStrings[1].ToString();
+                return ErrorStrings[1];
             }
 
             double num3;

@@ -292,7 +292,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             lookUpCells.Add((GetValueFromArg(cell).ToUpper()));
                         }
-                        catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0].ToString()); } return ErrorStrings[0].ToString(); }
+                        catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0]); } return ErrorStrings[0]; }
                     }
                 }
                 else
@@ -313,7 +313,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             lookUpCells.Add((GetValueFromArg(cell)));
                         }
-                        catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0].ToString()); } return ErrorStrings[0].ToString(); }
+                        catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0]); } return ErrorStrings[0]; }
                     }
                 }
             }
@@ -446,7 +446,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         resultVector.Add(GetValueFromArg(cell));
                     }
-                    catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0].ToString()); } return ErrorStrings[0].ToString(); }
+                    catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0]); } return ErrorStrings[0]; }
                 }
             }
             else
@@ -458,7 +458,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         resultVector.Add(GetValueFromArg(prcedentEle));
                     }
-                    catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0].ToString()); } return ErrorStrings[0].ToString(); }
+                    catch { ExceptionThrown = true; if (RethrowLibraryComputationExceptions) { throw new ArgumentException(ErrorStrings[0]); } return ErrorStrings[0]; }
                 }
             }
             //The look up value coming for especific range should be found in the look up range itself.
@@ -593,7 +593,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     }
                 }
                 if (isDecimalMatch == 0)
-                    return ErrorStrings[0].ToString();
+                    return ErrorStrings[0];
                 return vectorValue;
             }
         }
@@ -677,7 +677,7 @@ namespace Syncfusion.OfficeChart.Calculate
             // Column indexes below 1 give the second error string.
             if (resultRow < 1)
             {
-                return ErrorStrings[1].ToString();
+                return ErrorStrings[1];
             }
             // A fractional column index is truncated toward zero.
             int resultRows = (int)resultRow;
@@ -730,7 +730,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 // on.
                 bool product = !rowStartIndex.Equals(-1) || rowLastIndex.Equals(-1);
                 if (!product.Equals(rowStartIndex.Equals(-1) || !rowLastIndex.Equals(-1)))
-                    return ErrorStrings[5].ToString();
+                    return ErrorStrings[5];
                 // Missing row or column bounds, given as -1, are filled from the used area of the
                 // sheet.
                 if (rowStartIndex == -1)
@@ -867,9 +867,9 @@ namespace Syncfusion.OfficeChart.Calculate
                         if (!isLookupCachingEnabled || i - rowStartIndex >= cacheList.Count || firstTime)
                         {
                             if (gridData != null)
-                                cell = GetValueFromParentObject(gridData, i, columnStartIndex).ToString().ToUpper();
+                                cell = GetValueFromParentObject(gridData, i, columnStartIndex).ToUpper();
                             else
-                                cell = GetValueFromParentObject(grid, i, columnStartIndex).ToString().ToUpper();
+                                cell = GetValueFromParentObject(grid, i, columnStartIndex).ToUpper();
 
                             // Quotes are kept in cells only when the lookup is numeric.
                             cell = isLookUpValueANumber ? cell : cell.Replace("\"", string.Empty);
@@ -1036,9 +1036,9 @@ namespace Syncfusion.OfficeChart.Calculate
                 // The result column is offset from the first table column: column index 1 reads
                 // the lookup column itself.
                 if (gridData != null)
-                    result = GetValueFromParentObject(gridData, lookUpRowIndex, resultRows + columnStartIndex - 1).ToString();
+                    result = GetValueFromParentObject(gridData, lookUpRowIndex, resultRows + columnStartIndex - 1);
                 else
-                    result = GetValueFromParentObject(grid, lookUpRowIndex, resultRows + columnStartIndex - 1).ToString();
+                    result = GetValueFromParentObject(grid, lookUpRowIndex, resultRows + columnStartIndex - 1);
 
                 // An empty result becomes 0 unless the source cell holds an IF formula or this
                 // lookup is evaluated inside an IF.
@@ -1119,7 +1119,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         throw new System.ArgumentException(FormulaErrorStrings[bad_formula]);
                     }
-                    return ErrorStrings[1].ToString();
+                    return ErrorStrings[1];
                 }
             }
 
