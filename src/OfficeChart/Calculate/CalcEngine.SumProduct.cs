@@ -1145,8 +1145,7 @@ namespace Syncfusion.OfficeChart.Calculate
             if (string.IsNullOrEmpty(argList[0]))
             {
                 // With no argument the column of the cell being computed is returned.
-                int colIndex = ColIndex(cell);
-                return colIndex.ToString();
+                return ColIndex(cell).ToString();
             }
 
             // If not a valid reference or named range, return invalid arguments error.
@@ -1229,8 +1228,7 @@ namespace Syncfusion.OfficeChart.Calculate
             if (string.IsNullOrEmpty(argsList[0]))
             {
                 // With no argument the row of the cell being computed is returned.
-                int colIndex = RowIndex(cell);
-                return colIndex.ToString();
+                return RowIndex(cell).ToString();
             }
 
             // If not a valid reference or named range, return invalid arguments error.
