@@ -651,8 +651,7 @@ namespace Syncfusion.OfficeChart.Calculate
                 // cells, which are converted the same way.
                 if (DateTime.TryParse(lookUp, null, DateTimeStyles.None, out dt))
                 {
-                    double dateTime = GetSerialDateTimeFromDate(dt);
-                    lookUp = dateTime.ToString();
+                    lookUp = GetSerialDateTimeFromDate(dt).ToString();
                 }
             }
             //look up range
@@ -690,8 +689,7 @@ namespace Syncfusion.OfficeChart.Calculate
             {
                 // The fourth argument is true only for the TRUE string or "1"; anything else sets
                 // exact and approximate flags to false.
-                bool flag = ((GetValueFromArg(args[3]) == TRUEVALUESTR) || (GetValueFromArg(args[3].Replace(TIC, string.Empty)) == "1"));
-                match = exactMatch = flag;
+                match = exactMatch = ((GetValueFromArg(args[3]) == TRUEVALUESTR) || (GetValueFromArg(args[3].Replace(TIC, string.Empty)) == "1"));
             }
             else
             {
