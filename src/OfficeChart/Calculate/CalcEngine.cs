@@ -179,7 +179,7 @@ namespace Syncfusion.OfficeChart.Calculate
             // TIC markers are stripped and the value is upper-cased so comparisons against
             // upper-cased cell values match regardless of case.
             lookUp = lookUp.Replace(TIC, string.Empty);
-            int isIndexInRow = 0;
+            int columnSpan = 0;
 
             lookUp = lookUp.Replace(TIC, string.Empty).ToUpper();
 
@@ -284,7 +284,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     // The column span of the lookup vector becomes the step for turning a flat
                     // cell index into a row. For example, B1:D5 spans columns 2 to 4, giving 3, so
                     // flat index 7 falls in row 7 / 3 = 2 of the result list.
-                    isIndexInRow = (compareColumn2 > compareColumn1) ? (compareColumn2 - compareColumn1 + 1) : (compareColumn1 - compareColumn2 + 1);
+                    columnSpan = (compareColumn2 > compareColumn1) ? (compareColumn2 - compareColumn1 + 1) : (compareColumn1 - compareColumn2 + 1);
                     string[] cells = GetCellsFromArgs(lookUpVector);
                     foreach (string cell in cells)
                     {
@@ -362,7 +362,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     {
                         if (!cell.StartsWith('!'.ToString()))
                         {
-                            output = output + "n" + GetResultVectorValue(sheetTrackerName + cell, lookUp, ref calculateAgain, isIndexInRow, args, lookUpCells);
+                            output = output + "n" + GetResultVectorValue(sheetTrackerName + cell, lookUp, ref calculateAgain, columnSpan, args, lookUpCells);
                         }
                         else
                         {
@@ -402,7 +402,7 @@ namespace Syncfusion.OfficeChart.Calculate
                     int compareRow1 = RowIndex(args[1].Substring(0, vectorColumnIndex));
                     int compareColumn2 = ColIndex(args[1].Substring(vectorColumnIndex + 1, args[1].Length - vectorColumnIndex - 1));
                     int compareRow2 = RowIndex(args[1].Substring(vectorColumnIndex + 1));
-                    isIndexInRow = (compareColumn2 > compareColumn1) ? (compareColumn2 - compareColumn1 + 1) : (compareColumn1 - compareColumn2 + 1);
+                    columnSpan = (compareColumn2 > compareColumn1) ? (compareColumn2 - compareColumn1 + 1) : (compareColumn1 - compareColumn2 + 1);
                     // A table wider and taller than one cell whose lookup value is present yields
                     // its last column, from the first row to the range end, as the result vector.
                     if ((compareColumn2 > compareColumn1) && (compareRow2 > compareRow1) && lookUpCells.Contains(lookUp))
@@ -417,7 +417,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         resultRange = args[1];
                     }
                 }
-                resultValue = GetResultVectorValue(resultRange, lookUp, ref calculateAgain, isIndexInRow, args, lookUpCells);
+                resultValue = GetResultVectorValue(resultRange, lookUp, ref calculateAgain, columnSpan, args, lookUpCells);
             }
             return resultValue;
         }
@@ -464,7 +464,7 @@ namespace Syncfusion.OfficeChart.Calculate
             //The look up value coming for especific range should be found in the look up range itself.
             if (cellValue.Contains(lookUp) || resultVector.Contains(lookUp))
             {
-                int n = 0, s1 = 0;
+                int runLength = 0, matchIndex = 0;
                 if ((s.Length == 3 && s[2].IndexOf(':') > -1) || (s.Length == 2 && cellValue.Count > resultVector.Count && cellValue.Contains(lookUp)))
                 {
                     if (!isRangeModified)
@@ -473,7 +473,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             if (cellValue[i] == lookUp)
                             {
-                                s1 = cellValue.IndexOf(lookUp);
+                                matchIndex = cellValue.IndexOf(lookUp);
                                 break;
                             }
                         }
@@ -484,7 +484,7 @@ namespace Syncfusion.OfficeChart.Calculate
                         {
                             if (resultVector[j] == lookUp)
                             {
-                                s1 = resultVector.IndexOf(lookUp);
+                                matchIndex = resultVector.IndexOf(lookUp);
                                 break;
                             }
                         }
@@ -492,9 +492,9 @@ namespace Syncfusion.OfficeChart.Calculate
                     //index calculation
                     //If the result rage modified the isRangeModified will be true and index will be 1 else false and index will be n for a matrix.
                     if (!isRangeModified)
-                        resultValue = resultVector[s1 / index];
+                        resultValue = resultVector[matchIndex / index];
                     else
-                        resultValue = resultVector[s1];
+                        resultValue = resultVector[matchIndex];
 
                 }
                 else
@@ -504,22 +504,22 @@ namespace Syncfusion.OfficeChart.Calculate
                         if (cellValue[i] == lookUp)
                         {
                             // IndexOf always returns the first occurrence, so index stays at the
-                            // start of the run while n counts its length.
+                            // start of the run while runLength counts its length.
                             index = cellValue.IndexOf(lookUp);
-                            n = n + 1;
+                            runLength = runLength + 1;
                         }
                         else
                         {
                             // Only the first run of equal entries counts; the scan stops at the
                             // first mismatch after a hit.
-                            if (n != 0)
+                            if (runLength != 0)
                                 break;
                         }
                     }
                     // The index of the first match plus the count of the consecutive run, minus
                     // one, picks the last of the adjacent equal entries. For example, matches at
-                    // 2, 3 and 4 give index 2 and n 3, so item 4 is read.
-                    resultValue = resultVector[index + n - 1];
+                    // 2, 3 and 4 give index 2 and runLength 3, so item 4 is read.
+                    resultValue = resultVector[index + runLength - 1];
                 }
                 // The flag is passed by reference and cleared so the caller's next call starts
                 // with an unmodified range.
@@ -529,14 +529,14 @@ namespace Syncfusion.OfficeChart.Calculate
             else
             {
                 // No exact hit, so the nearest match is the last entry not greater than the lookup
-                // value. With no such entry, isDecimalMatch stays 0 and an error string is
+                // value. With no such entry, candidateCount stays 0 and an error string is
                 // returned.
                 double lookUpValue = 0, cellValueAsNum = 0;
                 // The first lookup cell is the starting candidate, so this needs at least one
                 // lookup cell.
                 string vectorValue = cellValue[0];
                 //Find the nearest match through comparision
-                int isDecimalMatch = 0;
+                int candidateCount = 0;
                 if (!isRangeModified)
                 {
                     for (int j = 0; j < cellValue.Count; j++)
@@ -548,7 +548,7 @@ namespace Syncfusion.OfficeChart.Calculate
                                 if (lookUpValue >= cellValueAsNum)
                                 {
                                     vectorValue = cellValue[j];
-                                    isDecimalMatch++;
+                                    candidateCount++;
                                 }
                             }
                         }
@@ -557,7 +557,7 @@ namespace Syncfusion.OfficeChart.Calculate
                             if ((cellValue[j].CompareTo(vectorValue) == 1 && lookUp.CompareTo(cellValue[j]) == 1 && vectorValue.CompareTo(lookUp) == 1) || lookUp.CompareTo(cellValue[j]) == 1)
                             {
                                 vectorValue = cellValue[j];
-                                isDecimalMatch++;
+                                candidateCount++;
                             }
                         }
                         else
@@ -565,7 +565,7 @@ namespace Syncfusion.OfficeChart.Calculate
                             // The first entry that is not a candidate after a candidate has been
                             // found ends the search, so the vector is taken to be sorted
                             // ascending.
-                            if (isDecimalMatch != 0)
+                            if (candidateCount != 0)
                                 break;
                         }
                     }
@@ -581,18 +581,18 @@ namespace Syncfusion.OfficeChart.Calculate
                                 if (lookUpValue >= cellValueAsNum)
                                 {
                                     vectorValue = resultVector[j];
-                                    isDecimalMatch++;
+                                    candidateCount++;
                                 }
                             }
                         }
                         else
                         {
-                            if (isDecimalMatch != 0)
+                            if (candidateCount != 0)
                                 break;
                         }
                     }
                 }
-                if (isDecimalMatch == 0)
+                if (candidateCount == 0)
                     return ErrorStrings[0];
                 return vectorValue;
             }
@@ -944,12 +944,12 @@ namespace Syncfusion.OfficeChart.Calculate
                         //Wild cards matching
                         if (lookUp.Contains("*") || lookUp.Contains("?") || lookUp.Contains("~"))
                         {
-                            bool mactched = false;
+                            bool matched = false;
                             if (lookUp.Contains("~"))
                             {
                                 // '~' escapes a wildcard, so it is dropped and "**" collapses to
                                 // "*" before an exact compare.
-                                mactched = cell.ToUpper().Equals(lookUp.Replace("~", string.Empty).Replace("**", "*"));
+                                matched = cell.ToUpper().Equals(lookUp.Replace("~", string.Empty).Replace("**", "*"));
                             }
                             else if (lookUp.Contains("*"))
                             {
@@ -959,28 +959,28 @@ namespace Syncfusion.OfficeChart.Calculate
                                 // middle are removed and the rest compared exactly.
                                 if (lookUp.StartsWith("*") && lookUp.EndsWith("*"))
                                 {
-                                    mactched = cell.ToUpper().Replace(TIC, string.Empty).Contains(lkup.ToUpper());
+                                    matched = cell.ToUpper().Replace(TIC, string.Empty).Contains(lkup.ToUpper());
                                 }
                                 else if (lookUp.StartsWith("*"))
                                 {
-                                    mactched = cell.ToUpper().Replace(TIC, string.Empty).EndsWith(lkup.ToUpper());
+                                    matched = cell.ToUpper().Replace(TIC, string.Empty).EndsWith(lkup.ToUpper());
                                 }
                                 else if (lookUp.EndsWith("*"))
                                 {
-                                    mactched = cell.ToUpper().Replace(TIC, string.Empty).StartsWith(lkup.ToUpper());
+                                    matched = cell.ToUpper().Replace(TIC, string.Empty).StartsWith(lkup.ToUpper());
                                 }
                                 else
                                 {
-                                    mactched = cell.ToUpper().Replace(TIC, string.Empty).Equals(lkup.ToUpper());
+                                    matched = cell.ToUpper().Replace(TIC, string.Empty).Equals(lkup.ToUpper());
                                 }
 
                             }
                             else if (lookUp.Contains("?"))
                             {
                                 // '?' is matched on length alone.
-                                mactched = cell.ToUpper().Length.Equals(lookUp.ToUpper().Length);
+                                matched = cell.ToUpper().Length.Equals(lookUp.ToUpper().Length);
                             }
-                            if (mactched)
+                            if (matched)
                             {
                                 lookUpRowIndex = i;
                                 match = true;
