@@ -764,49 +764,49 @@ namespace Syncfusion.OfficeChart.Calculate
         internal void performMultiplication(string r, ref bool indexValue, ref int count, ref double[] vector, ref string errorString)
         {
             string[] array1 = null;
-            string[] array2 = null;
-            int num1 = 0;
+            string[] items = null;
+            int itemIndex = 0;
             double result = 0;
             // Semicolons separate rows of an inline array and take precedence over commas; the
             // output array is sized as rows times the item count of the first row.
             if (r.Contains(";"))
             {
                 array1 = SplitArguments(r.Replace(TIC, string.Empty), ';');
-                array2 = new string[array1.Length * SplitArgsPreservingQuotedCommas(array1[0]).Length];
+                items = new string[array1.Length * SplitArgsPreservingQuotedCommas(array1[0]).Length];
             }
             else if (r.Contains(","))
             {
                 array1 = SplitArguments(r, ',');
-                array2 = new string[array1.Length * SplitArgsPreservingQuotedCommas(array1[0]).Length];
+                items = new string[array1.Length * SplitArgsPreservingQuotedCommas(array1[0]).Length];
             }
             else
             {
                 array1 = SplitArgsPreservingQuotedCommas(r);
-                array2 = new string[array1.Length];
+                items = new string[array1.Length];
             }
 
             for (int index = 0; index < array1.Length; index++)
             {
-                int num2 = 0;
-                // Comma-separated rows are flattened in order into array2 using a running index,
+                int rowItemIndex = 0;
+                // Comma-separated rows are flattened in order into items using a running index,
                 // so a 2x3 array becomes six consecutive entries.
                 if (array1[index].Contains(","))
                 {
-                    string[] array3 = SplitArguments(array1[index], ',');
-                    while (num2 != array3.Length)
+                    string[] rowItems = SplitArguments(array1[index], ',');
+                    while (rowItemIndex != rowItems.Length)
                     {
-                        array2[num1] = array3[num2];
-                        ++num1;
-                        ++num2;
+                        items[itemIndex] = rowItems[rowItemIndex];
+                        ++itemIndex;
+                        ++rowItemIndex;
                     }
                 }
                 else
                 {
-                    array2[index] = array1[index];
+                    items[index] = array1[index];
                 }
             }
 
-            array1 = array2;
+            array1 = items;
             // The element count must match the vector built by earlier arguments; on a mismatch
             // the error string is set and the elements are not applied.
             if (vector != null && count != array1.Length)
