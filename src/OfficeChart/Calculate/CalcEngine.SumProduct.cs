@@ -876,10 +876,10 @@ namespace Syncfusion.OfficeChart.Calculate
             }
 
             string arguOne = argList[0];
-            string num2 = "2";
+            string decimalsArg = "2";
             if (argList.GetLength(0) == 2)
             {
-                num2 = argList[1];
+                decimalsArg = argList[1];
             }
 
             arguOne = GetValueFromArg(arguOne);
@@ -887,12 +887,12 @@ namespace Syncfusion.OfficeChart.Calculate
             bool boolValue;
             // Boolean arguments become 1 or 0 before parsing, and an empty value reads as 0.
             arguOne = bool.TryParse(arguOne, out boolValue) ? Convert.ToInt16(boolValue).ToString() : arguOne;
-            num2 = GetValueFromArg(num2);
-            num2 = string.IsNullOrEmpty(num2) ? "0" : num2;
-            num2 = bool.TryParse(num2, out boolValue) ? Convert.ToInt16(boolValue).ToString() : num2;
+            decimalsArg = GetValueFromArg(decimalsArg);
+            decimalsArg = string.IsNullOrEmpty(decimalsArg) ? "0" : decimalsArg;
+            decimalsArg = bool.TryParse(decimalsArg, out boolValue) ? Convert.ToInt16(boolValue).ToString() : decimalsArg;
 
-            double num;
-            if (!double.TryParse(arguOne, NumberStyles.Any, null, out num))
+            double amount;
+            if (!double.TryParse(arguOne, NumberStyles.Any, null, out amount))
             {
                 if (RethrowLibraryComputationExceptions)
                 {
@@ -902,10 +902,10 @@ namespace Syncfusion.OfficeChart.Calculate
                 return ErrorStrings[5];
             }
 
-            double num3;
-            if (!double.TryParse(num2, NumberStyles.Any, null, out num3))
+            double decimals;
+            if (!double.TryParse(decimalsArg, NumberStyles.Any, null, out decimals))
             {
-                num3 = 2d;
+                decimals = 2d;
             }
 
             double d = 0;
@@ -915,15 +915,15 @@ namespace Syncfusion.OfficeChart.Calculate
             // A positive digit count rounds half away from zero and shows that many decimals; zero
             // or a negative count rounds to a power of ten, for example -2 turns 1234.5 into 1200
             // with no decimals.
-            if (num3 > 0)
+            if (decimals > 0)
             {
-                d = Math.Round(num, (int)num3, MidpointRounding.AwayFromZero);
-                format.CurrencyDecimalDigits = (int)num3;
+                d = Math.Round(amount, (int)decimals, MidpointRounding.AwayFromZero);
+                format.CurrencyDecimalDigits = (int)decimals;
             }
             else
             {
-                double factor = Math.Pow(10.0, -num3);
-                d = (Math.Round(num / factor, MidpointRounding.AwayFromZero)) * factor;
+                double factor = Math.Pow(10.0, -decimals);
+                d = (Math.Round(amount / factor, MidpointRounding.AwayFromZero)) * factor;
                 format.CurrencyDecimalDigits = 0;
             }
 
@@ -956,42 +956,42 @@ namespace Syncfusion.OfficeChart.Calculate
             operand2 = GetValueFromArg(operand2);
             operand3 = GetValueFromArg(operand3);
 
-            double num1;
-            double num2 = 0;
-            double.TryParse(operand1.Replace(TIC, string.Empty), NumberStyles.Any, null, out num1);
+            double number;
+            double decimals = 0;
+            double.TryParse(operand1.Replace(TIC, string.Empty), NumberStyles.Any, null, out number);
             // A missing or empty second argument means two decimals; an unparsable one that yields
             // zero returns an error.
             if (arr.Length == 1 || arr.Length > 1 && arr[1] == string.Empty)
             {
-                num2 = 2;
+                decimals = 2;
             }
-            else if (!double.TryParse(operand2.Replace(TIC, string.Empty), NumberStyles.Any, null, out num2) && num2 == 0)
+            else if (!double.TryParse(operand2.Replace(TIC, string.Empty), NumberStyles.Any, null, out decimals) && decimals == 0)
             {
                 return ErrorStrings[1];
             }
 
-            double num3;
-            bool flag;
+            double noCommasValue;
+            bool noCommas;
             // The third argument turns off group separators when it is a nonzero number or TRUE;
             // any other text gives #NAME?.
-            if (double.TryParse(operand3, NumberStyles.Any, null, out num3))
+            if (double.TryParse(operand3, NumberStyles.Any, null, out noCommasValue))
             {
-                if (num3 == 0)
+                if (noCommasValue == 0)
                 {
-                    flag = false;
+                    noCommas = false;
                 }
                 else
                 {
-                    flag = true;
+                    noCommas = true;
                 }
             }
             else if (operand3.ToUpper() == FALSEVALUESTR)
             {
-                flag = false;
+                noCommas = false;
             }
             else if (operand3.ToUpper() == TRUEVALUESTR)
             {
-                flag = true;
+                noCommas = true;
             }
             else
             {
@@ -999,26 +999,26 @@ namespace Syncfusion.OfficeChart.Calculate
             }
 
             System.Globalization.NumberFormatInfo format = (System.Globalization.NumberFormatInfo)System.Globalization.CultureInfo.CurrentCulture.NumberFormat.Clone();
-            if (num2 > 0)
+            if (decimals > 0)
             {
-                num1 = Math.Round(num1, (int)num2, MidpointRounding.AwayFromZero);
-                format.NumberDecimalDigits = (int)num2;
+                number = Math.Round(number, (int)decimals, MidpointRounding.AwayFromZero);
+                format.NumberDecimalDigits = (int)decimals;
             }
             else
             {
                 // Negative decimal counts round to the left of the point, for example -1 turns
                 // 1234.5 into 1230.
-                double factor = Math.Pow(10.0, -num2);
-                num1 = (Math.Round(num1 / factor, MidpointRounding.AwayFromZero)) * factor;
+                double factor = Math.Pow(10.0, -decimals);
+                number = (Math.Round(number / factor, MidpointRounding.AwayFromZero)) * factor;
                 format.NumberDecimalDigits = 0;
             }
 
-            if (flag)
+            if (noCommas)
             {
                 format.NumberGroupSeparator = string.Empty;
             }
 
-            return string.Format(format, "{0:N}", num1);
+            return string.Format(format, "{0:N}", number);
         }
 
         /// <summary>
