@@ -252,7 +252,7 @@ namespace Syncfusion.OfficeChart.Calculate
             for (int rangePos = 0; rangePos <= range.Length - 1; rangePos++)
             {
                 string stringArg = string.Empty;
-                string arg1 = string.Empty;
+                string cellResult = string.Empty;
                 string logicalOperStr = string.Empty;
                 // Operands between '!' markers are sheet-qualified ranges; they are collected into
                 // a list until an operator arrives to combine the last two.
@@ -314,22 +314,22 @@ namespace Syncfusion.OfficeChart.Calculate
                 // cell by cell with the operator and then both are removed from the list.
                 if (safeArgLSt.Count > 1 && logicalOperStr != string.Empty)
                 {
-                    int num10 = 0;
+                    int cellIndex = 0;
                     string[] arg1Cells = GetCellsFromArgs(safeArgLSt[safeArgLSt.Count - 1]);
                     string[] arg2Cells = GetCellsFromArgs(safeArgLSt[safeArgLSt.Count - 2]);
 
                     if (arg1Cells.Length == arg2Cells.Length)
                     {
-                        num10 = 0;
-                        while (num10 <= arg1Cells.Length - 1)
+                        cellIndex = 0;
+                        while (cellIndex <= arg1Cells.Length - 1)
                         {
-                            if (num10 + 1 <= arg1Cells.Length)
+                            if (cellIndex + 1 <= arg1Cells.Length)
                             {
-                                arg1 = GetValueFromArg(BMARKER.ToString() + arg1Cells[num10] + arg2Cells[num10] + logicalOperStr + BMARKER);
+                                cellResult = GetValueFromArg(BMARKER.ToString() + arg1Cells[cellIndex] + arg2Cells[cellIndex] + logicalOperStr + BMARKER);
                             }
 
-                            rangeResultStr = rangeResultStr + arg1 + ";";
-                            num10++;
+                            rangeResultStr = rangeResultStr + cellResult + ";";
+                            cellIndex++;
                         }
                     }
 
@@ -338,45 +338,45 @@ namespace Syncfusion.OfficeChart.Calculate
                 }
                 else if (safeArgLSt.Count > 0 && logicalOperStr != string.Empty && rangeStr != string.Empty)
                 {
-                    int num10 = 0;
+                    int cellIndex = 0;
                     string[] arg1Cells = GetCellsFromArgs(safeArgLSt[safeArgLSt.Count - 1]);
                     string[] arg2Cells = rangeStr.Replace(TIC, string.Empty).Split(new[] { ';' });
                     if (arg1Cells.Length == arg2Cells.Length)
                     {
-                        num10 = 0;
-                        while (num10 <= arg1Cells.Length - 1)
+                        cellIndex = 0;
+                        while (cellIndex <= arg1Cells.Length - 1)
                         {
                             bool isDouble = false;
                             double z;
-                            if (double.TryParse(arg2Cells[num10].ToString(), out z))
+                            if (double.TryParse(arg2Cells[cellIndex].ToString(), out z))
                             {
                                 isDouble = true;
                             }
 
                             if (isDouble)
                             {
-                                if (num10 + 1 <= arg1Cells.Length)
+                                if (cellIndex + 1 <= arg1Cells.Length)
                                 {
                                     // A negative earlier result is passed with the "nu" marker and
                                     // no minus sign, so the sign is not read as a subtraction
                                     // operator.
-                                    if (arg2Cells[num10].ToString().StartsWith('-'.ToString()))
+                                    if (arg2Cells[cellIndex].ToString().StartsWith('-'.ToString()))
                                     {
-                                        arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + "nu" + arg2Cells[num10].Replace("-", string.Empty) + logicalOperStr + BMARKER);
+                                        cellResult = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[cellIndex]) + "nu" + arg2Cells[cellIndex].Replace("-", string.Empty) + logicalOperStr + BMARKER);
                                     }
                                     else
                                     {
-                                        arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + "n" + Parse(arg2Cells[num10]) + logicalOperStr + BMARKER);
+                                        cellResult = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[cellIndex]) + "n" + Parse(arg2Cells[cellIndex]) + logicalOperStr + BMARKER);
                                     }
                                 }
                             }
-                            else if (num10 + 1 <= arg1Cells.Length)
+                            else if (cellIndex + 1 <= arg1Cells.Length)
                             {
-                                arg1 = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[num10]) + arg2Cells[num10] + logicalOperStr + BMARKER);
+                                cellResult = GetValueFromArg(BMARKER.ToString() + GetValueFromArg(arg1Cells[cellIndex]) + arg2Cells[cellIndex] + logicalOperStr + BMARKER);
                             }
 
-                            rangeResultStr = rangeResultStr + arg1 + ";";
-                            num10++;
+                            rangeResultStr = rangeResultStr + cellResult + ";";
+                            cellIndex++;
                         }
                     }
 
