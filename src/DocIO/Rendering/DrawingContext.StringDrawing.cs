@@ -44,25 +44,25 @@ namespace Syncfusion.DocIO.Rendering
                         text = text.Replace(((char)173).ToString(), "-");
                         text = text.Replace((((char)8205)).ToString(), "");
 
-                        bool IsDrawText = true;
-                        Font m_font = null;
+                        bool isDrawText = true;
+                        Font font = null;
             bool hasUnderlineOrStricthrough = HasUnderlineOrStricthrough(this.currTextRange, charFormat, scriptType);
-            bool m_CommBase = this.m_commentId == null ? false : true;
+            bool isComment = this.m_commentId != null;
 
             // A tab with a highlight still reaches the fill code even though it has no text.
             if (ltWidget != null && ltWidget.Widget.LayoutInfo is TabsLayoutInfo)
             {
                 Color highlightColor = charFormat.HighlightColor;
                 if (highlightColor.IsEmpty)
-                    IsDrawText = true;
+                    isDrawText = true;
                 else
-                    IsDrawText = false;
+                    isDrawText = false;
             }
 
 
             if (text.Length == 0)
             {
-                if (IsDrawText)
+                if (isDrawText)
                     return;
             }
 
@@ -85,9 +85,9 @@ namespace Syncfusion.DocIO.Rendering
 
             //Measures the text size based on its char format.
             if (!IsListCharacter && (currTextRange != null))
-                m_font = GetFont(currTextRange, charFormat, text);
+                font = GetFont(currTextRange, charFormat, text);
             else
-                m_font = GetFont(scriptType, charFormat, text);
+                font = GetFont(scriptType, charFormat, text);
 
             Color penColor = Color.Black;
             StringFormat strFormat = new StringFormat(this.StringFormt);
@@ -99,7 +99,7 @@ namespace Syncfusion.DocIO.Rendering
             {
                 strFormat.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
             }
-            if (m_font.Name == "Arial Narrow" && m_font.Style == FontStyle.Bold)
+            if (font.Name == "Arial Narrow" && font.Style == FontStyle.Bold)
             {
                 text = text.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.SpaceChar);
             }
@@ -199,7 +199,9 @@ namespace Syncfusion.DocIO.Rendering
             bool flipH = false;
             bool isShape = false;
             Syncfusion.DocIO.DLS.TextWrappingStyle textWrappingStyle = Syncfusion.DocIO.DLS.TextWrappingStyle.Square;
-            GetTextboxOrShapesRotationValue(ref ang, ref flipV, ref flipH, ref isShape, ref textWrappingStyle, ref m_CommBase, currTextRange);
+            // The callee writes its isInFrame result into isComment, so from here on isComment
+            // tells whether the paragraph is a frame, not whether a comment is open.
+            GetTextboxOrShapesRotationValue(ref ang, ref flipV, ref flipH, ref isShape, ref textWrappingStyle, ref isComment, currTextRange);
             Rotate(ang, ref flipH, ref flipV, textWrappingStyle, isShape, isNeedToScale, ref rotationAngle);
             RectangleF strBounds = bounds;
             #region VertCellText
@@ -277,7 +279,7 @@ namespace Syncfusion.DocIO.Rendering
                 // Set Clip
                 SetClip(clipBounds);
             }
-            float strBnds = bounds.X;
+            float textBackgroundX = bounds.X;
 
             TabsLayoutInfo tabInfo = (currTextRange != null && currTextRange.m_layoutInfo is TabsLayoutInfo) ? currTextRange.m_layoutInfo as TabsLayoutInfo : null;
 
@@ -285,33 +287,33 @@ namespace Syncfusion.DocIO.Rendering
             {
                 // With a tab leader, the fills start at the widget's X so that they cover the
                 // leader.
-                strBnds = ltWidget.Bounds.X;
+                textBackgroundX = ltWidget.Bounds.X;
             }
 
             //Fill the text background color
             Color textBkColor = charFormat.TextBackgroundColor;
-            if (!textBkColor.IsEmpty && !m_CommBase)
+            if (!textBkColor.IsEmpty && !isComment)
             {
-                SolidBrush backgroundColor = GetBrush(charFormat.TextBackgroundColor);
+                SolidBrush backgroundBrush = GetBrush(charFormat.TextBackgroundColor);
                 //Set the background color and draw a filled rectangle
-                Graphics.FillRectangle(backgroundColor, strBnds, boundsY, bounds.Width, boundsHeight);
+                Graphics.FillRectangle(backgroundBrush, textBackgroundX, boundsY, bounds.Width, boundsHeight);
 
             }
 
             // Fill text Highlight Color
-            if (!charFormat.HighlightColor.IsEmpty && !m_CommBase)
+            if (!charFormat.HighlightColor.IsEmpty && !isComment)
             {
-                Color HighlightClr = GetHightLightColor(charFormat.HighlightColor);
-                SolidBrush backgroundColor = CreateSolidBrush(HighlightClr);
+                Color highlightColor = GetHightLightColor(charFormat.HighlightColor);
+                SolidBrush backgroundBrush = CreateSolidBrush(highlightColor);
 
                 //Set the background color and draw a filled rectangle
-                Graphics.FillRectangle(backgroundColor, strBnds, boundsY, bounds.Width, boundsHeight);
+                Graphics.FillRectangle(backgroundBrush, textBackgroundX, boundsY, bounds.Width, boundsHeight);
             }
 
             if (IsListCharacter)
             {
                 //Resets bounds width for list character clipping
-                bounds.Width = MeasureString(text, m_font, null, charFormat, true, scriptType).Width;
+                bounds.Width = MeasureString(text, font, null, charFormat, true, scriptType).Width;
             }
 
             if (bounds.Width > 0)
@@ -324,10 +326,10 @@ namespace Syncfusion.DocIO.Rendering
             // Draw the text starts
             bool isSubSuperScriptNone = charFormat.SubSuperScript == SubSuperScript.None;
             float DinFontHeight = 0f;
-            string m_txtFontFamily = charFormat.GetFontNameToRender(scriptType);
+            string fontName = charFormat.GetFontNameToRender(scriptType);
             if (!IsListCharacter)
             {
-                if (m_txtFontFamily == "DIN Offc" || m_txtFontFamily == "DIN OT")
+                if (fontName == "DIN Offc" || fontName == "DIN OT")
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                         DinFontHeight = (bounds.Height * 20) / 100;
@@ -395,11 +397,11 @@ namespace Syncfusion.DocIO.Rendering
                 if (characterRange == CharacterRangeType.RTL)
                 {
                     strFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
-                    DrawRTLText(scriptType, characterRange, text, charFormat, m_font, br, bounds, strFormat);
+                    DrawRTLText(scriptType, characterRange, text, charFormat, font, br, bounds, strFormat);
                 }
                 else if (IsUnicode(text))
                 {
-                    DrawChineseText(scriptType, characterRange, text, charFormat, m_font, br, bounds, strFormat);
+                    DrawChineseText(scriptType, characterRange, text, charFormat, font, br, bounds, strFormat);
                 }
                 else
                 {
@@ -416,21 +418,21 @@ namespace Syncfusion.DocIO.Rendering
                     // Bullet list characters skip small caps.
                     if (charFormat.SmallCaps && !(listInfo != null && (listInfo.CurrentListType == ListType.Bulleted && this.IsListCharacter)))
                     {
-                        DrawSmallCapString(scriptType, characterRange, text, charFormat, bounds, m_font, strFormat, br, charFormat.CharacterSpacing != 0);
+                        DrawSmallCapString(scriptType, characterRange, text, charFormat, bounds, font, strFormat, br, charFormat.CharacterSpacing != 0);
                     }
                     else
                     {
-                        Font m_charFont = (!isSubSuperScriptNone) ? charFormat.Document.FontSettings.GetFont(m_txtFontFamily,
-                        GetSubSuperScriptFontSize(m_font), m_font.Style, scriptType) : m_font;
-                        if (!charFormat.GetFontNameToRender(scriptType).Equals(m_charFont.Name, StringComparison.OrdinalIgnoreCase) && m_privateFontStream != null && m_privateFontStream != null && m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))
-                            m_charFont = GetPrivateFont(charFormat.GetFontNameToRender(scriptType), m_charFont.Size, m_charFont.Style);
+                        Font charFont = (!isSubSuperScriptNone) ? charFormat.Document.FontSettings.GetFont(fontName,
+                        GetSubSuperScriptFontSize(font), font.Style, scriptType) : font;
+                        if (!charFormat.GetFontNameToRender(scriptType).Equals(charFont.Name, StringComparison.OrdinalIgnoreCase) && m_privateFontStream != null && m_privateFontStream != null && m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))
+                            charFont = GetPrivateFont(charFormat.GetFontNameToRender(scriptType), charFont.Size, charFont.Style);
                         // Tab widgets and bidi paragraph widgets are drawn as a whole string, so
                         // character spacing is not applied to them.
                         if (charFormat.CharacterSpacing != 0 && !(ltWidget != null && (this.IsTabWidget(ltWidget) || (currParagraph != null && (currParagraph.ParagraphFormat.Bidi && ltWidget.Widget.LayoutInfo is Syncfusion.Layouting.ParagraphLayoutInfo)))))
 
-                            DrawStringBasedOnCharSpacing(scriptType, characterRange, m_charFont, br, bounds, text, strFormat, charFormat);
+                            DrawStringBasedOnCharSpacing(scriptType, characterRange, charFont, br, bounds, text, strFormat, charFormat);
                         else
-                            Graphics.DrawString(text, m_charFont, br, new RectangleF(bounds.X, bounds.Y + DinFontHeight, bounds.Width, bounds.Height), strFormat);
+                            Graphics.DrawString(text, charFont, br, new RectangleF(bounds.X, bounds.Y + DinFontHeight, bounds.Width, bounds.Height), strFormat);
 
                         strBounds = new RectangleF(bounds.X, bounds.Y + DinFontHeight, bounds.Width, bounds.Height);
                     }
@@ -463,7 +465,7 @@ namespace Syncfusion.DocIO.Rendering
             {
                 bool isSameLine = false;
                 CheckPreOrNextSiblingIsTab(ref charFormat, ref strBounds, ltWidget, ref isSameLine);
-                AddLineToCollection(text, isSubSuperScriptNone, m_font, charFormat, strBounds, isSameLine, scriptType);
+                AddLineToCollection(text, isSubSuperScriptNone, font, charFormat, strBounds, isSameLine, scriptType);
             }
 
             // The clip is released after the transform is reset, matching the order in which they
@@ -629,10 +631,10 @@ namespace Syncfusion.DocIO.Rendering
         {
             // Sub and superscript use the reduced font size, so that Words segments are measured
             // at the drawn size.
-            Font m_charFont = !isSubSuperScriptNone ? charFormat.Document.FontSettings.GetFont(font.Name,
+            Font charFont = !isSubSuperScriptNone ? charFormat.Document.FontSettings.GetFont(font.Name,
                font.Size / DEF_SCRIPT_FACTOR, font.Style, scriptType) : font;
             if (FallbackFonts != null && FallbackFonts.Count > 0 && WordDocument.RenderBaseHelper != null)
-                m_charFont = WordDocument.RenderBaseHelper.GetFallbackFont(m_charFont, text, (charFormat.OwnerBase as WTextRange).ScriptType, charFormat, FallbackFonts, FontStreams);
+                charFont = WordDocument.RenderBaseHelper.GetFallbackFont(charFont, text, (charFormat.OwnerBase as WTextRange).ScriptType, charFormat, FallbackFonts, FontStreams);
 
             WCharacterFormat value = null;
             StringFormat stringFormat = new StringFormat(StringFormat.GenericTypographic);
@@ -662,7 +664,7 @@ namespace Syncfusion.DocIO.Rendering
                     {
                         if (charFormat.UnderlineStyle == UnderlineStyle.Words)
                         {
-                            List<RectangleF> rectList = CalculateTextBounds(text, textBounds, m_charFont, stringFormat, charFormat, scriptType);
+                            List<RectangleF> rectList = CalculateTextBounds(text, textBounds, charFont, stringFormat, charFormat, scriptType);
                             if (rectList != null)
                             {
                                 foreach (RectangleF rectL in rectList)
@@ -712,7 +714,7 @@ namespace Syncfusion.DocIO.Rendering
                     {
                         if (charFormat.UnderlineStyle == UnderlineStyle.Words)
                         {
-                            List<RectangleF> rectList = CalculateTextBounds(text, textBounds, m_charFont, stringFormat, charFormat, scriptType);
+                            List<RectangleF> rectList = CalculateTextBounds(text, textBounds, charFont, stringFormat, charFormat, scriptType);
                             if (rectList != null && !underLineValues.ContainsKey(charFormat))
                             {
                                 underLineValues.Add(charFormat, rectList);
@@ -754,13 +756,13 @@ namespace Syncfusion.DocIO.Rendering
 
                             if (charFormat.UnderlineStyle == UnderlineStyle.Words)
                             {
-                                List<RectangleF> rectList = CalculateTextBounds(text, textBounds, m_charFont, stringFormat, charFormat, scriptType);
+                                List<RectangleF> rectList = CalculateTextBounds(text, textBounds, charFont, stringFormat, charFormat, scriptType);
                                 if (rectList != null && !underLineValues.ContainsKey(charFormat))
                                 {
                                     underLineValues.Add(charFormat, rectList);
                                 }
                             }
-                            else if (m_charFont.Size > value.GetFontSizeToRender())
+                            else if (charFont.Size > value.GetFontSizeToRender())
                             {
                                 previousBounds.Y = textBounds.Y;
                                 underLineValues.Remove(value);
@@ -783,7 +785,7 @@ namespace Syncfusion.DocIO.Rendering
                         {
                             if (charFormat.UnderlineStyle == UnderlineStyle.Words)
                             {
-                                List<RectangleF> rectList = CalculateTextBounds(text, textBounds, m_charFont, stringFormat, charFormat, scriptType);
+                                List<RectangleF> rectList = CalculateTextBounds(text, textBounds, charFont, stringFormat, charFormat, scriptType);
                                 if (rectList != null && !underLineValues.ContainsKey(charFormat))
                                 {
                                     underLineValues.Add(charFormat, rectList);
@@ -801,7 +803,7 @@ namespace Syncfusion.DocIO.Rendering
                 {
                     if (charFormat.UnderlineStyle == UnderlineStyle.Words)
                     {
-                        List<RectangleF> rectList = CalculateTextBounds(text, textBounds, m_charFont, stringFormat, charFormat, scriptType);
+                        List<RectangleF> rectList = CalculateTextBounds(text, textBounds, charFont, stringFormat, charFormat, scriptType);
                         if (rectList != null && !underLineValues.ContainsKey(charFormat))
                         {
                             underLineValues.Add(charFormat, rectList);
@@ -830,7 +832,7 @@ namespace Syncfusion.DocIO.Rendering
 
                 // A strike-through only joins the previous one when the font size, position and
                 // sub/superscript all match and the runs touch within 0.005 pt.
-                if (value != null && m_charFont.Size == value.GetFontSizeToRender() && charFormat.Position == value.Position && charFormat.SubSuperScript == value.SubSuperScript)
+                if (value != null && charFont.Size == value.GetFontSizeToRender() && charFormat.Position == value.Position && charFormat.SubSuperScript == value.SubSuperScript)
                 {
                     if (IsSame(strikeThroughValues[value].Right, textBounds.X, 2))
                     {
