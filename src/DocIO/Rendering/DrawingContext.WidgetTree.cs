@@ -495,19 +495,19 @@ namespace Syncfusion.DocIO.Rendering
         /// <summary>
         /// True only for a paragraph, or a split part of one, whose format is right to left.
         /// </summary>
-        private bool IsRTLParaLine(LayoutedWidget m_currChildLW)
+        private bool IsRTLParaLine(LayoutedWidget lineWidget)
         {
             bool isRTLLine = false;
-            if (m_currChildLW.Widget is WParagraph || (m_currChildLW.Widget is SplitWidgetContainer && (m_currChildLW.Widget as SplitWidgetContainer).RealWidgetContainer is WParagraph))
+            if (lineWidget.Widget is WParagraph || (lineWidget.Widget is SplitWidgetContainer && (lineWidget.Widget as SplitWidgetContainer).RealWidgetContainer is WParagraph))
             {
-                if (m_currChildLW.Widget is WParagraph)
+                if (lineWidget.Widget is WParagraph)
                 {
-                    WParagraph paraowner = m_currChildLW.Widget as WParagraph;
+                    WParagraph paraowner = lineWidget.Widget as WParagraph;
                     isRTLLine = paraowner.ParagraphFormat.Bidi;
                 }
                 else
                 {
-                    isRTLLine = ((m_currChildLW.Widget as SplitWidgetContainer).RealWidgetContainer as WParagraph).ParagraphFormat.Bidi;
+                    isRTLLine = ((lineWidget.Widget as SplitWidgetContainer).RealWidgetContainer as WParagraph).ParagraphFormat.Bidi;
                 }
             }
             return isRTLLine;
@@ -608,8 +608,8 @@ namespace Syncfusion.DocIO.Rendering
                 scale = 1f;
 
             PointF center = PointF.Empty;
-            float topPosition = 0;
-            float rotateAngle = 0.0f;
+            float rotationAngle = 0;
+            float shapeRotation = 0.0f;
             bool isflipV = false;
             bool isflipH = false;
             bool isWrappNone = false;
@@ -618,15 +618,15 @@ namespace Syncfusion.DocIO.Rendering
             WTextRange textRange = characterFormat.OwnerBase is WTextRange ? characterFormat.OwnerBase as WTextRange : null;
             WSymbol symbol = characterFormat.OwnerBase is WSymbol ? characterFormat.OwnerBase as WSymbol : null;
 
-            GetTextboxOrShapesRotationValue(ref rotateAngle, ref isflipV, ref isflipH, ref isWrappNone, ref textWrappingStyle, ref isVert, textRange);
+            GetTextboxOrShapesRotationValue(ref shapeRotation, ref isflipV, ref isflipH, ref isWrappNone, ref textWrappingStyle, ref isVert, textRange);
             // Resets first so the previous line's transform does not add to this one.
             ResetTransform();
-            Rotate(rotateAngle, ref isflipH, ref isflipV, textWrappingStyle, isWrappNone, isNeedToScale, ref topPosition);
+            Rotate(shapeRotation, ref isflipH, ref isflipV, textWrappingStyle, isWrappNone, isNeedToScale, ref rotationAngle);
             if ((textRange != null && textRange.m_layoutInfo != null && textRange.m_layoutInfo.IsVerticalText) || (symbol != null && symbol.m_layoutInfo != null && symbol.m_layoutInfo.IsVerticalText))
-                TransformGraphicsPosition(ltWidget, isNeedToScale, ref center, ref topPosition, currParagraph);
+                TransformGraphicsPosition(ltWidget, isNeedToScale, ref center, ref rotationAngle, currParagraph);
             if (isNeedToScale)
             {
-                ScaleTransformMatrix(scale, center, topPosition, isflipH, isflipV);
+                ScaleTransformMatrix(scale, center, rotationAngle, isflipH, isflipV);
             }
             RectangleF ltWidgetBounds = ltWidget.Bounds;
             var currTopPosition = GetClipTopPosition(ltWidgetBounds, false);
