@@ -355,8 +355,7 @@ namespace Syncfusion.DocIO.Rendering
                             var borders = new List<float>(cellLayout.UpdatedTopBorders.Values);
                             foreach (float topBor in borders)
                             {
-                                float topBord = (float)topBor;
-                                topBorder += topBord;
+                                topBorder += topBor;
                             }
                         }
                         // Transform and clip are reset per cell, so a rotated cell does not affect
