@@ -29,7 +29,7 @@ namespace Syncfusion.DocIO.Rendering
         {
             if (string.IsNullOrEmpty(text))
                 return SizeF.Empty;
-            text = text.Replace('\u001E', '-').Replace('\u00AD', '-').Replace("\u200D", "");
+            text = text.Replace(NONBREAK_HYPHEN, '-').Replace(SOFT_HYPHEN, '-').Replace("\u200D", "");
             if (text.Length == 0)
                 return SizeF.Empty;
             if (text.Length > 4000)

@@ -43,7 +43,7 @@ namespace Syncfusion.DocIO.Rendering
                 text = text.TrimEnd(new char[] { ControlChar.SpaceChar });
 
             //Replace the non-breaking hyphen character with a hyphen
-            char chLineChar = '\u001E';
+            char chLineChar = NONBREAK_HYPHEN;
             if (text.Contains(chLineChar.ToString()))
             {
                 text = text.Replace(chLineChar.ToString(), "-");

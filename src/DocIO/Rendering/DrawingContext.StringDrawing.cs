@@ -39,10 +39,10 @@ namespace Syncfusion.DocIO.Rendering
 
                         // These replacements must run before the empty-text check, because a run
                         // made only of a zero-width joiner becomes empty here.
-                        text = text.Replace('\x001e'.ToString(), "-");
+                        text = text.Replace(NONBREAK_HYPHEN.ToString(), "-");
 
-                        text = text.Replace(((char)173).ToString(), "-");
-                        text = text.Replace((((char)8205)).ToString(), "");
+                        text = text.Replace(SOFT_HYPHEN.ToString(), "-");
+                        text = text.Replace(Zero_Width_Joiner.ToString(), "");
 
                         bool isDrawText = true;
                         Font font = null;
