@@ -197,7 +197,7 @@ namespace Syncfusion.DocIO.Rendering
                 if (fontName == "DIN Offc" || fontName == "DIN OT")
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
-                        bordersLineGap = bounds.Height * 0.2f;
+                        bordersLineGap = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                 }
             }
 
@@ -211,11 +211,11 @@ namespace Syncfusion.DocIO.Rendering
 
                 SolidBrush brush2 = CreateSolidBrush(Color.Gray);
                 if (IsUnicode(text))
-                    DrawUnicodeString(text, font, brush2, new RectangleF((bounds.X + 0.2f), (bounds.Y + 0.2f + bordersLineGap), bounds.Width, bounds.Height), strFormat, scriptType);
+                    DrawUnicodeString(text, font, brush2, new RectangleF((bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height), strFormat, scriptType);
                 else
-                    Graphics.DrawString(text, font, brush2, new RectangleF((bounds.X + 0.2f), (bounds.Y + 0.2f + bordersLineGap), bounds.Width, bounds.Height), strFormat);
+                    Graphics.DrawString(text, font, brush2, new RectangleF((bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height), strFormat);
                 // Underline and strikethrough lines are later placed from these shifted bounds.
-                beforeBounds = new RectangleF((bounds.X + 0.2f), (bounds.Y + 0.2f + bordersLineGap), bounds.Width, bounds.Height);
+                beforeBounds = new RectangleF((bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height);
             }
 
             if (charFormat.Engrave)
@@ -226,11 +226,11 @@ namespace Syncfusion.DocIO.Rendering
 
                 SolidBrush brush2 = CreateSolidBrush(Color.Gray);
                 if (IsUnicode(text))
-                    DrawUnicodeString(text, font, brush2, new RectangleF((bounds.X - 0.2f), (bounds.Y - 0.2f + bordersLineGap), bounds.Width, bounds.Height), strFormat, scriptType);
+                    DrawUnicodeString(text, font, brush2, new RectangleF((bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height), strFormat, scriptType);
                 else
-                    Graphics.DrawString(text, font, brush2, new RectangleF((bounds.X - 0.2f), (bounds.Y - 0.2f + bordersLineGap), bounds.Width, bounds.Height), strFormat);
+                    Graphics.DrawString(text, font, brush2, new RectangleF((bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height), strFormat);
 
-                beforeBounds = new RectangleF((bounds.X - 0.2f), (bounds.Y - 0.2f + bordersLineGap), bounds.Width, bounds.Height);
+                beforeBounds = new RectangleF((bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR), (bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + bordersLineGap), bounds.Width, bounds.Height);
             }
 
             // All caps should apply only to the rendering of the character

@@ -358,12 +358,12 @@ namespace Syncfusion.DocIO.Rendering
                 {
                     // The emboss shadow is offset by -0.2 pt on both axes beneath the main text,
                     // which is drawn afterwards.
-                    DrawUnicodeString(text, embossFont, embossBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + DinFontHeight, bounds.Width, bounds.Height), strFormat, scriptType);
+                    DrawUnicodeString(text, embossFont, embossBrush, new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + DinFontHeight, bounds.Width, bounds.Height), strFormat, scriptType);
                 }
                 else
                 {
                     Graphics.DrawString(text, embossFont, embossBrush,
-                        new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + DinFontHeight, bounds.Width, bounds.Height), strFormat);
+                        new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + DinFontHeight, bounds.Width, bounds.Height), strFormat);
                 }
             }
 
@@ -381,12 +381,12 @@ namespace Syncfusion.DocIO.Rendering
                 SolidBrush engraveBrush = CreateSolidBrush(Color.Gray);
                 if (IsUnicode(text))
                 {
-                    DrawUnicodeString(text, engraveFont, engraveBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + DinFontHeight, bounds.Width, bounds.Height), strFormat, scriptType);
+                    DrawUnicodeString(text, engraveFont, engraveBrush, new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + DinFontHeight, bounds.Width, bounds.Height), strFormat, scriptType);
                 }
                 else
                 {
                     Graphics.DrawString(text, engraveFont, engraveBrush,
-                        new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + DinFontHeight, bounds.Width, bounds.Height), strFormat);
+                        new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + DinFontHeight, bounds.Width, bounds.Height), strFormat);
                 }
 
             }

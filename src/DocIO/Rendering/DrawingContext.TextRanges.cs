@@ -507,7 +507,7 @@ namespace Syncfusion.DocIO.Rendering
                     if (fontName == "DIN Offc" || fontName == "DIN OT")
                     {
                         if (currParagraph != null && currParagraph.IsContainDinOffcFont())
-                            diff = (orginalBounds.Height * 0.2f);
+                            diff = (orginalBounds.Height * DEF_DINOFFC_TEXT_FACTOR);
                     }
                 }
 
