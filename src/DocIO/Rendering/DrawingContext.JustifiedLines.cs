@@ -478,13 +478,13 @@ namespace Syncfusion.DocIO.Rendering
             if (!isListCharacter)
             {
                 ScaleTransformMatrix(scaleFactor, translatePoints, rotationAngle, flipV, flipH);
-                bounds = new RectangleF((float)(bounds.X / scaleFactor), bounds.Y, (float)(bounds.Width / scaleFactor), bounds.Height);
-                clipBounds = new RectangleF((float)(clipBounds.X / scaleFactor), clipBounds.Y, (float)(clipBounds.Width / scaleFactor), clipBounds.Height);
+                bounds = new RectangleF(bounds.X / scaleFactor, bounds.Y, bounds.Width / scaleFactor, bounds.Height);
+                clipBounds = new RectangleF(clipBounds.X / scaleFactor, clipBounds.Y, clipBounds.Width / scaleFactor, clipBounds.Height);
             }
             else
             {
                 // List characters get no transform, only their width is divided.
-                bounds = new RectangleF(bounds.X, bounds.Y, (float)(bounds.Width / scaleFactor), bounds.Height);
+                bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width / scaleFactor, bounds.Height);
             }
         }
 

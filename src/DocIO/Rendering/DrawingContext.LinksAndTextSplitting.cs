@@ -796,7 +796,7 @@ namespace Syncfusion.DocIO.Rendering
                 {
                     CellLayoutInfo cellInfo = (ownerTextBody as IWidget).LayoutInfo as CellLayoutInfo;
                     if (cellInfo != null)
-                        cellWidth = (float)cellInfo.CellContentLayoutingBounds.Width;
+                        cellWidth = cellInfo.CellContentLayoutingBounds.Width;
                 }
             }
             // Paragraph margins, plus first-line indent and list tab on the first line, are taken
@@ -805,7 +805,7 @@ namespace Syncfusion.DocIO.Rendering
             if (ownerwTextBody != null && (ownerwTextBody as IWidget).LayoutInfo is ParagraphLayoutInfo)
             {
                 ParagraphLayoutInfo paraInfoo = (ownerwTextBody as IWidget).LayoutInfo as ParagraphLayoutInfo;
-                cellWidth -= (float)(paraInfoo.Margins.Left + paraInfoo.Margins.Right +
+                cellWidth -= (paraInfoo.Margins.Left + paraInfoo.Margins.Right +
                 (paraInfoo.IsFirstLine ? paraInfoo.FirstLineIndent + paraInfoo.ListTab : 0));
 
             }

@@ -170,8 +170,8 @@ namespace Syncfusion.DocIO.Rendering
                     // shape's text-layout top.
                     if (layoutingBounds.Y == boundsY)
                     {
-                        boundsY += (float)(currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
-                        boundsHeight -= (float)(currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
+                        boundsY += (currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
+                        boundsHeight -= (currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
                     }
                 }
                 else if (currParagraph != null && currParagraph.OwnerTextBody.Owner is ChildShape)
@@ -179,8 +179,8 @@ namespace Syncfusion.DocIO.Rendering
                     RectangleF layoutingBounds = (currParagraph.OwnerTextBody.Owner as ChildShape).TextLayoutingBounds;
                     if (layoutingBounds.Y == boundsY)
                     {
-                        boundsY += (float)(currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
-                        boundsHeight -= (float)(currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
+                        boundsY += (currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
+                        boundsHeight -= (currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
                     }
                 }
             }

@@ -442,7 +442,7 @@ namespace Syncfusion.DocIO.Rendering
 
         internal void DrawSymbol(WSymbol symbol, LayoutedWidget ltWidget)
         {
-            string charCode = char.ConvertFromUtf32((int)symbol.CharacterCode);
+            string charCode = char.ConvertFromUtf32(symbol.CharacterCode);
             WCharacterFormat charFormat = symbol.CharacterFormat;
 
             RectangleF orginalBounds = ltWidget.Bounds;
