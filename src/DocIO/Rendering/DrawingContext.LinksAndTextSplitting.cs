@@ -483,7 +483,7 @@ namespace Syncfusion.DocIO.Rendering
                 throw new ArgumentNullException("text");
 
             if (measurer == null)
-                throw new ArgumentNullException("strWidget");
+                throw new ArgumentNullException(nameof(measurer));
 
             if (offset < 0)
                 throw new ArgumentOutOfRangeException("offset", offset, "Value can not be less 0");
