@@ -64,7 +64,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     }
                 }
             }
-            //DocIOLib-22603: While trying to export the Document to .EMF using the Tightwrapping, it throws outOfMemory error.
+            //Under IsAzureCompatible a metafile is replaced by the picture's default image, since exporting
+            //a document with tight wrapping to .EMF otherwise runs out of memory.
             if (image is Metafile && IsAzureCompatible)
                 image = picture.GetDefaultImage();
 
@@ -418,7 +419,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             #region Color Transform
 
             ImageAttributes attributes = null;
-            //DocIOLib-23169:Bitmap will be disposed before executing this code in case if the image of Metafile.
+            //If the image is a Metafile, the Bitmap will have been disposed before this code runs.
             //Thus, Checking whether the original image is bitmap and Greyscale image exists or not.
             if (image is Bitmap && picture.FillFormat.BlipFormat.BlipTransparency == BlipTransparency.GrayScale)
             {
@@ -563,7 +564,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         /// <param name="bounds">image bounds.</param>
         /// <param name="angle">angle.</param>
         /// <returns>Bouding box image bounds.</returns>
-        //DocIOLib-15946: Before, this method was applicable only for Images.Now, its applicable for Shapes '.eg, FreeForm shape'
+        //Works for shapes (e.g. freeform shapes) as well as images.
         public RectangleF GetBoundingBoxCoordinates(RectangleF bounds, float angle)
         {
             //Due to an exception that may be thrown with certain values , we have added the condition to
