@@ -309,37 +309,37 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
             // name, or looked up in Bookmarks.
             if (bookmarkHyperlink == null)
             {
-                Dictionary<string, BookmarkHyperlink> myStack = new Dictionary<string, BookmarkHyperlink>();
-                BookmarkHyperlink myStackValue = new BookmarkHyperlink();
-                myStackValue.HyperlinkValue = bookmarkName;
-                myStackValue.SourceBounds = bounds;
-                myStackValue.SourcePageNumber = PageNumber;
-                myStackValue.Hyperlink = this.currHyperlink;
+                Dictionary<string, BookmarkHyperlink> linkEntry = new Dictionary<string, BookmarkHyperlink>();
+                BookmarkHyperlink bookmarkLink = new BookmarkHyperlink();
+                bookmarkLink.HyperlinkValue = bookmarkName;
+                bookmarkLink.SourceBounds = bounds;
+                bookmarkLink.SourcePageNumber = PageNumber;
+                bookmarkLink.Hyperlink = this.currHyperlink;
                 if (isTargetNull)
-                    myStackValue.IsTargetNull = isTargetNull;
-                else if (bookmarkHyperlink1 != null && bookmarkHyperlink1.HyperlinkValue == myStackValue.HyperlinkValue)
+                    bookmarkLink.IsTargetNull = isTargetNull;
+                else if (bookmarkHyperlink1 != null && bookmarkHyperlink1.HyperlinkValue == bookmarkLink.HyperlinkValue)
                 {
-                    myStackValue.TargetBounds = bookmarkHyperlink1.TargetBounds;
-                    myStackValue.TargetPageNumber = bookmarkHyperlink1.TargetPageNumber;
+                    bookmarkLink.TargetBounds = bookmarkHyperlink1.TargetBounds;
+                    bookmarkLink.TargetPageNumber = bookmarkHyperlink1.TargetPageNumber;
                 }
                 else
-                    this.UpdateBookmarkTargetBoundsAndPageNumber(myStackValue, bookmarkName);
-                myStack.Add(myStackValue.HyperlinkValue, myStackValue);
-                BookmarkHyperlinksList.Add(myStack);
+                    this.UpdateBookmarkTargetBoundsAndPageNumber(bookmarkLink, bookmarkName);
+                linkEntry.Add(bookmarkLink.HyperlinkValue, bookmarkLink);
+                BookmarkHyperlinksList.Add(linkEntry);
             }
         }
         private void CreateAndAddLinkToBookmark(RectangleF bounds, string bookmarkName, bool isTargetNull)
         {
-            Dictionary<string, BookmarkHyperlink> myStack = new Dictionary<string, BookmarkHyperlink>();
-            BookmarkHyperlink myStackValue = new BookmarkHyperlink();
-            myStackValue.HyperlinkValue = bookmarkName;
-            myStackValue.SourceBounds = bounds;
-            myStackValue.SourcePageNumber = PageNumber;
-            myStackValue.Hyperlink = this.currHyperlink;
+            Dictionary<string, BookmarkHyperlink> linkEntry = new Dictionary<string, BookmarkHyperlink>();
+            BookmarkHyperlink bookmarkLink = new BookmarkHyperlink();
+            bookmarkLink.HyperlinkValue = bookmarkName;
+            bookmarkLink.SourceBounds = bounds;
+            bookmarkLink.SourcePageNumber = PageNumber;
+            bookmarkLink.Hyperlink = this.currHyperlink;
             if (isTargetNull)
-                myStackValue.IsTargetNull = isTargetNull;
+                bookmarkLink.IsTargetNull = isTargetNull;
             else
-                this.UpdateBookmarkTargetBoundsAndPageNumber(myStackValue, bookmarkName);
+                this.UpdateBookmarkTargetBoundsAndPageNumber(bookmarkLink, bookmarkName);
             // A later entry with the same name overwrites the target looked up above, so the last
             // matching entry in the list wins.
             if (BookmarkHyperlinksList.Count != 0)
@@ -350,14 +350,14 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
                     {
                         if (myStackKey.Key == bookmarkName)
                         {
-                            myStackValue.TargetBounds = myStackKey.Value.TargetBounds;
-                            myStackValue.TargetPageNumber = myStackKey.Value.TargetPageNumber;
+                            bookmarkLink.TargetBounds = myStackKey.Value.TargetBounds;
+                            bookmarkLink.TargetPageNumber = myStackKey.Value.TargetPageNumber;
                         }
                     }
                 }
             }
-            myStack.Add(myStackValue.HyperlinkValue, myStackValue);
-            BookmarkHyperlinksList.Add(myStack);
+            linkEntry.Add(bookmarkLink.HyperlinkValue, bookmarkLink);
+            BookmarkHyperlinksList.Add(linkEntry);
         }
 
         private void AddHyperLink(Hyperlink hyperlink, RectangleF bounds)
