@@ -374,15 +374,15 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
                 // Private font streams may be keyed as "<font name>_<style>". When no style key is
                 // returned, only the plain font name is matched.
-                string otpUnicodeTrueTypeFontKey = this.GetEmbedFontStyle(charFormat);
-                if (!string.IsNullOrEmpty(otpUnicodeTrueTypeFontKey))
-                    otpUnicodeTrueTypeFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + otpUnicodeTrueTypeFontKey;
+                string embossFontKey = this.GetEmbedFontStyle(charFormat);
+                if (!string.IsNullOrEmpty(embossFontKey))
+                    embossFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + embossFontKey;
                 if (m_privateFontStream != null)
                 {
-                    if ((m_privateFontStream.ContainsKey(otpUnicodeTrueTypeFontKey) || m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType))))
+                    if ((m_privateFontStream.ContainsKey(embossFontKey) || m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType))))
                     {
 						//if 2010 docx any font is not installed in the system it will rendered from the font stream.
-                        embossfont = CreatePdfFont(otpUnicodeTrueTypeFontKey, charFormat.GetFontNameToRender(scriptType), embossfnt.Size, GetFontStyle(embossfnt.Style));
+                        embossfont = CreatePdfFont(embossFontKey, charFormat.GetFontNameToRender(scriptType), embossfnt.Size, GetFontStyle(embossfnt.Style));
                     }
                     else
                         embossfont = CreatePdfFont(embossfnt, EmbedFonts || EmbedCompleteFonts, EmbedCompleteFonts, text);
@@ -434,16 +434,16 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 if (IsUnicode(text))
                 {
                     PdfFont engravefont = null;
-                    string emboss5UnicodeTrueTypeFontKey = this.GetEmbedFontStyle(charFormat);
-                    if (!string.IsNullOrEmpty(emboss5UnicodeTrueTypeFontKey))
-                        emboss5UnicodeTrueTypeFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + emboss5UnicodeTrueTypeFontKey;
+                    string engraveFontKey = this.GetEmbedFontStyle(charFormat);
+                    if (!string.IsNullOrEmpty(engraveFontKey))
+                        engraveFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + engraveFontKey;
 
                     if (this.m_privateFontStream != null)
                     {
-                        if ((this.m_privateFontStream.ContainsKey(emboss5UnicodeTrueTypeFontKey) || (this.m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))))
+                        if ((this.m_privateFontStream.ContainsKey(engraveFontKey) || (this.m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))))
                         {
 							//if 2010 docx any font is not installed in the system it will rendered from the font stream.
-                            engravefont = CreatePdfFont(emboss5UnicodeTrueTypeFontKey, charFormat.GetFontNameToRender(scriptType), engravefnt.Size, GetFontStyle(engravefnt.Style));
+                            engravefont = CreatePdfFont(engraveFontKey, charFormat.GetFontNameToRender(scriptType), engravefnt.Size, GetFontStyle(engravefnt.Style));
                         }
                         else
                             engravefont = CreatePdfFont(engravefnt, true, this.EmbedCompleteFonts, text);
@@ -459,16 +459,16 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 else
                 {
                     PdfFont engravefont = null;
-                    string emboss5UnicodeTrueTypeFontKey = this.GetEmbedFontStyle(charFormat);
-                    if (!string.IsNullOrEmpty(emboss5UnicodeTrueTypeFontKey))
-                        emboss5UnicodeTrueTypeFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + emboss5UnicodeTrueTypeFontKey;
+                    string engraveFontKey = this.GetEmbedFontStyle(charFormat);
+                    if (!string.IsNullOrEmpty(engraveFontKey))
+                        engraveFontKey = charFormat.GetFontNameToRender(scriptType) + "_" + engraveFontKey;
 
                     if (this.m_privateFontStream != null)
                     {
-                        if ((this.m_privateFontStream.ContainsKey(emboss5UnicodeTrueTypeFontKey) || (this.m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))))
+                        if ((this.m_privateFontStream.ContainsKey(engraveFontKey) || (this.m_privateFontStream.ContainsKey(charFormat.GetFontNameToRender(scriptType)))))
                         {
 							//if 2010 docx any font is not installed in the system it will rendered from the font stream.
-                            engravefont = CreatePdfFont(emboss5UnicodeTrueTypeFontKey, charFormat.GetFontNameToRender(scriptType), engravefnt.Size, GetFontStyle(engravefnt.Style));
+                            engravefont = CreatePdfFont(engraveFontKey, charFormat.GetFontNameToRender(scriptType), engravefnt.Size, GetFontStyle(engravefnt.Style));
                         }
                         else
                             engravefont = CreatePdfFont(engravefnt, this.EmbedFonts || this.EmbedCompleteFonts, this.EmbedCompleteFonts, text);
