@@ -105,27 +105,27 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             adjust += ltWidget.Bounds.Width;
             ltWidget.Bounds = new RectangleF(ltWidget.Bounds.X, ltWidget.Bounds.Y, adjust, ltWidget.Bounds.Height);
 
-            PdfComboBoxField db = new PdfComboBoxField(this.PDFGraphics.Page, dropDownFormField.Name);
-            db.Editable = true;
-            db.Bounds = ltWidget.Bounds;
-            db.ToolTip = dropDownFormField.StatusBarHelp ;
-            db.BorderColor = Color.Empty;
-            db.Visible = dropDownFormField.Enabled;
-            db.Font = new PdfTrueTypeFont(dropDownFormField.CharacterFormat.GetFontToRender(dropDownFormField.ScriptType));
+            PdfComboBoxField comboBoxField = new PdfComboBoxField(this.PDFGraphics.Page, dropDownFormField.Name);
+            comboBoxField.Editable = true;
+            comboBoxField.Bounds = ltWidget.Bounds;
+            comboBoxField.ToolTip = dropDownFormField.StatusBarHelp ;
+            comboBoxField.BorderColor = Color.Empty;
+            comboBoxField.Visible = dropDownFormField.Enabled;
+            comboBoxField.Font = new PdfTrueTypeFont(dropDownFormField.CharacterFormat.GetFontToRender(dropDownFormField.ScriptType));
             for (int k = 0, cnt = dropDownFormField.DropDownItems.Count; k <= cnt - 1; ++k)
             {
-                db.Items.Add(new PdfListFieldItem(dropDownFormField.DropDownItems[k].Text, dropDownFormField.DropDownItems[k].Text));
+                comboBoxField.Items.Add(new PdfListFieldItem(dropDownFormField.DropDownItems[k].Text, dropDownFormField.DropDownItems[k].Text));
             }
-            if (db.Items.Count > 0)
+            if (comboBoxField.Items.Count > 0)
             {
-                db.SelectedIndex = dropDownFormField.DropDownSelectedIndex;
-                db.SelectedValue = dropDownFormField.DropDownValue;
+                comboBoxField.SelectedIndex = dropDownFormField.DropDownSelectedIndex;
+                comboBoxField.SelectedValue = dropDownFormField.DropDownValue;
             }
             if (this.AutoTag)
             {
-                db.PdfTag = this.CreateAutoTag(PdfTagType.Form, "", "", IsOverLappedShapeWidget(ltWidget));
+                comboBoxField.PdfTag = this.CreateAutoTag(PdfTagType.Form, "", "", IsOverLappedShapeWidget(ltWidget));
             }
-            (this.PDFGraphics.Page as PdfPage).Document.Form.Fields.Add(db);
+            (this.PDFGraphics.Page as PdfPage).Document.Form.Fields.Add(comboBoxField);
             }
             #endregion
 

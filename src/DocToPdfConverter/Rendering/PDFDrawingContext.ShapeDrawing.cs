@@ -106,17 +106,17 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             float fontSizeCalulated = 8;
             text_width = textWatermark.Width;
             Bitmap bmp = new Bitmap(1, 1);
-            Graphics gg = Graphics.FromImage(bmp);
+            Graphics graphics = Graphics.FromImage(bmp);
             while (size_width <= text_width)
             {
-                Font Font = textWatermark.Document.FontSettings.GetFont(textWatermark.FontName, fontSizeCalulated, FontStyle.Regular, Syncfusion.Office.FontScriptType.English);
+                Font font = textWatermark.Document.FontSettings.GetFont(textWatermark.FontName, fontSizeCalulated, FontStyle.Regular, Syncfusion.Office.FontScriptType.English);
                 //Watermark text is moved from vertically center to the bottom of the page.
                 //Replaces the Non Breaking space into normal space to normalize the text width while rendering into PDF. Applied to "Arial Narrow Bold" font only.
-                if (Font.Name == "Arial Narrow" && Font.Style == FontStyle.Bold)
+                if (font.Name == "Arial Narrow" && font.Style == FontStyle.Bold)
                     textWatermark.Text = textWatermark.Text.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.SpaceChar);
                 // Truncating to int lets text up to just under one unit wider than the limit still
                 // count as fitting. For example, 100.9 measures as 100 against a width of 100.
-                size_width = (int)gg.MeasureString(textWatermark.Text, Font).Width;
+                size_width = (int)graphics.MeasureString(textWatermark.Text, font).Width;
                 // The loop exits on the first size that overflows, and fontSize keeps the previous
                 // size that fit.
                 if (size_width <= text_width)
@@ -202,18 +202,18 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             if (string.IsNullOrEmpty(checkbox.Name))
                 checkbox.Name = "checkboxformfield";//Default Name has to be set to avoid the form field validations,
 
-            PdfCheckBoxField chebox = new PdfCheckBoxField(this.PDFGraphics.Page, checkbox.Name);
+            PdfCheckBoxField checkBoxField = new PdfCheckBoxField(this.PDFGraphics.Page, checkbox.Name);
 
-            chebox.Bounds = ltWidget.Bounds;
-            chebox.Checked = checkbox.Checked;
-            chebox.ToolTip = checkbox.StatusBarHelp;
-            chebox.Visible = checkbox.Enabled;
-            chebox.ForeColor = checkbox.CharacterFormat.TextColor;
-            chebox.BackColor = checkbox.CharacterFormat.HighlightColor;
-            chebox.BorderColor = Color.White;
+            checkBoxField.Bounds = ltWidget.Bounds;
+            checkBoxField.Checked = checkbox.Checked;
+            checkBoxField.ToolTip = checkbox.StatusBarHelp;
+            checkBoxField.Visible = checkbox.Enabled;
+            checkBoxField.ForeColor = checkbox.CharacterFormat.TextColor;
+            checkBoxField.BackColor = checkbox.CharacterFormat.HighlightColor;
+            checkBoxField.BorderColor = Color.White;
             if (this.AutoTag)
-                chebox.PdfTag = CreateAutoTag(PdfTagType.Form, "", "", IsOverLappedShapeWidget(ltWidget));
-            (this.PDFGraphics.Page as PdfPage).Document.Form.Fields.Add(chebox);
+                checkBoxField.PdfTag = CreateAutoTag(PdfTagType.Form, "", "", IsOverLappedShapeWidget(ltWidget));
+            (this.PDFGraphics.Page as PdfPage).Document.Form.Fields.Add(checkBoxField);
         }
 
         internal void DrawCheckBox(WCheckBox checkbox, LayoutedWidget ltWidget)
