@@ -485,7 +485,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
 			if (text == null)
 				throw new ArgumentNullException("text");
 			if (measurer == null)
-				throw new ArgumentNullException("strWidget");
+				throw new ArgumentNullException(nameof(measurer));
 			if (offset < 0)
 				throw new ArgumentOutOfRangeException("offset", (object)offset,
 				  "Value can not be less 0");
