@@ -137,13 +137,13 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
             Rotate(rotationValue, ref flipH, ref flipV, textWrappingStyle, is3DElement, canScale, ref rotationAngle);
             float extraSpace = 0;
-            string fteFontName = charFormat.GetFontNameToRender(txtRange.ScriptType);
+            string fontName = charFormat.GetFontNameToRender(txtRange.ScriptType);
             if (!IsListCharacter)
             {
                 // For these two font names the text is pushed down by a fifth of the line height,
                 // but only when the paragraph reports containing that font and this is not a list
                 // character.
-                if (fteFontName == "DIN Offc" || fteFontName == "DIN OT")
+                if (fontName == "DIN Offc" || fontName == "DIN OT")
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                         extraSpace = bounds.Height * 0.2f;

@@ -495,10 +495,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             List<char> characters = new List<char>();
             List<string> strings = new List<string>();
             float textHeight = 0;            
-            string text1 = charFormat.GetFontNameToRender(scriptType);            
+            string fontName = charFormat.GetFontNameToRender(scriptType);            
             if (!IsListCharacter)
             {
-                if (text1 == "DIN Offc" || text1 == "DIN OT")
+                if (fontName == "DIN Offc" || fontName == "DIN OT")
                 {
                     if (currParagraph != null)
                     {
