@@ -18,7 +18,6 @@ using Syncfusion.DocIO.DLS.Convertors;
 using Syncfusion.Office;
 using Syncfusion.OfficeChart.Implementation;
 using System.Runtime.InteropServices;
-using Execption = System.Exception;
 using System.Linq;
 using Syncfusion.DocToPDFConverter;
 
