@@ -196,7 +196,6 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         /// </summary>
         private void FillSingle(Font font, LayoutedWidget ltWidget, WCharacterFormat charFormat, StringFormat format, ref string text)
         {
-            float DEF_DINOFFC_LISTTEXT_FACTOR = 0.1f;
             text = string.Empty;
             SizeF dotSize1 = MeasureString("_", font, format, charFormat, true, false, Syncfusion.Office.FontScriptType.English);
             float dotSizeWidth = dotSize1.Width;
