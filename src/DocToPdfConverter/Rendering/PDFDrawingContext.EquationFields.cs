@@ -64,7 +64,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     {
                         if ((currParagraph != null && currParagraph.IsContainDinOffcFont()))
                         {
-                            height = textEQField.Bounds.Height * 0.2f;
+                            height = textEQField.Bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                         }
                     }
                     RectangleF bounds = new RectangleF(textEQField.Bounds.X, textEQField.Bounds.Y + height, textEQField.Bounds.Width, textEQField.Bounds.Height);

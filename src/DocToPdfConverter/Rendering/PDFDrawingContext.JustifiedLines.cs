@@ -146,7 +146,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 if (fontName == "DIN Offc" || fontName == "DIN OT")
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
-                        extraSpace = bounds.Height * 0.2f;
+                        extraSpace = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                 }
             }
             // Emboss and engrave draw a gray copy offset by 0.2 points down-right or up-left

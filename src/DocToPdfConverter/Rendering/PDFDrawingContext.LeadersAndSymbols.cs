@@ -327,7 +327,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 // line height, for example 2 points on a 10-point-high widget.
                 if (!this.IsListCharacter && (fontName == "DIN Offc" || fontName == "DIN OT") && currParagraph != null && currParagraph.IsContainDinOffcFont())
                 {
-                    topSpacing = bounds.Height * 0.2f;
+                    topSpacing = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                 }
                 System.Drawing.RectangleF rect = new System.Drawing.RectangleF(bounds.X, bounds.Y + topSpacing, bounds.Width, bounds.Height);
 

@@ -498,7 +498,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                                 // For these fonts, when the paragraph contains them, the text is
                                 // moved down by 20% of its height. For example, a height of 10
                                 // gives an offset of 2.
-                                dinOffcOffset = textField.Bounds.Height * 0.2F;
+                                dinOffcOffset = textField.Bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                             }
                         }
                     }
@@ -577,7 +577,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                         {
                             if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                             {
-                                dinOffcOffset = textField.Bounds.Height * 0.2F;
+                                dinOffcOffset = textField.Bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                             }
                         }
                     }

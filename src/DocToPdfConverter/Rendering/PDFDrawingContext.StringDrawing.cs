@@ -337,7 +337,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     // When the paragraph contains DIN Offc, text in that font or DIN OT is moved
                     // down by a fifth of the line height. For example, a height of 15 gives an
                     // offset of 3.
-                    yPosition = bounds.Height * 0.2f;
+                    yPosition = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                 }
             }            
 

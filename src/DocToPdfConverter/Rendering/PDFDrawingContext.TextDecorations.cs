@@ -503,7 +503,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     if (currParagraph != null)
                     {
                         if (currParagraph.IsContainDinOffcFont())
-                            textHeight = bounds.Height * 0.2f;
+                            textHeight = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                     }
                 }
             }

@@ -61,7 +61,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                     {
-                        yPos = bounds.Height * 0.2f;
+                        yPos = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                     }
                 }
             }
@@ -276,7 +276,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                     {
-                        yPos = bounds.Height * 0.2f;
+                        yPos = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                     }
                 }
             }
@@ -431,7 +431,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     if (currParagraph != null && currParagraph.IsContainDinOffcFont())
                     {
-                        yPos = bounds.Height * 0.2f;
+                        yPos = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                     }
                 }
             }

@@ -149,7 +149,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     {
                         if (this.currParagraph.IsContainDinOffcFont())
                         {
-                            diffWidth = bounds.Height * 0.2f;
+                            diffWidth = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                         }
                     }
                 }
@@ -237,7 +237,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     {
                         if (this.currParagraph.IsContainDinOffcFont())
                         {
-                            diffWidth = bounds.Height * 0.2f;
+                            diffWidth = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                         }
                     }
                 }
@@ -673,7 +673,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                         {
                             if (this.currParagraph.IsContainDinOffcFont())
                             {
-                                diffWidth = bounds.Height * 0.2f;
+                                diffWidth = bounds.Height * DEF_DINOFFC_TEXT_FACTOR;
                             }
                         }
                     }
