@@ -181,10 +181,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     pdfFont = GetFallbackPdfFont(pdfFont, boldFont, text, txtRange.ScriptType, stringFormat);
                 }
                 if (IsUnicode(text))
-                    PDFDrawString(text, pdfFont, solidBrush, bounds.X + 0.2f, bounds.Y + 0.2f + extraSpace, stringFormat);
+                    PDFDrawString(text, pdfFont, solidBrush, bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, stringFormat);
                 else
-                    PDFGraphics.DrawString(text, pdfFont, solidBrush, new RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f + extraSpace, bounds.Width, bounds.Height), stringFormat, true);
-                newBoundsForEmboss = new RectangleF(bounds.X + 0.2f, bounds.Y + 0.2f + extraSpace, bounds.Width, bounds.Height);
+                    PDFGraphics.DrawString(text, pdfFont, solidBrush, new RectangleF(bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, bounds.Width, bounds.Height), stringFormat, true);
+                newBoundsForEmboss = new RectangleF(bounds.X + DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y + DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, bounds.Width, bounds.Height);
             }
             if (charFormat.Engrave)
             {
@@ -215,10 +215,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     pdfFont = GetFallbackPdfFont(pdfFont, boldFont, text, txtRange.ScriptType, stringFormat);
                 }
                 if (IsUnicode(text))
-                    PDFDrawString(text, pdfFont, solidBrush, bounds.X - 0.2f, bounds.Y - 0.2f + extraSpace, stringFormat);
+                    PDFDrawString(text, pdfFont, solidBrush, bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, stringFormat);
                 else
-                    PDFGraphics.DrawString(text, pdfFont, solidBrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + extraSpace, bounds.Width, bounds.Height), stringFormat, true);
-                newBoundsForEmboss = new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + extraSpace, bounds.Width, bounds.Height);
+                    PDFGraphics.DrawString(text, pdfFont, solidBrush, new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, bounds.Width, bounds.Height), stringFormat, true);
+                newBoundsForEmboss = new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + extraSpace, bounds.Width, bounds.Height);
             }
 
             // Upper-casing happens after the emboss and engrave copies are drawn, so those copies

@@ -398,11 +398,11 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 // Unicode text goes through PDFDrawString at a single point. Other text is drawn
                 // inside the full rectangle.
                 if (IsUnicode(text))
-                    PDFDrawString(text, embossfont, embossbrush, bounds.X - 0.2f, bounds.Y - 0.2f + yPosition, embossformat);
+                    PDFDrawString(text, embossfont, embossbrush, bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + yPosition, embossformat);
                 else
-                    this.PDFGraphics.DrawString(text, embossfont, embossbrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + yPosition, bounds.Width, bounds.Height), embossformat, true);
+                    this.PDFGraphics.DrawString(text, embossfont, embossbrush, new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + yPosition, bounds.Width, bounds.Height), embossformat, true);
                 // Lines recorded for this run follow the offset emboss copy.
-                bnds = new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + yPosition, bounds.Width, bounds.Height);
+                bnds = new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + yPosition, bounds.Width, bounds.Height);
             }
             if (charFormat.Engrave)
             {
@@ -454,7 +454,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                         engravefont = this.GetFallbackPdfFont(engravefont, engravefnt, text, scriptType, engraveformat);
                     // Unlike the emboss copy, the engrave copy does not add the DIN yPosition
                     // offset when it is drawn.
-                    this.PDFDrawString(text, engravefont, engravebrush, bounds.X - 0.2f, bounds.Y - 0.2f, engraveformat);
+                    this.PDFDrawString(text, engravefont, engravebrush, bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR, engraveformat);
                 }
                 else
                 {
@@ -479,9 +479,9 @@ namespace Syncfusion.DocToPdfConverter.Rendering
 
                     if ((this.FallbackFonts != null) && (this.FallbackFonts.Count > 0))
                         engravefont = GetFallbackPdfFont(engravefont, engravefnt, text, scriptType, engraveformat);
-                    this.PDFGraphics.DrawString(text, engravefont, engravebrush, new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f, bounds.Width, bounds.Height), engraveformat, true);
+                    this.PDFGraphics.DrawString(text, engravefont, engravebrush, new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Width, bounds.Height), engraveformat, true);
                 }
-                bnds = new RectangleF(bounds.X - 0.2f, bounds.Y - 0.2f + yPosition, bounds.Width, bounds.Height);
+                bnds = new RectangleF(bounds.X - DEF_EMBOSS_ENGRAVE_FACTOR, bounds.Y - DEF_EMBOSS_ENGRAVE_FACTOR + yPosition, bounds.Width, bounds.Height);
             }
 
 			#region Text Drawing
