@@ -516,10 +516,10 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             }
 
             //Replace special char U001E to -, to support the win-7 symbol measure issue.
-            text = text.Replace('\u001E'.ToString(), "-");
-            text = text.Replace('\u00AD'.ToString(), "-");
+            text = text.Replace(NONBREAK_HYPHEN.ToString(), "-");
+            text = text.Replace(SOFT_HYPHEN.ToString(), "-");
 
-            text = text.Replace('\u200D'.ToString(), "");
+            text = text.Replace(Zero_Width_Joiner.ToString(), "");
             if (text.Length == 0)
                 return SizeF.Empty;
             if (format == null)
@@ -543,12 +543,12 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 text = text.ToUpper();
             }
             StringBuilder sBuffer = new StringBuilder(text);
-            sBuffer = sBuffer.Replace('\u001E'.ToString(), "-");
+            sBuffer = sBuffer.Replace(NONBREAK_HYPHEN.ToString(), "-");
             if ((fontName == "Arial Narrow" && font.Style == FontStyle.Bold) || (fontName == "Bookman Old Style" && (font.Style == FontStyle.Regular || font.Style == FontStyle.Italic)))
             {
                 sBuffer = sBuffer.Replace(ControlChar.NonBreakingSpaceChar, ControlChar.SpaceChar);
             }
-            sBuffer = sBuffer.Replace('\u00AD'.ToString(), "-"); //line breaking
+            sBuffer = sBuffer.Replace(SOFT_HYPHEN.ToString(), "-"); //line breaking
             text = sBuffer.ToString();
             Font subSuperSctriptFont = (charFormat != null && charFormat.SubSuperScript != SubSuperScript.None) ? charFormat.Document.FontSettings.GetFont(fontName, GetSubSuperScriptFontSize(font), font.Style, scriptType) : font;
 

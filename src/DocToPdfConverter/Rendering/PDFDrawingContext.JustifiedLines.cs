@@ -27,7 +27,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 return;
             if (ltWidget.IsContainsSpaceCharAtEnd)
                 text = text.TrimEnd(ControlChar.SpaceChar);
-            char ch = '\u001E';
+            char ch = NONBREAK_HYPHEN;
             // The 0x1E control character is drawn as '-'.
             if (text.Contains(ch.ToString()))
                 text = text.Replace(ch.ToString(), "-");

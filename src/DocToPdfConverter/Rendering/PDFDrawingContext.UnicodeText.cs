@@ -20,7 +20,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         {
             // Zero-width joiners are stripped first, so a run made only of them ends here and
             // draws nothing.
-            text = text.Replace('\u200D'.ToString(), "");
+            text = text.Replace(Zero_Width_Joiner.ToString(), "");
             if (text.Length == 0)
                 return;
             Font alterFont;
