@@ -519,12 +519,12 @@ namespace Syncfusion.DocToPdfConverter.Rendering
             if (!isListCharacter)
             {
                 ScaleTransformMatrix(scaleFactor, translatePoints, rotationAngle, flipV, flipH);
-                bounds = new RectangleF(bounds.X / scaleFactor, bounds.Y, (float)(bounds.Width / scaleFactor), bounds.Height);
-                clipBounds = new RectangleF(clipBounds.X / scaleFactor, clipBounds.Y, (float)(clipBounds.Width / scaleFactor), clipBounds.Height);
+                bounds = new RectangleF(bounds.X / scaleFactor, bounds.Y, bounds.Width / scaleFactor, bounds.Height);
+                clipBounds = new RectangleF(clipBounds.X / scaleFactor, clipBounds.Y, clipBounds.Width / scaleFactor, clipBounds.Height);
             }
             else
             {
-                bounds = new RectangleF(bounds.X, bounds.Y, (float)(bounds.Width / scaleFactor), bounds.Height);
+                bounds = new RectangleF(bounds.X, bounds.Y, bounds.Width / scaleFactor, bounds.Height);
             }
         }
 

@@ -816,7 +816,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
                 {
                     CellLayoutInfo cellLayoutInfo = (ownerTextBody as IWidget).LayoutInfo as CellLayoutInfo;
                     if (cellLayoutInfo != null)
-                        cellWidth = (float)cellLayoutInfo.CellContentLayoutingBounds.Width;
+                        cellWidth = cellLayoutInfo.CellContentLayoutingBounds.Width;
                 }
             }
 
@@ -826,7 +826,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering {
                 // Left and right paragraph margins are removed. On a paragraph's first line, the
                 // first-line indent and list tab are also removed, and a negative result is
                 // clamped to 0 below.
-                cellWidth -= (float)(paragraphLayoutInfo.Margins.Left + paragraphLayoutInfo.Margins.Right + ((paragraphLayoutInfo.IsFirstLine) ? paragraphLayoutInfo.FirstLineIndent + paragraphLayoutInfo.ListTab : 0));
+                cellWidth -= paragraphLayoutInfo.Margins.Left + paragraphLayoutInfo.Margins.Right + ((paragraphLayoutInfo.IsFirstLine) ? paragraphLayoutInfo.FirstLineIndent + paragraphLayoutInfo.ListTab : 0);
             }
             if (cellWidth < 0)
                 cellWidth = 0;

@@ -104,8 +104,8 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     firstLineIndent = 0;
                 }
-                float leftPosition = (float)layoutInfo.Paddings.Left + firstLineIndent;
-                float rightPosition = (float)layoutInfo.Paddings.Right; 
+                float leftPosition = layoutInfo.Paddings.Left + firstLineIndent;
+                float rightPosition = layoutInfo.Paddings.Right; 
                 // When the paragraph is the last one in a content control, its neighbour is looked
                 // for outside the control. A neighbouring control is replaced by its first
                 // paragraph.

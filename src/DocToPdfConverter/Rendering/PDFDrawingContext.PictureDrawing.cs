@@ -161,7 +161,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     WTextBox textBox = owner as WTextBox;
                     float txtBoxLeft = textBox.TextLayoutingBounds.Left;
                     float txtBoxTop = textBox.TextLayoutingBounds.Top;
-                    float innerMarginLeft = (float)textBox.TextBoxFormat.InternalMargin.Left;
+                    float innerMarginLeft = textBox.TextBoxFormat.InternalMargin.Left;
                     // This offset turns the picture's distance from the text box's top-left corner
                     // into a shift along the other axis, with the inner left margin added.
                     float widthToShift = (txtBoxTop - rect.Y) + (rect.X - txtBoxLeft) + innerMarginLeft;
@@ -185,7 +185,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     Shape textBox = owner as Shape;
                     float txtBoxLeft = textBox.TextLayoutingBounds.Left;
                     float txtBoxTop = textBox.TextLayoutingBounds.Top;
-                    float innerMarginLeft = (float)textBox.TextFrame.InternalMargin.Left;
+                    float innerMarginLeft = textBox.TextFrame.InternalMargin.Left;
                     float widthToShift = (txtBoxTop - rect.Y) + (rect.X - txtBoxLeft) + innerMarginLeft;
                     if (textBox.TextFrame.TextDirection == TextDirection.VerticalTopToBottom || textBox.TextFrame.TextDirection == TextDirection.VerticalFarEast)
                     {
@@ -205,7 +205,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     ChildShape textBox = para.Owner.Owner as ChildShape;
                     float txtBoxLeft = textBox.TextLayoutingBounds.Left;
                     float txtBoxTop = textBox.TextLayoutingBounds.Top;
-                    float innerMarginLeft = (float)textBox.TextFrame.InternalMargin.Left;
+                    float innerMarginLeft = textBox.TextFrame.InternalMargin.Left;
                     float widthToShift = (txtBoxTop - rect.Y) + (rect.X - txtBoxLeft) + innerMarginLeft;
                     if (textBox.TextFrame.TextDirection == TextDirection.VerticalTopToBottom || textBox.TextFrame.TextDirection == TextDirection.VerticalFarEast)
                     {

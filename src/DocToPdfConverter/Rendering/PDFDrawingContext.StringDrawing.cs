@@ -169,13 +169,13 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 // outline weight is also taken off, so fills do not paint over the outline.
                 if (currParagraph != null && currParagraph.OwnerTextBody.Owner is Shape && (currParagraph.OwnerTextBody.Owner as Shape).TextLayoutingBounds.Y == itemY)
                 {
-                    itemY += (float)(currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
-                    itemH -= (float)(currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
+                    itemY += (currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
+                    itemH -= (currParagraph.OwnerTextBody.Owner as Shape).LineFormat.Weight;
                 }
                 else if (currParagraph != null && currParagraph.OwnerTextBody.Owner is ChildShape && (currParagraph.OwnerTextBody.Owner as ChildShape).TextLayoutingBounds.Y == itemY)
                 {
-                    itemY += (float)(currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
-                    itemH -= (float)(currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
+                    itemY += (currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
+                    itemH -= (currParagraph.OwnerTextBody.Owner as ChildShape).LineFormat.Weight;
                 }
             }
 

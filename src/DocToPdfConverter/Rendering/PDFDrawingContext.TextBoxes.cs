@@ -390,7 +390,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 if (!(nextSibling as WParagraph).ParagraphFormat.BackColor.IsEmpty && !ltWidget.IsLastItemInPage && !isBorderDrawnSeperately)
                 {
                     if (isLineDrawing ? isLast : true)
-                        height += (float)(info != null ? info.Margins.Bottom : 0);
+                        height += info != null ? info.Margins.Bottom : 0;
                 }
             }
             if (baseEntity is WSection)

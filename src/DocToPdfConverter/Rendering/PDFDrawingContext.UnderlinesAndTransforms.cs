@@ -28,7 +28,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
         private void TransformGraphics(WCharacterFormat characterFormat, ref bool isNeedToScale, LayoutedWidget ltWidget)
         {
             //Initialize scaling factor.
-            float scale = (float)characterFormat.Scaling;
+            float scale = characterFormat.Scaling;
             //Character scaling may be 1 - 600% in word
             isNeedToScale = scale != 100f && scale >= 1 && scale <= 600;
             //Converting to scaling factor.
@@ -105,7 +105,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     // divided by the scale to land back on page coordinates. For example, at 200%
                     // a clip at X=100, Width=50 becomes X=50, Width=25. Only the horizontal axis
                     // is scaled.
-                    clipBounds = new RectangleF(clipBounds.X/scale, clipBounds.Y, (float)(clipBounds.Width/scale), clipBounds.Height);
+                    clipBounds = new RectangleF(clipBounds.X/scale, clipBounds.Y, clipBounds.Width/scale, clipBounds.Height);
                 }
                 SetClip(clipBounds);
             }
@@ -115,7 +115,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                 {
                     // The same horizontal correction is needed when the clip comes only from a
                     // positive top offset.
-                    clipBounds = new RectangleF(clipBounds.X / scale, clipBounds.Y, (float)(clipBounds.Width / scale), clipBounds.Height);
+                    clipBounds = new RectangleF(clipBounds.X / scale, clipBounds.Y, clipBounds.Width / scale, clipBounds.Height);
                 }
                 SetClip(clipBounds);
             }

@@ -56,7 +56,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                     // before centring.
                     ParagraphLayoutInfo layoutInfo = ((IWidget)this.currParagraph).LayoutInfo as ParagraphLayoutInfo;
                     if (layoutInfo != null)
-                        topMargin = (float)layoutInfo.Margins.Top;
+                        topMargin = layoutInfo.Margins.Top;
                     // For multiple spacing the spacing is converted to an absolute height. For
                     // example, with a box height of 10 and a spacing of 6 against DEF_FONT_SIZE,
                     // the height becomes 10 * (6 / DEF_FONT_SIZE).
