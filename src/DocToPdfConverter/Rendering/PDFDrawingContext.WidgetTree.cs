@@ -440,8 +440,7 @@ namespace Syncfusion.DocToPdfConverter.Rendering
                             List<float> sortedList = new List<float>(cellInfo.UpdatedTopBorders.Values);
                             foreach (float topBorder in sortedList)
                             {
-                                float topBorderWidth = (float)topBorder;
-                                previousCellTopBorder += topBorderWidth;
+                                previousCellTopBorder += topBorder;
                             }
                         }
                         // The rotation and clip set for this cell are undone after each cell, so
