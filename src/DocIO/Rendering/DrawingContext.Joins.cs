@@ -265,26 +265,25 @@ namespace Syncfusion.DocIO.Rendering
             return new RectangleF(left, top, right - left, bottom - top);
         }
 
-        /// <summary>The rotation and flips of the text box or shape that holds a text range.</summary>
-        private void GetTextboxOrShapesRotationValue(ref float rotation, ref bool flipV, ref bool flipH, ref bool isShape, ref TextWrappingStyle wrappingStyle, ref bool isInFrame, WTextRange textRange)
+        /// <summary>The rotation and flips of the text box or shape that holds a text range; a run inside one gets no comment highlight.</summary>
+        private void GetTextboxOrShapesRotationValue(ref float rotation, ref bool flipV, ref bool flipH, ref bool isShape, ref TextWrappingStyle wrappingStyle, ref bool hasCommentsHighlighter, WTextRange textRange)
         {
             Entity owner = textRange != null && textRange.Owner is WParagraph ? (textRange.Owner as WParagraph).GetOwnerEntity() : null;
             if (owner is WTextBox)
             {
                 WTextBoxFormat format = (owner as WTextBox).TextBoxFormat;
-                rotation = format.Rotation; flipV = format.FlipVertical; flipH = format.FlipHorizontal; wrappingStyle = format.TextWrappingStyle; isShape = true;
+                rotation = format.Rotation; flipV = format.FlipVertical; flipH = format.FlipHorizontal; wrappingStyle = format.TextWrappingStyle; isShape = true; hasCommentsHighlighter = false;
             }
             else if (owner is Shape)
             {
                 Shape shape = owner as Shape;
-                rotation = shape.Rotation; flipV = shape.FlipVertical; flipH = shape.FlipHorizontal; wrappingStyle = shape.WrapFormat.TextWrappingStyle; isShape = true;
+                rotation = shape.Rotation; flipV = shape.FlipVertical; flipH = shape.FlipHorizontal; wrappingStyle = shape.WrapFormat.TextWrappingStyle; isShape = true; hasCommentsHighlighter = false;
             }
             else if (owner is ChildShape)
             {
                 ChildShape shape = owner as ChildShape;
-                rotation = shape.RotationToRender; flipV = shape.FlipVerticalToRender; flipH = shape.FlipHorizantalToRender; isShape = true;
+                rotation = shape.RotationToRender; flipV = shape.FlipVerticalToRender; flipH = shape.FlipHorizantalToRender; isShape = true; hasCommentsHighlighter = false;
             }
-            isInFrame = textRange != null && textRange.OwnerParagraph != null && textRange.OwnerParagraph.ParagraphFormat.IsFrame;
         }
 
         /// <summary>The centre and rotation of the rotated text box or shape that holds the widget.</summary>

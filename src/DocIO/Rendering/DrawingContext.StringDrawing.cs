@@ -199,8 +199,6 @@ namespace Syncfusion.DocIO.Rendering
             bool flipH = false;
             bool isShape = false;
             Syncfusion.DocIO.DLS.TextWrappingStyle textWrappingStyle = Syncfusion.DocIO.DLS.TextWrappingStyle.Square;
-            // The callee writes its isInFrame result into isComment, so from here on isComment
-            // tells whether the paragraph is a frame, not whether a comment is open.
             GetTextboxOrShapesRotationValue(ref ang, ref flipV, ref flipH, ref isShape, ref textWrappingStyle, ref isComment, currTextRange);
             Rotate(ang, ref flipH, ref flipV, textWrappingStyle, isShape, isNeedToScale, ref rotationAngle);
             RectangleF strBounds = bounds;
